@@ -1,0 +1,7 @@
+namespace src.RDBWS
+{
+    using System.CodeDom.Compiler;
+
+    [GeneratedCode("System.Web.Services", "2.0.50727.42")]
+    public delegate void GetRSParamsCompletedEventHandler(object sender, GetRSParamsCompletedEventArgs e);
+}

@@ -1,0 +1,8 @@
+namespace src.RDBWS
+{
+    using System.CodeDom.Compiler;
+    using System.ComponentModel;
+
+    [GeneratedCode("System.Web.Services", "2.0.50727.42")]
+    public delegate void RollbackTransCompletedEventHandler(object sender, AsyncCompletedEventArgs e);
+}
