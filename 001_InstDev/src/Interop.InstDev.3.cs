@@ -119,4 +119,59 @@ namespace InstDev {
     [ComVisible(false)]
     public delegate void _IPGIDXEvents_OnDocSaveEventHandler(
                 [In] int DocID);
+
+    /// <summary>
+    ///EventInterface _IPGIDXEvents
+    ///</summary>
+    [ComVisible(false)]
+    public delegate void _IPGIDXEvents_OnActionEventHandler(
+                [In] int TrID, 
+                [In] int ObjID, 
+                [In, MarshalAs(UnmanagedType.BStr)] string CmdCode);
+    
+    /// <summary>
+    ///EventInterface _IPGIDXEvents
+    ///</summary>
+    [ComVisible(false)]
+    public delegate void _IPGIDXEvents_OnTooltipEventHandler(
+                [In] int ObjID, 
+                [In, MarshalAs(UnmanagedType.BStr)] string Text);
+    
+    /// <summary>
+    ///EventInterface _IPGIDXEvents
+    ///</summary>
+    [ComVisible(false)]
+    public delegate void _IPGIDXEvents_OnWriteDescrEventHandler(
+                [In] int ObjID, 
+                [In, MarshalAs(UnmanagedType.BStr)] string Text);
+    
+    /// <summary>
+    ///EventInterface _IPGIDXEvents
+    ///</summary>
+    [ComVisible(false)]
+    public delegate void _IPGIDXEvents_OnToolEventHandler(
+                [In, MarshalAs(UnmanagedType.BStr)] string CmdCode);
+    
+    /// <summary>
+    ///EventInterface _IPGIDXEvents
+    ///</summary>
+    [ComVisible(false)]
+    public delegate void _IPGIDXEvents_OnMacroEventHandler(
+                [In] int ObjID, 
+                [In, MarshalAs(UnmanagedType.BStr)] string Macro, 
+                [In, MarshalAs(UnmanagedType.BStr)] string Line);
+    
+    /// <summary>
+    ///EventInterface _IPGIDXEvents
+    ///</summary>
+    [ComVisible(false)]
+    public delegate void _IPGIDXEvents_OnCBTEventEventHandler(
+                [In, MarshalAs(UnmanagedType.BStr)] string EventClass, 
+                [In, MarshalAs(UnmanagedType.BStr)] string EventType, 
+                [In, MarshalAs(UnmanagedType.BStr)] string ObjID, 
+                [In, MarshalAs(UnmanagedType.BStr)] string ViewID, 
+                [In, MarshalAs(UnmanagedType.BStr)] string Par1, 
+                [In, MarshalAs(UnmanagedType.BStr)] string Par2, 
+                [In, MarshalAs(UnmanagedType.BStr)] string Par3, 
+                [In, MarshalAs(UnmanagedType.BStr)] string Par4);
 }

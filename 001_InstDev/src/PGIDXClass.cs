@@ -518,5 +518,32 @@ namespace InstDev {
         [System.Runtime.InteropServices.DispIdAttribute(126)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)]
         public virtual extern string idHttpRequest([System.Runtime.InteropServices.In(), System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string Url, [System.Runtime.InteropServices.In(), System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string Params = "", [System.Runtime.InteropServices.In(), System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string Username = "", [System.Runtime.InteropServices.In(), System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string Password = "");
+        
+        /// <summary>
+        /// The events of _IPGIDXEvents; on the COM object the runtime routes them through
+        /// _IPGIDXEvents_EventProvider.
+        /// </summary>
+        public virtual extern event _IPGIDXEvents_OnTransactionEventHandler OnTransaction;
+        public virtual extern event _IPGIDXEvents_OnContextMenuEventHandler OnContextMenu;
+        public virtual extern event _IPGIDXEvents_OnActionEventHandler OnAction;
+        public virtual extern event _IPGIDXEvents_OnTooltipEventHandler OnTooltip;
+        public virtual extern event _IPGIDXEvents_OnObjActionEventHandler OnObjAction;
+        public virtual extern event _IPGIDXEvents_OnDropEventHandler OnDrop;
+        public virtual extern event _IPGIDXEvents_GetAuthEventHandler GetAuth;
+        public virtual extern event _IPGIDXEvents_OnDocOpenEventHandler OnDocOpen;
+        public virtual extern event _IPGIDXEvents_OnDocSaveEventHandler OnDocSave;
+        public virtual extern event _IPGIDXEvents_OnDocCloseEventHandler OnDocClose;
+        public virtual extern event _IPGIDXEvents_OnWriteDescrEventHandler OnWriteDescr;
+        public virtual extern event _IPGIDXEvents_OnToolEventHandler OnTool;
+        public virtual extern event _IPGIDXEvents_BeforeProcBodyEventHandler BeforeProcBody;
+        public virtual extern event _IPGIDXEvents_AfterProcBodyEventHandler AfterProcBody;
+        public virtual extern event _IPGIDXEvents_OnMacroEventHandler OnMacro;
+        public virtual extern event _IPGIDXEvents_OnBeginTransEventHandler OnBeginTrans;
+        public virtual extern event _IPGIDXEvents_OnCommitTransEventHandler OnCommitTrans;
+        public virtual extern event _IPGIDXEvents_OnUndoTransEventHandler OnUndoTrans;
+        public virtual extern event _IPGIDXEvents_OnDisconnectEventHandler OnDisconnect;
+        public virtual extern event _IPGIDXEvents_OnCheckInEventHandler OnCheckIn;
+        public virtual extern event _IPGIDXEvents_OnSocketSendEventHandler OnSocketSend;
+        public virtual extern event _IPGIDXEvents_OnCBTEventEventHandler OnCBTEvent;
     }
 }

@@ -1292,7 +1292,7 @@ namespace InstDev
     {
       // Runs the finalization step directly, then tells the GC not to run it again for this
       // object.
-      Finalize();
+      Release();
       GC.SuppressFinalize(this);
     }
   }
