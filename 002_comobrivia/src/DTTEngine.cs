@@ -77,6 +77,9 @@ namespace com.obrivia
         public const int DTTMSG_INFO = (int)3;
         public const int DTTMSG_WARN = (int)2;
         public const int DTTMSG_ERROR= (int)1;
+        public const int DTT_ERR = DTTMSG_ERROR, DTT_WARNING = DTTMSG_WARN, DTT_INFO = DTTMSG_INFO, DTT_DBG = DTTMSG_VERB, TRACE = DTTMSG_VERB;
+        public const int MSG_ERROR = DTTMSG_ERROR, MSG_WARNING = DTTMSG_WARN, JDMSG_WARNING = DTTMSG_WARN, MSG_DEBUG = DTTMSG_VERB;
+        public const int DT_APPEND = 0, DT_QUERY_FIND = STMT_QRY_SELECT; // AddQuery's type of a panel's select
 
         public const int TRC_ITMAIN     = (int)1;
         public const int TRC_ITFORM     = (int)2;
@@ -2810,15 +2813,12 @@ namespace com.obrivia
 		
 		private void CompressStream(MemoryStream ms, String FullFileName, String FileName)
         {
-            java.util.zip.ZipOutputStream str = new java.util.zip.ZipOutputStream(new java.io.FileOutputStream(FullFileName));
-            str.putNextEntry(new java.util.zip.ZipEntry(FileName.Substring(0, FileName.Length - 3) + "xml"));
-            
-            byte[] bufSRC = ms.GetBuffer(); 
-            sbyte[] bufDST = new sbyte[bufSRC.Length];
-            System.Buffer.BlockCopy(bufSRC, 0, bufDST, 0, bufSRC.Length);
-            str.write(bufDST, 0, bufDST.Length);
-            str.closeEntry();
-            str.close();
+            using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(new FileStream(FullFileName, FileMode.Create), System.IO.Compression.ZipArchiveMode.Create))
+            using (Stream str = zip.CreateEntry(FileName.Substring(0, FileName.Length - 3) + "xml").Open())
+            {
+                byte[] bufSRC = ms.ToArray(); // the written bytes only (GetBuffer has the spare capacity too)
+                str.Write(bufSRC, 0, bufSRC.Length);
+            }
         }
 
 		// ----------------------------------

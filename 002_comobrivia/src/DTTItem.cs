@@ -1914,6 +1914,7 @@ namespace com.obrivia
 		private const int MT_WARNING = 2;
 		private const int MT_INFO = 3;
 		private const int MT_DEBUG = 4;
+		internal const int MSG_TYPE_STOP = MT_ERROR, MSG_TYPE_WARN = MT_WARNING, MSG_TYPE_INFO = MT_INFO;
 
 		private const int DTI_EMPTY = -1;
 		private const int DTI_LOOPDET = 0;

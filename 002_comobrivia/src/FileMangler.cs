@@ -149,13 +149,15 @@ namespace com.obrivia
 				int to_read = BUFFERSIZE;
 				int start  = 0;
 				int n_read = -1;
+				int stato = StatoSezionatore;
 
 				while(true) {
 					n_read = fin.Read(Buffer, start, to_read);
 					// When the read returns 0 bytes and to_read is still positive, the input is at
-					// its end. If a bookmark is still open at that point, its end tag never
-					// arrived.
-					if(to_read > 0 && n_read == 0) {
+					// its end; a tail still buffered is worked on while the last pass changed the
+					// state (a bookmark began or ended). If a bookmark is still open after that,
+					// its end tag never arrived.
+					if(to_read > 0 && n_read == 0 && (total_read == 0 || StatoSezionatore == stato)) {
 						if(StatoSezionatore != 0) {
 							MainFrm.getDTTObj().AddMsg(1,"",1200,"FileMangler::TranslateFile","File Mangler error: Nested bookmark");
 							MainFrm.getDTTObj().AddParameter("","","Current bookmark",WorkingBookmarkName);
@@ -168,6 +170,7 @@ namespace com.obrivia
 					// A positive l is the 1-based position where the unprocessed tail starts. That
 					// tail is moved to the front of Buffer, and the next read is appended after it
 					// so that a tag split across two reads can be matched.
+					stato = StatoSezionatore;
 					int l = Seziona(Buffer, total_read, fout, null);
 					if(l > 0) {
 						System.Buffer.BlockCopy(Buffer, l - 1, Buffer, 0, total_read - (l-1));
@@ -349,7 +352,7 @@ namespace com.obrivia
 				}
 
 				foreach (string mapKey in MappaParametri.Keys) {
-					IDVariant v = ((FMParam)MappaParametri[mapKey]).getValore();
+					IDVariant v = (IDVariant)((FMParam)MappaParametri[mapKey]).getValore();
 					if(v == null) {
 						IDCachedRowSet rs = ((FMParam)MappaParametri[mapKey]).RS;
 						if(rs == null || rs.RecordCount() == 0) {
@@ -994,8 +997,6 @@ namespace com.obrivia
 
 				if (w is com.obrivia.ids.WebEntryPoint)
 					st.UseDecimalDot = ((com.obrivia.ids.WebEntryPoint)w).UseDecimalDot();
-				if (w is com.obrivia.svc.WebEntryPoint)
-					st.UseDecimalDot = ((com.obrivia.svc.WebEntryPoint)w).UseDecimalDot();
 				if (w is com.obrivia.ws.WebEntryPoint)
 					st.UseDecimalDot = ((com.obrivia.ws.WebEntryPoint)w).UseDecimalDot();
 

@@ -15,9 +15,7 @@ using org.jfree.chart.axis;
 using org.jfree.chart.renderer.category;
 using org.jfree.chart.labels;
 using org.jfree.chart.urls;
-using java.awt.geom;
 using org.jfree.data;
-using org.jfree.chart.servlet;
 using org.jfree.chart.title;
 using org.jfree.chart.imagemap;
 using java.awt;
@@ -35,6 +33,22 @@ using List = java.util.List;
 /// </summary>
 public class GraphDesignerJFreeChart 
 {
+	/// <summary>
+	/// The codes this designer is handed: chart types, formats, orientations, legend positions and
+	/// time periods as AGraph numbers them; line styles as the visual styles' border types.
+	/// </summary>
+	internal static class Constants
+	{
+		public const int BAR_CHART=1, BAR_CHART3D=2, LINE_CHART=3, AREA_CHART=4, PIE_CHART=5, PIE3D_CHART=6, RING_CHART=7;
+		public const int TIME_CHART=8, WEEK_CHART=9, XY_LINE_CHART=10, SCATTER_CHART=11, RADAR_CHART=12;
+		public const int JPEG=0, PNG=1;
+		public const int HORIZONTAL=0, VERTICAL=1, ORIZZONTALE=0, VERTICALE=1;
+		public const int GRADIENT_HORIZONTAL=0, GRADIENT_VERTICAL=1;
+		public const int LEFT=2, UP=3, RIGHT=4, DOWN=5;
+		public const int YEAR=0, MONTH=1, DAY=2, HOUR=3, MINUTE=4, WEEK=5;
+		public const int SOLID=1, PUNTEGGIATO=2, TRATTEGGIATO=3, DEFAULTSTROKE=4;
+	}
+
 	/* Variabili private */
 	internal string asseX="";
 	internal string asseY="";

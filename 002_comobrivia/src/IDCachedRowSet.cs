@@ -376,14 +376,14 @@ namespace com.obrivia {
 			object[] oParams = new object[] { IntCmd, Con.getConnection() };
 			// Driver types are created by name from the connection's driver assembly, so there is
 			// no compile-time reference to the provider.
-			return (IDbDataAdapter)Con.DrvAss.CreateInstance( "System.Data.SQLite.SQLiteDataAdapter", false, System.Reflection.BindingFlags.CreateInstance, null, oParams, null, null );
+			return (IDbDataAdapter)Con.DrvAss.CreateInstance( Con.getConnection().GetType().FullName.Replace("Connection", "DataAdapter"), false, System.Reflection.BindingFlags.CreateInstance, null, oParams, null, null );
 		}
 	
 		private Component SqliteCommandBuilder(IDbDataAdapter DBDataAdapt)
 		{
 			//DBDataAdapt: current DBdataAdapter (from previous method)
 			object[] oParams = new object[] { DBDataAdapt };
-			return (Component)((IDbDataAdapter)DBDataAdapt).GetType().Assembly.CreateInstance( "System.Data.SQLite.SQLiteCommandBuilder", false, System.Reflection.BindingFlags.CreateInstance, null, oParams, null, null );
+			return (Component)((IDbDataAdapter)DBDataAdapt).GetType().Assembly.CreateInstance( DBDataAdapt.GetType().FullName.Replace("DataAdapter", "CommandBuilder"), false, System.Reflection.BindingFlags.CreateInstance, null, oParams, null, null );
 		}
 
 		private void SqliteRefreshSchema()

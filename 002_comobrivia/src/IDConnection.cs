@@ -61,6 +61,10 @@ namespace com.obrivia {
         /// </summary>
         public int MaxRows;
         /// <summary>
+        /// Most sort columns a query takes (as the report engine's sort)
+        /// </summary>
+        public const int MAX_COLUMNS = 32;
+        /// <summary>
         /// A counter of iDBTransactions, used to count nested transactions
         /// </summary>
         public int TransCount;
@@ -614,6 +618,7 @@ namespace com.obrivia {
                 case 32768: // MySql
                     LangUid = "Uid=";
                     LangPwd = "Pwd=";
+                    if (Glb.ClassDB(DBType) == 16384) ConTmOut = "Timeout="; // Npgsql's name for it
                     break;
             }
             // If the two (or three) entries are not specified, the developer will pass
@@ -715,7 +720,9 @@ namespace com.obrivia {
             // wrong assembly.
             if (DrvAss == null)
                 DrvAss = Assembly.LoadWithPartialName("System.Data.SQLite");
-            object cnstr = DrvAss.CreateInstance("System.Data.SQLite.SQLiteConnection", false, BindingFlags.CreateInstance, null, new object[] { ConnString }, null, null);
+            if (DrvAss == null) // Mono's own provider: the same classes as Mono.Data.Sqlite.Sqlite*
+                DrvAss = Assembly.LoadWithPartialName("Mono.Data.Sqlite");
+            object cnstr = DrvAss.CreateInstance(DrvAss.GetName().Name == "Mono.Data.Sqlite" ? "Mono.Data.Sqlite.SqliteConnection" : "System.Data.SQLite.SQLiteConnection", false, BindingFlags.CreateInstance, null, new object[] { ConnString }, null, null);
             return (IDbConnection)cnstr;
         }
 

@@ -55,7 +55,7 @@ namespace com.obrivia
 		{
 			// Only a thread in the Running state counts as pending, so a thread that has been
 			// created but not yet started, or is blocked, does not stop another operation.
-			if (this.ftp_thread != null && this.ftp_thread.ThreadState == System.Threading.ThreadState.Running)
+			if (this.ftp_thread != null && this.ftp_thread != Thread.CurrentThread && this.ftp_thread.ThreadState == System.Threading.ThreadState.Running)
 				throw new Exception("Another async operation is pending");
 		}
 		public bool PassiveMode()

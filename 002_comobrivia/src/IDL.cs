@@ -10,7 +10,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using com.obrivia.ids;
-using com.obrivia.articoli;
 using com.obrivia.idre.pdf;
 using System.Reflection;
 
@@ -21,6 +20,10 @@ namespace com.obrivia {
 	/// checks here treat as null, instead of an exception.
 	/// </summary>
 	public sealed class IDL {
+		public const int ID_INT = Glb.DT_NUM_INTEGER, ID_FLOAT = Glb.DT_NUM_FLOAT, ID_NUMERIC = Glb.DT_NUM_FIXED, ID_CURRENCY = Glb.DT_NUM_CURRENCY, ID_STRING = Glb.DT_CHAR, ID_PASSWORD = Glb.DT_CHAR_FIXED;
+		public const int ID_DATE = Glb.DT_DATE, ID_TIME = Glb.DT_TIME, ID_DATETIME = Glb.DT_DATETIME, ID_MEMO = Glb.DT_DOC_TEXT, ID_BINARY = Glb.DT_DOC_OLE, ID_BOOL = Glb.DT_BOOLEAN, ID_OBJECT = Glb.DT_OBJECT;
+		public const int REQ_XML = XMLDoc.FT_XML, REQ_JSON = XMLDoc.FT_JSON, RESPONSE_XML = XMLDoc.FT_XML;
+		public const int ERR_OK = 40, ERR_MISSINGPARAMETER = 41; // what the graph libraries' UpdateGraphRS return
 		// Utilities per le Formattazioni
 		/// <summary>
 		/// FMT_CHAR
@@ -1095,12 +1098,12 @@ namespace com.obrivia {
 		/// <param name="Cod">intero</param>
 		/// <returns>variant string</returns>
 		public static IDVariant CHR(IDVariant Cod) {
-			// Codes below 256 are decoded as one byte with Encoding.Default, the server's ANSI
-			// code page, so the result depends on machine settings. Larger codes are Unicode code
+			// Codes below 256 are decoded as one byte of the ANSI code page 1252 (the one ASC
+			// reads back). Larger codes are Unicode code
 			// points; ConvertFromUtf32 throws for surrogate values and values above 0x10FFFF.
 			if (Cod.intValue() < 256) {
 				byte[] Buffer = new byte[1] { (byte)Cod.intValue() };
-				string TheChar = System.Text.Encoding.Default.GetString(Buffer);
+				string TheChar = System.Text.Encoding.GetEncoding(1252).GetString(Buffer);
 				return new IDVariant(TheChar);				
 			} else {
 				return new IDVariant(System.Char.ConvertFromUtf32(Cod.intValue()));
@@ -1478,6 +1481,7 @@ namespace com.obrivia {
 		/// <param name="Value">Value</param>
 		/// <param name="Mask">Mask</param>
 		/// <returns>Stringa Formattata I Numeri/ Le Date/ Gli altri</returns>
+		public static IDVariant Format(IDVariant Value, IDVariant Mask) { return Format(Value, Mask, null); }
 		public static IDVariant Format(IDVariant Value, IDVariant Mask, Object w) {
 			return Format(Value, Mask, w, new IDVariant(), new IDVariant());
 		}
@@ -1538,7 +1542,7 @@ namespace com.obrivia {
 							Sc = ".";
 							Sg = ",";
 							// Separators are chosen in this order: the explicit argument, then the
-							// UseDecimalDot setting of whichever of the three WebEntryPoint types
+							// UseDecimalDot setting of whichever of the WebEntryPoint types
 							// w is, then "." and ",". When taken from w, the group separator is
 							// always the opposite of the decimal one.
 							if (DecSeparator != null && DecSeparator.Type != IDVariant.VT_NULL) {
@@ -1547,9 +1551,6 @@ namespace com.obrivia {
 								if (w != null) {
 									if (w is WebEntryPoint) {
 										Sc = ((WebEntryPoint)w).UseDecimalDot() ? "." : ",";
-									}
-									if (w is com.obrivia.svc.WebEntryPoint) {
-										Sc = ((com.obrivia.svc.WebEntryPoint)w).UseDecimalDot() ? "." : ",";
 									}
 									if (w is com.obrivia.ws.WebEntryPoint) {
 										Sc = ((com.obrivia.ws.WebEntryPoint)w).UseDecimalDot() ? "." : ",";
@@ -1562,9 +1563,6 @@ namespace com.obrivia {
 								if (w != null) {
 									if (w is WebEntryPoint) {
 										Sg = ((WebEntryPoint)w).UseDecimalDot() ? "," : ".";
-									}
-									if (w is com.obrivia.svc.WebEntryPoint) {
-										Sg = ((com.obrivia.svc.WebEntryPoint)w).UseDecimalDot() ? "," : ".";
 									}
 									if (w is com.obrivia.ws.WebEntryPoint) {
 										Sg = ((com.obrivia.ws.WebEntryPoint)w).UseDecimalDot() ? "," : ".";
@@ -1682,15 +1680,12 @@ namespace com.obrivia {
 		/// <param name="GroupSeparator">Carattere Separatore delle migliaia</param>
 		/// <returns>Decimale</returns>
 		public static IDVariant StringToNumber(IDVariant StrValue, Object w, IDVariant DecSeparator, IDVariant GroupSeparator) {
-			// Unlike Format, when w is none of the three entry point types the defaults are a
+			// Unlike Format, when w is none of the entry point types the defaults are a
 			// comma for decimals and a dot for groups.
 			bool UseDecimalDot = false;
 			if (w is WebEntryPoint) {
 				UseDecimalDot = ((WebEntryPoint)w).UseDecimalDot();
 			} 
-			if (w is com.obrivia.svc.WebEntryPoint) {
-				UseDecimalDot = ((com.obrivia.svc.WebEntryPoint)w).UseDecimalDot();
-			}
 			if (w is com.obrivia.ws.WebEntryPoint) {
 				UseDecimalDot = ((com.obrivia.ws.WebEntryPoint)w).UseDecimalDot();
 			}
@@ -1740,9 +1735,6 @@ namespace com.obrivia {
 			if (w is WebEntryPoint) {
 				UseDecimalDot = ((WebEntryPoint)w).UseDecimalDot();
 			} 
-			if (w is com.obrivia.svc.WebEntryPoint) {
-				UseDecimalDot = ((com.obrivia.svc.WebEntryPoint)w).UseDecimalDot();
-			}
 			if (w is com.obrivia.ws.WebEntryPoint) {
 				UseDecimalDot = ((com.obrivia.ws.WebEntryPoint)w).UseDecimalDot();
 			}

@@ -92,6 +92,8 @@ namespace com.obrivia {
             return v is IDVariant ? (IDVariant)v : new IDVariant();
         }
 
+        public IDVariant this[IDVariant Key] { get { return get_Value(Key); } set { set_Value(Key, value); } }
+
         public void Remove(IDVariant Key) {
             this.tbl.Remove(getKeyValue(Key));
         }

@@ -14,6 +14,9 @@ namespace com.obrivia
         public const int DECIMAL = 4;
         public const int STRING = 5;
         public const int BLOB = 6;
+        public const int VT_NULL = NULL, VT_INTEGER = INTEGER, VT_DOUBLE = FLOAT, VT_DATETIME = DATETIME, VT_DECIMAL = DECIMAL, VT_STRING = STRING, VT_BLOB = BLOB;
+        public const int IDT_NULL = NULL, IDT_STRING = STRING, IDT_DATE = DATETIME, vNULL = NULL, vDATE = DATETIME, DOUBLE = FLOAT;
+        public const int ID_NULL = NULL, VAR_NULL = NULL, VAR_STRING = STRING, C_VAR_NULL = NULL, EMPTY = NULL, UNDEFINED = NULL;
         public const long MILLIS_DAY = 86400000;
         public const long VB_DAY_OFFS = 25569;
         

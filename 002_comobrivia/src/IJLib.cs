@@ -247,6 +247,7 @@ namespace com.obrivia
 	public class IDArray
 	{
 		private ArrayList arr;
+		public const int NOTFOUND = -1; // what FindValue answers when nothing matches
 
 		/// <summary>
 		/// Constructor
@@ -337,6 +338,8 @@ namespace com.obrivia
 			this.arr.Add((IDVariant)(new IDVariant(value)));
 			return new IDVariant((long)(this.Size() - 1));
 		}
+
+		public IDVariant this[IDVariant Index] { get { return get_Value(Index); } set { set_Value(Index, value); } }
 
 		public void Remove(IDVariant Index)
 		{

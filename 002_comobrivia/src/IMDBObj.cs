@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using com.obrivia.ids;
 
 namespace com.obrivia
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using com.obrivia.ids;
 
 namespace com.obrivia
 {
@@ -11,6 +12,7 @@ namespace com.obrivia
     public sealed class IMDBTable
     {
         internal const int        MAX_CURSORS = 32;
+        public const int          ATT_DB = 10, ATT_QUERY = 0, TABLE_LOCAL = -1; // a panel's cursor, the query's modified flag, no IMDB source
         
         private static bool       VersionOK = false;
         private static bool       Expired   = true;

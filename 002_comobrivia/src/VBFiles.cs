@@ -205,7 +205,7 @@ public class VBFiles {
     if (i<0 || i>=FilePool.Length) return;
     if (FilePool[i]==null) return;
     Encoding enc;
-    if (FileEnc == null || FileEnc.Type==IDVType.typeidlVNull) {
+    if (FileEnc == null || FileEnc.Type==IDVariant.NULL) {
       enc = Encoding.Default; // No Specific encoding, use the default of the machine.
     } else {
       enc = Encoding.GetEncoding(FileEnc.stringValue());
@@ -231,7 +231,7 @@ public class VBFiles {
     if (i<0 || i>=FilePool.Length) return;
     if (FilePool[i]==null) return;
     Encoding enc;
-    if (FileEnc == null || FileEnc.Type==IDVType.typeidlVNull) {
+    if (FileEnc == null || FileEnc.Type==IDVariant.NULL) {
       enc = Encoding.Default; // No Specific encoding, use the default of the machine.
     } else {
       enc = Encoding.GetEncoding(FileEnc.stringValue());

@@ -65,6 +65,23 @@ namespace com.obrivia
         public IDMap FailedDevices = new IDMap();
 
         /// <summary>
+        /// Where each push service is reached: the services' own hosts unless the application
+        /// settings (web.config appSettings, e.g. IDNotification.FcmUrl) or the application set
+        /// other ones, e.g. a stand-in on this machine.
+        /// </summary>
+        public static string ApnsHost = Setting("ApnsHost", "gateway.push.apple.com");
+        public static string ApnsSandboxHost = Setting("ApnsSandboxHost", "gateway.sandbox.push.apple.com");
+        public static int ApnsPort = int.Parse(Setting("ApnsPort", "2195"));
+        public static string FcmUrl = Setting("FcmUrl", "https://fcm.googleapis.com/fcm/send");
+        public static string WnsTokenUrl = Setting("WnsTokenUrl", "https://login.live.com/accesstoken.srf");
+        public static string ChromeUrl = Setting("ChromeUrl", "https://www.googleapis.com/gcm_for_chrome/v1/messages");
+        public static string GoogleTokenUrl = Setting("GoogleTokenUrl", "https://accounts.google.com/o/oauth2/token");
+        private static string Setting(string name, string def)
+        {
+            return System.Configuration.ConfigurationManager.AppSettings["IDNotification." + name] ?? def;
+        }
+
+        /// <summary>
         /// Checks DNID and Message, then sends in a fixed order: APNs, FCM, WNS, Chrome. Per-device
         /// failures are recorded and the loop moves on. An exception from certificate loading,
         /// connecting, hex parsing or fetching a WNS token leaves Send at once. Later platforms are
@@ -165,12 +182,12 @@ namespace com.obrivia
                     string remoteHostName = "";
                     
                     // Port of the APNs binary interface; the host follows Debug.
-                    Int32 remotePort =2195;
+                    Int32 remotePort =ApnsPort;
 
                     if (Debug)
-                        remoteHostName = "gateway.sandbox.push.apple.com";
+                        remoteHostName = ApnsSandboxHost;
                     else
-                        remoteHostName = "gateway.push.apple.com";
+                        remoteHostName = ApnsHost;
                         
                     TcpClient tcpClient = new TcpClient();
                     tcpClient.Connect(remoteHostName, remotePort);
@@ -391,7 +408,7 @@ namespace com.obrivia
                     }
 
                     string apiKey;
-                    string gcm_url = "https://fcm.googleapis.com/fcm/send";
+                    string gcm_url = FcmUrl;
 
                     // When set, ApiKey overrides both built-in keys.
                     if (ApiKey != null)
@@ -787,7 +804,7 @@ namespace com.obrivia
             request[new IDVariant("client_secret")] = new IDVariant(ClientSecret);
             request[new IDVariant("scope")] = new IDVariant("notify.windows.com");
 
-            IDVariant response = IDL.HttpRequest(w, new IDVariant("https://login.live.com/accesstoken.srf"), request);
+            IDVariant response = IDL.HttpRequest(w, new IDVariant(WnsTokenUrl), request);
             
             string responseString = response.stringValue();
 
@@ -1024,7 +1041,7 @@ namespace com.obrivia
         public string ChromeSend(IWebEntryPoint w, string channelID)
         {
             //GCM_URL & NotificationJSon
-            string gcm_url = "https://www.googleapis.com/gcm_for_chrome/v1/messages";
+            string gcm_url = ChromeUrl;
             string payload;
 
             StringBuilder stringTmp = new StringBuilder();
@@ -1072,7 +1089,7 @@ namespace com.obrivia
              request[new IDVariant("ID_NOERROR")] = new IDVariant(-1);
             request[new IDVariant("ID_RESPONSETYPE")] = new IDVariant("TEXT");
 
-            IDVariant response = IDL.HttpRequest(w, new IDVariant("https://accounts.google.com/o/oauth2/token"), request);
+            IDVariant response = IDL.HttpRequest(w, new IDVariant(GoogleTokenUrl), request);
     
             XMLDoc chromeResponse = new XMLDoc();
             chromeResponse.LoadFromString(response.stringValue(),new IDVariant(-1,1).intValue());

@@ -7,6 +7,7 @@ namespace com.obrivia.doc
 	/// </summary>
 	public class DOError
 	{
+		public const int ERR_INTERNAL = IDDocument.ERR_ERROR;	// the type InternalValidate gives
 		public Int32 ErrType;			// type of error (BINDERR, CTRLFN, etc.)
 		public bool Ack;				// set to true when acknowledged with 'OK'
 		public bool Shown;				// set to true when the error message is shown in a MessageBox

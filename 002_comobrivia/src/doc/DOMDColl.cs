@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using com.obrivia.ids.controls;
 
 namespace com.obrivia.doc
 {

@@ -1,13 +1,13 @@
 using System;
 using System.Collections;
 
-using com.obrivia.ids.controls;
 
 namespace com.obrivia.doc
 {
 	[Serializable()]
 	public sealed class DOMDObj
 	{	// Catch il MetaDOMObj direttamente dal DB
+		public const int SERV_EXTPROP = MDOInit.SERV_EXTSCHEMA, SERVICE_WEBAPI = MDOInit.SERV_WEBAPI, SERVICE_DIRECT_ON_DB = MDOInit.SERV_DOCID;
 		public string ObjTag; 
 		public string ObjGUID;
 		public string ObjIcon;

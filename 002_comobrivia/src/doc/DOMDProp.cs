@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using com.obrivia.ids.controls;
 
 namespace com.obrivia.doc
 {
@@ -9,6 +8,7 @@ namespace com.obrivia.doc
 	[Serializable()]
 	public sealed class DOMDProp
 	{
+	public	const int	TI_BINARY = com.obrivia.ids.Glb.TRANSF_TRIM, TI_RECORD = com.obrivia.ids.Glb.TRANSF_SUBSTR, TI_METADOC = com.obrivia.ids.Glb.TRANSF_C2TOI;
 	public	int			Index;
 	public	string		ObjTag;
 	public	int			RemoteIndex;

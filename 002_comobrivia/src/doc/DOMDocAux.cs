@@ -59,7 +59,7 @@ namespace com.obrivia.doc {
         if (PI == 0)
           break;
         IDVariant V = Doc.GetPropByIndex(PI);
-        if (V.Type == IDVariant.Types.ID_NULL) {
+        if (V.Type == IDVariant.ID_NULL) {
           // With database class 408, a null foreign-key value skips the whole check by returning
           // an empty query.
           if (Glb.ClassDB(DBO.DBType) == 408 && MD.GetProp(PI).FK)

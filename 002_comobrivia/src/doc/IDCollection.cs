@@ -36,6 +36,7 @@ namespace com.obrivia.doc
         internal Object UIPanel;
 
         public IDMap ODataLoadInfo;
+        public enum SQLCursorType { SQLQuery = MDOInit.QRY_LOADVALUELIST }   // OnSQLQuery's query type of a value list
 
         internal int UILastUpd = -1;
 

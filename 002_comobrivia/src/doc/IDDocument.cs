@@ -6,9 +6,7 @@ using System.Text;
 using com.obrivia;
 using com.obrivia.ids;
 using com.obrivia.ws;
-using com.obrivia.dto;
 using System.Web;
-using com.obrivia.ole;
 using System.Xml;
 using System.IO;
 using System.Collections.Generic;
@@ -24,6 +22,7 @@ namespace com.obrivia.doc
 		public const int ERR_ERROR = 1;
 		public const int ERR_WARNACK = 2;
 		public const int ERR_WARNING = 3;
+		public const int NAME_TYPE_STANDARD = 1, NAME_TYPE_FORM = 2;	// GetName: UIName and description, the same for a form caption
 
 		internal bool IsValid = true;
 		internal bool IsDeleted;
@@ -113,8 +112,8 @@ namespace com.obrivia.doc
 					string RemoteUrl = null;
 					if( oMainFrm is com.obrivia.ids.WebEntryPoint )
 						RemoteUrl = (string) ((com.obrivia.ids.WebEntryPoint) oMainFrm).WebServicesUrl[CompName];
-					else if( oMainFrm is com.obrivia.svc.WebEntryPoint )
-						RemoteUrl = (string) ((com.obrivia.svc.WebEntryPoint) oMainFrm).WebServicesUrl[CompName];
+					else if( oMainFrm is com.obrivia.ws.WebEntryPoint )
+						RemoteUrl = (string) ((com.obrivia.ws.WebEntryPoint) oMainFrm).WebServicesUrl[CompName];
 					else if( oMainFrm is com.obrivia.ws.WebEntryPoint )
 						RemoteUrl = (string) ((com.obrivia.ws.WebEntryPoint) oMainFrm).WebServicesUrl[CompName];
 					// A missing or empty URL for the component falls back to the fixed default

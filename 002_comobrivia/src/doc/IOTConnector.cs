@@ -47,8 +47,6 @@ public class IOTConnector
         Hashtable serviceConnectors = null;
         if (w2 is com.obrivia.ids.WebEntryPoint)
             serviceConnectors = ((com.obrivia.ids.WebEntryPoint)w2).ServiceConnectors;
-        if (w2 is com.obrivia.svc.WebEntryPoint)
-            serviceConnectors = ((com.obrivia.svc.WebEntryPoint)w2).ServiceConnectors;
         if (w2 is com.obrivia.ws.WebEntryPoint)
             serviceConnectors = ((com.obrivia.ws.WebEntryPoint)w2).ServiceConnectors;
         
@@ -81,8 +79,6 @@ public class IOTConnector
         Hashtable serviceConnectors = null;
         if (w2 is com.obrivia.ids.WebEntryPoint)
             serviceConnectors = ((com.obrivia.ids.WebEntryPoint)w2).ServiceConnectors;
-        if (w2 is com.obrivia.svc.WebEntryPoint)
-            serviceConnectors = ((com.obrivia.svc.WebEntryPoint)w2).ServiceConnectors;
         if (w2 is com.obrivia.ws.WebEntryPoint)
             serviceConnectors = ((com.obrivia.ws.WebEntryPoint)w2).ServiceConnectors;
 
@@ -91,12 +87,22 @@ public class IOTConnector
         if (ret == null)
         {
             ret = new IOTConnector();
+            // The class metadata is read once (InitMetadata); a later session's connector takes
+            // the service's kind and format from the first one.
+            IOTConnector first = (IOTConnector)FirstConnectors[ServiceEndpoint];
+            if (first != null)
+            {
+                ret.ServiceType = first.ServiceType;
+                ret.ServiceFormat = first.ServiceFormat;
+                ret.ODataVersion = first.ODataVersion;
+            }
             set_ServiceConnector(w, ServiceEndpoint, ret);
         }
 
         return ret;
     }
     
+    private static Hashtable FirstConnectors = Hashtable.Synchronized(new Hashtable());
     private static IDMap DocMDMap = new IDMap();
     
     public static void InitMetadata(Object w, DOMDObj MD)
@@ -142,6 +148,7 @@ public class IOTConnector
                 if (n.GetAttribute("ODataWithEtag").Length > 0)
                     MD.ODataWithEtag = true;
                 
+                FirstConnectors[MD.ServiceEndpoint] = conn;
                 SetDocMDMap(MD);
                 
                 if (n.GetAttribute("Methods").Length > 0)
@@ -263,7 +270,7 @@ public class IOTConnector
             return;
         }
         
-        if (MainFrm is com.obrivia.svc.WebEntryPoint)
+        if (MainFrm is com.obrivia.ws.WebEntryPoint)
         {
             MainFrm.getDTTObj().AddMsg(1, "", 100, "IOTConnector.Authenticate", "Unable to authenticate user in Batch Service");
             return;
@@ -3029,8 +3036,6 @@ public class IOTConnector
                 CompList = ((com.obrivia.ids.WebEntryPoint)w).CompList;
             else if (w is com.obrivia.ws.WebEntryPoint)
                 CompList = ((com.obrivia.ws.WebEntryPoint)w).CompList;
-            else if (w is com.obrivia.svc.WebEntryPoint)
-                CompList = ((com.obrivia.svc.WebEntryPoint)w).CompList;
             
             for (int i = 0; i < CompList.Count; i++)
             {

@@ -2,8 +2,6 @@ using System;
 using System.Xml.XPath;
 using System.Text;
 using System.Collections;
-using com.obrivia.domui;
-using com.obrivia.util;
 using com.obrivia.ws;
 using com.obrivia.ids;
 
@@ -27,7 +25,7 @@ namespace com.obrivia.doc
 				string Type=MD.RemoteType.Substring(0,MD.RemoteType.IndexOf("."));
 				string RType=MD.RemoteType.Substring(MD.RemoteType.IndexOf(".")+1);
 				string QBEDoc=Doc.SaveCollectionToXML(Coll,false,"",ChildLevel);
-				com.obrivia.domui.IDVariant res=new com.obrivia.domui.IDVariant("");		
+				IDVariant res=new IDVariant("");		
 				r.ID_DOExecute(doc,"LoadCollectionBE",RType, new object[] {QBEDoc, UseQBE, ChildLevel, WC==null?"":WC}, true,res);
 				
 				Doc.LoadCollectionFromXML(Coll,res.stringValue(),false);

@@ -3,12 +3,10 @@ using System.Collections;
 using System.Web;
 
 using com.obrivia;
-using com.obrivia.db;
 using com.obrivia.doc;
 using com.obrivia.ids;
-using com.obrivia.page;
-using com.obrivia.util;
 using com.obrivia.ws;
+using WebEntryPoint = com.obrivia.ids.WebEntryPoint;
 
 namespace com.obrivia.doc
 {

@@ -3,10 +3,9 @@ using System.Collections;
 using System.ComponentModel;
 using System.Text;
 using System.Xml;
-using com.obrivia.bs;
 using com.obrivia.ids;
-using com.obrivia.utility;
 using com.obrivia.ws;
+using WebEntryPoint = com.obrivia.ids.WebEntryPoint;
 
 namespace com.obrivia.doc {
     public partial class MDOInit {

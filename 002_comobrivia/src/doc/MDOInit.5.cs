@@ -144,7 +144,7 @@ namespace com.obrivia.doc
 							case Glb.DT_STR:
 								query = IDL.CSql(new IDVariant(value), 0, DBO, model.IsUnicode);
 								break;
-							case Glb.DT_DATE:
+							case Glb.DTC_DATE:
 								// The literal format for dates depends on the database family; 3
 								// is the default for any class not listed.
 								int type= 3;
@@ -251,7 +251,7 @@ namespace com.obrivia.doc
 								case Glb.DT_STR:
 									like=IDL.CSql(new IDVariant(mdValue), 0, DBO, mdProp.IsUnicode);
 									break;
-								case Glb.DT_DATE:
+								case Glb.DTC_DATE:
 									int type= 3;
 									if ( Glb.ClassDB(DBType) == 65 )
 										type = 2;
@@ -655,7 +655,7 @@ namespace com.obrivia.doc
 									Doc.SetPropDirect(i, IDL.FillLR(val, new IDVariant(mdProp.MaxLength), new IDVariant(" "), false));
 								}
 								break;
-							case Glb.DT_DATE:
+							case Glb.DTC_DATE:
 								if (!IDL.IsDate(val))
 								{
 									bError.set(IDVariant.TRUE);
@@ -674,7 +674,6 @@ namespace com.obrivia.doc
 								}
 								break;
 							case Glb.DT_INT:
-							case Glb.DT_FLOAT:
 								if (!IDL.IsNumber(val))
 								{
 									bError.set(IDVariant.TRUE);

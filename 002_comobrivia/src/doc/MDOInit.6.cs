@@ -4,8 +4,6 @@ using System.Collections;
 using com.obrivia.doc;
 using com.obrivia.ws;
 using com.obrivia.ids;
-using com.obrivia.dal;
-using com.obrivia.da;
 
 namespace com.obrivia.doc {
   /// <summary>
@@ -53,12 +51,12 @@ namespace com.obrivia.doc {
             mdpSch.Mask = rsP.Get("DO_MASK").stringValue();
             mdpSch.IDList = rsP.Get("DO_LISTID").stringValue();
             mdpSch.DTString = rsP.Get("DO_DATATYPE").stringValue();
-            // Any data type other than "NM" or "DT" stays VARIANT.
-            mdpSch.DataType = IDVariant.VARIANT;
+            // Any data type other than "NM" or "DT" stays a text (DT_CHAR).
+            mdpSch.DataType = Glb.DT_CHAR;
             if (mdpSch.DTString.Equals("NM"))
-              mdpSch.DataType = IDVariant.NUMERIC;
+              mdpSch.DataType = Glb.DT_NUM_FIXED;
             if (mdpSch.DTString.Equals("DT"))
-              mdpSch.DataType = IDVariant.DATE;
+              mdpSch.DataType = Glb.DT_DATE;
             try {
               mdpSch.Nullable = rsP.Get("DO_NULLABLE").stringValue().Equals("Y");
               mdpSch.ReadOnly = rsP.Get("DO_READONLY").stringValue().Equals("Y");
@@ -690,11 +688,11 @@ namespace com.obrivia.doc {
         ret += mdp.TrFormat;
       else {
         // On Oracle the column is wrapped in CHAR() before it is passed.
-        if (DBType == IVBDatabase.DB_ORACLE)
+        if (Glb.ClassDB(DBType) == IVBDatabase.DB_ORACLE)
           ret += "CHAR(";
         // The "convert" should be done using the DO_SCHEMAS' types
         ret += mdp.DBCode;
-        if (DBType == IVBDatabase.DB_ORACLE)
+        if (Glb.ClassDB(DBType) == IVBDatabase.DB_ORACLE)
           ret += ")";
       }
       ret += "," + mdp.Transformation + ",'" + mdp.TrFormat + "'," + mdp.TrOffset + "," + mdp.MaxLength + ")";

@@ -2600,7 +2600,7 @@ namespace com.obrivia.doc
 							if (c is IDPanel)
 							{
 								if (((IDPanel)c).bQueries(0) == null || ((IDPanel)c).IsIMDB()
-									|| ((IDPanel)c).Status() == IDPanel.StatusAdd || ((IDPanel)c).IsContentModified())
+									|| ((IDPanel)c).Status() == Glb.PS_UPDATE || ((IDPanel)c).IsContentModified())
 									continue;
 								if (!((IDPanel)c).IsDO())
 								{

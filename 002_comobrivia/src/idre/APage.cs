@@ -1,9 +1,6 @@
 namespace com.obrivia.idre {
 using System;
 using System.Collections;
-using com.obrivia.ids4;
-using com.obrivia.ids4.Calc;
-using com.obrivia.ids4.CRpt;
 
 /// <summary>   
 /// Report instance page

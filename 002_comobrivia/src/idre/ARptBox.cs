@@ -5,9 +5,9 @@ using com.obrivia.ids;
 using System.Drawing;
 using System.Text;
 using System.Xml;
-using Variant = com.obrivia.idre.IDVariant;
-using Map = com.obrivia.idre.IDMap;
-using CRowset = com.obrivia.idre.IDCachedRowSet;
+using Variant = com.obrivia.IDVariant;
+using Map = com.obrivia.IDMap;
+using CRowset = com.obrivia.IDCachedRowSet;
 
 namespace com.obrivia.idre
 {
@@ -19,10 +19,10 @@ namespace com.obrivia.idre
 		internal int YPos = 0;			// position y of the top left corner
 		internal int Width = 0;		// x dimension
 		internal int Height = 0;   	// y dimension
-		internal short HRsz = ConstsIdre.BOX_HRSZ_FIXED; 	// If true this box has a fixed horizontal size. If false
+		internal short HRsz = IDREGlb.RSZ_NONE; 	// If true this box has a fixed horizontal size. If false
 									// the box must be large enough to include its contents in
 									// horizontal size.
-		internal short VRsz = ConstsIdre.BOX_VRSZ_FIXED; // as HRsz but in vertical size
+		internal short VRsz = IDREGlb.RSZ_NONE; // as HRsz but in vertical size
 		internal short VisAttrIdx = -1; // Index in Book VisualStyle array
 		internal short ImageIdx = 0;		// index in Book images array.
 		internal short LastColumnUsed = 0;
@@ -38,8 +38,8 @@ namespace com.obrivia.idre
 		private int BackColor = -1;
 		private int ForeColor = -1;
 		private String FontMod = "";
-		internal int Alignment = ConstsIdre.BOX_ALN_LEFT;
-		internal int VAlignment = ConstsIdre.BOX_VALN_TOP;
+		internal int Alignment = IDREGlb.VISALN_AUTO;
+		internal int VAlignment = IDREGlb.VISVALN_TOP;
 		internal string Badge = "";
 		internal string ClassName = "";
 		public int ClickEventDef = ConstsIdre.BOX_ROW_LEFT + ConstsIdre.BOX_ROW_SINGLE + ConstsIdre.BOX_ROW_RIGHT;
@@ -64,8 +64,8 @@ namespace com.obrivia.idre
 			YPos = 0;
 			Width = 0;
 			Height = 0;
-			HRsz = ConstsIdre.BOX_HRSZ_FIXED;
-			VRsz = ConstsIdre.BOX_VRSZ_FIXED;
+			HRsz = IDREGlb.RSZ_NONE;
+			VRsz = IDREGlb.RSZ_NONE;
 			Interline = 0;
 			VisAttrIdx = -1;
 			Flags = 0;
@@ -75,14 +75,14 @@ namespace com.obrivia.idre
 			ImageIdx = 0;
 			ToolTip = "";
 			LastColumnUsed = 0;
-			Stretch = ConstsIdre.BOX_STRETCH_AUTO;
+			Stretch = IDREGlb.STRTC_AUTO;
 			ClassName = "";
 			ForeColor = -1;
 			BackColor = -1;
 			FontMod = "";
 			Badge = "";
-			Alignment = ConstsIdre.BOX_ALN_LEFT;
-			VAlignment = ConstsIdre.BOX_VALN_TOP;
+			Alignment = IDREGlb.VISALN_AUTO;
+			VAlignment = IDREGlb.VISVALN_TOP;
 		}
 
 		/// <summary>
@@ -140,7 +140,7 @@ namespace com.obrivia.idre
 						// For an auto-sizing box, the fragment is cut to end at the bottom of the
 						// last div it holds. Example: top padding 20, Point.Y 300, TextHeight 40,
 						// TextAscent 30 gives Height 330. Bottom padding is not added here.
-						if( FormattedBox.SpanDivList.Count > 0 && this.VRsz == ConstsIdre.BOX_VRSZ_AUTO ) {   // resize vert
+						if( FormattedBox.SpanDivList.Count > 0 && this.VRsz == IDREGlb.RSZ_STRETCH ) {   // resize vert
 							Div = (CSpanDiv)FormattedBox.SpanDivList[FormattedBox.SpanDivList.Count-1];
 							FormattedBox.Height = TopPadding.intValue()+Div.Point.Y + Div.TextHeight - Div.TextAscent;
 						}
@@ -155,7 +155,7 @@ namespace com.obrivia.idre
 
 				// With keep-together set, a partial split is undone. All moved divs go back to the
 				// front of this list in their original order, which leaves the fragment empty.
-				if( FormattedBox.SpanDivList.Count > 0 && this.SpanDivList.Count > 0 && GetFlag(ConstsIdre.BOX_KEEP_TOGETHER) ) {
+				if( FormattedBox.SpanDivList.Count > 0 && this.SpanDivList.Count > 0 && GetFlag(IDREGlb.FL_RPTBOX_KEEPTOGETHER) ) {
 					for( i=FormattedBox.SpanDivList.Count-1 ; i>=0 ; i-- ) {
 						CSpanDiv Div = (CSpanDiv)FormattedBox.SpanDivList[i];
 						this.SpanDivList.Insert( 0, Div );
@@ -258,10 +258,10 @@ namespace com.obrivia.idre
 			}
 			else {
 				// SubReport with sub sections divs
-				if( SubSections != null && !GetFlag(ConstsIdre.BOX_KEEP_TOGETHER) && ParentRptBox.PSection != null && !ParentRptBox.PSection.GetFlag(ConstsIdre.SECTION_KEEP_TOGETHER) ) {
+				if( SubSections != null && !GetFlag(IDREGlb.FL_RPTBOX_KEEPTOGETHER) && ParentRptBox.PSection != null && !ParentRptBox.PSection.GetFlag(IDREGlb.FL_SECT_KEEPTOGETHER) ) {
 					CBook Book = GetParentBook();
 
-					if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE ) {
+					if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB ) {
 						Book.AddVerboseMsg( Book.Parent.GetRTCGuid(ParentRptBox.BoxID), ConstsIdre.MSGCODE_NICE_BEGIN_SUBDIVSECTIONS, "ARptBox.FormatPage",
 							"Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Sub-report can split -> Calculating what can be placed on the page" );
 						Book.DTTObj.AddParameter( "", "", "Number of sub-sections", (long)SubSections.Count );
@@ -292,7 +292,7 @@ namespace com.obrivia.idre
 							// left.
 							this.YPos = FormattedBox.YPos + FormattedBox.Height;
 
-							if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE ) {
+							if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB ) {
 								Book.AddVerboseMsg( Book.Parent.GetRTCGuid(Section.ParentSection.SectionID), ConstsIdre.MSGCODE_NICE_ADD_SUBDIVSECTIONS, "ARptBox.FormatPage", 
 									"Sub-Section "+Book.Parent.GetObjName(Section.ParentSection.SectionID)+": Sub-Section formatted successfully" );
 								Book.DTTObj.AddParameter( "", "", "Section YPos", Book.InternalUnitToString(Section.YPos) );
@@ -314,7 +314,7 @@ namespace com.obrivia.idre
 								}
 
 								// no split
-								if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE ) {
+								if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB ) {
 									Book.AddVerboseMsg( Book.Parent.GetRTCGuid(Section.ParentSection.SectionID), ConstsIdre.MSGCODE_NICE_SECTION_TO_END_CACHE, "ARptBox.FormatPage", 
 										"Sub-Section "+Book.Parent.GetObjName(Section.ParentSection.SectionID)+": Sub-Section can't be placed on the box and can NOT be split -> Storing in the cache for next page" );
 									Book.DTTObj.AddParameter( "", "", "Section YPos", Book.InternalUnitToString(Section.YPos) );
@@ -339,7 +339,7 @@ namespace com.obrivia.idre
 						for( int x=0 ; x < ParentRptBox.SubReport.SectionsList.Count ; x++ ) {
 							CSection Section = (CSection)ParentRptBox.SubReport.SectionsList[x];
 
-							if( Section.SectType == ConstsIdre.SUPTYPE_DETAIL && Section.GetFlag(33554432) && ((ASection)SubSections[0]).ParentSection != Section ) {
+							if( Section.SectType == IDREGlb.SECT_DETAIL && Section.GetFlag(33554432) && ((ASection)SubSections[0]).ParentSection != Section ) {
 								MyBoolean isVisible = new MyBoolean(false);
 								MyBoolean isContinuation = new MyBoolean(false);
 								MyBoolean visibilityDependOnData = new MyBoolean(true);
@@ -380,7 +380,7 @@ namespace com.obrivia.idre
 					if( FormattedBox.SubSections != null && FormattedBox.SubSections.Count == 0 )
 						FormattedBox = null;
 
-					if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE ) {
+					if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB ) {
 						if( FormattedBox != null )
 							Book.AddVerboseMsg( Book.Parent.GetRTCGuid(ParentRptBox.BoxID), 488, "ARptBox.FormatPage", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Sub-Report has been partially formatted" );
 						else
@@ -420,7 +420,7 @@ namespace com.obrivia.idre
 
 				CBook Book = GetParentBook();
 
-				if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE && FormattedBox != null ) {
+				if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB && FormattedBox != null ) {
 					if( Spans.Count == 0 || IsCompleted() )
 						Book.AddVerboseMsg( Book.Parent.GetRTCGuid(ParentRptBox.BoxID), 490, "ARptBox.FormatPage", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Formatted completely (Content = "+FormattedBox.DumpContent()+")" );
 					else
@@ -452,7 +452,7 @@ namespace com.obrivia.idre
 
 			CBook Book2 = GetParentBook();
 
-			if( Book2 != null && Book2.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE ) {
+			if( Book2 != null && Book2.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB ) {
 				if( this.SpanDivList != null )
 					Book2.AddVerboseMsg( Book2.Parent.GetRTCGuid(ParentRptBox.BoxID), 492, "ARptBox.FormatPage", "Box "+Book2.Parent.GetObjName(ParentRptBox.BoxID)+": No spans formatted -> no space available on the page (Content = "+DumpContent()+")" );
 				else
@@ -478,8 +478,8 @@ namespace com.obrivia.idre
 		internal bool SplitSubBox(ARptBox MastroBox, ASection OutSect, int OffsTop) {
 			CBook Book = MastroBox.GetParentBook();
 			
-			if( GetFlag(ConstsIdre.BOX_KEEP_TOGETHER) ) {
-				if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE ) {
+			if( GetFlag(IDREGlb.FL_RPTBOX_KEEPTOGETHER) ) {
+				if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB ) {
 					Book.AddVerboseMsg( Book.Parent.GetRTCGuid(ParentRptBox.BoxID), ConstsIdre.MSGCODE_NICE_SUBBOX_KEEPTOGETHER, "ARptBox.SplitSubBox", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Box has KeepTogether flag set thus can NOT be divided -> This sub-box will remain a single piece" );
 				}
 
@@ -506,7 +506,7 @@ namespace com.obrivia.idre
 						Section.MastroBox = FormattedBox;
 						FormattedBox.Height = Section.YPos + Section.Height;
 
-						if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE ) {
+						if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB ) {
 							Book.AddVerboseMsg( Book.Parent.GetRTCGuid(Section.ParentSection.SectionID), ConstsIdre.MSGCODE_NICE_SPLITBOX_SUPSECTION_ADD, "ARptBox.SplitSubBox", 
 								"Sub-Section "+Book.Parent.GetObjName(Section.ParentSection.SectionID)+": Sub-Section formatted successfully" );
 							Book.DTTObj.AddParameter( "", "", "Section YPos", Book.InternalUnitToString(Section.YPos) );
@@ -525,7 +525,7 @@ namespace com.obrivia.idre
 						}
 
 						// no split
-						if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE ) {
+						if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB ) {
 							Book.AddVerboseMsg( Book.Parent.GetRTCGuid(Section.ParentSection.SectionID), ConstsIdre.MSGCODE_NICE_SPLITBOX_SUPSECTION_KEEP, "ARptBox.SplitSubBox", "Sub-Section "+Book.Parent.GetObjName(Section.ParentSection.SectionID)+": Sub-Section can't be placed on the box and can NOT be split -> Storing in the cache for next page" );
 							Book.DTTObj.AddParameter( "", "", "Section YPos", Book.InternalUnitToString(Section.YPos) );
 							Book.DTTObj.AddParameter( "", "", "Section Height", Book.InternalUnitToString(Section.Height) );
@@ -549,13 +549,13 @@ namespace com.obrivia.idre
 					this.Height -= FormattedBox.Height;
 					this.YPos = 0;
 
-					if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE )
+					if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB )
 						Book.AddVerboseMsg( Book.Parent.GetRTCGuid(ParentRptBox.BoxID), ConstsIdre.MSGCODE_NICE_SPLITBOX_SUCCESS, "ARptBox.SplitSubBox", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Box has been split in 2 parts (SubSections formatted = "+FormattedBox.SubSections.Count+", SubSections that remains in cache = "+SubSections.Count+")" );
 
 					return true;
 				}
 				else {
-					if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE )
+					if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB )
 						Book.AddVerboseMsg( Book.Parent.GetRTCGuid(ParentRptBox.BoxID), ConstsIdre.MSGCODE_NICE_SPLITBOX_FAILED, "ARptBox.SplitSubBox", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Box has NOT been split (meybe the box is too short to contain sub-sections)" );
 				}
 			}
@@ -573,7 +573,7 @@ namespace com.obrivia.idre
 					OutSect.Height = SubFormattedBox.YPos + SubFormattedBox.Height;
 					SubFormattedBox.ParentSect = OutSect;
 
-					if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE )
+					if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB )
 						Book.AddVerboseMsg( Book.Parent.GetRTCGuid(ParentRptBox.BoxID), ConstsIdre.MSGCODE_NICE_SPLITBOX_SUCCESS, "ARptBox.SplitSubBox", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Box has been split in 2 parts (SpanDiv formatted = "+SubFormattedBox.SpanDivList.Count+", SpanDiv that remains in cache = "+this.SpanDivList.Count+")" );
 
 					// Text divs report success only when no span is left pending. A partial text
@@ -583,7 +583,7 @@ namespace com.obrivia.idre
 					}
 				}
 				else {
-					if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE )
+					if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB )
 						Book.AddVerboseMsg( Book.Parent.GetRTCGuid(ParentRptBox.BoxID), ConstsIdre.MSGCODE_NICE_SPLITBOX_FAILED, "ARptBox.SplitSubBox", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Box has NOT been split (meybe the box is too short to contain span divs)" );
 				}
 			}
@@ -703,7 +703,7 @@ namespace com.obrivia.idre
 		public bool IsCompleted() {
 			// A box is unfinished while any span is pending or any sub-section is still cached.
 			for( int i=0; i < Spans.Count ; i++ ) {
-				if( Spans[i] != null && ((ARptSpan)Spans[i]).GetFlag(ConstsIdre.SPAN_PENDING) ) {
+				if( Spans[i] != null && ((ARptSpan)Spans[i]).GetFlag(IDREGlb.FL_RPTSPAN_VISIBLE) ) {
 					return false;	// comment line or => some items PENDING
 				}
 			}
@@ -720,7 +720,7 @@ namespace com.obrivia.idre
 		/// <returns>true if fully printed.</returns>
 		public bool IsFullyPrinted() {
 			// if box is KeepTogether -> return true no matter what has been printed
-			if( GetFlag(ConstsIdre.BOX_KEEP_TOGETHER) )
+			if( GetFlag(IDREGlb.FL_RPTBOX_KEEPTOGETHER) )
 				return true;
 			// can have empty spans only on last position
 			for( int i=0 ; i < Spans.Count - 1 ; i++ )
@@ -741,11 +741,11 @@ namespace com.obrivia.idre
 				ARptSpan sp = (ARptSpan)Spans[i];
 				bool NullSpan = false;
 
-				if( !sp.GetFlag(ConstsIdre.SPAN_PENDING) )
+				if( !sp.GetFlag(IDREGlb.FL_RPTSPAN_VISIBLE) )
 					NullSpan = true;
 				else if( sp.Text != null && sp.Text.Length == 0 && sp.Value.Type == Variant.VAR_NULL )
 					NullSpan = true;
-				else if( sp.Value.Type == Variant.VAR_STRING && sp.Value.stringValue().Length == 0 )
+				else if( sp.Value.Type == Variant.STRING && sp.Value.stringValue().Length == 0 )
 					NullSpan = true;
 
 				if( NullSpan ) {
@@ -801,10 +801,10 @@ namespace com.obrivia.idre
 				Book = ParentRptBox.PMastro.Parent;
 
 			switch( RectIdx ) {
-				case ConstsIdre.BOX_RECT_LEFT : XPos = Book.ConvertToInternalValue(newVal); break;
-				case ConstsIdre.BOX_RECT_TOP : YPos = Book.ConvertToInternalValue(newVal); break;
-				case ConstsIdre.BOX_RECT_WIDTH : Width = Book.ConvertToInternalValue(newVal); break;
-				case ConstsIdre.BOX_RECT_HEIGHT : Height = Book.ConvertToInternalValue(newVal); break;
+				case IDREGlb.RECT_LEFT : XPos = Book.ConvertToInternalValue(newVal); break;
+				case IDREGlb.RECT_TOP : YPos = Book.ConvertToInternalValue(newVal); break;
+				case IDREGlb.RECT_WIDTH : Width = Book.ConvertToInternalValue(newVal); break;
+				case IDREGlb.RECT_HEIGHT : Height = Book.ConvertToInternalValue(newVal); break;
 			} 
 		}
 
@@ -822,10 +822,10 @@ namespace com.obrivia.idre
 				Book = ParentRptBox.PMastro.Parent;
 
 			switch( RectIdx ) {
-				case ConstsIdre.BOX_RECT_LEFT : return Book.ConvertFromInternalValue(XPos); 
-				case ConstsIdre.BOX_RECT_TOP : return Book.ConvertFromInternalValue(YPos);
-				case ConstsIdre.BOX_RECT_WIDTH : return Book.ConvertFromInternalValue(Width);
-				case ConstsIdre.BOX_RECT_HEIGHT : return Book.ConvertFromInternalValue(Height);
+				case IDREGlb.RECT_LEFT : return Book.ConvertFromInternalValue(XPos); 
+				case IDREGlb.RECT_TOP : return Book.ConvertFromInternalValue(YPos);
+				case IDREGlb.RECT_WIDTH : return Book.ConvertFromInternalValue(Width);
+				case IDREGlb.RECT_HEIGHT : return Book.ConvertFromInternalValue(Height);
 			}
 
 			return 0;
@@ -848,8 +848,8 @@ namespace com.obrivia.idre
 
 			// When the role flag does not grant visibility, the visible bit is masked on read. The
 			// stored Flags keep it.
-			if( (ParentRptBox.RoleFlag & ConstsIdre.ROLE_FLAG_VISIBLE) == 0 )
-				xFlags &= ~ConstsIdre.BOX_VISIBLE;
+			if( (ParentRptBox.RoleFlag & IDREGlb.OBJ_VISIBLE) == 0 )
+				xFlags &= ~IDREGlb.FL_RPTBOX_VISIBLE;
 
 			return xFlags;
 		}
@@ -861,11 +861,11 @@ namespace com.obrivia.idre
 		/// <returns>new property value.</returns>
 		public bool GetFlag(int FlagIdx) {
 			// hide invisible section flag
-			if( FlagIdx == ConstsIdre.BOX_VISIBLE && (ParentRptBox.RoleFlag & ConstsIdre.ROLE_FLAG_VISIBLE) == 0 )
+			if( FlagIdx == IDREGlb.FL_RPTBOX_VISIBLE && (ParentRptBox.RoleFlag & IDREGlb.OBJ_VISIBLE) == 0 )
 				return false;
 
 			// hack for mobile menus: if not flags then check Span
-			if( FlagIdx == ConstsIdre.BOX_KEEP_TOGETHER && (Flags & ConstsIdre.BOX_KEEP_TOGETHER) == 0 && Spans != null && Spans.Count == 1 && Spans[0] != null && ((ARptSpan)Spans[0]).GetFlag(536870912) )
+			if( FlagIdx == IDREGlb.FL_RPTBOX_KEEPTOGETHER && (Flags & IDREGlb.FL_RPTBOX_KEEPTOGETHER) == 0 && Spans != null && Spans.Count == 1 && Spans[0] != null && ((ARptSpan)Spans[0]).GetFlag(536870912) )
 				return true;
 
 			// A one-span box whose span has flag 536870912 set reads as keep-together even when
@@ -886,8 +886,8 @@ namespace com.obrivia.idre
 
 			// Visibility is re-masked after every change, so a box the role hides cannot be made
 			// visible through SetFlag.
-			if( (ParentRptBox.RoleFlag & ConstsIdre.ROLE_FLAG_VISIBLE) == 0 )
-				Flags &= ~ConstsIdre.BOX_VISIBLE;
+			if( (ParentRptBox.RoleFlag & IDREGlb.OBJ_VISIBLE) == 0 )
+				Flags &= ~IDREGlb.FL_RPTBOX_VISIBLE;
 		}
 
 		/// <summary>
@@ -1003,7 +1003,7 @@ namespace com.obrivia.idre
 		/// <returns></returns>
 		public int FormatSubReport(int MaxToFill) {
 			// no need to format sub report if it's not displayed.
-			if( !GetFlag( ConstsIdre.BOX_VISIBLE ) )
+			if( !GetFlag( IDREGlb.FL_RPTBOX_VISIBLE ) )
 				return Height;
 
 			if( ParentRptBox.SubReport != null ) {
@@ -1014,10 +1014,10 @@ namespace com.obrivia.idre
 
 				// For auto height or scrolling, the height is made unlimited so the sub-report can
 				// lay out everything. It is restored right after.
-				if( VRsz == ConstsIdre.BOX_VRSZ_AUTO || ( GetFlag(ConstsIdre.BOX_CAN_SCROLL) && ParentRptBox.PSection.Parent.Parent.PE.CanScroll ) ) {
+				if( VRsz == IDREGlb.RSZ_STRETCH || ( GetFlag(IDREGlb.FL_RPTBOX_CANSCROLL) && ParentRptBox.PSection.Parent.Parent.PE.CanScroll ) ) {
 					Height = int.MaxValue;
 
-					if( GetFlag(ConstsIdre.BOX_CAN_SCROLL) && ParentRptBox.PSection.Parent.Parent.PE.CanScroll )
+					if( GetFlag(IDREGlb.FL_RPTBOX_CANSCROLL) && ParentRptBox.PSection.Parent.Parent.PE.CanScroll )
 						flScroll = true;
 				}
 
@@ -1064,14 +1064,14 @@ namespace com.obrivia.idre
 				// graph is still drawn.
 				if( Environment.Version.Major == 2 || Environment.Version.Major == 3 ) {
 					try {
-						ParentRptBox.SubGraph.setLibrary( JFChart.LIB_JFREECHART );
+						ParentRptBox.SubGraph.setLibrary( com.obrivia.ids.AGraph.JFREECHART );
 					}
 					catch( Exception ) {
-						((com.obrivia.ids.WebEntryPoint)ParentRptBox.PSection.Parent.Parent.MainFrm).DTTObj.AddMsg( ConstsIdre.MSGLEVEL_ERROR, ParentRptBox.SubGraph.iGuid, ConstsIdre.MSGCODE_NICE_UNKNOWN_OBJECT, "ARptBox.FormatGraph", "Cannot load JFreeChart graphic library" );
+						((com.obrivia.ids.WebEntryPoint)ParentRptBox.PSection.Parent.Parent.MainFrm).DTTObj.AddMsg( DTTEngine.DTTMSG_ERROR, ParentRptBox.SubGraph.iGuid, ConstsIdre.MSGCODE_NICE_UNKNOWN_OBJECT, "ARptBox.FormatGraph", "Cannot load JFreeChart graphic library" );
 					}
 				}
 				else {
-					ParentRptBox.SubGraph.setLibrary( JFChart.LIB_NET );
+					ParentRptBox.SubGraph.setLibrary( com.obrivia.ids.AGraph.OXYPLOT );
 				}
 				
 				Size NewSize = new Size(Width, Height);
@@ -1121,7 +1121,7 @@ namespace com.obrivia.idre
 
 				CBook Book = GetParentBook();
 
-				if( Book != null && Book.DTTObj.MsgLevel >= ConstsIdre.MSGLEVEL_VERBOSE ) {
+				if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB ) {
 					Book.AddVerboseMsg( Book.Parent.GetRTCGuid(ParentRptBox.BoxID), ConstsIdre.MSGCODE_NICE_GRAPH, "ARptBox.FormatGraph", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Box Graph has been formatted" );
 					Book.DTTObj.AddParameter( "", "", "Box Width", Book.InternalUnitToString(ParentRptBox.SubGraph.Width) );
 					Book.DTTObj.AddParameter( "", "", "Box Height", Book.InternalUnitToString(ParentRptBox.SubGraph.Height) );
@@ -1160,7 +1160,7 @@ namespace com.obrivia.idre
 
 			FullHeight += TopPadding.intValue() + BottomPadding.intValue();
 
-			if( VRsz == ConstsIdre.BOX_VRSZ_AUTO && FullHeight > Height )
+			if( VRsz == IDREGlb.RSZ_STRETCH && FullHeight > Height )
 				Height = FullHeight;
 		}
 
@@ -1321,7 +1321,7 @@ namespace com.obrivia.idre
 				for( int i=0 ; i < Spans.Count ; i++ ) {
 					ARptSpan sp = (ARptSpan)Spans[i];
 
-					if( sp != null && sp.GetFlag(ConstsIdre.SPAN_IS_EDTABLEL) ) {
+					if( sp != null && sp.GetFlag(IDREGlb.FL_RPTSPAN_ENABLED) ) {
 						string paramName = "F"+Book.FrIndex+HTMLIdent+"S"+sp.ParentRptSpan.SpanID;
 						Variant param = new Variant(w.GetParameter(paramName));
 
@@ -1411,13 +1411,13 @@ namespace com.obrivia.idre
 		}
 
 		public int GetStretch(CPEBase PE) {
-			if( Stretch == ConstsIdre.BOX_STRETCH_AUTO ) {
+			if( Stretch == IDREGlb.STRTC_AUTO ) {
 				// Auto stretch becomes true for PDF and HTML output. For other engines, the stored
 				// value is returned unchanged.
 				if( PE is CPEPDF )
-					return ConstsIdre.BOX_STRETCH_TRUE;
+					return IDREGlb.STRTC_FILL;
 				else if( PE is CPEHTML )
-					return ConstsIdre.BOX_STRETCH_TRUE;
+					return IDREGlb.STRTC_FILL;
 			}
 
 			return Stretch;
@@ -1566,7 +1566,7 @@ namespace com.obrivia.idre
 
 						if( fulltree ) {
 							// support for OverHeadSection flag on consecutive header sections
-							if( sect.GetFlag(ConstsIdre.SECTION_HAS_GROUPHEADER) && prevSection != null && prevSection.GetFlag(ConstsIdre.SECTION_HAS_GROUPHEADER) && sect.MastroBox == prevSection.MastroBox ) {
+							if( sect.GetFlag(IDREGlb.FL_SECT_OVERLAY) && prevSection != null && prevSection.GetFlag(IDREGlb.FL_SECT_OVERLAY) && sect.MastroBox == prevSection.MastroBox ) {
 								// On a full tree, a group header directly following another in the
 								// same box is marked "ohd" on the last "sec" element written.
 								XmlNode last = u.GetNode().LastChild;
@@ -1607,7 +1607,7 @@ namespace com.obrivia.idre
 				return true;
 			}
 			// display Book
-			CVisualStyleList VSL = ( ParentPage != null ) ? ParentPage.ParentMastro.Parent.VisualStyleList : ( ( ParentSect != null ) ? ( ( ParentSect.Parent != null ) ? ParentSect.Parent.ParentMastro.Parent.VisualStyleList : ParentSect.ParentSection.Parent.Parent.VisualStyleList ) : null );
+			VisAttrList VSL = ( ParentPage != null ) ? ParentPage.ParentMastro.Parent.VisualStyleList : ( ( ParentSect != null ) ? ( ( ParentSect.Parent != null ) ? ParentSect.Parent.ParentMastro.Parent.VisualStyleList : ParentSect.ParentSection.Parent.Parent.VisualStyleList ) : null );
 
 			if( RD3PropChg != null ) {
 				RD3PropChg[0] = oldMe.XPos != XPos;
@@ -1620,11 +1620,11 @@ namespace com.obrivia.idre
 				RD3PropChg[5] = oldMe.ImageIdx != ImageIdx;
 				RD3PropChg[6] = oldMe.Interline != Interline;
 				RD3PropChg[7] = oldMe.Stretch != Stretch;
-				RD3PropChg[8] = oldMe.GetFlag(ConstsIdre.BOX_VISIBLE) != GetFlag(ConstsIdre.BOX_VISIBLE);
+				RD3PropChg[8] = oldMe.GetFlag(IDREGlb.FL_RPTBOX_VISIBLE) != GetFlag(IDREGlb.FL_RPTBOX_VISIBLE);
 				RD3PropChg[9] = oldMe.GetFlag(8388608) != GetFlag(8388608);
 				RD3PropChg[10] = oldMe.GetFlag(16777216) != GetFlag(16777216);
 				RD3PropChg[11] = oldMe.GetFlag(33554432) != GetFlag(33554432);
-				RD3PropChg[12] = oldMe.GetFlag(ConstsIdre.BOX_CAN_SCROLL) != GetFlag(ConstsIdre.BOX_CAN_SCROLL);	
+				RD3PropChg[12] = oldMe.GetFlag(IDREGlb.FL_RPTBOX_CANSCROLL) != GetFlag(IDREGlb.FL_RPTBOX_CANSCROLL);	
 				RD3PropChg[13] = ( oldMe.ToolTip == null ) != ( this.ToolTip == null ) || ( oldMe.ToolTip != null && !oldMe.ToolTip.Equals(this.ToolTip) );
 				RD3PropChg[14] = ( oldMe.GraphFile == null ) != ( this.GraphFile == null ) || ( oldMe.GraphFile != null && !oldMe.GraphFile.Equals(this.GraphFile) );	// bug if same name
 				RD3PropChg[15] = ( oldMe.GraphClickMap == null ) != ( this.GraphClickMap == null ) || ( oldMe.GraphClickMap != null && !oldMe.GraphClickMap.Equals(this.GraphClickMap) );	
@@ -1709,16 +1709,16 @@ namespace com.obrivia.idre
 					t.SetAttribute( "vfl", VisProp.ToString() );
 					break;
 				case 7 : 
-					if( Stretch == ConstsIdre.BOX_STRETCH_AUTO && nodef )
+					if( Stretch == IDREGlb.STRTC_AUTO && nodef )
 						return;
 					t.SetAttribute( "str", Stretch.ToString() );
 					break;
 				case 8 : 
 					// The raw Flags are read here, not GetFlag, so the role's visibility mask is
 					// not applied.
-					if( ((Flags&ConstsIdre.BOX_VISIBLE) != 0) && nodef )
+					if( ((Flags&IDREGlb.FL_RPTBOX_VISIBLE) != 0) && nodef )
 						return;
-					t.SetAttribute( "vis", ( Flags&ConstsIdre.BOX_VISIBLE) != 0 ? "1" : "0" );
+					t.SetAttribute( "vis", ( Flags&IDREGlb.FL_RPTBOX_VISIBLE) != 0 ? "1" : "0" );
 					break;
 				case 9 : 
 					if( ( Flags&8388608) == 0 && nodef )
@@ -1736,9 +1736,9 @@ namespace com.obrivia.idre
 					t.SetAttribute( "tra", ( Flags&33554432) != 0 ? "1" : "0" );
 					break;
 				case 12 : 
-					if( ( Flags&ConstsIdre.BOX_CAN_SCROLL) == 0 && nodef )
+					if( ( Flags&IDREGlb.FL_RPTBOX_CANSCROLL) == 0 && nodef )
 						return;
-					t.SetAttribute( "scr", ( Flags&ConstsIdre.BOX_CAN_SCROLL) != 0 ? "1" : "0" );
+					t.SetAttribute( "scr", ( Flags&IDREGlb.FL_RPTBOX_CANSCROLL) != 0 ? "1" : "0" );
 					break;
 				case 13 : 
 					if( ToolTip.Length == 0 && nodef )
@@ -1775,12 +1775,12 @@ namespace com.obrivia.idre
 					t.SetAttribute( "frc", ForeColor==-1 ? "" : com.obrivia.ids.Glb.GetWebColor(ForeColor ) );
 					break;
 				case 21 : 
-					if( Alignment == ConstsIdre.BOX_ALN_LEFT && nodef )
+					if( Alignment == IDREGlb.VISALN_AUTO && nodef )
 						return;
 					t.SetAttribute( "aln", Alignment.ToString() );
 					break;
 				case 25 : 
-					if( VAlignment == ConstsIdre.BOX_VALN_TOP && nodef )
+					if( VAlignment == IDREGlb.VISVALN_TOP && nodef )
 						return;
 					t.SetAttribute( "valn", VAlignment.ToString() );
 					break;
@@ -1831,16 +1831,16 @@ namespace com.obrivia.idre
 			Book.MoveDSEPositions( this );
 
 			if( Book.DTTObj.Level > 0 ) {
-				Book.DTTObj.AddMsg( ConstsIdre.MSGLEVEL_INFO, Book.Parent.GetRTCGuid(ParentRptBox.BoxID), ConstsIdre.MSGCODE_USER_ONTRANSBOX, "ARptBox.RD3Transform", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Box transformed -> Fire OnBoxTransform event" );
+				Book.DTTObj.AddMsg( DTTEngine.DTTMSG_INFO, Book.Parent.GetRTCGuid(ParentRptBox.BoxID), ConstsIdre.MSGCODE_USER_ONTRANSBOX, "ARptBox.RD3Transform", "Box "+Book.Parent.GetObjName(ParentRptBox.BoxID)+": Box transformed -> Fire OnBoxTransform event" );
 			}
 
 			Variant NewRectangle = new Variant(false);
 			// The formatting context is set only for the event call and then reset to
 			// not-formatting.
 			Book.FormattingObj = ParentSect;
-			Book.FormattingType = ConstsIdre.ONTRANSFORMBOX;
+			Book.FormattingType = CIDREObj.C_FT_SECTION_BEFORE;
 			Book.Parent.Fire_OnBoxTransform( ParentRptBox.BoxID, x, y, w, h, NewRectangle );
-			Book.FormattingType = ConstsIdre.NOTFORMATTING;
+			Book.FormattingType = CIDREObj.C_FT_NONE;
 			Book.FormattingObj = null;
 		}
 
@@ -1857,8 +1857,8 @@ namespace com.obrivia.idre
 			if( Spans.Count==1 ) {
 				ARptSpan sp = ((ARptSpan)Spans[0]);
 
-				if( sp != null && Book.VisualStyleList.ControlType( sp.VisAttrIdx ) == ConstsIdre.XIWATTRCONTROLTOGGLE )
-					return sp.GetFlag(ConstsIdre.SPAN_IS_EDTABLEL);
+				if( sp != null && Book.VisualStyleList.ControlType( sp.VisAttrIdx ) == IDREGlb.VISCTRL_CHECK )
+					return sp.GetFlag(IDREGlb.FL_RPTSPAN_ENABLED);
 			}
 
 			return HasHyperLink();
@@ -1873,10 +1873,10 @@ namespace com.obrivia.idre
 
 				CBook Book = GetParentBook();
 
-				if( (Book.VisualStyleList.ControlType( sp.VisAttrIdx ) != ConstsIdre.XIWATTRCONTROLTEXTFIELD && Book.VisualStyleList.ControlType( sp.VisAttrIdx ) != ConstsIdre.XIWATTRCONTROLLIST) )
+				if( (Book.VisualStyleList.ControlType( sp.VisAttrIdx ) != IDREGlb.VISCTRL_EDIT && Book.VisualStyleList.ControlType( sp.VisAttrIdx ) != IDREGlb.VISCTRL_COMBO) )
 					return false;
 
-				return sp.GetFlag(ConstsIdre.SPAN_IS_EDTABLEL);
+				return sp.GetFlag(IDREGlb.FL_RPTSPAN_ENABLED);
 			}
 
 			return false;
@@ -1902,10 +1902,10 @@ namespace com.obrivia.idre
 		}
 
 		internal bool HasHyperLink() {
-			if( (VisProp&ConstsIdre.BOXVISC_HASHYPERL) != 0 )
+			if( (VisProp&IDREGlb.BOXVISPROP_HYPERLINK) != 0 )
 				return true;
 
-			if( ( GetParentBook().VisualStyleList.Flags( VisAttrIdx ) & ConstsIdre.ATTR_HASHYPERL ) != 0 )
+			if( ( GetParentBook().VisualStyleList.Flags( VisAttrIdx ) & IDREGlb.FL_VIS_HYPERLINK ) != 0 )
 				return true;
 
 			return false;
@@ -1930,7 +1930,7 @@ namespace com.obrivia.idre
 			CBook Book = ParentRptBox.PSection != null ? ParentRptBox.PSection.Parent.Parent : ParentRptBox.PMastro.Parent;
 
 			// only when printing HTML for preview (advanced HTML sticky)
-			if( Book.PrintDestination != ConstsIdre.UD_PREVIEW )
+			if( Book.PrintDestination != IDREGlb.PRN_SCREEN )
 				return;
 
 			XMLDoc doc = new XMLDoc();
@@ -1952,7 +1952,7 @@ namespace com.obrivia.idre
 						// still load as a single XML document.
 						string text = "<DIV>"+CleanUpHTML(sp.Text)+"</DIV>";
 
- 						if (!doc.LoadFromString(text, ConstsIdre.XMLDOC_LOAD_XML)) {
+ 						if (!doc.LoadFromString(text, XMLDoc.FT_XML)) {
 							Book.DTTObj.AddItem( 2, 10, Book.Parent.GetRTCGuid(sp.ParentRptSpan.SpanID), 0, "ARptBox.HandleHTML", "Span "+Book.Parent.GetObjName(sp.ParentRptSpan.SpanID)+": Invalid HTML text ("+com.obrivia.ids.Glb.HTMLEncode(sp.Text, true, true)+")" );
 						}
 						else {

@@ -10,9 +10,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Collections;
-using com.obrivia.rt;
 using System.Drawing;
-using com.obrivia.util;
 using OComRectangle = System.Drawing.Rectangle;
 using OComColor = System.Drawing.Color;
 
@@ -81,7 +79,7 @@ namespace com.obrivia.idre
 			}
 			else if (IndexOrCode.Type == 5 && Parent.Code2IndexMap.ContainsKey(IndexOrCode.stringValue()))
 			{
-                CMastro tempRetVar2 = (CMastro)Parent.FindObjByID((string)Parent.Code2IndexMap[IndexOrCode.stringValue()]);
+                CMastro tempRetVar2 = (CMastro)Parent.FindObjByID(Parent.Code2IndexMap[IndexOrCode.stringValue()]);
 				return tempRetVar2;
 			}
 			else
@@ -108,7 +106,7 @@ namespace com.obrivia.idre
 			}
 			else if (IndexOrCode.Type == 5 && Parent.Code2IndexMap.ContainsKey(IndexOrCode.stringValue()))
 			{
-                CReport tempRetVar2 = (CReport)Parent.FindObjByID((string)Parent.Code2IndexMap[IndexOrCode.stringValue()]);
+                CReport tempRetVar2 = (CReport)Parent.FindObjByID(Parent.Code2IndexMap[IndexOrCode.stringValue()]);
 				return tempRetVar2;
 			}
 			else
@@ -226,7 +224,7 @@ namespace com.obrivia.idre
 				oldPE = PE;
 				oldPE.Device = (int) PrintEngines.PE_PDF;
 				PE = new CPEPDF();
-				((CBase) PE).Parent = this;
+				((CPEBase) PE).Parent = this;
                 if ((object)oldPE is CPEHTML)
 				{
 					PE.Device = (int) PrintEngines.PE_HTMLPDF;
@@ -277,7 +275,7 @@ namespace com.obrivia.idre
 				oldPE = PE;
 				oldPE.Device = (int) PrintEngines.PE_PDF;
 				PE = new CPEGDI(0);
-				((CBase) PE).Parent = this;
+				((CPEBase) PE).Parent = this;
 				PE.Device = (int) PrintEngines.PE_Sprinter;
 			}
 			PrintingFromPage = FromPage;
@@ -650,7 +648,7 @@ namespace com.obrivia.idre
 			Result.PageNum = (PrevPage != null)?(PrevPage.PageNum + 1):1;
 			Size ps = PE.GetPageSize();
 			// The engine page size is given in portrait and is swapped for landscape pages.
-			if (Result.Orientation == PageOrientations.PO_Landscape)
+			if (Result.Orientation == IDREGlb.MASTRO_OR_LANDSCAPE)
 			{
 				int w = ps.Width;
 
@@ -662,12 +660,12 @@ namespace com.obrivia.idre
 			if (ps.Width == 0 && ps.Height == 0)
 				ps = new Size(Result.Width, Result.Height);
 
-			if (Result.FitMode == PageSpecificFitModes.PSFM_Width || Result.FitMode == PageSpecificFitModes.PSFM_Page)
+			if (Result.FitMode == IDREGlb.MASTRO_FM_WIDTH || Result.FitMode == IDREGlb.MASTRO_FM_PAGE)
 			{
 				Size predim = new Size(Result.Width, Result.Height);
 				if (DTTObj.MsgLevel >= 4)
 				{
-                    this.AddVerboseMsg(this.Parent.GetRTCGuid(Result.ParentMastro.MastroID), 475, "CBook.CreateNextPage", "Page " + Parent.GetObjName(Result.ParentMastro.MastroID) + ": FitMode = " + ((Result.FitMode == PageSpecificFitModes.PSFM_Page)?"Page":"Width") + " -> handling " + ((Result.FitMode == PageSpecificFitModes.PSFM_Page)?"page":"horizontal") + " resize");
+                    this.AddVerboseMsg(this.Parent.GetRTCGuid(Result.ParentMastro.MastroID), 475, "CBook.CreateNextPage", "Page " + Parent.GetObjName(Result.ParentMastro.MastroID) + ": FitMode = " + ((Result.FitMode == IDREGlb.MASTRO_FM_PAGE)?"Page":"Width") + " -> handling " + ((Result.FitMode == IDREGlb.MASTRO_FM_PAGE)?"page":"horizontal") + " resize");
 				}
 				// Mastro size is changed only if it differs from the device by more than this
 				// tolerance. That is 200 internal units (2 mm when UM is 1); with UM 2 it becomes
@@ -679,25 +677,25 @@ namespace com.obrivia.idre
                 int scrollbarsize = 0;
                 bool bIsMobile = MainFrm is com.obrivia.ids.WebEntryPoint && ((com.obrivia.ids.WebEntryPoint)MainFrm).IsMobile();
                 // Fit-to-width HTML pages leave room for a 24-pixel scrollbar, except on mobile.
-                if (PE != null && PE is CPEHTML && Result.FitMode == PageSpecificFitModes.PSFM_Width && !bIsMobile)
+                if (PE != null && PE is CPEHTML && Result.FitMode == IDREGlb.MASTRO_FM_WIDTH && !bIsMobile)
                 {
                     Size sbsizeinpixel = new Size(24, 0);
                     ConvertFromPixelToPhysical(ref sbsizeinpixel, this.UM);
                     scrollbarsize = sbsizeinpixel.Width;
                 }
 
-				if (Result.Orientation == PageOrientations.PO_Portrait && Math.Abs(Result.Width - ps.Width) > precision)
+				if (Result.Orientation == IDREGlb.MASTRO_OR_PORTRAIT && Math.Abs(Result.Width - ps.Width) > precision)
                     Result.Width = ps.Width-scrollbarsize;
-                if (Result.Orientation == PageOrientations.PO_Landscape && Math.Abs(Result.Height - ps.Height) > precision)
+                if (Result.Orientation == IDREGlb.MASTRO_OR_LANDSCAPE && Math.Abs(Result.Height - ps.Height) > precision)
                     Result.Height = ps.Height - scrollbarsize;
 
-				if (Result.FitMode == PageSpecificFitModes.PSFM_Page)
+				if (Result.FitMode == IDREGlb.MASTRO_FM_PAGE)
 				{
-					if (Result.Orientation == PageOrientations.PO_Portrait && Math.Abs(Result.Height - ps.Height) > precision)
+					if (Result.Orientation == IDREGlb.MASTRO_OR_PORTRAIT && Math.Abs(Result.Height - ps.Height) > precision)
 					{
 						Result.Height = ps.Height;
 					}
-					if (Result.Orientation == PageOrientations.PO_Landscape && Math.Abs(Result.Width - ps.Width) > precision)
+					if (Result.Orientation == IDREGlb.MASTRO_OR_LANDSCAPE && Math.Abs(Result.Width - ps.Width) > precision)
 					{
 						Result.Width = ps.Width;
 					}
@@ -1000,7 +998,7 @@ namespace com.obrivia.idre
 						if (Box != null)
 						{
 							// Enabled flag must be equal 1, otherwise box won't be moved.
-							if ((Box.ParentRptBox.RoleFlag & (int) BoxRoleFlags.BRF_Enable) == 0)
+							if ((Box.ParentRptBox.RoleFlag & (int) IDREGlb.OBJ_ENABLED) == 0)
 							{
 								return;
 							}
@@ -1227,7 +1225,7 @@ namespace com.obrivia.idre
             //--*** Bug#17679 Tracker_17679
             DTTObj.SetRequestName("Activate Box", "Book " + Name + ": box " + box.ParentRptBox.BoxID + " activated", 50);
             // Boxes whose role does not enable them ignore activation.
-            if ((box.ParentRptBox.RoleFlag & (int)BoxRoleFlags.BRF_Enable) == 0)
+            if ((box.ParentRptBox.RoleFlag & (int)IDREGlb.OBJ_ENABLED) == 0)
 			{
 				if (DTTObj.Level > 0)
 				{
@@ -1339,16 +1337,16 @@ namespace com.obrivia.idre
 			}
 			DDSrcBox = SrcBox;
 			DDDstBox = DstBox;
-			if ((DDSrcBox.ParentRptBox.RoleFlag & (int)BoxRoleFlags.BRF_Enable) == 0 || (DDDstBox.ParentRptBox.RoleFlag & (int)BoxRoleFlags.BRF_Enable) == 0)
+			if ((DDSrcBox.ParentRptBox.RoleFlag & (int)IDREGlb.OBJ_ENABLED) == 0 || (DDDstBox.ParentRptBox.RoleFlag & (int)IDREGlb.OBJ_ENABLED) == 0)
 			{
 				if (DTTObj.Level > 0)
 				{
 					string which = "";
-					if ((DDSrcBox.ParentRptBox.RoleFlag & (int)BoxRoleFlags.BRF_Enable) == 0)
+					if ((DDSrcBox.ParentRptBox.RoleFlag & (int)IDREGlb.OBJ_ENABLED) == 0)
 					{
 						which = "source";
 					}
-					else if ((DDDstBox.ParentRptBox.RoleFlag & (int)BoxRoleFlags.BRF_Enable) == 0)
+					else if ((DDDstBox.ParentRptBox.RoleFlag & (int)IDREGlb.OBJ_ENABLED) == 0)
 					{
 						which = "destination";
 					}

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections;
 using System.Text;
 using System.IO;
-using Chilkat;
 
 namespace com.obrivia.idre
 {	
@@ -234,10 +233,10 @@ namespace com.obrivia.idre
 					IDCachedRowSetMetaData md=RS.getMetaData();
 					if (md == null)
 						return ;
-					// Metadata columns are 1-based while FldIdx is 0-based, hence the +1.
-					DataType.set(new IDVariant((long)IDL.Type2DT(md.getColumnType(FldIdx + 1))));
-					MaxLength.set(new IDVariant((long)md.getColumnDisplaySize(FldIdx + 1)));
-					Scale.set(new IDVariant((long)md.getScale(FldIdx + 1)));
+					// Metadata columns are 1-based, as FldIdx is.
+					DataType.set(new IDVariant((long)IDL.Type2DT(md.getColumnType(FldIdx))));
+					MaxLength.set(new IDVariant((long)md.getColumnDisplaySize(FldIdx)));
+					Scale.set(new IDVariant((long)md.getScale(FldIdx)));
 				}
 				catch(Exception)
 				{

@@ -344,7 +344,7 @@ namespace com.obrivia.idre
          Text.@set(new IDVariant(""));
          com.obrivia.doc.IDDocument v = GetDocument();
          int PropIdx = GetColumnPropIdx(v, FldIdx);
-         com.obrivia.ids.IDVariant It = null;
+         IDVariant It = null;
          if (PropIdx > 0)
             It = v.GetPropByIndex(PropIdx);
          else if (PropIdx == 0)
@@ -363,7 +363,7 @@ namespace com.obrivia.idre
          MimeType.@set(new IDVariant(""));
          com.obrivia.doc.IDDocument v = GetDocument();
          int PropIdx = GetColumnPropIdx(v, FldIdx);
-         com.obrivia.ids.IDVariant It = null;
+         IDVariant It = null;
          if (PropIdx > 0)
             It = v.GetPropByIndex(PropIdx);
          else if (PropIdx == 0)

@@ -6,7 +6,6 @@ using System.Web.Mail;
 using System.Xml.Xsl;
 
 namespace com.obrivia.idre{
-using CRect = com.obrivia.domain.@base.CRect;
 
 [Serializable] 	 
 internal class CCell

@@ -5,8 +5,6 @@ namespace com.obrivia.idre
 	using com.obrivia.ids;
 	using System.Collections;
 	using System.Collections.Generic;
-	using com.obrivia.dti.design;
-	using com.obrivia.dti.publishing;
 	using System.Drawing;
 	 using com.obrivia.doc;
 
@@ -18,10 +16,10 @@ namespace com.obrivia.idre
 		/// Formatting-phase codes compared against Book.FormattingType. Property accessors use them
 		/// to decide whether a formatted copy or the design-time object is read or written.
 		/// </summary>
-		private const int C_FT_NONE = 0;
+		internal const int C_FT_NONE = 0;
 		private const int C_FT_AFTER_ALL = 1;
 		private const int C_FT_PAGE = 2;
-		private const int C_FT_SECTION_BEFORE = 3;
+		internal const int C_FT_SECTION_BEFORE = 3;
 		private const int C_FT_SECTION_AFTER = 4;
 
 		/// <summary>
@@ -222,7 +220,7 @@ namespace com.obrivia.idre
 		/// Server-side setup. It also sets IsServlet, which decides how span value-list images are
 		/// stored.
 		/// </summary>
-		public void InitBook(int UM, int Flags, string BookName, IMDBObj IMDB, VisAttrList VisualStyleList)
+		public void InitBook(int UM, int Flags, string BookName, IMDBObj IMDB, com.obrivia.ids.VisAttrList VisualStyleList)
 		{
 			Book.UM = UM;
 			Book.Flags = Flags;
@@ -3488,7 +3486,7 @@ namespace com.obrivia.idre
 							// For repeating group headers, stale states of the same group on later
 							// or unassigned pages are dropped so the reprint rebuilds them.
 							// RemoveAt(j--) keeps the index on the next item.
-							if (Section.SectType == CSection.C_SEC_GROUP_HEADER && Section.GetFlag ((int) CSection.AFlags.RPTSECTION_REPEAT))
+							if (Section.SectType == IDREGlb.SECT_GROUPHEADER && Section.GetFlag ((int) AFlags.RPTSECTION_REPEAT))
 							{
 								for (int i=0; i<Book.ReportsList.Count; i++)
 								{
@@ -3731,7 +3729,7 @@ namespace com.obrivia.idre
 					for (i=0; i < Section.Parent.SectionsList.Count; i++)
 					{
 						CSection AuxSection = (CSection)Section.Parent.SectionsList[i];
-						if (AuxSection.SectType== CSection.C_SEC_GROUP_HEADER || AuxSection.SectType == CSection.C_SEC_GROUP_FOOTER) //Only the Group Header and Footer sections are really groups.
+						if (AuxSection.SectType== IDREGlb.SECT_GROUPHEADER || AuxSection.SectType == IDREGlb.SECT_GROUPFOOTER) //Only the Group Header and Footer sections are really groups.
 							if (AuxSection != Section)
 							{
 								// A header and a footer on the same field share the level, so the
@@ -3760,12 +3758,12 @@ namespace com.obrivia.idre
 					for (i=0; i < Section.Parent.SectionsList.Count; i++)
 					{
 						CSection AuxSection = (CSection)Section.Parent.SectionsList[i];
-						if (AuxSection.SectType== CSection.C_SEC_GROUP_HEADER)
+						if (AuxSection.SectType== IDREGlb.SECT_GROUPHEADER)
 						{
 							for (int j=i; j < Section.Parent.SectionsList.Count; j++)
 							{
 								CSection AuxSection2 = (CSection)Section.Parent.SectionsList[j];
-								if (AuxSection2.SectType == CSection.C_SEC_GROUP_HEADER && AuxSection.GroupLevel > AuxSection2.GroupLevel)
+								if (AuxSection2.SectType == IDREGlb.SECT_GROUPHEADER && AuxSection.GroupLevel > AuxSection2.GroupLevel)
 								{
 									Section.Parent.SectionsList[i] = AuxSection2;
 									Section.Parent.SectionsList[j] = AuxSection;
@@ -3780,12 +3778,12 @@ namespace com.obrivia.idre
 					for (i=0; i < Section.Parent.SectionsList.Count; i++)
 					{
 						CSection AuxSection = (CSection)Section.Parent.SectionsList[i];
-						if (AuxSection.SectType== CSection.C_SEC_GROUP_FOOTER)
+						if (AuxSection.SectType== IDREGlb.SECT_GROUPFOOTER)
 						{
 							for (int j=i; j < Section.Parent.SectionsList.Count; j++)
 							{
 								CSection AuxSection2 = (CSection)Section.Parent.SectionsList[j];
-								if (AuxSection2.SectType == CSection.C_SEC_GROUP_FOOTER && AuxSection.GroupLevel < AuxSection2.GroupLevel)
+								if (AuxSection2.SectType == IDREGlb.SECT_GROUPFOOTER && AuxSection.GroupLevel < AuxSection2.GroupLevel)
 								{
 									Section.Parent.SectionsList[i] = AuxSection2;
 									Section.Parent.SectionsList[j] = AuxSection;
@@ -4439,7 +4437,7 @@ namespace com.obrivia.idre
 				Section.VisAttrIdx=VisAttrIdx;
 			// A section that does not render into a box never keeps the variable flag.
 			if (Section.RendersInto == null)
-				Flags &= ~((int) CSection.AFlags.RPTSECTION_VARIABLE);
+				Flags &= ~((int) AFlags.RPTSECTION_VARIABLE);
 			Section.InitFlags((Section.GetFlags()&~FlagsMask) | (Flags&FlagsMask));	
 			Section.InitFlags(Section.GetFlags());
 		}

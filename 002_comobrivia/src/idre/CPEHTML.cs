@@ -62,7 +62,7 @@ namespace com.obrivia.idre
 			if(Parent.PrintDestination == 1){ // Preview
 				Parent.Parent.Fire_OnPreview();
 			}
-			Parent.Parent.RD = true;
+			Parent.Parent.set_RD(true);
 
 			base.PrintPage(Pg);
 		}
@@ -85,7 +85,7 @@ namespace com.obrivia.idre
 			}
 			int Wd = PrintingPage.Width;
 			int Hd = PrintingPage.Height;
-			if(PrintingPage.Orientation == IDConst.RPT_LANDSC){
+			if(PrintingPage.Orientation == IDREGlb.MASTRO_OR_LANDSCAPE){
 				Hd = PrintingPage.Width;
 				Wd = PrintingPage.Height;
 			}
@@ -97,7 +97,7 @@ namespace com.obrivia.idre
 			content = "<div class=bookpage"
 				+ " style=\"width:" + (((double)(Wd/DivFactor)).ToString(fmtstr, nf)) + UMstr
 				+ ";height:" + (((double)((float)Hd/DivFactor)).ToString(fmtstr, nf)) + UMstr
-				+ ((Parent.Flags & IDConst.FLRD_PREVBORDER) != 0 ? ";border:solid white 0px" : "")
+				+ ((Parent.Flags & IDREGlb.FL_BOOK_HIDEBORD) != 0 ? ";border:solid white 0px" : "")
 				+ "\">";
 			WriteHTML(content);
 			base.RenderPage();
@@ -127,7 +127,7 @@ namespace com.obrivia.idre
 			//
 			// Necessaria correzione immagine
 			//
-			MyFont stf = (MyFont)Parent.VisualStyleList.Font(Box.VisAttrIdx, IDConst.RPT_RECTFONT);
+			MyFont stf = (MyFont)Parent.VisualStyleList.Font(Box.VisAttrIdx, IDREGlb.VISFNT_VALUE);
 			if(stf.HorizontalScale != 0 && stf.HorizontalScale < 100){
 				rect.setWidth((int)(rect.width * 100.0f / stf.HorizontalScale));
 			}
@@ -136,21 +136,21 @@ namespace com.obrivia.idre
 
 			// Sfondo: la gestione si aspetta una percentuale
 			String BackColor = "";
-			if(Box.ParentSect != null && Box.ParentSect.ParentSection.SectType == IDConst.RPT_SECTDETAIL && (Box.ParentSect.DSEPosition & 1) == 0){
-				if(Parent.VisualStyleList.Color(Box.VisAttrIdx, IDConst.RPT_ODD) != Parent.VisualStyleList.Color(Box.VisAttrIdx, IDConst.RPT_EVEN)
-					|| Parent.VisualStyleList.GradCol(Box.VisAttrIdx, IDConst.RPT_ODD) != Parent.VisualStyleList.GradCol(Box.VisAttrIdx, IDConst.RPT_EVEN)
-					|| Parent.VisualStyleList.GradDir(Box.VisAttrIdx, IDConst.RPT_ODD) != Parent.VisualStyleList.GradDir(Box.VisAttrIdx, IDConst.RPT_EVEN)
-					|| Parent.VisualStyleList.Opacity(Box.VisAttrIdx, IDConst.RPT_ODD) != Parent.VisualStyleList.Opacity(Box.VisAttrIdx, IDConst.RPT_EVEN))
+			if(Box.ParentSect != null && Box.ParentSect.ParentSection.SectType == IDREGlb.SECT_DETAIL && (Box.ParentSect.DSEPosition & 1) == 0){
+				if(Parent.VisualStyleList.Color(Box.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE) != Parent.VisualStyleList.Color(Box.VisAttrIdx, IDREGlb.VISCLR_BACKVALUE)
+					|| Parent.VisualStyleList.GradCol(Box.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE) != Parent.VisualStyleList.GradCol(Box.VisAttrIdx, IDREGlb.VISCLR_BACKVALUE)
+					|| Parent.VisualStyleList.GradDir(Box.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE) != Parent.VisualStyleList.GradDir(Box.VisAttrIdx, IDREGlb.VISCLR_BACKVALUE)
+					|| Parent.VisualStyleList.Opacity(Box.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE) != Parent.VisualStyleList.Opacity(Box.VisAttrIdx, IDREGlb.VISCLR_BACKVALUE))
 				{
-					int bc = Parent.VisualStyleList.Color(Box.VisAttrIdx, IDConst.RPT_ODD);
+					int bc = Parent.VisualStyleList.Color(Box.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE);
 					if(bc != -1){
-						int b2c = Parent.VisualStyleList.GradCol(Box.VisAttrIdx, IDConst.RPT_ODD);
-						int dir = Parent.VisualStyleList.GradDir(Box.VisAttrIdx, IDConst.RPT_ODD);
-						int opacity = Parent.VisualStyleList.Opacity(Box.VisAttrIdx, IDConst.RPT_ODD);
+						int b2c = Parent.VisualStyleList.GradCol(Box.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE);
+						int dir = Parent.VisualStyleList.GradDir(Box.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE);
+						int opacity = Parent.VisualStyleList.Opacity(Box.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE);
 
-						if(dir != IDConst.FIDGRAD_NONE && b2c != -1){
+						if(dir != IDREGlb.VISGRADDIR_NONE && b2c != -1){
 							BackColor = "filter: progid:DXImageTransform.Microsoft.Gradient(GradientType="
-								+ ((dir == IDConst.FIDGRAD_LEFTRIGHT) ? 1 : 0)
+								+ ((dir == IDREGlb.VISGRADDIR_HORIZ) ? 1 : 0)
 								+ ",StartColorStr=#"
 								+ (((bc&       255)<16) ? "0" : "" ) + Convert.ToString(bc&       255, 16)
 								+ ((((bc&    0xff00)>>8)<16) ? "0" : "" ) + Convert.ToString((bc&    0xff00)>>8, 16)
@@ -191,8 +191,8 @@ namespace com.obrivia.idre
 			int BorderType = Parent.VisualStyleList.BorderType(Box.VisAttrIdx, IDConst.RPT_BOX);
 			int padding = 0;
 			switch(BorderType){
-			case IDConst.RPT_BORDERGUTTER:
-			case IDConst.RPT_BORDEROBJECT:
+			case IDREGlb.VISBRD_CUSTOM:
+			case IDREGlb.VISBRD_FRAME:
 				break;
 			default:
 				if(Box.ImageIdx == 0){
@@ -205,14 +205,14 @@ namespace com.obrivia.idre
 			// Handle automatic alignment
 			int aln = Parent.VisualStyleList.Alignment(Box.VisAttrIdx, IDConst.RPT_BOX);
 			if(aln == 1 && Box.Spans.Count == 1 && Box.Spans[0] != null && IDREGlb.ClassDT(((ARptSpan)Box.Spans[0]).ParentRptSpan.DataType) == 1){
-				aln = IDConst.RPT_RIGHT;
+				aln = IDREGlb.VISALN_DX;
 
 				// Value lists stay on the left
 				ARptSpan span = (ARptSpan)Box.Spans[0];
 				ArrayList vl = span.ValueList;
 				if(vl == null)vl = span.ParentRptSpan.ValueList;
 				if(vl != null && vl.Count > 0){
-					aln = IDConst.RPT_LEFT;
+					aln = IDREGlb.VISALN_SX;
 				}
 			}
 
@@ -252,10 +252,10 @@ namespace com.obrivia.idre
 				+ "left:" + ((((float)rect.x/DivFactor)-0.08f).ToString(fmtstr, nf)) +UMstr
 				+ ";top:" + ((((float)rect.y/DivFactor)-0.08f).ToString(fmtstr, nf)) +UMstr
 				+ ";width:" + (((((float)rect.width/DivFactor))+0.16f).ToString(fmtstr, nf)) +UMstr
-				+ ";height:" + (((((float)rect.height/DivFactor)) + 0.16f + ((Box.GetFlag(IDConst.RPT_BOX_WEBSCROLLABLE_FLAG))?0.6f:0.0f)).ToString(fmtstr, nf)) +UMstr
-				+ ((padding <= 0)?"":(";padding-" + ((aln==IDConst.RPT_RIGHT)?"right":"left") + ":" + ((((float)padding/DivFactor)).ToString(fmtstr, nf) + UMstr)))
-				+ ((aln==IDConst.RPT_RIGHT)?";text-align:right":"")
-				+ (Box.GetFlag(IDConst.RPT_BOX_WEBSCROLLABLE_FLAG)?";overflow-y:auto":"")
+				+ ";height:" + (((((float)rect.height/DivFactor)) + 0.16f + ((Box.GetFlag(IDREGlb.FL_RPTBOX_CANSCROLL))?0.6f:0.0f)).ToString(fmtstr, nf)) +UMstr
+				+ ((padding <= 0)?"":(";padding-" + ((aln==IDREGlb.VISALN_DX)?"right":"left") + ":" + ((((float)padding/DivFactor)).ToString(fmtstr, nf) + UMstr)))
+				+ ((aln==IDREGlb.VISALN_DX)?";text-align:right":"")
+				+ (Box.GetFlag(IDREGlb.FL_RPTBOX_CANSCROLL)?";overflow-y:auto":"")
 				+ (Box.Interline != 0 ? ";line-height:" + Box.Interline + "pt" : "")
 				+ ((rows == 1)?";white-space:nowrap":"")
 				+ "\"" + active
@@ -268,7 +268,7 @@ namespace com.obrivia.idre
 			IDVariant TopB = new IDVariant(0L);
 			IDVariant RightB = new IDVariant(0L);
 			IDVariant BottomB = new IDVariant(0L);
-			if(BorderType == IDConst.RPT_BORDERGUTTER)Box.GetPaddings(TopB, LeftB, BottomB, RightB, this);
+			if(BorderType == IDREGlb.VISBRD_CUSTOM)Box.GetPaddings(TopB, LeftB, BottomB, RightB, this);
 
 
 
@@ -283,10 +283,10 @@ namespace com.obrivia.idre
 				}
 
 				if(strURI.Length > 0){
-					IDVariant l = new IDVariant(LeftB.intValue(), IDConst.IDF_INT);
-					IDVariant r = new IDVariant(rect.width-RightB.intValue(), IDConst.IDF_INT);
-					IDVariant t = new IDVariant(TopB.intValue(), IDConst.IDF_INT);
-					IDVariant b = new IDVariant(rect.height-BottomB.intValue(), IDConst.IDF_INT);
+					IDVariant l = new IDVariant(LeftB.intValue(), IDVariant.INTEGER);
+					IDVariant r = new IDVariant(rect.width-RightB.intValue(), IDVariant.INTEGER);
+					IDVariant t = new IDVariant(TopB.intValue(), IDVariant.INTEGER);
+					IDVariant b = new IDVariant(rect.height-BottomB.intValue(), IDVariant.INTEGER);
 					HandleStretch(Box.GetStretch(this), Box, null, Glb.ToAbsolutePath(MainFrm, strURI)
 						, rect.x, rect.y, rect.x + rect.width, rect.y + rect.height
 						, l, t, r, b);
@@ -337,11 +337,11 @@ namespace com.obrivia.idre
 				ARptSpan span = (ARptSpan)Box.Spans[i];
 
 				// Lo span deve essere visibile
-				if(span == null || !span.GetFlag(IDConst.RPT_BOLD_VISIBLE_FLAG))continue;
+				if(span == null || !span.GetFlag(IDREGlb.FL_RPTSPAN_VISIBLE))continue;
 
 
 				// Se span non contiene alcun carattere allora non serve riga
-				if(span.Text.Length == 0 && !span.GetFlag(IDConst.RPT_BOLD_WEB_TO_CONTROL_FLAG))continue;
+				if(span.Text.Length == 0 && !span.GetFlag(IDREGlb.FL_RPTSPAN_ENABLED))continue;
 
 
 
@@ -356,10 +356,10 @@ namespace com.obrivia.idre
 
 				// Sfondo automatico - usa il colore di sfondo alternativo
 				String BC0 = "";
-				if(Box.ParentSect != null && Box.ParentSect.ParentSection.SectType == IDConst.RPT_SECTDETAIL
-					&& (Box.ParentSect.DSEPosition & 1) == 0 && Parent.VisualStyleList.Color(span.VisAttrIdx, IDConst.RPT_ODD) != Parent.VisualStyleList.Color(span.VisAttrIdx, IDConst.RPT_EVEN))
+				if(Box.ParentSect != null && Box.ParentSect.ParentSection.SectType == IDREGlb.SECT_DETAIL
+					&& (Box.ParentSect.DSEPosition & 1) == 0 && Parent.VisualStyleList.Color(span.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE) != Parent.VisualStyleList.Color(span.VisAttrIdx, IDREGlb.VISCLR_BACKVALUE))
 				{
-					int bc = Parent.VisualStyleList.Color(span.VisAttrIdx, IDConst.RPT_ODD);	// 27-05-2009 span
+					int bc = Parent.VisualStyleList.Color(span.VisAttrIdx, IDREGlb.VISCLR_ALTVALUE);	// 27-05-2009 span
 					if(bc != -1){
 						BC0 = "background-color:#" + (((bc&       255)<16) ? "0" : "" ) + Convert.ToString(bc&       255, 16)
 								+ ((((bc&    0xff00)>>8)<16) ? "0" : "" ) + Convert.ToString((bc&    0xff00)>>8, 16)
@@ -397,10 +397,10 @@ namespace com.obrivia.idre
 
 						String relpath = CBook.AdaptWebFileName(span.Text);
 
-						IDVariant l = new IDVariant(LeftB.intValue(), IDConst.IDF_INT);
-						IDVariant r = new IDVariant(rect.width-RightB.intValue(), IDConst.IDF_INT);
-						IDVariant t = new IDVariant(TopB.intValue(), IDConst.IDF_INT);
-						IDVariant b = new IDVariant(rect.height-BottomB.intValue(), IDConst.IDF_INT);
+						IDVariant l = new IDVariant(LeftB.intValue(), IDVariant.INTEGER);
+						IDVariant r = new IDVariant(rect.width-RightB.intValue(), IDVariant.INTEGER);
+						IDVariant t = new IDVariant(TopB.intValue(), IDVariant.INTEGER);
+						IDVariant b = new IDVariant(rect.height-BottomB.intValue(), IDVariant.INTEGER);
 						HandleStretch(span.GetStretch(this), Box, null, Glb.ToAbsolutePath(MainFrm, relpath)
 							, rect.x, rect.y, rect.x + rect.width, rect.y + rect.height
 							, l, t, r, b);
@@ -424,7 +424,7 @@ namespace com.obrivia.idre
 					}else{
 
 						String txt = span.Text;
-						if(!Parent.VisualStyleList.Mask(span.VisAttrIdx).Equals(IDConst.RPT_MASK_NOT_SET))
+						if(!Parent.VisualStyleList.Mask(span.VisAttrIdx).Equals(ConstsIdre.VALUE_HTML_FIELD))
 							txt = HTMLEncode(span.Text, true);
 
 						content = PField.EncodeMultiLineSpaces(txt);
@@ -437,12 +437,12 @@ namespace com.obrivia.idre
 
 				// Contiene una immagine
 				String ImageTag = "";
-				if(span.ValueSourceIdx != -1 && (Parent.VisualStyleList.Flags(span.VisAttrIdx) & IDConst.RTF_IMAGESELECTION) != 0 && ((CRptSpanValItem)sVl[span.ValueSourceIdx]).ImagePath.Length > 0){
+				if(span.ValueSourceIdx != -1 && (Parent.VisualStyleList.Flags(span.VisAttrIdx) & IDREGlb.FL_VIS_SHOWIMAGE) != 0 && ((CRptSpanValItem)sVl[span.ValueSourceIdx]).ImagePath.Length > 0){
 					ImageTag = "<img align=absmiddle src=\"" + CBook.AdaptWebFileName(((CRptSpanValItem)sVl[span.ValueSourceIdx]).ImagePath) + "\" alt=\"\"> ";
 				}
 
 
-				if(span.GetFlag(IDConst.RPT_BOLD_WEB_TO_CONTROL_FLAG)){
+				if(span.GetFlag(IDREGlb.FL_RPTSPAN_ENABLED)){
 					int ctrType = -1;
 					bool okType = false;
 
@@ -450,16 +450,16 @@ namespace com.obrivia.idre
 						ctrType = Parent.VisualStyleList.ControlType(span.VisAttrIdx);
 
 						switch(ctrType){
-						case IDConst.RTF_OPTION:
+						case IDREGlb.VISCTRL_OPTION:
 							RenderOption(span, BackColor, fmtstr);
 							okType = true;
 							break;
-						case IDConst.RTF_CHECKBOX:
+						case IDREGlb.VISCTRL_CHECK:
 							RenderCheck(span, BackColor, fmtstr);
 							okType = true;
 							break;
-						case IDConst.RTF_COMBOEDIT:
-						case IDConst.RTF_COMBOSTATIC:
+						case IDREGlb.VISCTRL_EDIT:
+						case IDREGlb.VISCTRL_COMBO:
 							RenderCombo(span, BackColor, fmtstr);
 							okType = true;
 							break;
@@ -482,7 +482,7 @@ namespace com.obrivia.idre
 
 						}else{
 							String Text = span.Text;
-							if(!Parent.VisualStyleList.Mask(span.VisAttrIdx).Equals(IDConst.RPT_MASK_NOT_SET))Text = HTMLEncode(span.Text);
+							if(!Parent.VisualStyleList.Mask(span.VisAttrIdx).Equals(ConstsIdre.VALUE_HTML_FIELD))Text = HTMLEncode(span.Text);
 							content = "<input value=\"" + PField.EncodeMultiLineSpaces(Text) + "\"";
 
 							WriteHTML(content);
@@ -506,7 +506,7 @@ namespace com.obrivia.idre
 							content = " maxlength=" + span.MaxLen;
 							WriteHTML(content);
 						}
-						if(span.GetFlag(IDConst.RPT_BOLD_FIELD_FLAG)){
+						if(span.GetFlag(IDREGlb.FL_RPTSPAN_ACTIVE)){
 							if(MainFrm.RDStatus == 0){
 								WriteHTML(" onchange=\"SubmitForm();this.form.submit();\"");
 							}else{
@@ -524,7 +524,7 @@ namespace com.obrivia.idre
 						IDVariant dsz = new IDVariant();
 						IDVariant esz = new IDVariant();
 						String mask = Parent.VisualStyleList.Mask(span.VisAttrIdx);
-						if(!mask.Equals(IDConst.RPT_MASK_NOT_SET))
+						if(!mask.Equals(ConstsIdre.VALUE_HTML_FIELD))
 						{
 							span.GetClientMask(imask, dsz, span.Value, mask, span.Text, esz);
 							contstr = imask.stringValue();	// Interna (lato server)
@@ -538,7 +538,7 @@ namespace com.obrivia.idre
 						if(rows > 1){
 
 							// Interna (lato server)
-							if(!Parent.VisualStyleList.Mask(span.VisAttrIdx).Equals(IDConst.RPT_MASK_NOT_SET))contstr = HTMLEncode(contstr);
+							if(!Parent.VisualStyleList.Mask(span.VisAttrIdx).Equals(ConstsIdre.VALUE_HTML_FIELD))contstr = HTMLEncode(contstr);
 
 							// Contenuto della textarea
 							content = ">" + PField.EncodeMultiLineSpaces(contstr) + "</textarea>";
@@ -552,10 +552,10 @@ namespace com.obrivia.idre
 							//
 
 							// 29-07-08 Fields of type date/time have to show the calendar button
-							if(span.ParentRptSpan.DataType == IDConst.RPT_DATE || span.ParentRptSpan.DataType == IDConst.RPT_DATETIME)
+							if(span.ParentRptSpan.DataType == IDREGlb.DT_DATE || span.ParentRptSpan.DataType == IDREGlb.DT_DATETIME)
 							{
 								// Posizionamento in alto a destra o in alto a sinistra se numero
-								int x = (aln != IDConst.RPT_RIGHT) ? (int)((float)rect.width - (float)FromPointsToPhysical(11) - DivFactor) : (int)DivFactor;
+								int x = (aln != IDREGlb.VISALN_DX) ? (int)((float)rect.width - (float)FromPointsToPhysical(11) - DivFactor) : (int)DivFactor;
 								int y = (int)(((float)rect.height - (float)FromPointsToPhysical(11))/2);
 
 								WriteHTML("<span id=SA" + Parent.FrIndex + Box.GetHTMLName() + "S" + span.ParentRptSpan.SpanID + " style=\"position:absolute;overflow:hidden;left:" + (((float)x/DivFactor).ToString(fmtstr, nf)) + UMstr + ";top:" + (((float)y/DivFactor).ToString(fmtstr, nf)) + UMstr + "\">");
@@ -570,7 +570,7 @@ namespace com.obrivia.idre
 
 					// BUG 21-10-05 - Spezza le righe multiple
 					String txt = span.Text;
-					if(!Parent.VisualStyleList.Mask(span.VisAttrIdx).Equals(IDConst.RPT_MASK_NOT_SET))
+					if(!Parent.VisualStyleList.Mask(span.VisAttrIdx).Equals(ConstsIdre.VALUE_HTML_FIELD))
 						txt = HTMLEncode(span.Text, true);
 
 					content =
@@ -592,7 +592,7 @@ namespace com.obrivia.idre
 
 			// Se HTML e' presente il campo hotspot allora la stringa info e' presente o alla fine della riga o a
 			// fine pagina da While2 di fondo - BUG 28-11-05 IF ORIDBOX != NULL
-			if(Box.ParentRptBox != null && ((Parent.VisualStyleList.Flags(Box.VisAttrIdx) & IDConst.RTF_HOTSPOT) != 0)){
+			if(Box.ParentRptBox != null && ((Parent.VisualStyleList.Flags(Box.VisAttrIdx) & IDREGlb.FL_VIS_HYPERLINK) != 0)){
 				content = "<input type=image name=F"
 				+ Parent.FrIndex
 				+ Box.GetHTMLName()
@@ -676,7 +676,7 @@ namespace com.obrivia.idre
 
 
 			String reldim;
-			if(rect.height > minSz || BrowserClass == IDConst.RPT_UNKNOWNBROWSER){
+			if(rect.height > minSz || BrowserClass == IDREGlb.BRWCLS_FIREFOX){
 				reldim = "<div class=VSV" + span.VisAttrIdx
 					+ " style=\"" + BackColor + "left:0" + pstr + ";top:0" + pstr
 					+ ";width:" + (((double)rect.width/scale)-0.4).ToString(df, nf) + pstr
@@ -719,7 +719,7 @@ namespace com.obrivia.idre
 			WriteHTML("</select>");
 
 
-			if(rect.height > minSz || BrowserClass == IDConst.RPT_UNKNOWNBROWSER){
+			if(rect.height > minSz || BrowserClass == IDREGlb.BRWCLS_FIREFOX){
 				WriteHTML("</div>");
 			}
 		}
@@ -788,7 +788,7 @@ namespace com.obrivia.idre
 
 
 			String reldim;
-			if(rect.height > minSz || BrowserClass == IDConst.RPT_UNKNOWNBROWSER){
+			if(rect.height > minSz || BrowserClass == IDREGlb.BRWCLS_FIREFOX){
 				reldim = "<div class=VSV" + span.VisAttrIdx
 					+ " style=\"" + BackColor + "left:0" + pstr + ";top:0" + pstr
 					+ ";width:" + (((double)rect.width/scale)-0.4).ToString(df, nf) + pstr
@@ -801,7 +801,7 @@ namespace com.obrivia.idre
 
 				reldim = "<input type=\"checkbox\" name=F" + Parent.FrIndex + span.Parent.GetHTMLName() + "S" + span.ParentRptSpan.SpanID
 					+ " style=\"position:absolute;border:0px;background-color:transparent"
-						+ ";left:" + ((BrowserClass==IDConst.RPT_UNKNOWNBROWSER)?"-1":"0") + pstr + ";top:" + ((BrowserClass==IDConst.RPT_UNKNOWNBROWSER)?"-1":"0") + pstr
+						+ ";left:" + ((BrowserClass==IDREGlb.BRWCLS_FIREFOX)?"-1":"0") + pstr + ";top:" + ((BrowserClass==IDREGlb.BRWCLS_FIREFOX)?"-1":"0") + pstr
 						+ ";width:" + (((double)rect.width/scale)).ToString(df, nf) + pstr
 						+ ";height:" + ((minSz/scale)).ToString(df, nf) + pstr
 						+ "\"";
@@ -830,7 +830,7 @@ namespace com.obrivia.idre
 			WriteHTML(">");
 
 
-			if(rect.height > minSz || BrowserClass == IDConst.RPT_UNKNOWNBROWSER){
+			if(rect.height > minSz || BrowserClass == IDREGlb.BRWCLS_FIREFOX){
 				WriteHTML("</div>");
 			}
 		}

@@ -281,7 +281,7 @@ namespace com.obrivia.idre
 					String image;
 					if (Box.ImageIdx != 0)
 					{
-						image = com.obrivia.ids.Glb.ToAbsolutePath(Parent.MainFrm, CBook.AdaptWebFileName((String)Parent.ImagesPath[Math.Abs(Box.ImageIdx) - 1]));
+						image = com.obrivia.ids.Glb.ToAbsolutePath((IWebEntryPoint)Parent.MainFrm, CBook.AdaptWebFileName((String)Parent.ImagesPath[Math.Abs(Box.ImageIdx) - 1]));
 					}
 					else
 					{
@@ -328,7 +328,7 @@ namespace com.obrivia.idre
 						HandleStretch(Span.GetStretch(this), Box, Span.Image.ServletImage(), "", Left, Top, Right, Bottom, _Left, _Bottom, _Right, _Top);
 						if (Span.Text.Length > 0)
 						{
-							MyPDF.AddImage(com.obrivia.ids.Glb.ToAbsolutePath(Parent.MainFrm, Span.Text), _Left.dblValue(), _Bottom.dblValue(), _Right.dblValue() - _Left.dblValue(), _Top.dblValue() - _Bottom.dblValue(), -9999, source);
+							MyPDF.AddImage(com.obrivia.ids.Glb.ToAbsolutePath((IWebEntryPoint)Parent.MainFrm, Span.Text), _Left.dblValue(), _Bottom.dblValue(), _Right.dblValue() - _Left.dblValue(), _Top.dblValue() - _Bottom.dblValue(), -9999, source);
 						}
 						else
 						{
@@ -435,7 +435,7 @@ namespace com.obrivia.idre
 									CRptSpanValItem spanVI = (CRptSpanValItem)_ValueList[(int)sd.Span.ValueSourceIdx];
 									if ((spanVI != null) && (spanVI.Image.ServletImage() == null) && (spanVI.ImagePath.Length > 0))
 									{
-										spanVI.Image.LoadServletImage(com.obrivia.ids.Glb.ToAbsolutePath(Parent.MainFrm, CBook.AdaptWebFileName(spanVI.ImagePath)));
+										spanVI.Image.LoadServletImage(com.obrivia.ids.Glb.ToAbsolutePath((IWebEntryPoint)Parent.MainFrm, CBook.AdaptWebFileName(spanVI.ImagePath)));
 									}
 									if (spanVI.Image.ServletImage() != null)
 									{

@@ -75,7 +75,7 @@ namespace com.obrivia.idre
         /// </summary>
         public CSection bSection(IDVariant IndexOrCode)
         {
-        	if(IndexOrCode.Type==IDVariant.Int)
+        	if(IndexOrCode.Type==IDVariant.INTEGER)
         	{
         		if((IndexOrCode.intValue() >= 0) && (IndexOrCode.intValue() < SectionsList.Count))
 	        		return (CSection)SectionsList[IndexOrCode.intValue()]; 
@@ -83,7 +83,7 @@ namespace com.obrivia.idre
         			return null;
         	}
 
-        	if((IndexOrCode.Type==IDVariant.String) && Parent.Parent.Code2IndexMap.ContainsKey(IndexOrCode.stringValue()))
+        	if((IndexOrCode.Type==IDVariant.STRING) && Parent.Parent.Code2IndexMap.ContainsKey(IndexOrCode.stringValue()))
         		return (CSection)Parent.Parent.FindObjByID((int)Parent.Parent.Code2IndexMap[IndexOrCode.stringValue()]);
 
         	return null;
@@ -109,14 +109,14 @@ namespace com.obrivia.idre
 			if(!DSE.IsOpen() && !OpenDSE())
 			{
 				//If we couldn't open the the DSE and we have the HideIfEmpty, never mind the sections - skip the report
-				if(GetFlag(FlagsConst.JDRF_HideIfEmpty))
+				if(GetFlag(IDREGlb.FL_REPORT_HIDEIFEMPTY))
 				{
                     if (Parent.DTTObj.MsgLevel >= 4)
                         Parent.AddVerboseMsg(Parent.Parent.GetRTCGuid(ReportID),511,"CReport.GetNextMastro","Report "+Parent.Parent.GetObjName(ReportID)+": Can't open data source and HideIfEmpty flag set -> Skipping report");
 					return null;
 				}
 			}
-			else if(DSE.IsOpen() && DSE.RecordCount()==0 && GetFlag(FlagsConst.JDRF_HideIfEmpty))
+			else if(DSE.IsOpen() && DSE.RecordCount()==0 && GetFlag(IDREGlb.FL_REPORT_HIDEIFEMPTY))
 			{
 				//If we have at least the header and the report has zero records and always hide it if it's empty
                 if (Parent.DTTObj.MsgLevel >= 4)
@@ -167,10 +167,10 @@ namespace com.obrivia.idre
 				// and footers request their page without asking WantToPrint, so headers still
 				// appear for empty data.
 				if ((DSE.IsOpen()==false || DSE.RecordCount()==0) && 
-					(PrevState == null && ( Section.SectType==CSection.JDBR_ReportHeader ||
-											Section.SectType==CSection.JDBR_ReportFooter ||
-											Section.SectType==CSection.JDBR_PageHeader ||
-											Section.SectType==CSection.JDBR_PageFooter)))
+					(PrevState == null && ( Section.SectType==IDREGlb.SECT_REPORTHEADER ||
+											Section.SectType==IDREGlb.SECT_REPORTFOOTER ||
+											Section.SectType==IDREGlb.SECT_PAGEHEADER ||
+											Section.SectType==IDREGlb.SECT_PAGEFOOTER)))
 				//We need open sections when the data source is empty or closed
 					;//Bypass the WantToPrint function
 				else if(!Section.WantToPrint(PrevState,DSEState))
@@ -254,7 +254,7 @@ namespace com.obrivia.idre
                         Parent.AddVerboseMsg(Parent.Parent.GetRTCGuid(ReportID), 518, "CReport.FormatPage", "-------------------- Section " + Parent.Parent.GetObjName(Section.SectionID) + " (RecNum = " + DSE.GetCurrentPosition() + " out of " + DSE.RecordCount() + ") --------------------");
 					
 					//Do not print this section if it to be printed manualy
-					if(!Section.GetFlag(FlagsConst.JDRF_Visible))
+					if(!Section.GetFlag(IDREGlb.FL_SECT_VISIBLE))
 					{
                         if (Parent.DTTObj.MsgLevel >= 4)
                             Parent.AddVerboseMsg(Parent.Parent.GetRTCGuid(Section.SectionID), 518, "CReport.FormatPage", "Section " + Parent.Parent.GetObjName(Section.SectionID) + ": Section is invisible. Skipping...");
@@ -263,16 +263,16 @@ namespace com.obrivia.idre
 
 					// Do not format this section if it is under a group that had ShowChildren set to false
 
-					if(Section.SectType != CSection.JDBR_ReportFooter &&
-						Section.SectType != CSection.JDBR_PageFooter &&
+					if(Section.SectType != IDREGlb.SECT_REPORTFOOTER &&
+						Section.SectType != IDREGlb.SECT_PAGEFOOTER &&
 						Position.HideGroupLevel != -1)
 					{
 						// When a group has ShowChildren off, deeper levels, every group header and
 						// the footer of that same group are skipped; report and page footers are
 						// still printed.
 						if( Section.GroupLevel>Position.HideGroupLevel ||
-							Section.SectType==CSection.JDBR_GroupHeader ||
-							(Section.GroupLevel==Position.HideGroupLevel && Section.SectType == CSection.JDBR_GroupFooter))
+							Section.SectType==IDREGlb.SECT_GROUPHEADER ||
+							(Section.GroupLevel==Position.HideGroupLevel && Section.SectType == IDREGlb.SECT_GROUPFOOTER))
 						{
                             if (Parent.DTTObj.MsgLevel >= 4)
                                 Parent.AddVerboseMsg(Parent.Parent.GetRTCGuid(Section.SectionID), 519, "CReport.FormatPage", "Section " + Parent.Parent.GetObjName(Section.SectionID) + ": One previous section has ShowChildren flag set to False and I'm included into that section -> Skipping section");
@@ -311,8 +311,8 @@ namespace com.obrivia.idre
 					
 					// Footers do not decide whether formatting goes on, so a footer that cannot
 					// fit does not end the data loop.
-					if(Section.SectType != CSection.JDBR_ReportFooter &&
-						Section.SectType != CSection.JDBR_PageFooter)
+					if(Section.SectType != IDREGlb.SECT_REPORTFOOTER &&
+						Section.SectType != IDREGlb.SECT_PAGEFOOTER)
 						ContinueFormatting = ContinueFormatting && FormattedOK;
 					// A reprint request stops the current pass over the sections and starts the
 					// loop again from the first section, with CriticalsFound reset.
@@ -449,14 +449,14 @@ namespace com.obrivia.idre
 			if(!OpenDSE())
 			{
 				//If we couldn't open the the DSE and we have the HideIfEmpty, never mind the sections - skip the report
-				if(GetFlag(FlagsConst.JDRF_HideIfEmpty))
+				if(GetFlag(IDREGlb.FL_REPORT_HIDEIFEMPTY))
 				{
                     if (Parent.DTTObj.MsgLevel >= 4)
                         Parent.AddVerboseMsg(Parent.Parent.GetRTCGuid(ReportID), 651, "CReport.FormatSubReport", "Report " + Parent.Parent.GetObjName(ReportID) + ": Can't open data source and HideIfEmpty flag set -> Skipping report");
 					return;
 				}
 			}
-			else if(DSE.IsOpen() && DSE.RecordCount()==0 && GetFlag(FlagsConst.JDRF_HideIfEmpty))
+			else if(DSE.IsOpen() && DSE.RecordCount()==0 && GetFlag(IDREGlb.FL_REPORT_HIDEIFEMPTY))
 			{
 				//If we have at least the header and the report has zero records and always hide it if it's empty
                 if (Parent.DTTObj.MsgLevel >= 4)
@@ -490,7 +490,7 @@ namespace com.obrivia.idre
                         Parent.AddVerboseMsg(Parent.Parent.GetRTCGuid(ReportID), 652, "CReport.FormatSubReport", "-------------------- Sub-Section " + Parent.Parent.GetObjName(Section.SectionID) + " (RecNum = " + DSE.GetCurrentPosition() + " out of " + DSE.RecordCount() + ") --------------------");
 
 					//Do not print this section if it to be printed manualy
-					if(!Section.GetFlag(FlagsConst.JDRF_Visible))
+					if(!Section.GetFlag(IDREGlb.FL_SECT_VISIBLE))
 					{
                         if (Parent.DTTObj.MsgLevel >= 4)
                             Parent.AddVerboseMsg(Parent.Parent.GetRTCGuid(Section.SectionID), 522, "CReport.FormatSubReport", "Sub-Section " + Parent.Parent.GetObjName(Section.SectionID) + ": Section is invisible. Skipping...");
@@ -499,14 +499,14 @@ namespace com.obrivia.idre
 
 					// Do not format this section if it is under a group that had ShowChildren set to false
 
-					if(Section.SectType != CSection.JDBR_ReportFooter &&
-						Section.SectType != CSection.JDBR_PageFooter &&
+					if(Section.SectType != IDREGlb.SECT_REPORTFOOTER &&
+						Section.SectType != IDREGlb.SECT_PAGEFOOTER &&
 						Position.HideGroupLevel != -1)
 					{
 						// Unlike FormatPage, this check does not skip the group footer at the hide
 						// level itself.
 						if( Section.GroupLevel>Position.HideGroupLevel ||
-							Section.SectType==CSection.JDBR_GroupHeader)
+							Section.SectType==IDREGlb.SECT_GROUPHEADER)
 						{
                             if (Parent.DTTObj.MsgLevel >= 4)
                                 Parent.AddVerboseMsg(Parent.Parent.GetRTCGuid(Section.SectionID), 523, "CReport.FormatSubReport", "Sub-Section " + Parent.Parent.GetObjName(Section.SectionID) + ": One previous sub-section has ShowChildren flag set to False and I'm included into that sub-section -> Skipping sub-section");
@@ -543,8 +543,8 @@ namespace com.obrivia.idre
 
 					}
 
-					if(Section.SectType != CSection.JDBR_ReportFooter &&
-						Section.SectType != CSection.JDBR_PageFooter)
+					if(Section.SectType != IDREGlb.SECT_REPORTFOOTER &&
+						Section.SectType != IDREGlb.SECT_PAGEFOOTER)
 						ContinueFormatting = ContinueFormatting && FormattedOK;
 				}
 
@@ -574,7 +574,7 @@ namespace com.obrivia.idre
 		{
             // Without the role permission, the SQL-write bit is always masked out; GetFlag and
             // SetFlag apply the same rule.
-            if ( (RoleFlag & CRole.ROLE_ENABLE_SQL_WRITE) == 0)
+            if ( (RoleFlag & IDREGlb.OBJ_ENABLED) == 0)
             {
                 return (Flags & ~(FlagsConst.JDRF_EnableSQLWrite));
             }
@@ -587,7 +587,7 @@ namespace com.obrivia.idre
         // requested Flag and the Zoom factor for it
 
         	if (FlagIdx==FlagsConst.JDRF_EnableSQLWrite
-        	   && (RoleFlag & CRole.ROLE_ENABLE_SQL_WRITE)==0)
+        	   && (RoleFlag & IDREGlb.OBJ_ENABLED)==0)
         			return false;
             return ((Flags & FlagIdx)!=0);
         }
@@ -601,7 +601,7 @@ namespace com.obrivia.idre
                      Flags=Flags & (~FlagIdx);
 
             // Setting a flag can never enable SQL write unless the role allows it.
-            if ( (RoleFlag & CRole.ROLE_ENABLE_SQL_WRITE) == 0)
+            if ( (RoleFlag & IDREGlb.OBJ_ENABLED) == 0)
             {
                 Flags=Flags & (~FlagsConst.JDRF_EnableSQLWrite);
             }
@@ -641,10 +641,10 @@ namespace com.obrivia.idre
 
                 Encoding enc;
                 // A null or empty encoding name falls back to the application setting, which is
-                // UTF-8 or the system default code page.
+                // UTF-8 or code page 1252.
                 if (encoding == null || encoding == "")
                 {
-                    enc = w.ParamsObj().ExportUTF8 ? Encoding.UTF8 : Encoding.Default;
+                    enc = w.ParamsObj().ExportUTF8 ? Encoding.UTF8 : Encoding.GetEncoding(1252);
                 }
                 else
                 {
@@ -671,7 +671,7 @@ namespace com.obrivia.idre
 					DSE.GetFldParam(i+1,fieldId,refer,user_data);
 					// Dummy columns are skipped in the header row and again in every data row, so
 					// each row keeps the same number of columns as the header.
-					if(fieldId.intValue()==JDConfig.JDCOL_Dummy)
+					if(fieldId.intValue()==IDREGlb.DT_UNSPEC)
 						continue;
 
 					st.addToken(new IDVariant(DSE.GetFieldName(i)));
@@ -691,14 +691,14 @@ namespace com.obrivia.idre
 						IDVariant  user_data=new IDVariant();
 
 						DSE.GetFldParam(i+1,fieldId,refer,user_data);
-						if(fieldId.intValue()==JDConfig.JDCOL_Dummy)
+						if(fieldId.intValue()==IDREGlb.DT_UNSPEC)
 							continue;
 
                         IDVariant Value = new IDVariant();
                         DSE.GetFieldValue(Value, i + 1);
 
-                        if (IDL.IsNumber(Value) && Glb.ClassDT(fieldId.intValue()) == JDConfig.JDC_DataType_Numeric
-                            && Value.Type == IDVariant.String)
+                        if (IDL.IsNumber(Value) && Glb.ClassDT(fieldId.intValue()) == IDREGlb.DTC_NUMBER
+                            && Value.Type == IDVariant.STRING)
                         {
                             string sNum = Value.stringValue();
                             bool cond = false;
@@ -780,19 +780,19 @@ namespace com.obrivia.idre
 
             //Clear the selected section
             if (RecNumOrHash.Type == IDVariant.EMPTY ||
-                (RecNumOrHash.Type == IDVariant.String && RecNumOrHash.stringValue().Length == 0) ||
-                (RecNumOrHash.Type == IDVariant.Int && RecNumOrHash.intValue() == 0))
+                (RecNumOrHash.Type == IDVariant.STRING && RecNumOrHash.stringValue().Length == 0) ||
+                (RecNumOrHash.Type == IDVariant.INTEGER && RecNumOrHash.intValue() == 0))
             {
                 if(Book.DTTObj.Level>0)
 	                Book.DTTObj.AddMsg(DTTEngine.JDMSG_WARNING,Book.Parent.GetRTCGuid(ReportID),800,"CReport.SelectSection","Report " + Book.Parent.GetObjName(ReportID) + ": Removing section selection");
 
-                Book.FormattingType = CBook.FT_NOT_FORMATTING;
+                Book.FormattingType = CIDREObj.C_FT_NONE;
                 Book.FormattingObj = null;
 			    return true;
             }
 
             int HashIdx = -1;
-            if (RecNumOrHash.Type == IDVariant.Int)
+            if (RecNumOrHash.Type == IDVariant.INTEGER)
             {
                 int RecNum = RecNumOrHash.intValue();
                 // Record numbers from 0 to RecordCount are accepted; a value outside that range
@@ -805,12 +805,12 @@ namespace com.obrivia.idre
                            "Report " + Book.Parent.GetObjName(ReportID) +
 	                       ": Removing section selection (record number " + RecNum +" out of range 0-" + DSE.RecordCount() +")");
 
-                    Book.FormattingType = CBook.FT_NOT_FORMATTING;
+                    Book.FormattingType = CIDREObj.C_FT_NONE;
                     Book.FormattingObj = null;
                     return true;
                 }
             }
-            else if (RecNumOrHash.Type == IDVariant.String)
+            else if (RecNumOrHash.Type == IDVariant.STRING)
             {
                 // Hash selection needs a column named exactly "HASH", compared case-sensitively.
                 for (int j = 0; j < DSE.GetNumColumns() && HashIdx == -1; ++j)
@@ -879,12 +879,12 @@ namespace com.obrivia.idre
                     ASection SubSection = (ASection)ActualBox.SubSections[i];
                     if (SubSection.ParentSection.SectionID == SectionIdx)
                     {
-                        if (RecNumOrHash.Type == IDVariant.Int &&
+                        if (RecNumOrHash.Type == IDVariant.INTEGER &&
                             SubSection.DSEPosition != RecNumOrHash.intValue())
                         {
                             continue;
                         }
-                        if (RecNumOrHash.Type == IDVariant.String)
+                        if (RecNumOrHash.Type == IDVariant.STRING)
                         {
                             // The hash is read by moving the DSE onto each candidate's record; for
                             // a string argument the old position is restored at the end when
@@ -908,7 +908,7 @@ namespace com.obrivia.idre
                         DSE.Open();
                         DSE.SetCurrentPosition(SubSection.DSEPosition);
                         Book.FormattingObj = SubSection;
-                        Book.FormattingType = CBook.FT_FORMATTING_SECTION;
+                        Book.FormattingType = CIDREObj.C_FT_SECTION_BEFORE;
 
                         return true;
                     }
@@ -946,12 +946,12 @@ namespace com.obrivia.idre
                         ASection Section = (ASection)Page.Sections[j];
                         if(Section.ParentSection.SectionID == SectionIdx)
                         {
-                            if (RecNumOrHash.Type == IDVariant.Int &&
+                            if (RecNumOrHash.Type == IDVariant.INTEGER &&
                                 Section.DSEPosition != RecNumOrHash.intValue())
                             {
                                 continue;
                             }
-                            if (RecNumOrHash.Type == IDVariant.String)
+                            if (RecNumOrHash.Type == IDVariant.STRING)
                             {
                                 DSE.SetCurrentPosition(Section.DSEPosition);
 
@@ -967,7 +967,7 @@ namespace com.obrivia.idre
 
                             DSE.SetCurrentPosition(Section.DSEPosition);
                             Book.FormattingObj=Section;
-                            Book.FormattingType=CBook.FT_FORMATTING_SECTION;
+                            Book.FormattingType=CIDREObj.C_FT_SECTION_BEFORE;
 
                             return true;
                         }
@@ -978,7 +978,7 @@ namespace com.obrivia.idre
 			    }
             }
 
-            if (RecNumOrHash.Type == IDVariant.String)
+            if (RecNumOrHash.Type == IDVariant.STRING)
                 DSE.SetCurrentPosition(OldPosition);
 
 		    if (Book.DTTObj.Level > 0)

@@ -565,7 +565,7 @@ namespace com.obrivia.idre
         {
             switch(com.obrivia.ids.Glb.ClassDT(ParentRptSpan.DataType))
 		    {
-          case 3 :
+          case 3 : {
               vMaskType.set(new IDVariant("A"));
               System.Text.StringBuilder MsI = new System.Text.StringBuilder(Mask);
               if (Mask.Equals(">"))
@@ -641,7 +641,7 @@ namespace com.obrivia.idre
                   vMask.set(new IDVariant(MsI.ToString()));
               }
               else vText.set(new IDVariant(Text)); // the text
-              break;
+              break; }
             case 2 :
                 vMaskType.set(new IDVariant("D"));
                 if (Mask.Length > 0)

@@ -409,6 +409,8 @@ namespace com.obrivia.idre
 			//
 			PdfFont.scanFontDirectory("c:/windows/fonts");
 			PdfFont.scanFontDirectory("c:/winnt/fonts");
+			if (System.IO.Directory.Exists("/usr/share/fonts/truetype"))
+				foreach (string d in System.IO.Directory.GetDirectories("/usr/share/fonts/truetype", "liberation*")) PdfFont.scanFontDirectory(d);
 		}
 	}
 }

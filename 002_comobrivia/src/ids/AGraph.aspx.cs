@@ -1639,7 +1639,7 @@ namespace com.obrivia.ids
 					copyFrom(temp,libraryObj);
 			}
 			else
-				MainFrm.DTTObj.AddMsg(System.Diagnostics.TraceLevel.Error, iGuid, Glb.CMSG_GEN_0107, "AGraph.setLibrary", "Unsupported library type");
+				MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_ERROR, iGuid, Glb.CMSG_GEN_0107, "AGraph.setLibrary", "Unsupported library type");
 		}
 		//------------------------------------------------------------------------------------------
 		// AGraph.setLibrary: Sets the current library used with an external library.
@@ -1752,7 +1752,7 @@ namespace com.obrivia.ids
 			// Hidden or collapsed graphs are skipped and OK is returned, so no image is produced
 			// until the graph is shown.
 			if ((!Visible) || (Collapsed)) {
-				w.DTTObj.AddMsg(System.Diagnostics.TraceLevel.Info, iGuid, Glb.CMSG_GEN_0072, "AGraph.UpdateGraph", "Graph " + GetCaption() + ": update not performed (the graph is either invisible, collapsed or not exposed)");
+				w.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, Glb.CMSG_GEN_0072, "AGraph.UpdateGraph", "Graph " + GetCaption() + ": update not performed (the graph is either invisible, collapsed or not exposed)");
 				return OK;
 			}
 
@@ -1810,7 +1810,7 @@ namespace com.obrivia.ids
 					errorHtmlRemote = "<br><br>Internal error while creating image.<br><br>Contact the provider of the application and report this error";
 				}
 				if (errorTxt.Length > 0) {
-					w.DTTObj.AddMsg(System.Diagnostics.TraceLevel.Error, iGuid, Glb.CMSG_GEN_0072, "AGraph.UpdateGraph", "Graph " + GetCaption() + ": " + errorTxt);
+					w.DTTObj.AddMsg(DTTEngine.DTTMSG_ERROR, iGuid, Glb.CMSG_GEN_0072, "AGraph.UpdateGraph", "Graph " + GetCaption() + ": " + errorTxt);
 					w.DTTObj.AddException(iGuid, "AGraph.UpdateGraph", "", e);
 				}
 				if ((errorHtmlLocalHost.Length > 0) && (w.Request != null) && (w.Request.UserHostAddress.Equals("127.0.0.1")))
@@ -1903,7 +1903,7 @@ namespace com.obrivia.ids
 			IMDBObj idb = Parent.IMDB;
 
 			// A cursor move in the source table counts as a change and forces a redraw.
-			if (idb.TblModified(IMDBDataSource, IMDBEvent.IMDB_EVT_TBLMOVE) == true)
+			if (idb.TblModified(IMDBDataSource, 1) == true)
 				flRequery = true;
 			if (flRequery == true) {
 				// Something is different. Need a redraw
@@ -1961,9 +1961,9 @@ namespace com.obrivia.ids
 			}
 			// Points are 1-based. The cursor moves to the first row and then nPoint-1 rows on, so
 			// point 1 is the first row and 0 or less also stays on the first row.
-			IMDB.TblMoveFirst(IMDBDataSource, IMDBEvent.IMDB_EVT_REC);
+			IMDB.TblMoveFirst(IMDBDataSource, 0);
 			for (int i = 1; i < nPoint; i++)
-				IMDB.TblMoveNext(IMDBDataSource, IMDBEvent.IMDB_EVT_REC);
+				IMDB.TblMoveNext(IMDBDataSource, 0);
 			// Copies field j of the selected row into field j of the table in QueryObj.IMDBTable,
 			// which is assumed to have at least as many fields.
 			for (int j = 0; j < IMDB.TblNumField(IMDBDataSource); j++)
@@ -2102,7 +2102,7 @@ namespace com.obrivia.ids
 			// as current.
 			SelectPoint(pointNum, Parent.IMDB, w);
 			
-			w.DTTObj.AddMsg(System.Diagnostics.TraceLevel.Info, iGuid, Glb.CMSG_GEN_0108, "AGraph.FireGraphClick","Graph " + ToString() + ": Fire GraphClick event");
+			w.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, Glb.CMSG_GEN_0108, "AGraph.FireGraphClick","Graph " + ToString() + ": Fire GraphClick event");
 			
 			Parent.OnGraphClick(this, new IDVariant((long)seriesNum), new IDVariant((long)pointNum));
 		}
@@ -2316,7 +2316,7 @@ namespace com.obrivia.ids
 				}
 				catch (Exception e) {
   				    //libreria mancante
-					MainFrm.DTTObj.AddMsg(System.Diagnostics.TraceLevel.Error, iGuid, Glb.CMSG_GEN_0072, "AGraph.UpdateGraph", "Graph " + GetCaption() + ": Missing graphic library (file JCommon.dll not found in the application BIN directory)");
+					MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_ERROR, iGuid, Glb.CMSG_GEN_0072, "AGraph.UpdateGraph", "Graph " + GetCaption() + ": Missing graphic library (file JCommon.dll not found in the application BIN directory)");
 					MainFrm.DTTObj.AddException(iGuid, "AGraph.UpdateGraph", "", e);
 					if (MainFrm.Request.UserHostAddress.Equals("127.0.0.1"))
                         GraErrTxt = "<br><br>Some graphic libraries are missing.<br><br>File jcommon.dll not found in the application BIN directory";
@@ -2343,8 +2343,10 @@ namespace com.obrivia.ids
 					t.SetAttribute("ger", GraErrTxt);
 				break;
 			case PRP_EDIT:
-				// Sent once after ShowEditor, because the flag is cleared with the others.
-				t.SetAttribute("ged", "1");
+				// Sent once after ShowEditor, because the flag is cleared with the others; a full
+				// tree without it leaves the editor closed.
+				if (RD3PropChg[PRP_EDIT])
+					t.SetAttribute("ged", "1");
 				break;
 			}
 		}
@@ -2386,7 +2388,7 @@ namespace com.obrivia.ids
 				// entry point exists.
 				MainFrm.DTTObj.SetRequestName
 					(s1,"Graph" + Code + " " + s1, 10);
-				MainFrm.DTTObj.AddMsg(System.Diagnostics.TraceLevel.Info, iGuid, Glb.CMSG_GRA_0205,
+				MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, Glb.CMSG_GRA_0205,
 					"Graph." + s1,
 					"Graph " + Code + ": firing event " + s1);
 			}

@@ -1,7 +1,6 @@
 namespace com.obrivia.ids
 {
     using com.obrivia.doc;
-    using JSharpLib;
     using System;
     using System.Collections;
     using System.Runtime.CompilerServices;

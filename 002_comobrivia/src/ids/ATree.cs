@@ -599,7 +599,7 @@ namespace com.obrivia.ids
 				ctxm = " oncontextmenu=\"javascript:RightClk("+ CtxMenuIdx + "," + (w.DockedForm() == pForm ? "true" : "false")+", event)\"";
 			}
 			
-			if ((pForm.DockType == EDockPosition.DPCenter || pForm.DockType == EDockPosition.DPNone) && pForm.Frames.Length == 2)
+			if ((pForm.DockType == 0 || pForm.DockType == Glb.FORMDOCK_NONE) && pForm.Frames.Length == 2)
 			{
 				if (w.ParamsObj().HtmlConstraints == 0)
 				{
@@ -644,7 +644,7 @@ namespace com.obrivia.ids
 				}
 			}
 			
-			w.WriteStr("<ul class=ULRoot"+(w.BrowserClass == BrowserFamily.MOZILLA ? "FX style=\"width:"+(Width-88)+"px\"" : "")+">");
+			w.WriteStr("<ul class=ULRoot"+(w.BrowserClass == Glb.BRWCLS_FIREFOX ? "FX style=\"width:"+(Width-88)+"px\"" : "")+">");
 
 			if (DragAndDrop())
 			{
@@ -981,7 +981,7 @@ namespace com.obrivia.ids
 				if (idx > 0)
 				{
 					IDVariant Prop = d.GetPropByIndex(idx);
-					if (Prop.Type != (int)EPropertyType.ptInvalid)
+					if (Prop.Type != IDVariant.NULL)
 					{
 						n.CanBeChecked = Prop.intValue() != 0;
 					}
@@ -990,7 +990,7 @@ namespace com.obrivia.ids
 				if (idx > 0)
 				{
 					IDVariant Prop = d.GetPropByIndex(idx);
-					if (Prop.Type != (int)EPropertyType.ptInvalid)
+					if (Prop.Type != IDVariant.NULL)
 					{
 						n.ClassName = Prop.stringValue();
 					}

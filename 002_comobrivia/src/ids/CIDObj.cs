@@ -1,7 +1,6 @@
 namespace com.obrivia.ids {
 	using System;
 	using com.obrivia.doc;
-	using com.obrivia.trl;
 	using System.Collections;
 	using System.Security.Cryptography;
 	using System.Web;
@@ -30,18 +29,18 @@ namespace com.obrivia.ids {
 		/// Without PWA all four arrays have one slot, so every form index reads and writes slot 0.
 		/// </summary>
 		public bool bEnabled(int i) { return iEnabled[iAllowPWA ? i : 0]; }
-		public void set_bEnabled(int i, bool b) { iEnabled[(iAllowPWA ? i : 0)]=b; RD3Change(Glb.RD3_indicator_enabled); }
+		public void set_bEnabled(int i, bool b) { iEnabled[(iAllowPWA ? i : 0)]=b; RD3Change(RD3Glb.IND_ENABLED); }
 		/// <summary>
 		/// In the single-slot mode an indicator bound to form IdxForm &gt; 0 is hidden on every
 		/// other form. Common indicators (IdxForm -1) and current-form indicators (IdxForm 0)
 		/// follow slot 0.
 		/// </summary>
 		public bool bVisible(int i) { if (iAllowPWA) return iVisible[i]; return (IdxForm>0&&IdxForm!=i)?false:iVisible[0]; }
-		public void set_bVisible(int i, bool b) { iVisible[(iAllowPWA ? i : 0)]=b; RD3Change(Glb.RD3_indicator_visible); }
+		public void set_bVisible(int i, bool b) { iVisible[(iAllowPWA ? i : 0)]=b; RD3Change(RD3Glb.IND_VISIBLE); }
 		public string bText(int i) { return iText[(iAllowPWA ? i : 0)]; }
-		public void set_bText(int i, string b) { iText[(iAllowPWA ? i : 0)]=b; RD3Change(Glb.RD3_indicator_name); }
+		public void set_bText(int i, string b) { iText[(iAllowPWA ? i : 0)]=b; RD3Change(RD3Glb.IND_TEXT); }
 		public string bImage(int i) { return iImage[(iAllowPWA ? i : 0)]; }
-		public void set_bImage(int i, string b) { iImage[(iAllowPWA ? i : 0)]=b; RD3Change(Glb.RD3_indicator_image); }
+		public void set_bImage(int i, string b) { iImage[(iAllowPWA ? i : 0)]=b; RD3Change(RD3Glb.IND_IMAGE); }
 		/// <summary>
 		/// This must be called before InitStatus and before per-form access. Turning PWA on
 		/// reallocates the arrays with MAX_FORMS+1 slots and discards earlier values. Turning it
@@ -127,7 +126,7 @@ namespace com.obrivia.ids {
 		// proprieta' delta rd3
 		// restituisce il nome del modificatore sull'event xml
 		// modifica il flag di cambiamento da trasmettere
-		private System.Collections.BitArray RD3PropChg = new System.Collections.BitArray(Glb.RD3_indicator_last);
+		private System.Collections.BitArray RD3PropChg = new System.Collections.BitArray(RD3Glb.IND_MAXPROP);
 		internal void RD3Change(int idx) { RD3Change(idx, true); }
 		internal void RD3Change(int idx, bool value) { RD3PropChg[idx] = value; RD3Changed=true;}
 		// restituisce il nuovo nome del modificatore sul cambio
@@ -159,44 +158,44 @@ namespace com.obrivia.ids {
 
 		public void SetRD3Property(int idx, XMLNode t, bool nodef) {
 			switch(idx) {
-				case Glb.RD3_indicator_formidx:		// only on server creation
+				case RD3Glb.IND_IDXFORM:		// only on server creation
 					// When nodef is set, default values are omitted. The client is assumed to
 					// apply the same defaults: form 0, width 0, alignment 2, style STYLE_INVALID,
 					// enabled, visible, and empty text and image.
 					if (IdxForm==0 && nodef) break;
 					t.SetAttribute("frm",IdxForm.ToString());
 					break;
-				case Glb.RD3_indicator_width:		// not useful on the fly
+				case RD3Glb.IND_WIDTH:		// not useful on the fly
 					if (Width==0 && nodef) break;
 					t.SetAttribute("wid",Width.ToString());
 					break;
-				case Glb.RD3_indicator_align:
+				case RD3Glb.IND_ALIGN:
 					if (Alignment==2 && nodef) break;
 					t.SetAttribute("ali",Alignment.ToString());
 					break;
-				case Glb.RD3_indicator_tooltip:		
+				case RD3Glb.IND_TOOLTIP:		
 					if ((ToolTip==null || ToolTip=="") && nodef) break;
 					t.SetAttribute("tip",ToolTip);
 					break;
-				case Glb.RD3_indicator_style:		
+				case RD3Glb.IND_STYLE:		
 					if (Style==Glb.STYLE_INVALID && nodef) break;
 					t.SetAttribute("sty",Style.ToString());
 					break;
-				case Glb.RD3_indicator_enabled:		// in-flight
+				case RD3Glb.IND_ENABLED:		// in-flight
 					// The delta always reports slot 0, even when PWA keeps separate values per
 					// form.
 					if (bEnabled(0) && nodef) break;
 					t.SetAttribute("ena",bEnabled(0) ? "1" : "0");
 					break;
-				case Glb.RD3_indicator_visible:		// in-flight
+				case RD3Glb.IND_VISIBLE:		// in-flight
 					if (bVisible(0) && nodef) break;
 					t.SetAttribute("vis",bVisible(0) ? "1" : "0");
 					break;
-				case Glb.RD3_indicator_name:			// in-flight
+				case RD3Glb.IND_TEXT:			// in-flight
 					if ((bText(0)==null || bText(0)=="") && nodef) break;
 					t.SetAttribute("cap",bText(0));
 					break;
-				case Glb.RD3_indicator_image:		// in-flight
+				case RD3Glb.IND_IMAGE:		// in-flight
 					if ((bImage(0)==null || bImage(0)=="") && nodef) break;
 					t.SetAttribute("img",bImage(0));
 					break;
@@ -267,7 +266,7 @@ namespace com.obrivia.ids {
 		// proprieta' delta rd3
 		// restituisce il nome del modificatore sull'event xml
 		// modifica il flag di cambiamento da trasmettere
-		private System.Collections.BitArray RD3PropChg = new System.Collections.BitArray(Glb.RD3_message_last);
+		private System.Collections.BitArray RD3PropChg = new System.Collections.BitArray(RD3Glb.MSG_MAXPROPS);
 		internal void RD3Change(int idx) { RD3Change(idx, true); }
 		internal void RD3Change(int idx, bool value) { RD3PropChg[idx] = value; RD3Changed=true;}
 		// restituisce il nuovo nome del modificatore sul cambio
@@ -295,11 +294,11 @@ namespace com.obrivia.ids {
 		// dato un descrittore di proprieta' imposta la proprieta', se index<0 e nodef==true non serializza
 		public void SetRD3Property(int idx, XMLNode t, bool nodef) {
 			switch(idx) {
-				case Glb.RD3_message_code:				// in-flight
+				case RD3Glb.MSG_CODE:				// in-flight
 					if (Code.Length==0 && nodef) break;		
 					t.SetAttribute("cod",Code);
 					break;
-				case Glb.RD3_message_text:				// in-flight
+				case RD3Glb.MSG_TEXT:				// in-flight
 					// Empty text is always sent as an empty txt attribute, even when nodef is set,
 					// so a cleared message also clears on the client.
 					if (Text.Equals("")) {
@@ -330,16 +329,16 @@ namespace com.obrivia.ids {
 					s+=Text;
 					t.SetAttribute("txt",s);
 					break;
-				case Glb.RD3_message_icon:				// in-flight
+				case RD3Glb.MSG_ICON:				// in-flight
 					if (Icon.Length==0 && nodef) break;		
 					t.SetAttribute("img",Icon);
 					break;
-				case Glb.RD3_message_type:					// in-flight
+				case RD3Glb.MSG_TYPE:					// in-flight
 					// The default type for the delta is MSG_STOP, so stop messages leave out typ.
 					if (Type==MSG_STOP && nodef) break;		
 					t.SetAttribute("typ",Type.ToString());
 					break;
-				case Glb.RD3_message_autodelete:					// in-flight
+				case RD3Glb.MSG_TEMPORARY:					// in-flight
 					if (AutoDelete && nodef) break;		
 					t.SetAttribute("tem",AutoDelete ? "1":"0");
 					break;
@@ -403,7 +402,7 @@ namespace com.obrivia.ids {
 					if (iForm>65535) iForm%=65536;				// anche PA !
 						if (Items[a].iForm==iForm) {
 						switch (Items[a].Type) {
-							case IDBackup.RTCROLE_ITEM_COMMAND :
+							case Glb.ROI_COMMAND :
 								// A non-empty oGuid is resolved to a command index once and then
 								// cleared, so later calls reuse RObj without searching again. If
 								// the lookup fails, RObj stays -1 and the item is skipped from
@@ -429,7 +428,7 @@ namespace com.obrivia.ids {
 								// second. For example, Flags 3 passes true for both.
 								MainFrm.CmdObj.CommandApplyRole(Items[a].RObj, (Items[a].Flags & 1)!=0, (Items[a].Flags & 2)!=0);
 								break;
-							case IDBackup.RTCROLE_ITEM_CMDSET : 
+							case Glb.ROI_CMDSET : 
 								if (Items[a].oGuid.Length > 0) {
 									Items[a].RObj = -1;
 									for(zz=1; zz<MainFrm.CmdObj.CmdSets.Length; zz++) {
@@ -446,7 +445,7 @@ namespace com.obrivia.ids {
 								MainFrm.DTTObj.AddParameter("",Items[a].fGuid,"Command set "+MainFrm.CmdObj.CmdSets[Items[a].RObj].Caption,DecodeFlags(Items[a].Flags,false));
 								MainFrm.CmdObj.CmdSetApplyRole(Items[a].RObj, (Items[a].Flags & 1)!=0, (Items[a].Flags & 2)!=0);
 								break;
-							case IDBackup.RTCROLE_ITEM_PAGE : 
+							case Glb.ROI_PPAGE : 
 								IDPanel pn = (IDPanel)SearchObject(Items[a].PObj, TheForm);
 								if (pn != null)	{
 									if (Items[a].oGuid.Length > 0) {
@@ -454,7 +453,7 @@ namespace com.obrivia.ids {
 										// Panel pages are searched from 0, unlike commands and
 										// tree items, which start at 1.
 										for(zz=0; zz<pn.UPages(); zz++) {
-											if (Items[a].oGuid.Equals(pn.GetRTCGuid(com.obrivia.rtc.CommandFrames.IPG_PAGE,zz))) {
+											if (Items[a].oGuid.Equals(pn.GetRTCGuid(Glb.OBJ_PAGE,zz))) {
 												Items[a].RObj = zz;
 												break;
 											}
@@ -465,16 +464,16 @@ namespace com.obrivia.ids {
 									}
 									if (Items[a].RObj == -1) continue;	// se capita... solita cretinata con le form non definite
 									MainFrm.DTTObj.AddParameter("",Items[a].fGuid,"Panel page "+pn.bPages(Items[a].RObj).Header,DecodeFlags(Items[a].Flags,false));
-									pn.SetRoleFlags(com.obrivia.rtc.CommandFrames.IPG_PAGE, Items[a].RObj, Items[a].Flags, IDBackup.RTCROLE_PROPERTIES_ENABLED | IDBackup.RTCROLE_PROPERTIES_VISIBLE); 
+									pn.SetRoleFlags(Glb.OBJ_PAGE, Items[a].RObj, Items[a].Flags, Glb.RTCROLE_PROPERTIES_ENABLED | Glb.RTCROLE_PROPERTIES_VISIBLE); 
 								} else errStr.Add("Panel "+Items[a].PObj+" not found in the form "+fName);
 								break;
-							case IDBackup.RTCROLE_ITEM_GROUP : 
+							case Glb.ROI_PGROUP : 
 								pn = (IDPanel)SearchObject(Items[a].PObj, TheForm);
 								if (pn != null)	{
 									if (Items[a].oGuid.Length > 0) {
 										Items[a].RObj = -1;
 										for(zz=0; zz<pn.UGroups(); zz++) {
-											if (Items[a].oGuid.Equals(pn.GetRTCGuid(com.obrivia.rtc.CommandFrames.IPG_GROUP, zz))) {
+											if (Items[a].oGuid.Equals(pn.GetRTCGuid(Glb.OBJ_GROUP, zz))) {
 												Items[a].RObj = zz;
 												break;
 											}
@@ -485,16 +484,16 @@ namespace com.obrivia.ids {
 									}
 									if (Items[a].RObj == -1) continue;	// se capita... solita cretinata con le form non definite
 									MainFrm.DTTObj.AddParameter("",Items[a].fGuid,"Panel group "+pn.bGroups(Items[a].RObj).Header,DecodeFlags(Items[a].Flags,false));
-									pn.SetRoleFlags(com.obrivia.rtc.CommandFrames.IPG_GROUP, Items[a].RObj, Items[a].Flags, IDBackup.RTCROLE_PROPERTIES_ENABLED | IDBackup.RTCROLE_PROPERTIES_VISIBLE); 
+									pn.SetRoleFlags(Glb.OBJ_GROUP, Items[a].RObj, Items[a].Flags, Glb.RTCROLE_PROPERTIES_ENABLED | Glb.RTCROLE_PROPERTIES_VISIBLE); 
 								} else errStr.Add("Panel "+Items[a].PObj+" not found in the form "+fName);
 								break;
-							case IDBackup.RTCROLE_ITEM_PANEL_FIELD :
+							case Glb.ROI_PFIELD :
 								pn = (IDPanel)SearchObject(Items[a].PObj, TheForm);
 								if (pn != null)	{
 									if (Items[a].oGuid.Length > 0) {
 										Items[a].RObj = -1;
 										for(zz=0; zz<pn.UFields(); zz++) {
-											if (Items[a].oGuid.Equals(pn.GetRTCGuid(com.obrivia.rtc.CommandFrames.IPG_FIELD,zz))) {
+											if (Items[a].oGuid.Equals(pn.GetRTCGuid(Glb.OBJ_FIELD,zz))) {
 												Items[a].RObj = zz;
 												break;
 											}
@@ -507,20 +506,20 @@ namespace com.obrivia.ids {
 									MainFrm.DTTObj.AddParameter("",Items[a].fGuid,
 										"Panel field "+pn.bFields(Items[a].RObj).GetDTTCaption(),
 										DecodeFlags(Items[a].Flags,false));
-									pn.SetRoleFlags(com.obrivia.rtc.CommandFrames.IPG_FIELD, Items[a].RObj, Items[a].Flags, IDBackup.RTCROLE_PROPERTIES_ENABLED | IDBackup.RTCROLE_PROPERTIES_VISIBLE);
+									pn.SetRoleFlags(Glb.OBJ_FIELD, Items[a].RObj, Items[a].Flags, Glb.RTCROLE_PROPERTIES_ENABLED | Glb.RTCROLE_PROPERTIES_VISIBLE);
 								} else errStr.Add("Panel "+Items[a].PObj+" not found in the form "+fName);
 								break;
-							case IDBackup.RTCROLE_ITEM_PANEL : 
+							case Glb.ROI_PANEL : 
 								pn = (IDPanel)SearchObject(Items[a].PObj, TheForm);
 								if (pn != null) {
 									MainFrm.DTTObj.AddParameter("",Items[a].fGuid,"Panel "+pn.GetDTTCaption(),DecodeFlags(Items[a].Flags,true));
 									// A panel item has no sub-object index, so it passes -1 and 0
 									// and masks the panel-level permission bits instead of the
 									// enabled bit.
-									pn.SetRoleFlags(-1, 0, Items[a].Flags, IDBackup.RTCROLE_PROPERTIES_VISIBLE | IDBackup.RTCROLE_PANEL_PROPERTIES_CAN_SELECT | IDBackup.RTCROLE_PANEL_PROPERTIES_CAN_UPDATE | IDBackup.RTCROLE_PANEL_PROPERTIES_CAN_DELETE | IDBackup.RTCROLE_PANEL_PROPERTIES_CAN_INSERT); 
+									pn.SetRoleFlags(-1, 0, Items[a].Flags, Glb.RTCROLE_PROPERTIES_VISIBLE | Glb.RTCROLE_PANEL_PROPERTIES_CAN_SELECT | Glb.RTCROLE_PANEL_PROPERTIES_CAN_UPDATE | Glb.RTCROLE_PANEL_PROPERTIES_CAN_DELETE | Glb.RTCROLE_PANEL_PROPERTIES_CAN_INSERT); 
 								} else errStr.Add("Panel "+Items[a].PObj+" not found in the form "+fName);
 								break;
-							case IDBackup.RTCROLE_ITEM_TREE : 
+							case Glb.ROI_TREEITEM : 
 								ATree tt = (ATree)SearchObject(Items[a].PObj, TheForm);
 								if (tt != null) {
 									if (Items[a].oGuid.Length > 0) {
@@ -537,19 +536,19 @@ namespace com.obrivia.ids {
 									}
 									if (Items[a].RObj == -1) continue;	// se capita... solita cretinata con le form non definite
 									MainFrm.DTTObj.AddParameter("",Items[a].fGuid,"Tree item "+tt.GetItem(Items[a].RObj).Name,DecodeFlags(Items[a].Flags,false));
-									tt.SetRoleFlags(Items[a].RObj, Items[a].Flags, IDBackup.RTCROLE_PROPERTIES_VISIBLE | IDBackup.RTCROLE_PROPERTIES_ENABLED); 
+									tt.SetRoleFlags(Items[a].RObj, Items[a].Flags, Glb.RTCROLE_PROPERTIES_VISIBLE | Glb.RTCROLE_PROPERTIES_ENABLED); 
 								}  else errStr.Add("Tree "+Items[a].PObj+" not found in the form "+fName);
 								break;
-							case IDBackup.RTCROLE_ITEM_QWLDEF : 
+							case Glb.ROI_QRYWL : 
 								// The QWL item stores its iForm value in the QwlRoles table under
 								// PObj, the key that AddRTCItem copied from oGuid. It does no
 								// lookup in the form.
 								MainFrm.QwlRoles[Items[a].PObj] = Items[a].iForm;
 								break;
-							case IDBackup.RTCROLE_ITEM_BOOK:
-							case IDBackup.RTCROLE_ITEM_BOOK_ABTBOX:
-							case IDBackup.RTCROLE_ITEM_BOOK_SEND:
-							case IDBackup.RTCROLE_ITEM_BOOK_SPAN: 
+							case Glb.ROI_REPORT:
+							case Glb.ROI_SECTION:
+							case Glb.ROI_RPTBOX:
+							case Glb.ROI_RPTSPAN: 
 								com.obrivia.idre.CIDREObj bk = TheForm.SearchBook(Items[a].PObj);
 								if (bk != null) {
 									if (Items[a].oGuid.Length > 0) {
@@ -571,20 +570,20 @@ namespace com.obrivia.ids {
 									// unchanged.
 									if (Items[a].RObj != -1) {
 										switch (Items[a].Type) {
-											case IDBackup.RTCROLE_ITEM_BOOK: 
+											case Glb.ROI_REPORT: 
 												MainFrm.DTTObj.AddParameter("",Items[a].fGuid,"Book report "+bk.GetName()+"."+Items[a].RObj,DecodeFlags(Items[a].Flags,false));
 												break;
-											case IDBackup.RTCROLE_ITEM_BOOK_ABTBOX: 
+											case Glb.ROI_SECTION: 
 												MainFrm.DTTObj.AddParameter("",Items[a].fGuid,"Book section "+bk.GetName()+"."+Items[a].RObj,DecodeFlags(Items[a].Flags,false));
 												break;
-											case IDBackup.RTCROLE_ITEM_BOOK_SEND: 
+											case Glb.ROI_RPTBOX: 
 												MainFrm.DTTObj.AddParameter("",Items[a].fGuid,"Book box "+bk.GetName()+"."+Items[a].RObj,DecodeFlags(Items[a].Flags,false));
 												break;
-											case IDBackup.RTCROLE_ITEM_BOOK_SPAN: 
+											case Glb.ROI_RPTSPAN: 
 												MainFrm.DTTObj.AddParameter("",Items[a].fGuid,"Book span "+bk.GetName()+"."+Items[a].RObj,DecodeFlags(Items[a].Flags,false));
 												break;
 										}
-										bk.SetRoleFlags(Items[a].RObj, Items[a].Flags, IDBackup.RTCROLE_PROPERTIES_ENABLED | IDBackup.RTCROLE_PROPERTIES_VISIBLE); 
+										bk.SetRoleFlags(Items[a].RObj, Items[a].Flags, Glb.RTCROLE_PROPERTIES_ENABLED | Glb.RTCROLE_PROPERTIES_VISIBLE); 
 									}
 								}  else errStr.Add("Book "+Items[a].PObj+" not found in the form "+fName);
 								break;
@@ -634,7 +633,7 @@ namespace com.obrivia.ids {
 			if (r.fGuid.Length > 0)
 				r.iForm = -1;							// se ho il RTC guid allora si perdera' in backup.ApplyRole
 			// QWL items always belong to the main form and use oGuid as their key.
-			if (r.Type == IDBackup.RTCROLE_ITEM_QWLDEF) {
+			if (r.Type == Glb.ROI_QRYWL) {
 				r.iForm = Glb.RTCFORM_MAINFRM;
 				r.PObj = r.oGuid;
 			}
@@ -647,15 +646,15 @@ namespace com.obrivia.ids {
 		private IDVariant DecodeFlags(long fl, bool flIsPanel) {
 			string r="";
 			if (!flIsPanel) {
-				if ((fl & IDBackup.RTCROLE_PROPERTIES_ENABLED) > 0) r="Enabled "; else r="Disabled ";
-				if ((fl & IDBackup.RTCROLE_PROPERTIES_VISIBLE) > 0) r+="Visible";
+				if ((fl & Glb.RTCROLE_PROPERTIES_ENABLED) > 0) r="Enabled "; else r="Disabled ";
+				if ((fl & Glb.RTCROLE_PROPERTIES_VISIBLE) > 0) r+="Visible";
 				else r+="Hidden";
 			} else {
-				if ((fl & IDBackup.RTCROLE_PANEL_PROPERTIES_CAN_SELECT) > 0) r+="CanSelect ";
-				if ((fl & IDBackup.RTCROLE_PANEL_PROPERTIES_CAN_UPDATE) > 0) r+="CanUpdate ";
-				if ((fl & IDBackup.RTCROLE_PANEL_PROPERTIES_CAN_DELETE) > 0) r+="CanDelete ";
-				if ((fl & IDBackup.RTCROLE_PANEL_PROPERTIES_CAN_INSERT) > 0) r+="CanInsert ";
-				if ((fl & IDBackup.RTCROLE_PROPERTIES_VISIBLE) > 0) r += "Visible"; else r += "Hidden";
+				if ((fl & Glb.RTCROLE_PANEL_PROPERTIES_CAN_SELECT) > 0) r+="CanSelect ";
+				if ((fl & Glb.RTCROLE_PANEL_PROPERTIES_CAN_UPDATE) > 0) r+="CanUpdate ";
+				if ((fl & Glb.RTCROLE_PANEL_PROPERTIES_CAN_DELETE) > 0) r+="CanDelete ";
+				if ((fl & Glb.RTCROLE_PANEL_PROPERTIES_CAN_INSERT) > 0) r+="CanInsert ";
+				if ((fl & Glb.RTCROLE_PROPERTIES_VISIBLE) > 0) r += "Visible"; else r += "Hidden";
 			}
 			return new IDVariant(r);
 		}

@@ -429,7 +429,7 @@ namespace com.obrivia.ids
                             if(MainFrm != null)
                                 MainFrm.DTTObj.AddHelpItem(0, 0, 0, 0, (CmdLin[nIdx].Expanded ? "Chiudi" : "Apri") + " il menu " + CmdLin[nIdx].Caption);
 
-						    bool wasExpanded = CmdLin[nIdx].Expanded;
+						    wasExpanded = CmdLin[nIdx].Expanded;
 						    set_CmdExpanded(nIdx, !CmdLin[nIdx].Expanded);
 						    if (CmdLin[nIdx].Expanded == wasExpanded && CmdLin[nIdx].ExpandEventDef == 7)
 						    {

@@ -3,9 +3,6 @@ using System.Collections;
 using System.Threading;
 using System.Web;
 
-using com.obrivia.webide;
-using com.obrivia.ids.controls;
-using com.obrivia.ide;
 
 namespace com.obrivia.ids
 {
@@ -766,6 +763,13 @@ namespace com.obrivia.ids
 			{
 				MainFrm = w.CreateWEP();
 				MainFrm.SessionQueryString = QueryString;
+				// The new entry point has no request of its own: it runs in the site of w, whose
+				// context Init reads the trace manager from.
+				MainFrm.set_Parent(w.Parent());
+				MainFrm.RealPath = w.RealPath;
+				MainFrm.AppPath = w.AppPath;
+				MainFrm.AppName = w.AppName;
+				MainFrm.set_TempPath(w.TempPath());
 			}
 			// SessionName has to be set before Init runs HandleRequest on the new thread.
 			MainFrm.SessionName = SessionName; // needed but must be set before Init() is called

@@ -16,9 +16,6 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
-using com.obrivia.test;
-using com.obrivia.util;
-using com.obrivia.rep;
 
 public class Glb
 {
@@ -1869,10 +1866,10 @@ public class Glb
 		// database class. Strings always use mode 0 and non-dates use mode 1.
 		switch (Value.Type)
 		{
-		case GlbIDS.T_STR:
+		case IDVariant.STRING:
 			return IDL.CSql(Value, 0, DBO, IsUnicode);
 
-		case GlbIDS.T_DATE:
+		case IDVariant.DATETIME:
 			switch (ClassDB(DBType))
 			{
 			case DBC_ACCESS:
@@ -2115,18 +2112,18 @@ public class Glb
 
 	public static IDVariant SaveBlob(object w, IDVariant Blob, IDVariant StrPath, IDVariant FileName, bool ToBase64)
 	{
-		if (Blob.Type != GlbIDS.T_BLOB) {
-			if (Blob.Type == GlbIDS.T_NULL) {
-				((IWebEntryPoint)w).getDTTObj().AddMsg(GlbIDS.CONSOLE_ERROR, "", 200, "Glb.SaveBlob", ": Blob is NULL");
+		if (Blob.Type != IDVariant.BLOB) {
+			if (Blob.Type == IDVariant.NULL) {
+				((IWebEntryPoint)w).getDTTObj().AddMsg(DTTEngine.DTTMSG_ERROR, "", 200, "Glb.SaveBlob", ": Blob is NULL");
 			} else {
-				((IWebEntryPoint)w).getDTTObj().AddMsg(GlbIDS.CONSOLE_ERROR, "", 200, "Glb.SaveBlob", ": Invalid data type (not a BLOB)");
+				((IWebEntryPoint)w).getDTTObj().AddMsg(DTTEngine.DTTMSG_ERROR, "", 200, "Glb.SaveBlob", ": Invalid data type (not a BLOB)");
 			}
 			return new IDVariant("");
 		}
 		// An empty byte array is reported as empty_blob() and gives "", just like a null or
 		// non-blob value.
 		if (((byte[])Blob.Value).Length == 0) {
-			((IWebEntryPoint)w).getDTTObj().AddMsg(GlbIDS.CONSOLE_ERROR, "", 200, "Glb.SaveBlob", ": Blob is empty_blob()");
+			((IWebEntryPoint)w).getDTTObj().AddMsg(DTTEngine.DTTMSG_ERROR, "", 200, "Glb.SaveBlob", ": Blob is empty_blob()");
 			return new IDVariant("");
 		}
 
@@ -2160,17 +2157,13 @@ public class Glb
 			currdir = ((com.obrivia.ws.WebEntryPoint)w).TempPath();
 		}
 
-		if (w is com.obrivia.svc.WebEntryPoint) {
-			NativeBlob = ((com.obrivia.svc.WebEntryPoint)w).ParamsObj().NativeBlob;
-			currdir = ((com.obrivia.svc.WebEntryPoint)w).TempPath();
-		}
 
 		try 
 		{
 			// A non-native blob must start with a 16-byte header. Anything shorter is rejected
 			// before the header is read.
 			if (!NativeBlob && s.Length - s.Position < 16) {
-				((IWebEntryPoint)w).getDTTObj().AddMsg(GlbIDS.CONSOLE_ERROR, "", 200, "Glb.SaveBlob", ": Blob is not Native and length is " + (s.Length - s.Position) + " bytes (expected 16)");
+				((IWebEntryPoint)w).getDTTObj().AddMsg(DTTEngine.DTTMSG_ERROR, "", 200, "Glb.SaveBlob", ": Blob is not Native and length is " + (s.Length - s.Position) + " bytes (expected 16)");
 				return "";
 			}
 			if (!NativeBlob) {
@@ -2270,7 +2263,7 @@ public class Glb
 
 				return FullPath;
 			} else {
-				((IWebEntryPoint)w).getDTTObj().AddMsg(GlbIDS.CONSOLE_ERROR, "", 200, "Glb.SaveBlob", ": NativeBlob is false but data does not start with \"BLOB\"");
+				((IWebEntryPoint)w).getDTTObj().AddMsg(DTTEngine.DTTMSG_ERROR, "", 200, "Glb.SaveBlob", ": NativeBlob is false but data does not start with \"BLOB\"");
 				return "";
 			}
 		} catch (Exception e) {
@@ -2308,9 +2301,6 @@ public class Glb
 			}
 			if (w is com.obrivia.ws.WebEntryPoint) {
 				NativeBlob = ((com.obrivia.ws.WebEntryPoint)w).UseNativeBlob;
-			}
-			if (w is com.obrivia.svc.WebEntryPoint) {
-				NativeBlob = ((com.obrivia.svc.WebEntryPoint)w).ParamsObj().NativeBlob;
 			}
 			byte[] header = new byte[16];
 
@@ -3033,7 +3023,7 @@ public class Glb
 		IDVariant Value = null;
 
 		//O attribute is null the output is empty
-		if (SrcValue.Type == GlbIDS.T_NULL) {
+		if (SrcValue.Type == IDVariant.NULL) {
 			// A null input always gives a null output, whatever the transformation.
 			return new IDVariant();
 		}
@@ -3068,7 +3058,7 @@ public class Glb
 				Value = IDL.ToDate(new IDVariant((long)(itd / 10000 + 1900)), new IDVariant((long)((itd % 10000) / 100)), new IDVariant((long)(itd % 100)));
 			} else {
 				Value = new IDVariant(SrcValue);
-				Value.changeType(GlbIDS.T_DATE);
+				Value.changeType(IDVariant.DATETIME);
 			}
 			break;
 
@@ -3139,7 +3129,7 @@ public class Glb
 			return new IDVariant(sg);
 
 		case Glb.TRANSF_ITOD:
-			if (AttValue.Type == GlbIDS.T_NULL) {
+			if (AttValue.Type == IDVariant.NULL) {
 				// This is the inverse of GetTD, where 0 stands for no date.
 				return new IDVariant((long)0);
 			}
@@ -3152,7 +3142,7 @@ public class Glb
 			} else {
 				IDVariant v;
 				v = new IDVariant(AttValue);
-				v.changeType(GlbIDS.T_INT);
+				v.changeType(IDVariant.INTEGER);
 				return v;
 			}
 
@@ -3541,4 +3531,161 @@ public class Glb
 	/// Shared by all callers. It is used to pick unique blob file names.
 	/// </summary>
 	public static Random Random = new Random();
+
+	// ---------------------------------------------------------------------------------------
+	// Constants that the callers name and that were not written down; each value is the one the
+	// callers already use as a literal, or the one named in the comments beside them.
+	// ---------------------------------------------------------------------------------------
+
+	// Form opening modes (WebForm.OpenAs: 0 in its own frame, anything else as a modal/popup)
+	public const int FRM_MAIN = 0;
+	public const int FRM_MODAL = 1;
+	public const int FRM_POPUP = 2;
+
+	// Docking of a form (WebForm.DockType; dynq tests 2 and 3 as the side docks)
+	public const int DOCKE_LEFT = 2;
+	public const int DOCKE_RIGHT = 3;
+
+	// Remote-differences status of a request (WebEntryPoint.RDStatus; 2 is RD_INSESSION)
+	public const int RD_NONE = 0;
+	public const int RD_SENT = 1;
+	public const int RD_RESPONSE = 2;
+
+	// Alert kinds (WebEntryPoint.AlertType; 0 means no pending alert)
+	public const int ALERT_NONE = 0;
+	public const int ALERT_MESSAGE = 1;
+	public const int ALERT_CONFIRM = 2;
+	public const int ALERT_INPUTBOX = 3;
+
+	// Browser class (WebEntryPoint.BrowserClass) of a client that wants plain "\n" line ends
+	public const int BROWSER_JAVA = 4;
+
+	// Debug messages: DTTEngine levels and the codes of the messages of MainFrm
+	public const int DTT_ERROR = DTTEngine.DTTMSG_ERROR;
+	public const int DTT_MSG = DTTEngine.DTTMSG_INFO;
+	public const int DTT_SPAZIO = 50;
+	public const int DTT_MODULE_SENDTOBROWSER = 173;
+	public const int DTT_MODULE_DUMPVERSIONS = 174;
+
+	// Generic result codes (XMLui.LoadFromXML answers 0 when the book was loaded)
+	public const int OK = 0;
+	public const int ERR_CONTROLLED_ERROR = IDVariant.INTEGER;
+	public const int VAR_EMPTY = IDVariant.NULL;
+
+	// Book print destinations: 1 preview, 3 PDF file (CIDREObj.OpenMultiPDF)
+	public const int CI_PREVIEW = 1;
+	public const int CI_DIRECTPRINTER = 3;
+
+	// Reasons of OnTableSubstitution
+	public const int DMBR_FOR_JOIN = 0;
+	public const int DMBR_FOR_TABLE = 1;
+
+	// Dates: milliseconds of a day and the 1899-12-30 base of time-only values, in ms before 1970
+	public const long MILLISECONDS_PER_DAY = IDVariant.MILLIS_DAY;
+	public const long BASE_DATE = IDVariant.VB_DAY_OFFS * IDVariant.MILLIS_DAY;
+
+	// Data types as .NET types map to them (IDL.Type2DT / DataType2IDVariantType)
+	public const int DT_LONG = DT_NUM_INTEGER;
+	public const int DT_FLOAT = DT_NUM_FLOAT;
+	public const int DT_DECIMAL = DT_NUM_FIXED;
+	public const int DT_MONEY = DT_NUM_CURRENCY;
+	public const int DT_XML = DT_DOC_TEXT;
+	public const int DT_BLOB = DT_DOC_OLE;
+	public const int DT_BOOL = DT_BOOLEAN;
+	public const int DT_POINTER = DT_OBJECT;
+	public const int IDT_STR_FIXED = DT_CHAR_FIXED;
+	public const int IDT_DATE_MANDATORY = DT_DATE;
+
+	// Data types of panel fields (PField.DataType)
+	public const int TYP_INTEGER = DT_NUM_INTEGER;
+	public const int TYP_SINGLE = DT_NUM_FLOAT;
+	public const int TYP_DOUBLE = DT_NUM_FIXED;
+	public const int TYP_CURRENCY = DT_NUM_CURRENCY;
+	public const int TYP_STRING = DT_CHAR;
+	public const int TYP_DATE = DT_DATE;
+	public const int TYP_TIME = DT_TIME;
+	public const int TYP_DATETIME = DT_DATETIME;
+	public const int TYP_TEXT = DT_DOC_TEXT;
+	public const int TYP_BLOB = DT_DOC_OLE;
+
+	// Data type classes, as ClassDT answers them
+	public const int DT_INT = DTC_NUMBER;
+	public const int DT_NUMERIC = DTC_NUMBER;
+	public const int DT_STR = DTC_CHAR;
+	public const int DT_STRING = DTC_CHAR;
+	public const int TP_STR = DTC_CHAR;
+	public const int DATA_CLASS_NUM = DTC_NUMBER;
+	public const int DATA_CLASS_DATE = DTC_DATE;
+	public const int DATA_CLASS_STR = DTC_CHAR;
+
+	// Database classes, as ClassDB answers them
+	public const int dbClassMSAccess = DBC_ACCESS;
+	public const int dbClassSQLServer = DBC_SQLSRV;
+	public const int dbClassOracle = DBC_ORACLE;
+	public const int dbClassDB2 = DBC_DB2;
+	public const int dbClassPostgreSQL = DBC_POSTGRES;
+	public const int dbClassMySQL = DBC_MYSQL;
+	public const int dbClassSQLite3 = DBC_SQLITE;
+
+	// Database kinds that this runtime does not connect to (no DBI_, no class)
+	public const int DBT_INFORMIX = 0x00020000;
+	public const int DBT_CLOUDSCAPE = 0x00040000;
+	public const int DBT_CLOUDSCAPERMI = 0x00080000;
+
+	// Document loading and saving levels, and the reasons of a sync pass
+	public const int DO_ORIG_MAXLEVEL = 9999;
+	public const int DO_DONTLOADUI = 0;
+	public const int DO_DONTREGISTER = 0;
+	public const int DO_ALWAYSREFRESH = 1;
+	public const int UPD_UPLOAD = 1;
+	public const int UPD_DOWNLOAD = 2;
+	public const int MAX_LOG_CONTENT = 4096;
+
+	// Panel fields: flags, editor types and the "not set" value of a cell's own attributes
+	public const int FLD_VALUESOURCE = 0x00000400;
+	public const int CMPF_DO = 0x00000001;
+	public const int CMPF_ALTHEADER = 0x00000002;
+	public const int CMPF_DONOTUSE = 0x00000004;
+	public const int EDT_NONE = 0;
+	public const int EDT_MEMO = 1;
+	public const int VAL_CLEAR = -1;
+	public const int UF_MULTIPLE_SELECT = 0x00000100;
+
+	// RD3 properties of a panel value (the VAL_ table of RD3Glb) and its events
+	public const int RD3_ATT_TXT = RD3Glb.VAL_TEXT;
+	public const int RD3_ATT_ERR = RD3Glb.VAL_ERRORTEXT;
+	public const int RD3_ATT_ETY = RD3Glb.VAL_ERRORTYPE;
+	public const int RD3_ATT_ENA = RD3Glb.VAL_ENABLED;
+	public const int RD3_DEF_VIS = RD3Glb.VAL_VISIBLE;
+	public const int RD3_ATT_STY = RD3Glb.VAL_VISUALSTYLE;
+	public const int RD3_ATT_TIP = RD3Glb.VAL_TOOLTIP;
+	public const int RD3_ATT_IDX = RD3Glb.VAL_INDEX;
+	public const int RD3_ATT_RSE = RD3Glb.VAL_ROWSEL;
+	public const int RD3_ATT_VLS = RD3Glb.VAL_VALUELIST;
+	public const int RD3_ATT_BKC = RD3Glb.VAL_BACKCOLOR;
+	public const int RD3_ATT_FRC = RD3Glb.VAL_FORECOLOR;
+	public const int RD3_ATT_FTM = RD3Glb.VAL_FONTMOD;
+	public const int RD3_ATT_MSK = RD3Glb.VAL_MASK;
+	public const int RD3_ATT_ALN = RD3Glb.VAL_ALIGN;
+	public const int RD3_ATT_BDG = RD3Glb.VAL_BADGE;
+	public const string RD3_EVT_MULSEL = "mulsel";
+
+	// Permission bits of a role item (Roles.ConfigureRoles builds them from the RTC_ columns)
+	public const int RTCROLE_PROPERTIES_ENABLED = 1;
+	public const int RTCROLE_PROPERTIES_VISIBLE = 2;
+	public const int RTCROLE_PANEL_PROPERTIES_CAN_UPDATE = 2097152;
+	public const int RTCROLE_PANEL_PROPERTIES_CAN_DELETE = 4194304;
+	public const int RTCROLE_PANEL_PROPERTIES_CAN_INSERT = 8388608;
+	public const int RTCROLE_PANEL_PROPERTIES_CAN_SELECT = 16777216;
+
+	// Indicators and messages
+	public const int CLICK_DFLT = 0;
+	public const int STYLE_INVALID = -1;
+	public const int RTCFORM_MAINFRM = 0;
+
+	// Codes of the graph's debug messages
+	public const int CMSG_GEN_0072 = 72;
+	public const int CMSG_GEN_0107 = 107;
+	public const int CMSG_GEN_0108 = 108;
+	public const int CMSG_GRA_0205 = 205;
 }

@@ -5,9 +5,6 @@ namespace com.obrivia.ids
 	using System.Drawing;
 	using System.Web;
 	using System.Xml.Serialization;
-	using com.obrivia.ids.Pivot;
-	using com.obrivia.ids.Serialize;
-	using com.obrivia.web;
 
 	/// <summary>
 	/// Builds the XML data file for a FusionCharts Flash chart in chartNode, saves it to GraphFile

@@ -1,5 +1,4 @@
 using System;
-using com.obrivia.rpd;
 
 namespace com.obrivia.ids
 {

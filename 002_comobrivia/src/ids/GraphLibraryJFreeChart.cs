@@ -3,23 +3,6 @@ using System.IO;
 using System.Web;
 using System.Security.Principal;
 using System.Runtime.InteropServices;
-using java.lang;
-using java.util;
-using java.awt;
-using java.awt.image;
-using java.awt.geom;
-using com.obrivia.it;
-using org.jfree.data;
-using org.jfree.chart;
-using org.jfree.chart.axis;
-using org.jfree.chart.entity;
-using org.jfree.chart.imagemap;
-using org.jfree.chart.labels;
-using org.jfree.chart.urls;
-using org.jfree.chart.plot;
-using org.jfree.chart.renderer;
-using org.jfree.chart.renderer.category;
-using ChartDirector = org.jfree.chart;
 
 namespace com.obrivia.ids
 {

@@ -2,8 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 using System.Data.Odbc;
-using com.ms.com;
-using Chilkat;
 using com.obrivia.ids;
 using System.Drawing.Imaging;
 

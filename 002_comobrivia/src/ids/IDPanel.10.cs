@@ -19,13 +19,13 @@ public sealed partial class IDPanel : WebFrame {
     if (QryIndex == 0) {
       // A pending edit is cancelled only when a different collection comes in. Rebinding the same
       // collection keeps the edit.
-      if (Status() == (int)PStatus.st_edit && Queries[QryIndex].IDColl != IDColl) {
+      if (Status() == (int)Glb.PS_UPDATE && Queries[QryIndex].IDColl != IDColl) {
         CancelUpdate((WebEntryPoint)MainFrm);
       }
-      if (Status() == (int)PStatus.st_insert) {
-        set_Status((int)PStatus.st_normal);
+      if (Status() == (int)Glb.PS_UPDATE) {
+        set_Status((int)Glb.PS_DATA);
       }
-      SaveQBE((int)PStatus.st_query);
+      SaveQBE((int)Glb.PS_QBE);
       // Unlinks the old collection and document from this panel so they stop reporting to it.
       if (Queries[QryIndex].IDColl != null) {
         Queries[QryIndex].IDColl.UIPanel = null;
@@ -45,31 +45,31 @@ public sealed partial class IDPanel : WebFrame {
     Queries[QryIndex].Document = null;
     // This compares against query 0 even when QryIndex is not 0.
     if (MasterPanel != Queries[0].IsMasterDO) {
-      RD3Change((int)RD3Property.PROP_POSITION);
+      RD3Change((int)PROP_RECNUM);
     }
     Queries[QryIndex].IsMasterDO = MasterPanel;
     if (QryIndex == 0) {
       if (Queries[QryIndex].IDColl != null) {
         Queries[QryIndex].IDColl.UIPanel = this;
       }
-      RD3Change((int)RD3Property.PROP_STATUS);
+      RD3Change((int)PROP_STATUS);
       // A panel that is not a master panel follows a master, so it is not lockable (except on
       // mobile) and shows no info messages.
       if (!MasterPanel) {
         if (Lockable && !MainFrm.IsMobile()) {
           Lockable = false;
-          RD3FrameChange((int)RD3Property.PROP_LOCKABLE);
+          RD3FrameChange((int)RD3Glb.WFR_LOCKABLE);
         }
         if (ShowInfoMessages) {
           set_ShowInfoMessages(false);
         }
-        if ((Flags & (int)WebFrameFlags.IS_DOCFILTER) != 0) { //DOCFILTER_RELATED_CODE
+        if ((Flags & (int)0x40) != 0) { //DOCFILTER_RELATED_CODE
           // The filter document is created once. If creation fails, DocFilter stays null and is
           // tried again on the next call.
           if (Queries[0].DocFilter == null) {
             IDDocument oDoc = MainFrm.CreateDocument(Queries[0].MstTableName);
             if (oDoc == null) {
-              MainFrm.DTTObj.AddMsg((int)DTTObj.BASIC_WARNING, iGuid, (int)DTTObj.WEB_CANNOT_CREATE_DOCTEMPLATE, "IDPanel.SetQueryCollection",
+              MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_WARN, iGuid, 335, "IDPanel.SetQueryCollection",
                                     "Panel " + GetDTTCaption() + ": cannot create DocFilter class " + Queries[0].MstTableName);
             } else {
               oDoc.Clear();
@@ -136,7 +136,7 @@ public sealed partial class IDPanel : WebFrame {
     }
     if (QryIndex == 0 && MasterPanel) {
       Queries[QryIndex].DocTempl = DocTempl;
-      RD3Change((int)RD3Property.PROP_STATUS);
+      RD3Change((int)PROP_STATUS);
     }
   }
 
@@ -152,7 +152,7 @@ public sealed partial class IDPanel : WebFrame {
     try {
       IDDocument IDDoc = MainFrm.CreateDocument(DocClass);
       if (IDDoc == null) {
-        MainFrm.DTTObj.AddMsg((int)DTTObj.BASIC_WARNING, iGuid, (int)DTTObj.WEB_CANNOT_CREATE_DOCTEMPLATE, "IDPanel.SetDocumentClass",
+        MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_WARN, iGuid, 335, "IDPanel.SetDocumentClass",
                               "Panel " + GetDTTCaption() + ": cannot create DocTemplate class " + DocClass);
       } else {
         IDDoc.Clear();
@@ -167,7 +167,7 @@ public sealed partial class IDPanel : WebFrame {
         Queries[QryIndex].DocTempl = IDDoc;
         Queries[QryIndex].IsMasterDO = true;
         Queries[QryIndex].IDColl.UIPanel = this;
-        RD3Change((int)RD3Property.PROP_STATUS);
+        RD3Change((int)PROP_STATUS);
       } else {
         Queries[QryIndex].Document = IDDoc;
         IDDoc.set_Inserted(false);
@@ -178,7 +178,7 @@ public sealed partial class IDPanel : WebFrame {
   }
 
   public void SetDOWhereClause(string wc) {
-    Queries[0].Text[(int)QueryStr.qsWhere] = wc;
+    Queries[0].Text[(int)Glb.SQL_WHERE] = wc;
   }
     
   public IDDocument GetDocument() {
@@ -296,9 +296,9 @@ public sealed partial class IDPanel : WebFrame {
     if ((cmd > 0 && oldEnabledCmds != EnabledCommands) || (cmd < 0 && oldEnabledCmds != ExtendedEnabledCommands)) {
       set_RDCaption(true);
       if (cmd > 0) {
-        RD3Change((int)RD3Property.PROP_CMDENABLED);
+        RD3Change((int)PROP_ENCOMMANDS);
       } else {
-        RD3Change((int)RD3Property.PROP_EXTCMDENABLED);
+        RD3Change((int)PROP_EXTENDEDENCOMMANDS);
       }
     }
   }
@@ -319,7 +319,7 @@ public sealed partial class IDPanel : WebFrame {
     if (iFixedCols != n) {
       set_RD(true);
       iFixedCols = n;
-      RD3Change((int)RD3Property.PROP_FIXEDCOLS);
+      RD3Change((int)PROP_FIXCOLUMNS);
     }
   }
 
@@ -346,7 +346,7 @@ public sealed partial class IDPanel : WebFrame {
       d = oDoc.GetMD();
       // A document without the LOCAL service, or no document at all, has no extended schema here.
       // Extended fields are then just hidden.
-      if ((d.Services & (int)DTTObj.LOCAL) == 0) {
+      if ((d.Services & MDOInit.SERV_EXTSCHEMA) == 0) {
         IsWebTier = true;
       }
     } else {
@@ -373,12 +373,12 @@ public sealed partial class IDPanel : WebFrame {
       for (i = 0; i < Fields.Length; i++) {
         if (Fields[i].IdxPanel == 0) {
           if (Fields[i].IsExtended) {
-            SetFlags(2, i, 0, (int)WebFieldFlags.PF_VISIBLE);
+            SetFlags(2, i, 0, (int)Glb.OBJ_VISIBLE);
           }
         } else if (Fields[i].IdxPanel > 0) {
           mf = Queries[Fields[i].IdxPanel].GetMstField();
           if (mf != null && mf.IsExtended) {
-            SetFlags(2, i, 0, (int)WebFieldFlags.PF_VISIBLE);
+            SetFlags(2, i, 0, (int)Glb.OBJ_VISIBLE);
             Fields[i].ExtendLookup(null, false);
           }
         }
@@ -401,9 +401,9 @@ public sealed partial class IDPanel : WebFrame {
                   Fields[i].AbbrHeaderForm = xp.UIName;
                   Fields[i].AbbrHeaderList = xp.UIName;
                   Fields[i].Header = xp.UIName;
-                  Fields[i].RD3Change((int)RD3Property.PROP_ABBRHEADLIST);
-                  Fields[i].RD3Change((int)RD3Property.PROP_HEADER);
-                  Fields[i].RD3Change((int)RD3Property.PROP_ABBRHEADFORM);
+                  Fields[i].RD3Change((int)RD3Glb.FLD_LISTHEADER);
+                  Fields[i].RD3Change((int)RD3Glb.FLD_HEADER);
+                  Fields[i].RD3Change((int)RD3Glb.FLD_FORMHEADER);
                   Fields[i].IDLista = xp.IDList;
                   // On mobile the value list is loaded from the server into the field, but only
                   // when the schema changed. The list ID is then cleared so it is not resolved
@@ -446,34 +446,34 @@ public sealed partial class IDPanel : WebFrame {
                         // On failure the document still gets AfterSQLQuery, with no row set and
                         // the error text.
                         oDoc.AfterSQLQuery(new IDVariant(query), new IDVariant((long)IDCollection.SQLCursorType.SQLQuery), null, new IDVariant(e.Message));
-                        MainFrm.DTTObj.AddMsg((int)DTTObj.BASIC_WARNING, iGuid, (int)DTTObj.WEB_EXT_VALUELIST_FAILED, "IDPanel.AdjustExtProp", "Panel " + GetDTTCaption() +
+                        MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_WARN, iGuid, 336, "IDPanel.AdjustExtProp", "Panel " + GetDTTCaption() +
                                               ": cannot load value list for extended properties. Error is " + e.Message);
                       }
                     }
                   } else if ((xp.IDList == "") && (MainFrm.IsMobile())) {
                     ClearValueList(i);
                   }
-                  SetFlags(2, i, (xp.Nullable ? (int)WebFieldFlags.PF_MANDATORY : 0) | ((xp.ReadOnly && !oDoc.Inserted()) ? 0 : (int)WebFieldFlags.PF_READWRITE), (int)(WebFieldFlags.PF_MANDATORY | WebFieldFlags.PF_READWRITE));
+                  SetFlags(2, i, (xp.Nullable ? (int)Glb.FLD_ISOPT : 0) | ((xp.ReadOnly && !oDoc.Inserted()) ? 0 : (int)Glb.OBJ_ENABLED), (int)(Glb.FLD_ISOPT | Glb.OBJ_ENABLED));
                   if (xp.MaxLength > 0) {
                     Fields[i].MaxLength = xp.MaxLength;
-                    Fields[i].RD3Change((int)RD3FieldProperty.FPROP_SIZE);
+                    Fields[i].RD3Change((int)RD3Glb.FLD_MAXLENGTH);
                   }
                   Fields[i].DataType = xp.DataType;
-                  Fields[i].RD3Change((int)RD3FieldProperty.FPROP_TYPE);
+                  Fields[i].RD3Change((int)RD3Glb.FLD_DATATYPE);
                   if (xp.Mask != null && xp.Mask.Length > 0) {
                       Fields[i].Mask = xp.Mask;
-                      Fields[i].RD3Change((int)RD3FieldProperty.FPROP_MASK);
+                      Fields[i].RD3Change((int)RD3Glb.FLD_MASK);
                   }
                 }
               }
               if (isExtended) {
                 Fields[i].IDLista = "";
               }
-              SetFlags(2, i, isExtended ? 0 : (int)WebFieldFlags.PF_VISIBLE, (int)WebFieldFlags.PF_VISIBLE);
+              SetFlags(2, i, isExtended ? 0 : (int)Glb.OBJ_VISIBLE, (int)Glb.OBJ_VISIBLE);
               if (xp != null && xp.Lookup != null && xp.Lookup.Length > 0) {
-                SetFlags(2, i, 0, (int)WebFieldFlags.PF_LOOKUPASSISTED);
+                SetFlags(2, i, 0, (int)Glb.FLD_AUTOLOOKUP);
               } else {
-                SetFlags(2, i, (int)WebFieldFlags.PF_LOOKUPASSISTED, (int)WebFieldFlags.PF_LOOKUPASSISTED);
+                SetFlags(2, i, (int)Glb.FLD_AUTOLOOKUP, (int)Glb.FLD_AUTOLOOKUP);
               }
             }
           }
@@ -501,7 +501,7 @@ public sealed partial class IDPanel : WebFrame {
                 bool fash = false;
                 // The lookup is extended with a fash bar only when the field has the flag and
                 // shares its row top and height with the master field.
-                if ((rect1.Top == rect2.Top && rect1.Height == rect2.Height) && ((Fields[i].Flags & (int)WebFieldFlags.PF_SHOWFASHBAR) != 0)){
+                if ((rect1.Top == rect2.Top && rect1.Height == rect2.Height) && ((Fields[i].Flags & (int)Glb.FLD_ISDESCR) != 0)){
                   fash = true;
                 }
                 Fields[i].ExtendLookup(xp.LinkedDoc, fash || Fields[i].flLookupExtended);
@@ -509,11 +509,11 @@ public sealed partial class IDPanel : WebFrame {
                 Fields[i].ExtendLookup(null, false);
             }
             if (xp != null && xp.Lookup != null && xp.Lookup.Length > 0) {
-                SetFlags(2, i, 0, (int)WebFieldFlags.PF_LOOKUPASSISTED);
+                SetFlags(2, i, 0, (int)Glb.FLD_AUTOLOOKUP);
             } else {
-                SetFlags(2, i, (int)WebFieldFlags.PF_LOOKUPASSISTED, (int)WebFieldFlags.PF_LOOKUPASSISTED);
+                SetFlags(2, i, (int)Glb.FLD_AUTOLOOKUP, (int)Glb.FLD_AUTOLOOKUP);
             }
-            SetFlags(2, i, (isExtended ? 0 : (int)WebFieldFlags.PF_VISIBLE) | (mf.Flags & (int)WebFieldFlags.PF_READWRITE), (int)(WebFieldFlags.PF_VISIBLE | WebFieldFlags.PF_READWRITE));
+            SetFlags(2, i, (isExtended ? 0 : (int)Glb.OBJ_VISIBLE) | (mf.Flags & (int)Glb.OBJ_ENABLED), (int)(Glb.OBJ_VISIBLE | Glb.OBJ_ENABLED));
           }
         }
       }
@@ -598,7 +598,7 @@ public sealed partial class IDPanel : WebFrame {
             // refreshed.
             if (!CurrentMasterDocument.Inserted()) {
               int oldUpdCount = CurrentMasterDocument.UpdateCount();
-              CurrentMasterDocument.LoadCollectionDirect(DetailCollection, (int)DOLC.DOLC_ANYWAY, true);
+              CurrentMasterDocument.LoadCollectionDirect(DetailCollection, (int)9999, true);
               if (CurrentMasterDocument.UpdateCount() != oldUpdCount) {
                 MasterPanel.UpdatePanel(MainFrm);
               }
@@ -644,11 +644,11 @@ public sealed partial class IDPanel : WebFrame {
         if (Fields[i].IdxPanel == 0) {
           idxDO = Fields[i].GetDOIdx(Doc);
           if (idxDO > -1 && ((Fields[i].Flags & 
-          ((int)WebFieldFlags.PF_ISDOMAND | (int)WebFieldFlags.PF_ISCONDITIONED))!=0)) {
+          ((int)Glb.OBJ_VISIBLE | (int)Glb.OBJ_ENABLED))!=0)) {
             usedProps.Add(idxDO);
             DOErr = Doc.GetPropDOError(idxDO);
             if (DOErr != null) {
-              if (DOErr.ErrType == (int)ErrType.errvalidation || !DOErr.Ack) {
+              if (DOErr.ErrType == (int)IDDocument.ERR_ERROR || !DOErr.Ack) {
                 SetFieldErrorText(Fields[i].Index, DOErr.Text, DOErr.ErrType, DOErr.Shown, DOErr);
               }
             }
@@ -684,12 +684,12 @@ public sealed partial class IDPanel : WebFrame {
               // field scores 4 and an enabled editable field scores 3.
               int iSeqR = Fields[i].IsVisible(nRow) ? 4 : 0;
               iSeqR += Fields[i].IsEnabled(nRow) ? 2 : 0;
-              iSeqR += ((Fields[i].Flags & (int)WebFieldFlags.PF_READONLY) != 0) ? 0 : 1;
+              iSeqR += ((Fields[i].Flags & (int)Glb.FLD_ISDESCR) != 0) ? 0 : 1;
               for (int k = i + 1; k < Fields.Length; k++) {
                 if (Fields[k].IdxPanel == Fields[iFld].IdxPanel) {
                   int iSeqRk = Fields[k].IsVisible(nRow) ? 4 : 0;
                   iSeqRk += Fields[k].IsEnabled(nRow) ? 2 : 0;
-                  iSeqRk += ((Fields[k].Flags & (int)WebFieldFlags.PF_READONLY) != 0) ? 0 : 1;
+                  iSeqRk += ((Fields[k].Flags & (int)Glb.FLD_ISDESCR) != 0) ? 0 : 1;
                   if (iSeqRk > iSeqR) {
                     iFld = k;
                     iSeqR = iSeqRk;
@@ -722,7 +722,7 @@ public sealed partial class IDPanel : WebFrame {
         if (TopFrm) {
           DOErr = Doc.GetPropDOError(i);
           if (DOErr != null) {
-            if (DOErr.ErrType == (int)ErrType.errvalidation || DOErr.ErrType == (int)ErrType.warnvalidation) {
+            if (DOErr.ErrType == (int)IDDocument.ERR_ERROR || DOErr.ErrType == (int)IDDocument.ERR_WARNING) {
               if (!DOErr.Shown) {
                 if (s.Length > 0) { s += ", "; }
                 s += "<b>" + Doc_d.GetProp(i).UIName + "</b>: " + DOErr.Text;
@@ -787,7 +787,7 @@ public sealed partial class IDPanel : WebFrame {
               message += Doc.GetName(1) + s;
             }
             if (message.Length > 0) {
-              Parent.SetMessage(this,(int) PFrame.MS_ERR, message, "", "DOC", i+1, false);
+              Parent.SetMessage(this,(int) 3, message, "", "DOC", i+1, false);
             }
           }
         }
@@ -841,9 +841,9 @@ public sealed partial class IDPanel : WebFrame {
                   for (int i = 0; i < panel.UFields() ; i++) {
                     if (panel.bFields(i).IdxPanel == 0) {
                       int idxDO = panel.bFields(i).GetDOIdx(Doc);
-                      if (idxDO > -1 && ((panel.bFields(i).Flags & (int)(WebFieldFlags.PF_ISDOMAND | WebFieldFlags.PF_ISCONDITIONED))!=0)) {
+                      if (idxDO > -1 && ((panel.bFields(i).Flags & (int)(Glb.OBJ_VISIBLE | Glb.OBJ_ENABLED))!=0)) {
                         if (idxDO == idxCollPosition) {
-                          if (DOErr.ErrType == (int)ErrType.errvalidation || !DOErr.Ack) {
+                          if (DOErr.ErrType == (int)IDDocument.ERR_ERROR || !DOErr.Ack) {
                             panel.SetFieldErrorText(panel.bFields(i).Index, DOErr.Text, DOErr.ErrType, DOErr.Shown, DOErr);
                             panel.SetRDRowSel(panel.ValidatingRow, true);
                             doAdd = true;
@@ -858,7 +858,7 @@ public sealed partial class IDPanel : WebFrame {
               }
             }
             if (!doAdd) {
-              Parent.SetMessage(DOMD.GetProp(idxCollPosition), DOErr.ErrType == (int)ErrType.errvalidation ? PFrame.MS_ERR : PFrame.MS_WARN, err, "", "VAL", 0, false);
+              Parent.SetMessage(DOMD.GetProp(idxCollPosition), DOErr.ErrType == (int)IDDocument.ERR_ERROR ? 3 : 2, err, "", "VAL", 0, false);
             }
             // The error is marked shown even when it went to a frame message, so it is not
             // reported twice.
@@ -881,7 +881,7 @@ public sealed partial class IDPanel : WebFrame {
           if (Doc.ParentCollection() != null) {
             pos = Doc.ParentCollection().FindIndex(Doc);
           }
-          Parent.SetMessage(Doc, PFrame.MS_ERR, err, "", "DOC", pos, false);
+          Parent.SetMessage(Doc, 3, err, "", "DOC", pos, false);
         }
       }
     }
@@ -966,7 +966,7 @@ public sealed partial class IDPanel : WebFrame {
     // Only fields with IdxPanel -1 take the command's tooltip.
     if (Fields[FldIdx].IdxPanel == -1) {
       Fields[FldIdx].Tooltip = MainFrm.CmdObj.CmdLin[CmdIdx].ToolTip;
-      Fields[FldIdx].RD3Change((int)RD3FieldProperty.FPROP_TOOLTIP);
+      Fields[FldIdx].RD3Change((int)RD3Glb.FLD_TOOLTIP);
     }
   }
 
@@ -981,7 +981,7 @@ public sealed partial class IDPanel : WebFrame {
   public void SetFieldEditor(int FldIndex, int Editor) {
     if (Editor != Fields[FldIndex].EditorType) {
       Fields[FldIndex].EditorType = Editor;
-      Fields[FldIndex].RD3Change((int)RD3FieldProperty.FPROP_FIELDEDITOR);
+      Fields[FldIndex].RD3Change((int)RD3Glb.FLD_EDITORTYPE);
       set_RD(true);
       if (MainFrm.ParamsObj().UseIDEditor) {
         Fields[FldIndex].setFieldEditor();

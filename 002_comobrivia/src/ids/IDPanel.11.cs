@@ -1,15 +1,8 @@
 using System;
 using System.Collections;
-using com.obrivia.util;
-using java.awt;
-using com.obrivia.forms;
-using com.obrivia.pwr;
-using com.obrivia.tcc;
 using com.obrivia.doc;
 using System.Web;
-using com.obrivia.rtc;
 using System.Collections.Generic;
-using com.obrivia.dt;
 
 namespace com.obrivia.ids
 {
@@ -23,11 +16,11 @@ namespace com.obrivia.ids
         {
             switch (ObjType)
             {
-                case Const.OT_FRAME:
+                case Glb.OBJ_RECT:
 
                     switch (RType)
                     {
-                        case Const.R_WIDTH:
+                        case IDPanel.RT_WIDTH:
                             // Without a bounding rectangle, the frame size is read from the parent
                             // frame only when RD3 is in use.
                             if (BoundRect == null)
@@ -41,7 +34,7 @@ namespace com.obrivia.ids
                             }
                             return BoundRect.Width;
 
-                        case Const.R_HEIGHT:
+                        case IDPanel.RT_HEIGHT:
                             if (BoundRect == null)
                             {
                                 // se non c'e' il bounding rectangle e non e' Ridisegno Dinamico per pannelli, questa property non dovrebbe
@@ -55,46 +48,46 @@ namespace com.obrivia.ids
                     }
                     break;
 
-                case Const.OT_LIST:
+                case Glb.OBJ_PANEL:
 
                     switch (RType)
                     {
-                        case Const.R_LEFT:
+                        case IDPanel.RT_LEFT:
                             return ListLeft;
-                        case Const.R_TOP:
+                        case IDPanel.RT_TOP:
                             return ListTop;
-                        case Const.R_WIDTH:
+                        case IDPanel.RT_WIDTH:
                             return ListWidth;
-                        case Const.R_HEIGHT:
+                        case IDPanel.RT_HEIGHT:
                             return ListHeight;
                     }
                     break;
 
-                case Const.OT_GROUP:
+                case Glb.OBJ_GROUP:
 
                     switch (RType)
                     {
-                        case Const.R_LEFT:
+                        case IDPanel.RT_LEFT:
                             return (Groups[ObjIndex].GrpRect(PanMode)).Left;
-                        case Const.R_TOP:
+                        case IDPanel.RT_TOP:
                             return (Groups[ObjIndex].GrpRect(PanMode)).Top;
-                        case Const.R_WIDTH:
+                        case IDPanel.RT_WIDTH:
                             return (Groups[ObjIndex].GrpRect(PanMode)).Width;
-                        case Const.R_HEIGHT:
+                        case IDPanel.RT_HEIGHT:
                             return (Groups[ObjIndex].GrpRect(PanMode)).Height;
                     }
                     break;
 
-                case Const.OT_FIELD:
+                case Glb.OBJ_FIELD:
                     switch (RType)
                     {
-                        case Const.R_LEFT:
+                        case IDPanel.RT_LEFT:
                             return (Fields[ObjIndex].FldRect(PanMode)).Left;
-                        case Const.R_TOP:
+                        case IDPanel.RT_TOP:
                             return (Fields[ObjIndex].FldRect(PanMode)).Top;
-                        case Const.R_WIDTH:
+                        case IDPanel.RT_WIDTH:
                             return ((Fields[ObjIndex].FldRect(PanMode)).Width);
-                        case Const.R_HEIGHT:
+                        case IDPanel.RT_HEIGHT:
                             return (Fields[ObjIndex].FldRect(PanMode)).Height;
                     }
                     break;
@@ -124,11 +117,11 @@ namespace com.obrivia.ids
 
             switch (ObjType)
             {
-                case Const.OT_FRAME:
+                case Glb.OBJ_RECT:
 
                     switch (RType)
                     {
-                        case Const.R_WIDTH:
+                        case IDPanel.RT_WIDTH:
                             if (BoundRect != null)
                                 BoundRect.Width = NewValue;
                             // se stiamo usando Ridisegno Dinamico si propaga la modifica in locale al panel manager, 
@@ -150,7 +143,7 @@ namespace com.obrivia.ids
                             }
                             break;
 
-                        case Const.R_HEIGHT:
+                        case IDPanel.RT_HEIGHT:
                             if (BoundRect != null)
                                 BoundRect.Height = NewValue;
                             // se stiamo usando Ridisegno Dinamico si propaga la modifica in locale al panel manager, 
@@ -174,31 +167,31 @@ namespace com.obrivia.ids
                     }
                     break;
 
-                case Const.OT_LIST:
+                case Glb.OBJ_PANEL:
 
                     // List coordinates can only be changed in list mode.
-                    if (PanMode != GD.PM_LIST) // il modo deve essere PM_LIST
+                    if (PanMode != Glb.PANEL_LIST) // il modo deve essere PM_LIST
                         return;
 
                     switch (RType)
                     {
-                        case Const.R_LEFT:
+                        case IDPanel.RT_LEFT:
                             ListLeft = NewValue;
-                            RD3Change(GD.RD3_LEFT);
+                            RD3Change(PROP_LISTLEFT);
                             break;
 
-                        case Const.R_TOP:
+                        case IDPanel.RT_TOP:
                             // delta must be taken before ListTop is overwritten. It is the amount
                             // every field and group visible in both list and form is shifted down.
                             delta = NewValue - ListTop;
                             ListTop = NewValue;
-                            RD3Change(GD.RD3_TOP);
+                            RD3Change(PROP_LISTTOP);
 
                             // prima di spostare campi e gruppi li scorro per controllare se ce ne sono
                             // di spostati con list->true e form->true 
                             for (v = 0; v < Fields.Length; v++) 
                             {
-                                if (((Fields[v].Flags & GD.PF_LIST) != 0) && ((Fields[v].Flags & GD.PF_PRINTLIST) != 0)) //CQ 17998
+                                if (((Fields[v].Flags & Glb.FLD_INLIST) != 0) && ((Fields[v].Flags & Glb.FLD_LISTLIST) != 0)) //CQ 17998
                                 {
                                     r = Fields[v].FldRect(PanMode);
                                     r.Top = r.Top + delta;
@@ -211,11 +204,11 @@ namespace com.obrivia.ids
                             {
                                 for (w = 0; w < Fields.Length; w++) 
                                 {
-                                    if (Fields[w].Group == v && ((Fields[w].Flags & GD.PF_LIST) != 0) && ((Fields[w].Flags & GD.PF_PRINTLIST) != 0)) //CQ 17998
+                                    if (Fields[w].Group == v && ((Fields[w].Flags & Glb.FLD_INLIST) != 0) && ((Fields[w].Flags & Glb.FLD_LISTLIST) != 0)) //CQ 17998
                                     {
                                         r = Groups[v].GrpRect(PanMode);
                                         r.Top = r.Top + delta;
-                                        if (PanMode == GD.PM_LIST)
+                                        if (PanMode == Glb.PANEL_LIST)
                                         {
                                             // In list mode the stored left is reduced by 20 when
                                             // the row selector is shown. For example, a requested
@@ -229,9 +222,9 @@ namespace com.obrivia.ids
                             }
                             break;
 
-                        case Const.R_HEIGHT:
+                        case IDPanel.RT_HEIGHT:
                             ListHeight = NewValue;
-                            RD3Change(GD.RD3_HEIGHT);
+                            RD3Change(PROP_LISTHEIGHT);
                             break;
                     }
                     // Rearrangiamento dei campi e dei gruppi
@@ -240,19 +233,19 @@ namespace com.obrivia.ids
 
                     break;
 
-                case Const.OT_GROUP:
+                case Glb.OBJ_GROUP:
 
                     // Indica se nel pannello c'e' almeno un campo in lista
                     GroupBoxAss = false;
                     // GroupBoxAss is true when the group holds a field shown in list but not in
                     // form. Such a group is moved like a form sheet even in list mode.
-                    if (PanMode == GD.PM_LIST) // il modo deve essere PM_LIST
+                    if (PanMode == Glb.PANEL_LIST) // il modo deve essere PM_LIST
                     {
                         for (v = 0; v < Fields.Length; v++) 
                         {
                             if (Fields[v].Group == ObjIndex 
-                                && ((Fields[v].Flags & GD.PF_LIST) != 0) // il campo e' un campo da visualizzare list
-                                && ((Fields[v].Flags & GD.PF_PRINTLIST) == 0)) // Il campo e' visibile in lista ma non in form
+                                && ((Fields[v].Flags & Glb.FLD_INLIST) != 0) // il campo e' un campo da visualizzare list
+                                && ((Fields[v].Flags & Glb.FLD_LISTLIST) == 0)) // Il campo e' visibile in lista ma non in form
                             {
                                 GroupBoxAss = true;
                                 break;
@@ -261,54 +254,54 @@ namespace com.obrivia.ids
                     }
                     // In list mode, other groups accept only a height change; left, top and width
                     // are driven by their columns.
-                    if ((PanMode == GD.PM_FORM) ||
-                        (PanMode == GD.PM_LIST && 
+                    if ((PanMode == Glb.PANEL_FORM) ||
+                        (PanMode == Glb.PANEL_LIST && 
                            (GroupBoxAss || // cq 15537: e' un gruppo assoc 1-* o tall, trattare il gruppo come se fosse un foglio di lavoro
-                            RType == Const.R_HEIGHT))) // CQ 11109
+                            RType == IDPanel.RT_HEIGHT))) // CQ 11109
                     {
                         r = Groups[ObjIndex].GrpRect(PanMode);
                         switch (RType)
                         {
-                            case Const.R_LEFT:
+                            case IDPanel.RT_LEFT:
                                 delta = NewValue - r.Left;
                                 r.Left = NewValue;
                                 break;
 
-                            case Const.R_TOP:
+                            case IDPanel.RT_TOP:
                                 delta = NewValue - r.Top;
                                 r.Top = NewValue;
                                 break;
 
-                            case Const.R_WIDTH:
+                            case IDPanel.RT_WIDTH:
                                 delta = NewValue - r.Width;
                                 r.Width = NewValue;
                                 break;
 
-                            case Const.R_HEIGHT:
+                            case IDPanel.RT_HEIGHT:
                                 delta = NewValue - r.Height;
                                 r.Height = NewValue;
                                 break;
                         }
-                        if (PanMode == GD.PM_LIST)
+                        if (PanMode == Glb.PANEL_LIST)
                         {
                             r.Left = r.Left - (ShowRowSelector ? 20 : 0);
                         }
                         Groups[ObjIndex].set_GrpRect(PanMode, r);
 
                         // spostiamo anche i campi del gruppo con left e top rispetto all'angolo del gruppo
-                        if (RType == Const.R_LEFT || RType == Const.R_TOP)
+                        if (RType == IDPanel.RT_LEFT || RType == IDPanel.RT_TOP)
                         {
                             for (v = 0; v < Fields.Length; v++) 
                             {
                                 if (Fields[v].Group == ObjIndex) 
                                 {
                                     r = Fields[v].FldRect(PanMode);
-                                    if (RType == Const.R_LEFT)
+                                    if (RType == IDPanel.RT_LEFT)
                                         r.Left = r.Left + delta;
                                     else
                                         r.Top = r.Top + delta;
 
-                                    if (PanMode == GD.PM_LIST)
+                                    if (PanMode == Glb.PANEL_LIST)
                                     {
                                         r.Left = r.Left - (ShowRowSelector ? 20 : 0);
                                     }
@@ -319,51 +312,51 @@ namespace com.obrivia.ids
                     }
                     break;
 
-                case Const.OT_FIELD:
+                case Glb.OBJ_FIELD:
                     r = Fields[ObjIndex].FldRect(PanMode);
                     switch (RType)
                     {
-                        case Const.R_LEFT:
+                        case IDPanel.RT_LEFT:
                             // In list mode, a column field (visible in list and form) ignores
                             // left, top and height. Only its width is applied, with delta as the
                             // change.
-                            if (PanMode == GD.PM_FORM || (PanMode == GD.PM_LIST && 
-                                ((Fields[ObjIndex].Flags & GD.PF_LIST) != 0) && 
-                                ((Fields[ObjIndex].Flags & GD.PF_PRINTLIST) == 0))) //CQ 17998
+                            if (PanMode == Glb.PANEL_FORM || (PanMode == Glb.PANEL_LIST && 
+                                ((Fields[ObjIndex].Flags & Glb.FLD_INLIST) != 0) && 
+                                ((Fields[ObjIndex].Flags & Glb.FLD_LISTLIST) == 0))) //CQ 17998
                             {
                                 delta = NewValue - r.Left;
                                 r.Left = NewValue;
                             }
                             break;
 
-                        case Const.R_TOP:
-                            if (PanMode == GD.PM_FORM || (PanMode == GD.PM_LIST && 
-                                ((Fields[ObjIndex].Flags & GD.PF_LIST) != 0) && 
-                                ((Fields[ObjIndex].Flags & GD.PF_PRINTLIST) == 0))) //CQ 17998
+                        case IDPanel.RT_TOP:
+                            if (PanMode == Glb.PANEL_FORM || (PanMode == Glb.PANEL_LIST && 
+                                ((Fields[ObjIndex].Flags & Glb.FLD_INLIST) != 0) && 
+                                ((Fields[ObjIndex].Flags & Glb.FLD_LISTLIST) == 0))) //CQ 17998
                             {
                                 delta = NewValue - r.Top;
                                 r.Top = NewValue;
                             }
                             break;
 
-                        case Const.R_WIDTH:
+                        case IDPanel.RT_WIDTH:
                             delta = NewValue - r.Width;
                             r.Width = NewValue;
                             break;
 
-                        case Const.R_HEIGHT:
-                            if (PanMode == GD.PM_FORM || (PanMode == GD.PM_LIST && 
-                                ((Fields[ObjIndex].Flags & GD.PF_LIST) != 0) && 
-                                ((Fields[ObjIndex].Flags & GD.PF_PRINTLIST) == 0))) //CQ 17998
+                        case IDPanel.RT_HEIGHT:
+                            if (PanMode == Glb.PANEL_FORM || (PanMode == Glb.PANEL_LIST && 
+                                ((Fields[ObjIndex].Flags & Glb.FLD_INLIST) != 0) && 
+                                ((Fields[ObjIndex].Flags & Glb.FLD_LISTLIST) == 0))) //CQ 17998
                             {
                                 delta = NewValue - r.Height;
                                 r.Height = NewValue;
                             }
                             break;
                     }
-                    if (PanMode == GD.PM_LIST && 
-                        ((Fields[ObjIndex].Flags & GD.PF_LIST) != 0) && 
-                        ((Fields[ObjIndex].Flags & GD.PF_PRINTLIST) == 0)) //CQ 17998
+                    if (PanMode == Glb.PANEL_LIST && 
+                        ((Fields[ObjIndex].Flags & Glb.FLD_INLIST) != 0) && 
+                        ((Fields[ObjIndex].Flags & Glb.FLD_LISTLIST) == 0)) //CQ 17998
                     {
                         r.Left = r.Left - (ShowRowSelector ? 20 : 0);
                     }
@@ -371,15 +364,15 @@ namespace com.obrivia.ids
                     
                     // When a column widens or moves, every later column shifts by delta so columns
                     // stay contiguous.
-                    if (PanMode == GD.PM_LIST && 
-                        ((Fields[ObjIndex].Flags & GD.PF_LIST) != 0) 
-                        && ((Fields[ObjIndex].Flags & GD.PF_PRINTLIST) != 0)) //CQ 17998
+                    if (PanMode == Glb.PANEL_LIST && 
+                        ((Fields[ObjIndex].Flags & Glb.FLD_INLIST) != 0) 
+                        && ((Fields[ObjIndex].Flags & Glb.FLD_LISTLIST) != 0)) //CQ 17998
                     {
                         // spostiamo anche tutti gli altri campi che hanno left piu' grande di quello attuale	
                         // (piu' a destra) seguendo il movimento del campo attuale                      
                         for (v = ObjIndex + 1; v < Fields.Length; v++) 
                         {
-                            if (((Fields[v].Flags & GD.PF_LIST) != 0) && ((Fields[v].Flags & GD.PF_PRINTLIST) != 0))//CQ 17998
+                            if (((Fields[v].Flags & Glb.FLD_INLIST) != 0) && ((Fields[v].Flags & Glb.FLD_LISTLIST) != 0))//CQ 17998
                             {
                                 r = Fields[v].FldRect(PanMode);
                                 r.Left = r.Left + delta;
@@ -395,11 +388,11 @@ namespace com.obrivia.ids
                                 // Only groups other than this field's own group are shifted,
                                 // detected through their first later column. The field's own group
                                 // is adjusted below.
-                                if (Fields[w].Group == v && Fields[ObjIndex].Group != v && ((Fields[w].Flags & GD.PF_LIST) != 0) && ((Fields[w].Flags & GD.PF_PRINTLIST) != 0))//CQ 17998
+                                if (Fields[w].Group == v && Fields[ObjIndex].Group != v && ((Fields[w].Flags & Glb.FLD_INLIST) != 0) && ((Fields[w].Flags & Glb.FLD_LISTLIST) != 0))//CQ 17998
                                 {
                                     r = Groups[v].GrpRect(PanMode);
                                     r.Left = r.Left + delta;
-                                    if (PanMode == GD.PM_LIST)
+                                    if (PanMode == Glb.PANEL_LIST)
                                     {
                                             r.Left = r.Left - (ShowRowSelector ? 20 : 0);
                                     }
@@ -416,11 +409,11 @@ namespace com.obrivia.ids
                         r = Groups[Fields[ObjIndex].Group].GrpRect(PanMode);
                         switch (RType)
                         {
-                            case Const.R_LEFT:
+                            case IDPanel.RT_LEFT:
 
-                                if ((PanMode == GD.PM_LIST) && 
-                                    ((Fields[ObjIndex].Flags & GD.PF_LIST) != 0) && 
-                                    ((Fields[ObjIndex].Flags & GD.PF_PRINTLIST) != 0)) //CQ 17998
+                                if ((PanMode == Glb.PANEL_LIST) && 
+                                    ((Fields[ObjIndex].Flags & Glb.FLD_INLIST) != 0) && 
+                                    ((Fields[ObjIndex].Flags & Glb.FLD_LISTLIST) != 0)) //CQ 17998
                                 {
                                     r.Left = r.Left + delta;
                                 }
@@ -433,11 +426,11 @@ namespace com.obrivia.ids
                                 }
                                 break;
 
-                            case Const.R_TOP:
+                            case IDPanel.RT_TOP:
 
-                                if ((PanMode == GD.PM_LIST) && 
-                                    ((Fields[ObjIndex].Flags & GD.PF_LIST) != 0) && 
-                                    ((Fields[ObjIndex].Flags & GD.PF_PRINTLIST) != 0))//CQ 17998
+                                if ((PanMode == Glb.PANEL_LIST) && 
+                                    ((Fields[ObjIndex].Flags & Glb.FLD_INLIST) != 0) && 
+                                    ((Fields[ObjIndex].Flags & Glb.FLD_LISTLIST) != 0))//CQ 17998
                                 {
                                     r.Top = r.Top + delta;
                                 }
@@ -450,11 +443,11 @@ namespace com.obrivia.ids
                                 }
                                 break;
 
-                            case Const.R_WIDTH:
+                            case IDPanel.RT_WIDTH:
 
-                                if ((PanMode == GD.PM_LIST) && 
-                                    ((Fields[ObjIndex].Flags & GD.PF_LIST) != 0) && 
-                                    ((Fields[ObjIndex].Flags & GD.PF_PRINTLIST) != 0))//CQ 17998
+                                if ((PanMode == Glb.PANEL_LIST) && 
+                                    ((Fields[ObjIndex].Flags & Glb.FLD_INLIST) != 0) && 
+                                    ((Fields[ObjIndex].Flags & Glb.FLD_LISTLIST) != 0))//CQ 17998
                                 {
                                     r.Width = r.Width + delta;
                                 }
@@ -467,11 +460,11 @@ namespace com.obrivia.ids
                                 }
                                 break;
 
-                            case Const.R_HEIGHT:
+                            case IDPanel.RT_HEIGHT:
 
-                                if ((PanMode == GD.PM_LIST) 
-                                    && ((Fields[ObjIndex].Flags & GD.PF_LIST) != 0) && 
-                                    ((Fields[ObjIndex].Flags & GD.PF_PRINTLIST) != 0))//CQ 17998
+                                if ((PanMode == Glb.PANEL_LIST) 
+                                    && ((Fields[ObjIndex].Flags & Glb.FLD_INLIST) != 0) && 
+                                    ((Fields[ObjIndex].Flags & Glb.FLD_LISTLIST) != 0))//CQ 17998
                                 {
                                     r.Height = r.Height + delta;
                                 }
@@ -481,7 +474,7 @@ namespace com.obrivia.ids
                                 }
                                 break;
                         }
-                        if (PanMode == GD.PM_LIST)
+                        if (PanMode == Glb.PANEL_LIST)
                         {
                             r.Left = r.Left - (ShowRowSelector ? 20 : 0);
                         }
@@ -502,7 +495,7 @@ namespace com.obrivia.ids
 	        {
 		        iEnableInsertWhenLocked= NewValue; 
 		        set_RD(true); 
-		        RD3Change(GD.RD3_ENABLEINSERTWHENLOCKED);
+		        RD3Change(PROP_ENABLEINSERTWHENLOCKED);
 	        }
         }
 
@@ -522,7 +515,7 @@ namespace com.obrivia.ids
 
 		        iEnableMultipleSel= NewValue; 
 		        set_RD(true); 
-		        RD3Change(GD.RD3_ENABLEMULTIPLESEL);
+		        RD3Change(PROP_ENABLEMSEL);
 	        }
         }
         public bool ShowMultipleSel() 
@@ -538,7 +531,7 @@ namespace com.obrivia.ids
 		        if (!flCheckLayout)
 			        return iShowMultipleSel;
 
-		        if (PanelMode == GD.PM_LIST)
+		        if (PanelMode == Glb.PANEL_LIST)
 			        return iShowMultipleSel;
 	        }
 	        return false;
@@ -558,7 +551,7 @@ namespace com.obrivia.ids
 
             IDVariant pvCancel = new IDVariant(false);
             if (MainFrm != null)
-                MainFrm.DTTObj.AddMsg(GD.BBSTAT_MSG_METHOD, iGuid, 63, "IDPanel.OnShowMultipleSelection", "Panel " + GetDTTCaption() + ": fire OnShowMultipleSelection event");
+                MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 63, "IDPanel.OnShowMultipleSelection", "Panel " + GetDTTCaption() + ": fire OnShowMultipleSelection event");
             // The handler can cancel through pvCancel. In that case the stored value is kept.
             Parent.OnShowMultipleSelection(this, new IDVariant(NewValue), pvCancel, new IDVariant(UserOperation));
 
@@ -567,18 +560,18 @@ namespace com.obrivia.ids
             else
             {
                 if (MainFrm != null)
-                    MainFrm.DTTObj.AddMsg(GD.BBSTAT_MSG_METHOD, iGuid, 77, "IDPanel.OnShowMultipleSelection", "Panel " + GetDTTCaption() + ": ShowMultipleSelection canceled");
+                    MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 77, "IDPanel.OnShowMultipleSelection", "Panel " + GetDTTCaption() + ": ShowMultipleSelection canceled");
                     
             }
 	        // A redraw is sent even on cancel so the client goes back to the stored state.
 	        set_RD(true);
-	        RD3Change(GD.RD3_SHOWMULTIPLESEL);
+	        RD3Change(PROP_SHOWMSEL);
         }
 
         public bool ActiveMultipleSel() 
         { 
 	        // Active only while multiple selection is enabled and the panel is in list mode.
-	        return EnableMultipleSel() && iActiveMultipleSel && PanelMode == GD.PM_LIST;
+	        return EnableMultipleSel() && iActiveMultipleSel && PanelMode == Glb.PANEL_LIST;
         }
 
         public void set_ActiveMultipleSel(bool NewValue) 
@@ -600,7 +593,7 @@ namespace com.obrivia.ids
 	        if (SelectAllOnlyVisible() != NewValue) 
 	        {
 		        iSelectAllOnlyVisible= NewValue; 
-		        RD3Change(GD.RD3_SELECTALLONLYVISIBLE);
+		        RD3Change(PROP_SELECTALL);
 	        }
         }
 
@@ -812,7 +805,7 @@ namespace com.obrivia.ids
 					        if (flCancel.isTrue())
                             {
                                 if (MainFrm != null)
-                                    MainFrm.DTTObj.AddMsg(GD.BBSTAT_MSG_METHOD, iGuid, 79, "IDPanel.DeleteRecord", "Panel " + GetDTTCaption() + ": record delete canceled");	
+                                    MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 79, "IDPanel.DeleteRecord", "Panel " + GetDTTCaption() + ": record delete canceled");	
                             }
                             else
                                 doc.set_Deleted(true);
@@ -903,7 +896,7 @@ namespace com.obrivia.ids
 	        // On the first page, if the cursor row now lies past the last record, input moves to
 	        // the last existing row.
 	        if (i1==1 && AttR>=i2)
-		        SetInput(i2-1, FocusedColumn(), GD.PES_AS_INIT, false);
+		        SetInput(i2-1, FocusedColumn(), (int) EFocusPriority.PRIO_SET, false);
 	        
 	        Queries[0].UpdateIMDB(AttR, true, false, true) ;
 
@@ -924,10 +917,10 @@ namespace com.obrivia.ids
         public void MultipleDuplicate(WebEntryPoint w) 
         {
             // Duplication is refused while the panel status is ST_DONE.
-            if (Status() == GD.ST_DONE)             
+            if (Status() == Glb.PS_DATA)             
             {
                 if (MainFrm != null)
-                    MainFrm.DTTObj.AddMsg(GD.BBSTAT_MSG_LOG, iGuid, 193, "IDPanel.MultipleDuplicate", "Panel " + GetDTTCaption() + ": duplicate not done (status = UPDATED)");
+                    MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_WARN, iGuid, 193, "IDPanel.MultipleDuplicate", "Panel " + GetDTTCaption() + ": duplicate not done (status = UPDATED)");
                 return;
             }
 	        if (!IsDO())
@@ -951,7 +944,7 @@ namespace com.obrivia.ids
 						        IDVariant value;
 						        if (Queries[0].IMDBDataSource > -1)
 						        {
-							        value= IMDB.Value(Queries[0].IMDBDataSource, MasterFields[t].GetIMDBIdx(), GD.IMDBVF_CURRENT);
+							        value= IMDB.Value(Queries[0].IMDBDataSource, MasterFields[t].GetIMDBIdx(), 0);
 						        }
 						        else
 						        {
@@ -967,7 +960,7 @@ namespace com.obrivia.ids
 						        // Only the first string field marked PF_AUTODUPLICATE gets the
 						        // 7-character " (Copy)" suffix, and only when it still fits. For
 						        // example, "Rossi" (5 characters) needs MaxLength >= 12.
-						        if (!trovatoStr && (MasterFields[t].Flags & GD.PF_AUTODUPLICATE) != 0 && Glb.ClassDT(MasterFields[t].DataType)==GD.CD_StringValue && MasterFields[t].MaxLength >= (value.stringValue().Length + 7))
+						        if (!trovatoStr && (MasterFields[t].Flags & Glb.FLD_ISKEY) != 0 && Glb.ClassDT(MasterFields[t].DataType)==Glb.DTC_CHAR && MasterFields[t].MaxLength >= (value.stringValue().Length + 7))
 						        {
 							        trovatoStr= true;
 							        rowValues.Add(new IDVariant(value + " (Copy)"));
@@ -1020,7 +1013,7 @@ namespace com.obrivia.ids
 				        if (mulvalues.Count != k)
 				        {
                             if (MainFrm != null)
-                                MainFrm.DTTObj.AddMsg(GD.BBSTAT_MSG_LOG, iGuid, 194, "IDPanel.MultipleDuplicate", "Panel " + GetDTTCaption() + ": can't duplicate all rows because there are not enough empty rows in the panel (" + mulvalues.Count + " rows to be duplicated and only " + k + " duplicated)");
+                                MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_WARN, iGuid, 194, "IDPanel.MultipleDuplicate", "Panel " + GetDTTCaption() + ": can't duplicate all rows because there are not enough empty rows in the panel (" + mulvalues.Count + " rows to be duplicated and only " + k + " duplicated)");
 					        break;
 				        }
 			        }
@@ -1078,7 +1071,7 @@ namespace com.obrivia.ids
 					        // Each selected document is duplicated with all fields. A failure to
 					        // add one copy is ignored and the loop continues with the next
 					        // document.
-					        IDDocument newdoc= Obj.Duplicate(GD.DUP_ALLFIELDS);
+					        IDDocument newdoc= Obj.Duplicate(9999);
 					        try
 					        {
 						        Coll.Add(newdoc);
@@ -1105,7 +1098,7 @@ namespace com.obrivia.ids
 
         public void SetTabOrder(int FldIndex, int TabOrder, int PanMode)
         {
-            if (PanMode == GD.PM_FORM)
+            if (PanMode == Glb.PANEL_FORM)
             {
                 // The tables map tab position to field index and are sized UFields() + 1.
                 if (FormTabOrder == null)
@@ -1125,7 +1118,7 @@ namespace com.obrivia.ids
             // Without tables, tab position and field index coincide.
             if (IsAdvTabOrderEnabled())
             {
-                if (PanMode == GD.PM_FORM)
+                if (PanMode == Glb.PANEL_FORM)
                     return FormTabOrder[FldIndex];
                 else
                     return ListTabOrder[FldIndex];
@@ -1140,9 +1133,9 @@ namespace com.obrivia.ids
             {
                 int fieldIdx = 0;
                 // If the field index is not found, the table length is returned.
-                for (fieldIdx = 0; fieldIdx < (PanMode == GD.PM_LIST ? ListTabOrder.Length : FormTabOrder.Length); fieldIdx++)
+                for (fieldIdx = 0; fieldIdx < (PanMode == Glb.PANEL_LIST ? ListTabOrder.Length : FormTabOrder.Length); fieldIdx++)
                 {
-                    if ((PanMode == GD.PM_LIST ? ListTabOrder[fieldIdx] : FormTabOrder[fieldIdx]) == FldIndex)
+                    if ((PanMode == Glb.PANEL_LIST ? ListTabOrder[fieldIdx] : FormTabOrder[fieldIdx]) == FldIndex)
                         break;
                 }
                 return fieldIdx;
@@ -1154,7 +1147,7 @@ namespace com.obrivia.ids
         public void InitTabOrder()
         {
             // Both modes are filled from the same field order.
-            for (int panMode = GD.PM_LIST; panMode <= GD.PM_FORM; panMode++)
+            for (int panMode = Glb.PANEL_LIST; panMode <= Glb.PANEL_FORM; panMode++)
             {
                 int tabOrder = 0;
                 for (int i = 0; i < Fields.Length; i++) 
@@ -1163,16 +1156,16 @@ namespace com.obrivia.ids
                     // other fields follow, which is why the second loop starts at 1 so field 0 is
                     // not listed twice.
                     if (i == 0 || 
-                        (Fields[i].Flags & GD.PF_LIST) != 0 || 
-                        (Fields[i].Flags & GD.PF_GRID) != 0) 
+                        (Fields[i].Flags & Glb.FLD_INLIST) != 0 || 
+                        (Fields[i].Flags & Glb.FLD_INFORM) != 0) 
                     {
                         SetTabOrder(Fields[i].Index, tabOrder++, panMode);
                     }
                 }
                 for (int i = 1; i < Fields.Length; i++) 
                 {
-                    if ((Fields[i].Flags & GD.PF_LIST) == 0 && 
-                        (Fields[i].Flags & GD.PF_GRID) == 0) 
+                    if ((Fields[i].Flags & Glb.FLD_INLIST) == 0 && 
+                        (Fields[i].Flags & Glb.FLD_INFORM) == 0) 
                     {
                         SetTabOrder(Fields[i].Index, tabOrder++, panMode);
                     }
@@ -1187,15 +1180,15 @@ namespace com.obrivia.ids
         /// </summary>
         public void VerifyTabOrder()
         {
-            for (int panMode = GD.PM_LIST; panMode <= GD.PM_FORM; panMode++)
+            for (int panMode = Glb.PANEL_LIST; panMode <= Glb.PANEL_FORM; panMode++)
             {
                 List<PField> tabOrderFields = new List<PField>();
                 List<PField> invTabOrderFields = new List<PField>();
                 for (int i = 0; i < Fields.Length; i++) 
                 {
                     if (i == 0 || 
-                        (Fields[i].Flags & GD.PF_LIST) != 0 || 
-                        (Fields[i].Flags & GD.PF_GRID) != 0) 
+                        (Fields[i].Flags & Glb.FLD_INLIST) != 0 || 
+                        (Fields[i].Flags & Glb.FLD_INFORM) != 0) 
                     {
                         int idx = 0;
                         for (; idx < tabOrderFields.Count; idx++)
@@ -1222,12 +1215,12 @@ namespace com.obrivia.ids
 
         public void MoveField(int FldIndex)
         {
-            MoveField(FldIndex, -1, GD.PM_LIST);
+            MoveField(FldIndex, -1, Glb.PANEL_LIST);
         }
 
         public void MoveField(int FldIndex, int BeforeFieldIndex)
         {
-            MoveField(FldIndex, BeforeFieldIndex, GD.PM_LIST);
+            MoveField(FldIndex, BeforeFieldIndex, Glb.PANEL_LIST);
         }
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using com.obrivia.doc;
-using com.obrivia.dtt;
 
 namespace com.obrivia.ids {
     public sealed partial class IDPanel : WebFrame {
@@ -97,7 +96,7 @@ namespace com.obrivia.ids {
                 int a = ValidatingRow;
                 ValidatingRow = AttR;
                 for (int i = 0; i < Fields.Length; i++) {
-                    ((PFieldValue)Fields[i].bValues(AttR)).SetAck(true);
+                    Fields[i].bValues(AttR).SetAck(true);
                 }
                 ValidatingRow = a;
             }
@@ -684,7 +683,7 @@ namespace com.obrivia.ids {
                 // Only list fields whose data type class is 1 are collected; anything else returns
                 // an empty list.
                 if ((Fields[FldIdx].IdxPanel == 0) && (Glb.ClassDT(Fields[FldIdx].DataType) == 1)) {
-                    if ((Status() == (int)PStatus.PSTAT_QUERY) || (Status() == (int)PStatus.PSTAT_CHANGING)) {
+                    if ((Status() == (int)Glb.PS_QBE) || (Status() == (int)Glb.PS_UPDATE)) {
                         int rc = 0;
                         IDDocument idoc;
                         int imdbidx = Queries[0].IMDBDataSource;
@@ -698,7 +697,7 @@ namespace com.obrivia.ids {
                                 if (doc != null) {
                                     // A single document contributes its value only in query
                                     // status.
-                                    if (Status() == (int)PStatus.PSTAT_QUERY) {
+                                    if (Status() == (int)Glb.PS_QBE) {
                                         IDVariant v = (IDVariant)doc.GetPropByIndex(DOIdx);
                                         if (v.Type != 0) {
                                             retValue.Add((object)(v));
@@ -714,7 +713,7 @@ namespace com.obrivia.ids {
                                     // are skipped in the source and taken from the field buffers
                                     // below, so unsaved edits are counted. Example: limit 10,
                                     // NumRows 5 skips rows 10 to 14.
-                                    bool skipit = (Status() == (int)PStatus.PSTAT_CHANGING) && ((rc >= limit) &&
+                                    bool skipit = (Status() == (int)Glb.PS_UPDATE) && ((rc >= limit) &&
                                         (rc < (limit + NumRows)));
                                     if (!skipit) {
                                         idoc = Queries[0].IDColl.GetAt();
@@ -733,7 +732,7 @@ namespace com.obrivia.ids {
                                 int FSQLIdx = Fields[FldIdx].GetIMDBIdx();
                                 IMDB.TblMoveFirst(imdbidx, 10);
                                 while (!IMDB.Eof(imdbidx, 10)) {
-                                    bool skipit = (Status() == (int)PStatus.PSTAT_CHANGING) && ((rc >= limit) && (rc < (limit + NumRows)));
+                                    bool skipit = (Status() == (int)Glb.PS_UPDATE) && ((rc >= limit) && (rc < (limit + NumRows)));
                                     if (!skipit) {
                                         IDVariant v = (IDVariant)IMDB.Value(imdbidx, FSQLIdx, 10);
                                         // Empty values (Type 0) are left out of every source.
@@ -754,7 +753,7 @@ namespace com.obrivia.ids {
                                     Queries[0].RS.MoveFirst();
                                 }
                                 while (!Queries[0].RS.EOF()) {
-                                    bool skipit = (Status() == (int)PStatus.PSTAT_CHANGING) && ((rc >= limit) && (rc < (limit + NumRows)));
+                                    bool skipit = (Status() == (int)Glb.PS_UPDATE) && ((rc >= limit) && (rc < (limit + NumRows)));
                                     if (!skipit) {
                                         IDVariant v = (IDVariant)Queries[0].RS.Get(FSQLIdx);
                                         if (v.Type != 0) {
@@ -769,7 +768,7 @@ namespace com.obrivia.ids {
                                 }
                             }
                         }
-                        if (Status() == (int)PStatus.PSTAT_CHANGING) {
+                        if (Status() == (int)Glb.PS_UPDATE) {
                             for (int j = 0; j < NumRows; j++) {
                                 IDVariant v = (IDVariant)Fields[FldIdx].bValues(j).Value;
                                 if (v.Type != 0) {
@@ -879,7 +878,7 @@ namespace com.obrivia.ids {
                 if (Queries[0].Document != null) {
                     b = Queries[0].Document.IsModified();
                 } else {
-                    b = (Status() == (int)PStatus.PSTAT_CHANGING);
+                    b = (Status() == (int)Glb.PS_UPDATE);
                 }
             }
             if (!b) {

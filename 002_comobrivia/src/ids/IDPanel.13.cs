@@ -44,9 +44,9 @@ public String ExportData(bool flOpen, bool flUser, String encoding)
 
           Encoding enc;
           // A null or empty encoding falls back to the application setting: UTF-8 when ExportUTF8
-          // is on, otherwise the system default code page.
+          // is on, otherwise code page 1252.
           if (encoding == null || encoding == "")
-             enc = MainFrm.ParamsObj().ExportUTF8 ? System.Text.Encoding.UTF8 : System.Text.Encoding.Default;
+             enc = MainFrm.ParamsObj().ExportUTF8 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(1252);
           else
              enc = System.Text.Encoding.GetEncoding(encoding);
 
@@ -65,10 +65,10 @@ public String ExportData(bool flOpen, bool flUser, String encoding)
           // otherwise headers and values fall out of column alignment.
           for(i=0;i<Fields.Length;i++)
           { fldidx=GetTabOrderFieldIdx(i,this.PanelMode);
-            if (Fields[fldidx].IdxPanel>=0&&Fields[fldidx].DataType!=DATA_TYPES.DATA_TYPES_MASTER
+            if (Fields[fldidx].IdxPanel>=0&&Fields[fldidx].DataType!=Glb.DT_UNSPEC
                   &&Fields[fldidx].IsVisible(AttR,false))
-                if (HasListVisibilityControl()==false||Fields[fldidx].VisualFlag(VS_SA.VS_SA_LIST_VISIBILITY)==false)
-                   if ((VS.Flags(Fields[fldidx].VisualStyle)&VS_SAE.VS_SAE_COLLAPSED)==0)
+                if (HasListVisibilityControl()==false||Fields[fldidx].VisualFlag(8192)==false)
+                   if ((VS.Flags(Fields[fldidx].VisualStyle)&0x00800000)==0)
                       s.addToken(new IDVariant(Fields[fldidx].Header));
           }
           w.WriteLine(s.getString());
@@ -84,14 +84,14 @@ public String ExportData(bool flOpen, bool flUser, String encoding)
                set_ActualPosition(opos);
                for (i = 0; i < Fields.Length; i++)
                { fldidx=GetTabOrderFieldIdx(i,this.PanelMode);
-                 if (Fields[fldidx].IdxPanel>=0&&Fields[fldidx].DataType!=DATA_TYPES.DATA_TYPES_MASTER
+                 if (Fields[fldidx].IdxPanel>=0&&Fields[fldidx].DataType!=Glb.DT_UNSPEC
                      &&Fields[fldidx].IsVisible(AttR,false))
                   { if (HasListVisibilityControl()==false
-                            ||Fields[fldidx].VisualFlag(VS_SA.VS_SA_LIST_VISIBILITY)==false)
-                       if ((VS.Flags(Fields[fldidx].VisualStyle)&VS_SAE.VS_SAE_COLLAPSED)==0)
-                          { if ((Fields[fldidx].Flags & FIELD_FLAGS.FIELD_FLAGS_BINARY) == 0)
+                            ||Fields[fldidx].VisualFlag(8192)==false)
+                       if ((VS.Flags(Fields[fldidx].VisualStyle)&0x00800000)==0)
+                          { IDVariant v; if ((Fields[fldidx].Flags & 0x40) == 0)
                               { PValue val = Fields[fldidx].bValues(AttR);
-                                IDVariant v = val.Value;
+                                v = val.Value;
                                 bool rawOK = true;
                                 String visMask = VS.Mask(Fields[fldidx].VisualStyle);
                                 // A field-level mask overrides the visual style mask and turns off
@@ -103,7 +103,7 @@ public String ExportData(bool flOpen, bool flUser, String encoding)
                                 // A mask of "=" and combo-list editors skip client formatting and
                                 // keep the value as it is.
                                 if (visMask.Equals("=") == false &&
-                                     Fields[fldidx].EditorType != EDITOR_TYPES.EDITOR_TYPES_COMBO_LIST
+                                     Fields[fldidx].EditorType != 2
                                    )
                                    { IDVariant cdv = new IDVariant();
                                      IDVariant cmv = new IDVariant();
@@ -113,14 +113,14 @@ public String ExportData(bool flOpen, bool flUser, String encoding)
                                    }
                                 // Static-list fields export the name of the first value-list entry
                                 // rather than the stored value.
-                                if (Fields[fldidx].VisualFlag(VS_SA.VS_SA_AS_STATIC_LIST) && val.ValueListIndexes.Length>0)
+                                if (Fields[fldidx].VisualFlag(0x4000) && val.ValueListIndexes.Length>0)
                                    v=new IDVariant(val.ValueListIndexes[0].Name);
                                 // Only a string field whose current value is numeric can be
                                 // damaged by a spreadsheet reading it as a number. For example,
                                 // "123456789" is longer than 8 characters and above 100000000, and
                                 // "00123" has a leading zero followed by a valid number "0123";
                                 // both get fixed.
-                                if (IDL.IsNumber(v) && Glb.ClassDT(Fields[fldidx].DataType)==DATA_TYPES.DATA_TYPES_STRING && v.Type==IDVariant.NUMBER)
+                                if (IDL.IsNumber(v) && Glb.ClassDT(Fields[fldidx].DataType)==Glb.DTC_CHAR && v.Type==IDVariant.STRING)
                                   { String nn=v.stringValue();
                                     bool fix=false;
                                     if (nn.Length>8&&v.longValue()>100000000)
@@ -195,10 +195,10 @@ public void ClearScrollTips()
 public void RefreshScrollTips()
   { if (this.MainFrm.ParamsObj().UseRD3)
        return;
-    // Only fluid panels build tips, and in find mode the update is postponed through
+    // Only panels with a record scrollbar build tips, and in form layout the update is postponed through
     // MustUpdateScrollTip.
-    if ((Flags&PANEL_FLAGS.PANEL_FLAGS_FLUID_PANEL)!=0)
-    { if (this.PanelMode==PanelModes.PFIND)
+    if ((Flags&Glb.PAN_SCROLLREC)!=0)
+    { if (this.PanelMode==Glb.PANEL_FORM)
           this.MustUpdateScrollTip=true;
       else
        { this.MustUpdateScrollTip=false;
@@ -356,7 +356,7 @@ internal String GetQBETips(bool UseHTML)
       res.Append("<table>");
     // Tips are produced only while the panel is in query status, one entry per master field that
     // has a last QBE criterion.
-    if (Status()==PANEL_STATUS.STATUS_QUERY)
+    if (Status()==Glb.PS_QBE)
     { for(int i=0;i<this.UMaster();i++)
       { PField fld=MasterFields[i];
         String cri=fld.LastQBE;
@@ -441,7 +441,7 @@ internal String GetQBETips(bool UseHTML)
                       // On like-enabled string fields, "#" is described as does not start with,
                       // contain or end with, depending on PanelsLikeMode and a leading or trailing
                       // "*" or "%".
-                      if (Glb.ClassDT(fld.DataType)==DATA_TYPES.DATA_TYPES_STRING && fld.QBELike)
+                      if (Glb.ClassDT(fld.DataType)==Glb.DTC_CHAR && fld.QBELike)
                          { c=c.Substring(1);
                            if (MainFrm.ParamsObj().PanelsLikeMode==1)
                                   str2add=MainFrm.RTCObj.GetConst("28784B70-22BB-46CE-AA32-F9557EF5F31C","non comincia per")+(UseHTML ? " <span>"+Glb.HTMLEncode(DecodeValueList(fld, c))+"</span>" : " "+DecodeValueList(fld, c));
@@ -570,7 +570,7 @@ internal String GetQBETips(bool UseHTML)
                     }
                     // A like-enabled string criterion that no lookup described is shown as starts
                     // with, contains or ends with, using the same wildcard rules as "#".
-                    if (linkAValore==false && skipnocase==false && Glb.ClassDT(fld.DataType)==DATA_TYPES.DATA_TYPES_STRING && fld.QBELike && c.Length>0)
+                    if (linkAValore==false && skipnocase==false && Glb.ClassDT(fld.DataType)==Glb.DTC_CHAR && fld.QBELike && c.Length>0)
                        { if (MainFrm.ParamsObj().PanelsLikeMode==1)
                             tmpVal=MainFrm.RTCObj.GetConst("7AF4A3F7-0A4B-4FE1-A585-60370C8C2B6A","comincia per")+(UseHTML ? " <span>"+Glb.HTMLEncode(DecodeValueList(fld, c))+"</span>" : " "+DecodeValueList(fld, c));
                          else

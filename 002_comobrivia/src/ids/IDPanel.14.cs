@@ -7,9 +7,6 @@ namespace com.obrivia.ids
 // -----------------------------------------------------------------------
 using System.Data.Odbc;
 
-using com.obrivia.util;
-using com.obrivia.web;
-using com.obrivia.edit;
 using com.obrivia.doc;
 
 	public sealed partial class	IDPanel : WebFrame
@@ -168,7 +165,7 @@ using com.obrivia.doc;
 		/// </summary>
 		internal override XMLNode RD3RenderDifferences(XMLNode mynode, XMLNode pnode, bool fulltree)
 		{
-		  DTTTrace("Render differences", "For panel "+GetDTTCaption());
+		  MainFrm.DTTObj.AddTraceItem(iGuid, DTTEngine.TRC_ITPANEL, "Render differences", "For panel "+GetDTTCaption());
 			bool retcode = RD3Changed;
 
 			if (fulltree && DynamicRows > 0) {

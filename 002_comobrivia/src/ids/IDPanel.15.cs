@@ -13,8 +13,6 @@ using System.Data.OleDb;
 using System.Drawing.Text;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
 
 namespace com.obrivia.ids
 {
@@ -77,47 +75,47 @@ namespace com.obrivia.ids
 			{		
 				// Locking only applies in find or edit mode; in other states the lock state is
 				// left unchanged, but the frame may still be refreshed below.
-				if(iStatus == PStatFindMode || iStatus == PStatEditMode)
+				if(iStatus == Glb.PS_QBE || iStatus == Glb.PS_DATA)
 				{
 					MainFrm.DTTObj.SetRequestName("Lock Panel","Panel " + GetDTTCaption() + ": locked",50);	
 					MainFrm.DTTObj.AddTestItem(iGuid,31, "Panel " + GetDTTCaption() + " locked","", "lock");
 					MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Blocca il pannello " + GetDTTCaption());
-					Locked(true);
-					RD(true);
-					RD3FrameChange(PanButMode, false);
+					set_Locked(true);
+					set_RD(true);
+					RD3FrameChange(RD3Glb.WFR_LOCKED, false);
 				}
 				// When lock changes are handled by the toolbar event definition, the toolbar mode
 				// is sent again if the panel did not end up locked, so the client button matches
 				// the server state. Otherwise it is sent again if the panel did end up locked.
-				if((ToolbarEventDef & PanButLock) > 0)
+				if((ToolbarEventDef & RD3Glb.EVENT_CLIENTSIDE) > 0)
 				{
-					if(!Locked()) RD3FrameChange(PanButMode);						
+					if(!Locked()) RD3FrameChange(RD3Glb.WFR_LOCKED);						
 				}
 				else
 				{
-					if(Locked()) RD3FrameChange(PanButMode);
+					if(Locked()) RD3FrameChange(RD3Glb.WFR_LOCKED);
 				}
 			}
 			else if(cmd.Equals("unlock"))
 			{		
-				if(iStatus == PStatFindMode || iStatus == PStatEditMode)
+				if(iStatus == Glb.PS_QBE || iStatus == Glb.PS_DATA)
 				{
 					MainFrm.DTTObj.SetRequestName("Unlock Panel","Panel " + GetDTTCaption() + ": unlocked",50);	
 					MainFrm.DTTObj.AddTestItem(iGuid,31, "Panel " + GetDTTCaption() + " unlocked","", "lock");
 					MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Sblocca il pannello " + GetDTTCaption());
-					Locked(false);
-					RD(true);
-					RD3FrameChange(PanButMode, false);
+					set_Locked(false);
+					set_RD(true);
+					RD3FrameChange(RD3Glb.WFR_LOCKED, false);
 				}	
 				// Mirror of the lock case: the toolbar mode is resent when the resulting lock
 				// state differs from the one the client requested.
-				if((ToolbarEventDef & PanButLock) > 0)
+				if((ToolbarEventDef & RD3Glb.EVENT_CLIENTSIDE) > 0)
 				{
-					if(Locked()) RD3FrameChange(PanButMode);						
+					if(Locked()) RD3FrameChange(RD3Glb.WFR_LOCKED);						
 				}
 				else
 				{
-					if(!Locked()) RD3FrameChange(PanButMode);
+					if(!Locked()) RD3FrameChange(RD3Glb.WFR_LOCKED);
 				}
 			}
 			else if(cmd.Equals("top"))
@@ -125,7 +123,7 @@ namespace com.obrivia.ids
 				MainFrm.DTTObj.SetRequestName("Go Top","Panel " + GetDTTCaption() + ": go to top",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "top");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone TOP nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdTop, 0);
+				PanelCommand(Glb.PCM_NAVIGATION, 0);
 			}
 			else if(cmd.Equals("prev"))
 			{		
@@ -136,13 +134,13 @@ namespace com.obrivia.ids
 				MainFrm.DTTObj.SetRequestName("Previous Page","Panel " + GetDTTCaption() + ": previous page",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "prev");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone PREVIOUS nella toolbar del pannello " + GetDTTCaption());
-				// PanCmdTop is passed as the first argument and the real navigation as the second;
+				// Glb.PCM_NAVIGATION is passed as the first argument and the real navigation as the second;
 				// next and bottom follow the same pattern.
-				PanelCommand(PanCmdTop, PanCmdPrev);
-				if(ToolbarEventDef == PanReqTimer && ActualPosition() == endidx && Status() == PStatEditMode)
+				PanelCommand(Glb.PCM_NAVIGATION, (int) ENavCmdType.CT_PREV);
+				if(ToolbarEventDef == RD3Glb.EVENT_DEFERRED && ActualPosition() == endidx && Status() == Glb.PS_DATA)
 				{					
-					RD3Change(PanRD3Page, false);
-					RD3Change(PanRD3Form, false);
+					RD3Change(PROP_RECNUM, false);
+					RD3Change(PROP_ROW, false);
 				}
 			}
 			else if(cmd.Equals("next"))
@@ -151,11 +149,11 @@ namespace com.obrivia.ids
 				MainFrm.DTTObj.SetRequestName("Next Page","Panel " + GetDTTCaption() + ": next page",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "next");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone NEXT nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdTop, PanCmdNext);
-				if(ToolbarEventDef == PanReqTimer && ActualPosition() == endidx && Status() == PStatEditMode)
+				PanelCommand(Glb.PCM_NAVIGATION, (int) ENavCmdType.CT_NEXT);
+				if(ToolbarEventDef == RD3Glb.EVENT_DEFERRED && ActualPosition() == endidx && Status() == Glb.PS_DATA)
 				{					
-					RD3Change(PanRD3Page, false);
-					RD3Change(PanRD3Form, false);						
+					RD3Change(PROP_RECNUM, false);
+					RD3Change(PROP_ROW, false);						
 				}
 			}
 			else if(cmd.Equals("bottom"))
@@ -163,21 +161,21 @@ namespace com.obrivia.ids
 				MainFrm.DTTObj.SetRequestName("Go Bottom","Panel " + GetDTTCaption() + ": go to bottom",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "bottom");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone BOTTOM nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdTop, PanCmdBottom);
+				PanelCommand(Glb.PCM_NAVIGATION, (int) ENavCmdType.CT_LAST);
 			}
 			else if(cmd.Equals("search"))
 			{		
 				MainFrm.DTTObj.SetRequestName("Search Data","Panel " + GetDTTCaption() + ": search data",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "search");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone SEARCH nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdFind, 0);
+				PanelCommand(Glb.PCM_SEARCH, 0);
 			}
 			else if(cmd.Equals("find"))
 			{		
 				MainFrm.DTTObj.SetRequestName("Find Data","Panel " + GetDTTCaption() + ": find data",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "find");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone FIND nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdEditable, 0);
+				PanelCommand(Glb.PCM_FIND, 0);
 			}
 			else if(cmd.Equals("list"))
 			{		
@@ -190,11 +188,11 @@ namespace com.obrivia.ids
 				MainFrm.DTTObj.SetRequestName("Change panel mode","Panel " + GetDTTCaption() + ": mode change from " + (PanelMode==0?"LIST":"FORM")  + " to " + (PanelMode==0?"FORM":"LIST") ,50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "list");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone FORM-LIST nella toolbar del pannello " + GetDTTCaption() + " (il pannello cambia stato in "+ (PanelMode==0?"FORM":"LIST") +")");
-				PanelCommand(PanCmdAltView, 0);
-				if(ToolbarEventDef == PanReqTimer)
+				PanelCommand(Glb.PCM_FORMLIST, 0);
+				if(ToolbarEventDef == RD3Glb.EVENT_DEFERRED)
 				{
-					if(PanelMode == oldidx) RD3Change(PanRD3Nothing);						
-					else if(DynamicRows == 0) RD3Change(PanRD3FrameList, false);	
+					if(PanelMode == oldidx) RD3Change(PROP_MODE);						
+					else if(DynamicRows == 0) RD3Change(PROP_DYNROWS, false);	
 				}
 			}
 			else if(cmd.Equals("cancel"))
@@ -202,35 +200,35 @@ namespace com.obrivia.ids
 				MainFrm.DTTObj.SetRequestName("Cancel Update","Panel " + GetDTTCaption() + ": undo changes",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "cancel");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone UNDO nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdCancel, 0);
+				PanelCommand(Glb.PCM_CANCEL, 0);
 			}
 			else if(cmd.Equals("refresh"))
 			{		
 				MainFrm.DTTObj.SetRequestName("Refresh Query","Panel " + GetDTTCaption() + ": refresh query",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "refresh");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone REFRESH nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdFindRefr, 0);
+				PanelCommand(Glb.PCM_REQUERY, 0);
 			}
 			else if(cmd.Equals("csv"))
 			{		
 				MainFrm.DTTObj.SetRequestName("Export Data","Panel " + GetDTTCaption() + ": export",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "csv");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone EXCEL nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdCSV, 0);
+				PanelCommand(Glb.PCM_CSV, 0);
 			} 			
 			else if(cmd.Equals("save"))
 			{		
 				MainFrm.DTTObj.SetRequestName("Update Data","Panel " + GetDTTCaption() + ": update data",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "save");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone UPDATE nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdUpdate, 0);
+				PanelCommand(Glb.PCM_UPDATE, 0);
 			}
 			else if(cmd.Equals("delete"))
 			{		
 				MainFrm.DTTObj.SetRequestName("Delete Record","Panel " + GetDTTCaption() + ": delete record",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "delete");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone DELETE nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdDelete, 0);
+				PanelCommand(Glb.PCM_DELETE, 0);
 
 			}			 	
 			else if(cmd.Equals("insert"))
@@ -240,10 +238,10 @@ namespace com.obrivia.ids
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone NEW nella toolbar del pannello " + GetDTTCaption());
 				// When insert fails on a locked panel that allows inserting while locked, the
 				// toolbar mode is sent again so the client toolbar reflects the unchanged state.
-				res = PanelCommand(PanCmdInsert, 0);
+				res = PanelCommand(Glb.PCM_INSERT, 0);
 				if(Locked() && EnableInsertWhenLocked() && !res)
 				{
-					RD3FrameChange(PanButMode);				
+					RD3FrameChange(RD3Glb.WFR_LOCKED);				
 				}
 			}			
 			else if(cmd.Equals("dupl"))
@@ -251,28 +249,28 @@ namespace com.obrivia.ids
 				MainFrm.DTTObj.SetRequestName("Duplicate Row","Panel " + GetDTTCaption() + ": duplicate record",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "dupl");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone DUPLICATE nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdDup, 0);
+				PanelCommand(Glb.PCM_DUPLICATE, 0);
 			}			
 			else if(cmd.Equals("print"))
 			{		
 				MainFrm.DTTObj.SetRequestName("Print Data","Panel " + GetDTTCaption() + ": print",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "print");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone PRINT nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdPrint, 0);
+				PanelCommand(Glb.PCM_PRINT, 0);
 			}
 			else if(cmd.Equals("group"))
 			{		
 				MainFrm.DTTObj.SetRequestName("Grouping","Panel " + GetDTTCaption() + ": Handle Grouping",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "grouping");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone RAGGRUPPA nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdGrouping, 0);
+				PanelCommand(Glb.PCM_GROUP, 0);
 			}
 			else if(cmd.Equals("attach"))
 			{		
 				MainFrm.DTTObj.SetRequestName("Open Attachment Form","Panel " + GetDTTCaption() + ": Open Attachment",50);	
 				MainFrm.DTTObj.AddTestItem(iGuid,32, "Panel " + GetDTTCaption() + " toolbar action","", "att");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone GRAFFETTA nella toolbar del pannello " + GetDTTCaption());
-				PanelCommand(PanCmdAttach, 0);
+				PanelCommand(Glb.PCM_ATTACH, 0);
 			}
 			else if(cmd.StartsWith("delblob"))
 			{					
@@ -282,7 +280,7 @@ namespace com.obrivia.ids
 				// nothing recorded.
 				int.TryParse(cmd.Substring(7), out idx);
 				if(idx < 0 || idx >= Fields.Length) return;
-				RD(true);
+				set_RD(true);
 				MainFrm.DTTObj.SetRequestName("Delete Blob","Panel " + GetDTTCaption() + ": delete Blob",50);	
 				Fields[idx].DeleteBlob(MainFrm);
 				SetInfoMessage(MainFrm.RTCObj.GetConst("C2AC5078-2E12-4B35-AFCA-611D9EA24BB7", "Il documento è stato cancellato."));
@@ -290,8 +288,8 @@ namespace com.obrivia.ids
 			else if(cmd.StartsWith("upload"))
 			{					
 				// The icon markup in the upload hint depends on the HTML constraints setting: a
-				// class attribute with HC_30, the align attribute otherwise.
-				string layout = MainFrm.ParamsObj().HtmlConstraints == HC_30 ? "class=abm" : "align=absmiddle";
+				// class attribute with 1, the align attribute otherwise.
+				string layout = MainFrm.ParamsObj().HtmlConstraints == 1 ? "class=abm" : "align=absmiddle";
 				int idx = 0;
 				// The field index follows the "upload" prefix, parsed and bounded the same way as
 				// for delblob.
@@ -308,18 +306,18 @@ namespace com.obrivia.ids
 				// flag passed are kept as they stand.
 				if(ShowMultipleSel())
 				{
-					ShowMultipleSel(false, true);
+					set_ShowMultipleSel(false, true);
 					// The row selection is reset after the visibility change.
 					SetRDRowSel(-1, true);
 					MainFrm.DTTObj.SetRequestName("Show row selectors","Panel " + GetDTTCaption() + " show row selector",50);	
-					MainFrm.DTTObj.AddTestItem(iGuid,PFrmCmd_MultiSel, "Panel " + GetDTTCaption() + " show row selectors","", "chks");
+					MainFrm.DTTObj.AddTestItem(iGuid,34, "Panel " + GetDTTCaption() + " show row selectors","", "chks");
 					MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Mostra i row selector del pannello " + GetDTTCaption() + " usando l'apposito comando");
 				} 
 				else
 				{
-					ShowMultipleSel(true, true);
+					set_ShowMultipleSel(true, true);
 					MainFrm.DTTObj.SetRequestName("Hide row selectors","Panel " + GetDTTCaption() + " hide row selector",50);	
-					MainFrm.DTTObj.AddTestItem(iGuid,PFrmCmd_MultiSel, "Panel " + GetDTTCaption() + " hide row selectors","", "chks");
+					MainFrm.DTTObj.AddTestItem(iGuid,34, "Panel " + GetDTTCaption() + " hide row selectors","", "chks");
 					MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Mostra i checkbox delle righe del pannello " + GetDTTCaption() + " usando l'apposito comando");
 				}
 				// Positions are sent back after any change to the selection UI.
@@ -330,7 +328,7 @@ namespace com.obrivia.ids
 				// Selection modes used here: 0 clears all rows and 2 selects all rows.
 				ChangeSelection(0);
 				MainFrm.DTTObj.SetRequestName("No rows selected","Panel " + GetDTTCaption() + " MultiSelRow",50);	
-				MainFrm.DTTObj.AddTestItem(iGuid,PFrmCmd_MultiSel, "Panel " + GetDTTCaption() + " deselect all rows","", "chkn");
+				MainFrm.DTTObj.AddTestItem(iGuid,34, "Panel " + GetDTTCaption() + " deselect all rows","", "chkn");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "De-seleziona tutte le righe del pannello " + GetDTTCaption() + " usando l'apposito comando");
 				SendPositions = true;
 			}
@@ -338,14 +336,14 @@ namespace com.obrivia.ids
 			{
 				ChangeSelection(2);
 				MainFrm.DTTObj.SetRequestName("All rows selected","Panel " + GetDTTCaption() + " MultiSelRow",50);	
-				MainFrm.DTTObj.AddTestItem(iGuid,PFrmCmd_MultiSel, "Panel " + GetDTTCaption() + " select all rows","", "chka");
+				MainFrm.DTTObj.AddTestItem(iGuid,34, "Panel " + GetDTTCaption() + " select all rows","", "chka");
 				MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Seleziona tutte le righe del pannello " + GetDTTCaption() + " usando l'apposito comando");
 				SendPositions = true;
 			}
 			else if(cmd.StartsWith("cb"))
 			{
-				// Custom command number after "cb". Numbers 0 to 7 map to PanCmdCustom1 shifted
-				// left, for example cb3 gives PanCmdCustom1 << 3. Numbers 8 to 15 map to negative
+				// Custom command number after "cb". Numbers 0 to 7 map to Glb.PCM_CUSTOM1 shifted
+				// left, for example cb3 gives Glb.PCM_CUSTOM1 << 3. Numbers 8 to 15 map to negative
 				// single-bit values from -1 to -128. Any other value of 16 or more leaves the bit
 				// at 0.
 				int fld = 0;
@@ -367,7 +365,7 @@ namespace com.obrivia.ids
 				}
 				else
 				{
-					checqbit = PanCmdCustom1 << fld;
+					checqbit = Glb.PCM_CUSTOM1 << fld;
 				}
 				// Runs only if the index is inside CustomCommands, the command bit is enabled and
 				// the slot is filled; otherwise nothing is recorded or executed.
@@ -414,16 +412,16 @@ namespace com.obrivia.ids
 				{						
 					if(MainFrm.ParamsObj().Theme.Equals("classic"))
 					{
-						first = (yp > RxPSortHeader); 
+						first = (yp > 0); 
 					}
 					else
 					{
-						first = (yp < RxPSortCell);
+						first = (yp < 1);
 					}
 				}
 				else
 				{
-					first = Fields[fldidx].SortMode <= PSortModeAsc;
+					first = Fields[fldidx].SortMode <= 0;
 				}
 
 				// Handlers may set cancel to true to veto the sort or grouping.
@@ -480,13 +478,13 @@ namespace com.obrivia.ids
 								// A full page (RecordCount equal to MaxRows) may mean rows were
 								// cut off, so the query is run again with the new ORDER BY so the
 								// sort covers all rows and not just the loaded subset.
-								if(Queries[0].MaxRows > 0 && Queries[0].RecordCount() == Queries[0].MaxRows && Status() == PStatEditMode)
+								if(Queries[0].MaxRows > 0 && Queries[0].RecordCount() == Queries[0].MaxRows && Status() == Glb.PS_DATA)
 								{
 									qbe = SortingListStr();
 									// With an empty sort list the order-by text stays empty, which
 									// clears any previous ordering.
 									if(qbe.Length > 0) qbe = " order by " + qbe;
-									Queries[0].SetText(PQuery.ORDERBYPOS, qbe);										
+									Queries[0].SetText(Glb.SQL_ORDERBY, qbe);										
 									EnterQBE();
 									FindData(MainFrm, false, false);
 								}
@@ -497,7 +495,7 @@ namespace com.obrivia.ids
 					{
 						// With grouping shown, clicking the border or description zone of the cell
 						// moves the field from grouping to sorting.
-						if((UseListQBEHeader() || HasListVisibilityControl() ) && (yp == RxPSortCellBorder || yp == RxPSortCellDescr))
+						if((UseListQBEHeader() || HasListVisibilityControl() ) && (yp == 2 || yp == 3))
 						{
 							RemoveFromGroupingList(fldidx);
 							AddToSortList(fldidx, first);
@@ -563,10 +561,10 @@ namespace com.obrivia.ids
 				if(Pages[i].GetRD3Ident().Equals(pageid))
 				{
 					MainFrm.DTTObj.SetRequestName("Change Page","Panel " + GetDTTCaption() + ": go to page " + Pages[i].Header,50);	
-					Page(i);
-					MainFrm.DTTObj.AddTestItem(Pages[i].iGuid,PFrmCmd_ChangePage, "Panel " + GetDTTCaption() + " change page","");
+					set_Page(i);
+					MainFrm.DTTObj.AddTestItem(Pages[i].iGuid,33, "Panel " + GetDTTCaption() + " change page","");
 					MainFrm.DTTObj.AddHelpItem(0,0,0,0, "Premi il bottone CHANGE-PAGE nella toolbar del pannello " + GetDTTCaption());
-					if(PageClickEventDef == PanReqTimer && Page() == oldpage) 
+					if(PageClickEventDef == RD3Glb.EVENT_DEFERRED && Page() == oldpage) 
 					{
 						RD3Change(4);		
 					}
@@ -590,7 +588,7 @@ namespace com.obrivia.ids
 			int third = id.IndexOf(":", second+1);
 			rowno = int.Parse(id.Substring(first+1, second-first-1));
 			fldidx = int.Parse(id.Substring(second+1, third-second-1));	
-			if(Status() == PStatFindMode)
+			if(Status() == Glb.PS_QBE)
 			{
 				rowno = 0; // in find mode there is a single row
 			}
@@ -616,7 +614,7 @@ namespace com.obrivia.ids
 			// cell's change marker is undone and reset so the client does not show it as modified.
 			if(Fields[fldidx].Values[rowno].Text.Equals(value) && (Fields[fldidx].Flags & 67108864) != 0)
 			{						
-				Fields[fldidx].Values[rowno].RD3Change(RD3FldAtt_Undone, false);
+				Fields[fldidx].Values[rowno].RD3Change(RD3Glb.VAL_TEXT, false);
 				Fields[fldidx].Values[rowno].RD3ResetChange();			
 			}
 			// Only for fields shown in the panel, lookups on the secondary queries are refreshed
@@ -652,7 +650,7 @@ namespace com.obrivia.ids
 			int third = id.IndexOf(":", second+1);
 			rowno = int.Parse(id.Substring(first+1, second-first-1));
 			fldidx = int.Parse(id.Substring(second+1, third-second-1));
-			if(Status() == PStatFindMode)
+			if(Status() == Glb.PS_QBE)
 			{
 				rowno = 0; // in find mode there is a single row
 			}

@@ -3,11 +3,6 @@ using System.Collections;
 using System.Data.OleDb;
 using System.Data.OracleClient;
 
-using jObject = java.lang.Object;
-using jString = java.lang.String;
-using jDouble = java.lang.Double;
-using jInteger = java.lang.Integer;
-using jStringBuffer = java.lang.StringBuffer;
 
 using Microsoft.Win32;
 
@@ -646,13 +641,13 @@ public sealed partial class IDPanel : WebFrame {
         for(int q=1;q<Queries.Length;q++)
         {
             bool found = true;
-            for(int p=0;p<Queries[q].LookupParams.Length;p++)
+            for(int p=0;p<Queries[q].LookupParams.Count;p++)
             {
-                if(Queries[q].LookupParams[p].MstField == null)
+                if(((PLookupParam)Queries[q].LookupParams[p]).MstField == null)
                     continue;
                 // A query matches when every lookup parameter that has a master field points at
                 // fld; one with none also matches.
-                found &= Queries[q].LookupParams[p].MstField == fld;
+                found &= ((PLookupParam)Queries[q].LookupParams[p]).MstField == fld;
             }
             if(found)
             {

@@ -6,9 +6,6 @@ using System.Security.Cryptography;
 
 namespace com.obrivia.ids
 {
-    using com.obrivia.util;
-    using com.obrivia.web;
-    using com.obrivia.ids.renderer;
 	public sealed partial class IDPanel: WebFrame
 	{
         /// <summary>

@@ -24,7 +24,7 @@ namespace com.obrivia.ids {
 
 			if (Freezed) {
 				w.DTTObj.AddMsg(
-					DTTLevel.Info,
+					DTTEngine.DTTMSG_INFO,
 					iGuid,
 					(int) DTTInfo.PANEL_UPDATE_NOT_PERFORMED_FREEZED,
 					"IDPanel.UpdatePanel",
@@ -34,11 +34,11 @@ namespace com.obrivia.ids {
 			}
 			
 
-			if ((Flags & (int) IDS.PROP_UITOIMDB) != 0) {
+			if ((Flags & (int) Glb.PAN_FREEWHENHID) != 0) {
 			    if (!Visible || Collapsed || !Exposed()) {
 			        WasHidden = true;
 			        w.DTTObj.AddMsg(
-			            DTTLevel.Info,
+			            DTTEngine.DTTMSG_INFO,
 			            iGuid,
 			            (int) DTTInfo.PANEL_UPDATE_NOT_PERFORMED_HIDDEN,
 			            "IDPanel.UpdatePanel",
@@ -52,12 +52,12 @@ namespace com.obrivia.ids {
 			AttRecNumber = Queries[0].GetAttRecNumber() + AttR;
 
 			// Panel contains the selected record or this is an InsertRecord
-			bool ProcessNullRow = iStatus == (int) RecordStatusEnum.FINDING;
+			bool ProcessNullRow = iStatus == (int) Glb.PS_QBE;
 			// Rows past the record count are the blank insert row; with flag 8388608 set that row
 			// is also checked against the IMDB. Rows within the count are checked only when the
 			// panel is not updatable.
 			ProcessNullRow      = ProcessNullRow || AttRecNumber > qcount && (Flags & 8388608) != 0;
-			ProcessNullRow      = ProcessNullRow || AttRecNumber <= qcount && (Flags & (int) IDS.PROP_NOTUPDATABLE) != 0;
+			ProcessNullRow      = ProcessNullRow || AttRecNumber <= qcount && (Flags & (int) Glb.PAN_CANUPDATE) != 0;
 
 			// For document panels, a row whose document reports Inserted() also counts as an
 			// insert row when flag 8388608 is set, even though it lies within the record count.
@@ -84,11 +84,11 @@ namespace com.obrivia.ids {
 						// AutoSaveSamFl is set before UpdateRecords and cleared after it. Any
 						// UpdatePanel reached while saving therefore skips the auto-save branch
 						// instead of saving again.
-						if (Status() == (int) RecordStatusEnum.MODIFYING && (Flags & (int) IDS.PROP_SAVEONENTER) != 0 && !AutoSaveSamFl) {
+						if (Status() == (int) Glb.PS_UPDATE && (Flags & (int) Glb.PAN_AUTOSAVE) != 0 && !AutoSaveSamFl) {
 							AutoSaveSamFl = true;
 							if (MainFrm != null) {
 								MainFrm.DTTObj.AddMsg(
-									DTTLevel.Info,
+									DTTEngine.DTTMSG_INFO,
 									iGuid,
 									(int) DTTInfo.PANEL_AUTO_SAVE,
 									"IDPanel.SetStatus",
@@ -104,7 +104,7 @@ namespace com.obrivia.ids {
 				}
 			} else {
 				w.DTTObj.AddMsg(
-					DTTLevel.Info,
+					DTTEngine.DTTMSG_INFO,
 					iGuid,
 					(int) DTTInfo.PANEL_UPDATE_NOT_POSSIBLE_ON_THIS_REC,
 					"IDPanel.UpdatePanel",
@@ -114,7 +114,7 @@ namespace com.obrivia.ids {
 			
 			// Record has changed
 			bool doLookups = true;
-			if (iStatus == (int) RecordStatusEnum.NAVIGATING || iStatus == (int) RecordStatusEnum.FINDING) {
+			if (iStatus == (int) Glb.PS_DATA || iStatus == (int) Glb.PS_QBE) {
 				// The query is re-run only when UpdateParam reports a changed parameter. WasHidden
 				// is passed so that changes made while the panel was hidden are also taken into
 				// account.
@@ -125,21 +125,21 @@ namespace com.obrivia.ids {
 					savedRecord=Queries[0].GetAttRecNumber();
 					Queries[0].CloseData();
 					RDScrollbar = true;
-					SaveQBE((int) FindingTypeEnum.ONLYLOCATE);
+					SaveQBE((int) 1);
 					
 					// PROP_POPATONCE is removed for the duration of this FindData and then put
 					// back. A parameter-driven requery must not switch the panel to form layout.
 					bool flagsModified=false;
-					if ((Flags&(int)IDS.PROP_POPATONCE)!=0) {
+					if ((Flags&(int)Glb.PAN_STARTFORM)!=0) {
 						flagsModified=true;
-						Flags = Flags & ~((int) IDS.PROP_POPATONCE);
+						Flags = Flags & ~((int) Glb.PAN_STARTFORM);
 					}
 					 	
 					bool found=FindData(w, false, true);
 					// FindData has just reloaded the query, so the lookup pass further down is
 					// skipped for this call.
 					doLookups=false;
-					if (flagsModified) Flags = Flags | (int) IDS.PROP_POPATONCE;
+					if (flagsModified) Flags = Flags | (int) Glb.PAN_STARTFORM;
 
 					if (this.SortingList.Count>0) {
 						this.EnableSorting();
@@ -152,8 +152,8 @@ namespace com.obrivia.ids {
 			// After the collection has been modified, the RD3 list and form caches describe rows
 			// that are gone, so they are reset before scrolling.
 			if (Queries[0].CollIsModified()) {
-				set_Status((int) RecordStatusEnum.NAVIGATING);
-				RD3Change((int) rdProps.PANELCHANGE);
+				set_Status((int) Glb.PS_DATA);
+				RD3Change((int) PROP_COUNT);
 				this.ResetRD3Cache();
 
 				int _recordCount         = Queries[0].RecordCount();
@@ -192,8 +192,8 @@ namespace com.obrivia.ids {
 				}
 
 				if (rowsChanged) {
-					set_Status((int) RecordStatusEnum.NAVIGATING);
-					RD3Change((int) rdProps.PANELCHANGE);
+					set_Status((int) Glb.PS_DATA);
+					RD3Change((int) PROP_COUNT);
 					Queries[0].BlobCache.Clear();
 					ScrollRecBy(0, MainFrm);
 				}
@@ -216,7 +216,7 @@ namespace com.obrivia.ids {
 						if (!Queries[i].CheckIMDBLookupParam()) continue;
 						Queries[0].DoUpdateLookups(-1, w);
 						break;
-					} else if ((Fields[Queries[i].FieldIndex].Flags & IDS.PROP_TRIGGERLOOKUP) > 0) {
+					} else if ((Fields[Queries[i].FieldIndex].Flags & Glb.FLD_AUTOLOOKUP) > 0) {
 						if (Queries[i].CheckIMDBLookupParam()) {
 							Queries[0].DoUpdateLookups(-1, w);
 							break;
@@ -226,35 +226,35 @@ namespace com.obrivia.ids {
 			}
 			
 			// Pop in list panel
-			if (InitStatus == (int) WaitQueryEnum.NOTDONE && iStatus == (int) RecordStatusEnum.FINDING &&
-				(Flags & (int) IDS.PROP_POPATONCE) != 0 && PanelMode == (int) IDSPanelWidget.Auto && MainFrm.IsMobile()==false) {
+			if (InitStatus == (int) Glb.INITST_SEARCH && iStatus == (int) Glb.PS_QBE &&
+				(Flags & (int) Glb.PAN_STARTFORM) != 0 && PanelMode == (int) Glb.PANEL_LIST && MainFrm.IsMobile()==false) {
 				// The panel opens in form layout when it starts in find mode with PROP_POPATONCE
 				// and automatic mode, except on mobile.
-				set_Layout((int) IDSLayout.FORM);
+				set_Layout((int) Glb.PANEL_FORM);
 			}
 			
-			if (InitStatus != (int) WaitQueryEnum.NOTDONE && iStatus == (int) RecordStatusEnum.FINDING) {
+			if (InitStatus != (int) Glb.INITST_SEARCH && iStatus == (int) Glb.PS_QBE) {
 				string ss="";
 				// ss is used only for the diagnostic message; values not listed leave it empty.
 				switch(InitStatus) {
-					case (int)WaitQueryEnum.FINDINGEXECUTE:
+					case (int)Glb.INITST_DATA:
 						ss="Find Data";
 						break;
-					case (int)WaitQueryEnum.INSERTING:
+					case (int)Glb.INITST_INSERT:
 						ss="Insert";
 						break;
-					case (int)WaitQueryEnum.NEWROW:
+					case (int)Glb.INITST_NEWROW:
 						ss="New Row";
 						break;
-					case (int)WaitQueryEnum.FINDINGASSIGN:
+					case (int)Glb.INITST_SETFIND:
 						ss="Set Values & Find";
 						break;
-					case (int)WaitQueryEnum.FINDINGASSIGN2:
+					case (int)Glb.INITST_SETFINDAL:
 						ss="Set Values & Find Always";
 						break;
 				}
 				w.DTTObj.AddMsg(
-					DTTLevel.Info,
+					DTTEngine.DTTMSG_INFO,
 					iGuid,
 					(int) DTTInfo.PANEL_UPDATEPANEL_HANDLING_INITSTATUS,
 					"IDPanel.UpdatePanel",
@@ -262,27 +262,27 @@ namespace com.obrivia.ids {
 					);
 
 				switch (InitStatus) {
-					case (int) WaitQueryEnum.FINDINGASSIGN:  // find assign
+					case (int) Glb.INITST_SETFIND:  // find assign
 						// FINDINGASSIGN runs the search only when QBE criteria were assigned.
 						// Otherwise the panel stays in find mode.
 						if (HasQBE()) FindData(MainFrm, false, false);
 						break;
 					
-					case (int) WaitQueryEnum.FINDINGEXECUTE:  // find data
+					case (int) Glb.INITST_DATA:  // find data
 						FindData(MainFrm, false, false);
 						// Pop up at once
-						if (iStatus==(int) RecordStatusEnum.NAVIGATING && (Flags & (int) IDS.PROP_POPATONCE) != 0 && PanelMode == (int) IDSPanelWidget.Auto && Queries[0].RecordCount()==1 && MainFrm.IsMobile()==false && MainFrm.IsBootstrap()==false) {
-							set_Layout((int) IDSLayout.FORM);
+						if (iStatus==(int) Glb.PS_DATA && (Flags & (int) Glb.PAN_STARTFORM) != 0 && PanelMode == (int) Glb.PANEL_LIST && Queries[0].RecordCount()==1 && MainFrm.IsMobile()==false && MainFrm.IsBootstrap()==false) {
+							set_Layout((int) Glb.PANEL_FORM);
 						}
 						break;
 
-					case (int) WaitQueryEnum.FINDINGASSIGN2:  //find assign always
+					case (int) Glb.INITST_SETFINDAL:  //find assign always
 						FindData(MainFrm, false, false);
-						SaveQBE((int) FindingTypeEnum.SWITCHTOLIST);
+						SaveQBE((int) 3);
 						break;
 
-					case (int) WaitQueryEnum.INSERTING:  // insert
-					case (int) WaitQueryEnum.NEWROW:  // NewRow
+					case (int) Glb.INITST_INSERT:  // insert
+					case (int) Glb.INITST_NEWROW:  // NewRow
 						GoInsertRecord(MainFrm);
 						// The panel is unlocked so that the new row can be edited straight away.
 						set_Locked(false);
@@ -290,13 +290,13 @@ namespace com.obrivia.ids {
 				}
 				
 				// InitStatus is reset so the initial action runs only once.
-				InitStatus = (int) WaitQueryEnum.NOTDONE;
+				InitStatus = (int) Glb.INITST_SEARCH;
 				// MOBILE POPUP: Pop up at once the insert or find (in a range) mode - SOLO SE PANELMODE == IDSPanel.WIDGETAUTO (= 0)
 				if (MainFrm.IsMobile() || MainFrm.IsBootstrap() || IsFluidPanel()) {					
 					// 1048576 is a raw flag bit. It is tested together with PROP_ONSEARCH, and
 					// both must be set.
-					if (PanelMode == (int) IDSPanelWidget.Auto && (Flags & IDS.PROP_ONSEARCH) > 0 && (Flags & 1048576) > 0){
-						set_Layout((int) IDSLayout.FORM);
+					if (PanelMode == (int) Glb.PANEL_LIST && (Flags & Glb.PAN_QBEFORM) > 0 && (Flags & 1048576) > 0){
+						set_Layout((int) Glb.PANEL_FORM);
 					}					
 				}
 			}
@@ -329,10 +329,10 @@ namespace com.obrivia.ids {
 				}
 			}
 			
-			if (this.UseListQBEEnabled() && InitStatus == (int) WaitQueryEnum.NOTDONE && iStatus == (int) RecordStatusEnum.FINDING) {
+			if (this.UseListQBEEnabled() && InitStatus == (int) Glb.INITST_SEARCH && iStatus == (int) Glb.PS_QBE) {
 				// With list QBE enabled, a panel still in find mode queues a search for the next
 				// update. Non-document panels without a limit are capped at 10000 rows.
-				InitStatus=(int) WaitQueryEnum.FINDINGEXECUTE;
+				InitStatus=(int) Glb.INITST_DATA;
 				if ( !IsDO()  && Queries[0].MaxRows == 0) SetMaxRows(10000);
 			}
 			
@@ -353,7 +353,7 @@ namespace com.obrivia.ids {
 			// A new result set invalidates rows, position, selection and lookup rows, so all of
 			// them are rebuilt from the new record count.
 			UpdateDynRows(Queries[0].RecordCount());
-			set_Status((int) RecordStatusEnum.NAVIGATING);
+			set_Status((int) Glb.PS_DATA);
 			ScrollRecTo(0, MainFrm);
 			SelectedRows=new bool[Queries[0].RecordCount()+NumRows];
 			Queries[0].LookupRows = null;
@@ -384,11 +384,11 @@ namespace com.obrivia.ids {
 		/// </summary>
 		public string Header(int ObjType, int ObjIndex) {
 			switch (ObjType) {
-				case (int)idsKeys.IDPAGE:
+				case (int)Glb.OBJ_PAGE:
 					return Pages[ObjIndex].Header;
-				case (int)idsKeys.IDGROUP:
+				case (int)Glb.OBJ_GROUP:
 					return Groups[ObjIndex].Header;
-				case (int)idsKeys.IDFIELD:
+				case (int)Glb.OBJ_FIELD:
 					return Fields[ObjIndex].Header;
 				default:
 					return "";
@@ -398,7 +398,7 @@ namespace com.obrivia.ids {
             // This compares references, not string contents. An equal but distinct string still
             // counts as a change and triggers a redraw.
             if ((object) Header(ObjType, ObjIndex) != (object) NewValue) {
-                if (ObjType != (int) idsKeys.IDFIELD) {
+                if (ObjType != (int) Glb.OBJ_FIELD) {
                     set_RD(true);
                 } else {
                     Fields[ObjIndex].RDCaption = true;
@@ -406,23 +406,23 @@ namespace com.obrivia.ids {
             }
             
 			switch (ObjType) {
-				case (int)idsKeys.IDPAGE:
+				case (int)Glb.OBJ_PAGE:
 					Pages[ObjIndex].Header = NewValue;
-					Pages[ObjIndex].RD3Change((int)rdProps.PAGEHEADER);
+					Pages[ObjIndex].RD3Change((int)RD3Glb.PPG_HEADER);
 					break;
-				case (int)idsKeys.IDGROUP:
+				case (int)Glb.OBJ_GROUP:
 					Groups[ObjIndex].Header = NewValue;
-					Groups[ObjIndex].RD3Change((int)rdProps.GROUPHEADER);
+					Groups[ObjIndex].RD3Change((int)RD3Glb.PGR_HEADER);
 					break;
-				case (int)idsKeys.IDFIELD:
+				case (int)Glb.OBJ_FIELD:
 					Fields[ObjIndex].Header = NewValue;
 					// Setting the header also overwrites both abbreviated headers. SetAbbrHeader
 					// must therefore be called after set_Header to keep a custom abbreviation.
 					Fields[ObjIndex].AbbrHeaderForm = NewValue;
 					Fields[ObjIndex].AbbrHeaderList = NewValue;
-					Fields[ObjIndex].RD3Change((int)rdProps.FIELDFORMHEADER);
-					Fields[ObjIndex].RD3Change((int)rdProps.FIELDLISTHEADERFORM);
-					Fields[ObjIndex].RD3Change((int)rdProps.FIELDLISTHEADER);
+					Fields[ObjIndex].RD3Change((int)RD3Glb.FLD_FORMHEADER);
+					Fields[ObjIndex].RD3Change((int)RD3Glb.FLD_HEADER);
+					Fields[ObjIndex].RD3Change((int)RD3Glb.FLD_LISTHEADER);
 					break;
 			}
 		}
@@ -438,12 +438,12 @@ namespace com.obrivia.ids {
 		/// Special WCP routine. Sets the abbreviated header.
 		/// </summary>
 		public void SetAbbrHeader(int ObjType, int ObjIndex, int PropType, string NewValue) {
-			if (PropType == (int) objProps.LISTHEADER) {
+			if (PropType == (int) Glb.PANEL_LIST) {
 				Fields[ObjIndex].AbbrHeaderList = NewValue;
-				Fields[ObjIndex].RD3Change((int) rdProps.FIELDLISTHEADER);
+				Fields[ObjIndex].RD3Change((int) RD3Glb.FLD_LISTHEADER);
 			} else {
 				Fields[ObjIndex].AbbrHeaderForm = NewValue;
-				Fields[ObjIndex].RD3Change((int)rdProps.FIELDLISTHEADERFORM);	
+				Fields[ObjIndex].RD3Change((int)RD3Glb.FLD_HEADER);	
 			}
 		}
 		
@@ -453,11 +453,11 @@ namespace com.obrivia.ids {
 		public string ToolTip(int ObjType, int ObjIndex) {
 			string Tmp;
 			switch (ObjType) {
-				case (int)idsKeys.IDPAGE:
+				case (int)Glb.OBJ_PAGE:
 					return Pages[ObjIndex].Tooltip;
-				case (int)idsKeys.IDGROUP:
+				case (int)Glb.OBJ_GROUP:
 					return Groups[ObjIndex].Tooltip;
-				case (int)idsKeys.IDFIELD:
+				case (int)Glb.OBJ_FIELD:
 					// While a row is being validated, a bound field returns that row's last
 					// tooltip. It falls back to the field tooltip when that value is null or
 					// empty.
@@ -477,7 +477,7 @@ namespace com.obrivia.ids {
 			// Equals is called on the current tooltip, so a null tooltip on the target object
 			// throws here.
 			if (ToolTip(ObjType, ObjIndex).Equals(NewValue) == false) {
-				if (ObjType != (int)idsKeys.IDFIELD) {
+				if (ObjType != (int)Glb.OBJ_FIELD) {
 					set_RD(true);
 				} else if (ValidatingRow == -1 || Fields[ObjIndex].IdxPanel == -1) {
 					Fields[ObjIndex].RDCaption = true;
@@ -485,18 +485,18 @@ namespace com.obrivia.ids {
 			}
 			
 			switch (ObjType) {
-				case (int)idsKeys.IDPAGE:
+				case (int)Glb.OBJ_PAGE:
 					Pages[ObjIndex].Tooltip = NewValue;
-					Pages[ObjIndex].RD3Change((int) rdProps.PAGETOOLTIP);
+					Pages[ObjIndex].RD3Change((int) RD3Glb.PPG_TOOLTIP);
 					break;
-				case (int)idsKeys.IDGROUP:
+				case (int)Glb.OBJ_GROUP:
 					Groups[ObjIndex].Tooltip = NewValue;
-					Groups[ObjIndex].RD3Change((int) rdProps.GROUPTOOLTIP);
+					Groups[ObjIndex].RD3Change((int) RD3Glb.PGR_TOOLTIP);
 					break;
-				case (int)idsKeys.IDFIELD:
+				case (int)Glb.OBJ_FIELD:
 					if (ValidatingRow == -1 || Fields[ObjIndex].IdxPanel == -1) {
 						Fields[ObjIndex].Tooltip = NewValue;
-						Fields[ObjIndex].RD3Change((int) rdProps.FIELDTOOLTIP);
+						Fields[ObjIndex].RD3Change((int) RD3Glb.FLD_TOOLTIP);
 					}
 					else
 						Fields[ObjIndex].Values[ValidatingRow].Tooltip=NewValue;
@@ -513,18 +513,18 @@ namespace com.obrivia.ids {
 			switch (ObjType) {
 				case -1:
 					return iVisualStyle;
-				case (int)idsKeys.IDPAGE:
+				case (int)Glb.OBJ_PAGE:
 					return Pages[ObjIndex].VisualStyle;
-				case (int)idsKeys.IDGROUP:
+				case (int)Glb.OBJ_GROUP:
 					return Groups[ObjIndex].VisualStyle;
-				case (int)idsKeys.IDFIELD:
+				case (int)Glb.OBJ_FIELD:
 				   if (ValidatingRow == -1 || Fields[ObjIndex].IdxPanel == -1)
 				       return Fields[ObjIndex].VisualStyle;
 				   else {
 				       ret = Fields[ObjIndex].bValues(ValidatingRow).LastVisualStyle;
 				       // A row style of 0 or Default means none was set, and the field's own style
 				       // is used.
-				       if (ret == (int)  form_idsConstants.Default || ret == 0) return Fields[ObjIndex].VisualStyle;
+				       if (ret == (int)  -1 || ret == 0) return Fields[ObjIndex].VisualStyle;
 				       else return ret;
 				   }
 				default:
@@ -533,7 +533,7 @@ namespace com.obrivia.ids {
 		}
 		public void set_VisualStyle(int ObjType, int ObjIndex, int NewValue) {
 			if (VisualStyle(ObjType, ObjIndex) != NewValue) {
-				if (ObjType != (int)idsKeys.IDFIELD) {
+				if (ObjType != (int)Glb.OBJ_FIELD) {
 					set_RD(true);
 				} else {
 					if (ValidatingRow == -1) set_RD(true);
@@ -545,17 +545,17 @@ namespace com.obrivia.ids {
 			switch (ObjType) {
 				case -1:
 					this.iVisualStyle = NewValue;
-					RD3Change((int) rdProps.PANELSTYLE);
+					RD3Change((int) PROP_VISSTYLE);
 					break;	
-				case (int)idsKeys.IDPAGE:
+				case (int)Glb.OBJ_PAGE:
 					Pages[ObjIndex].VisualStyle = NewValue;
-					Pages[ObjIndex].RD3Change((int) rdProps.PAGESTYLE);
+					Pages[ObjIndex].RD3Change((int) RD3Glb.PPG_VISUALSTYLE);
 					break;
-				case (int)idsKeys.IDGROUP:
+				case (int)Glb.OBJ_GROUP:
 					Groups[ObjIndex].VisualStyle = NewValue;
-					Groups[ObjIndex].RD3Change((int) rdProps.GROUPSTYLE);
+					Groups[ObjIndex].RD3Change((int) RD3Glb.PGR_VISUALSTYLE);
 					break;
-				case (int)idsKeys.IDFIELD:
+				case (int)Glb.OBJ_FIELD:
 					Fields[ObjIndex].SetVisualStyle(NewValue);
 					break;
 				
@@ -568,8 +568,8 @@ namespace com.obrivia.ids {
 		public void SetFieldPage(int FldIndex, int Page, int Group) {
 			Fields[FldIndex].Page = Page;
 			Fields[FldIndex].Group = Group;
-			Fields[FldIndex].RD3Change((int) rdProps.FIELDPAGE);
-			Fields[FldIndex].RD3Change((int) rdProps.FIELDGROUP);
+			Fields[FldIndex].RD3Change((int) RD3Glb.FLD_PAGE);
+			Fields[FldIndex].RD3Change((int) RD3Glb.FLD_GROUP);
 		}
 		
 		/// <summary>
@@ -578,16 +578,16 @@ namespace com.obrivia.ids {
 		public void SetFieldQBEEnabled(int FldIndex, bool Enabled) {
 			Fields[FldIndex].QBEEnabled = Enabled;
 			// Rd3
-			Fields[FldIndex].RD3Change((int) rdProps.FIELDQBEENABLED);
+			Fields[FldIndex].RD3Change((int) RD3Glb.FLD_QBEENAB);
 		}
 		
 		/// <summary>
 		/// Sets the active flag of a field in the panel.
 		/// </summary>
 		public void SetFieldActive(int FldIndex, bool Active) {
-			SetFlags((int) idsKeys.IDFIELD,FldIndex,
-				                   (Active ? (int) IDS.PROP_ACTIVE : 0),
-				                                                  (int) IDS.PROP_ACTIVE
+			SetFlags((int) Glb.OBJ_FIELD,FldIndex,
+				                   (Active ? (int) Glb.FLD_ACTIVE : 0),
+				                                                  (int) Glb.FLD_ACTIVE
 				              );
 		}
 		
@@ -595,9 +595,9 @@ namespace com.obrivia.ids {
 		/// Sets the superactive flag of a field in the panel.
 		/// </summary>
 		public void SetFieldSuperActive(int FldIndex, bool SuperActive) {
-			SetFlags((int) idsKeys.IDFIELD,FldIndex,
-				(SuperActive ? (int) IDS.PROP_SUPERACTIVE : 0),
-				                  (int) IDS.PROP_SUPERACTIVE
+			SetFlags((int) Glb.OBJ_FIELD,FldIndex,
+				(SuperActive ? (int) Glb.FLD_SUPERACTIVE : 0),
+				                  (int) Glb.FLD_SUPERACTIVE
 				);
 		}
 		
@@ -632,15 +632,15 @@ namespace com.obrivia.ids {
 			Fields[FldIndex].IdxPanel = PanelIndex;
 			Fields[FldIndex].iVisualFlags = vProp;
 			
-			Fields[FldIndex].RD3Change((int) rdProps.FIELDDATATYPE);
-			Fields[FldIndex].RD3Change((int) rdProps.FIELDCODE);
-			Fields[FldIndex].RD3Change((int) rdProps.FIELDDBPROPS);
+			Fields[FldIndex].RD3Change((int) RD3Glb.FLD_DATATYPE);
+			Fields[FldIndex].RD3Change((int) RD3Glb.FLD_INDEX);
+			Fields[FldIndex].RD3Change((int) RD3Glb.FLD_MAXLENGTH);
 			
 			// visualflags
-			if ((vProp&(int) propsFlags.SUPERACTIVE)>0) {
+			if ((vProp&(int) Glb.FLD_SUPERACTIVE)>0) {
 				this.SetFieldSuperActive(FldIndex,true);
 			}
-			if ((vProp&(int) propsFlags.ACTIVATOR)==0) {
+			if ((vProp&(int) Glb.FLD_CANACTIVATE)==0) {
 				this.SetFieldActivator(FldIndex,-1);
 			}
 
@@ -670,7 +670,7 @@ namespace com.obrivia.ids {
 		/// </summary>
 		public void SetSubFrame(int FldIndex, int FrameIndex) {
 			Fields[FldIndex].SubFrame = FrameIndex;
-			Fields[FldIndex].RD3Change((int) rdProps.FIELDSUBFRAME);
+			Fields[FldIndex].RD3Change((int) RD3Glb.FLD_SUBFRAME);
 		}
 		
 		public void SetSubForm(int FldIndex, WebForm newForm, bool IsStatic, int Layout, int RowNumber){
@@ -694,13 +694,13 @@ namespace com.obrivia.ids {
 					case -1:
 						i = Flags;
 						break;
-					case (int)idsKeys.IDPAGE:
+					case (int)Glb.OBJ_PAGE:
 						i = Pages[ObjIndex].Flags;
 						break;
-					case (int)idsKeys.IDGROUP:
+					case (int)Glb.OBJ_GROUP:
 						i = Groups[ObjIndex].Flags;
 						break;
-					case (int)idsKeys.IDFIELD:
+					case (int)Glb.OBJ_FIELD:
 						// During validation of a bound field, the per-row dynamic flags are
 						// returned instead of the field flags.
 						if (ValidatingRow != -1 && Fields[ObjIndex].IdxPanel != -1) i = Fields[ObjIndex].GetDynFlags();
@@ -727,7 +727,7 @@ namespace com.obrivia.ids {
 			// PanelMode -1 means there is no layout, so no visibility tracking or layout
 			// recalculation is done.
 			fieldExistsPage=PanelMode!=-1;
-			if (ObjType == (int)idsKeys.IDFIELD) {
+			if (ObjType == (int)Glb.OBJ_FIELD) {
 				fUseDyn = (ValidatingRow != -1 && Fields[ObjIndex].IdxPanel != -1);
 				if (fieldExistsPage && Fields[ObjIndex].IdxPanel!=-1) oldVisible=Fields[ObjIndex].IsPresent();
 			}
@@ -736,13 +736,13 @@ namespace com.obrivia.ids {
 					case -1:
 						i = Flags;
 						break;
-					case (int)idsKeys.IDPAGE:
+					case (int)Glb.OBJ_PAGE:
 						i = Pages[ObjIndex].Flags;
 						break;
-					case (int)idsKeys.IDGROUP:
+					case (int)Glb.OBJ_GROUP:
 						i = Groups[ObjIndex].Flags;
 						break;
-					case (int)idsKeys.IDFIELD:
+					case (int)Glb.OBJ_FIELD:
 						if (fUseDyn) i = Fields[ObjIndex].GetDynFlags();
 						else i= Fields[ObjIndex].Flags;
 						break;
@@ -759,29 +759,29 @@ namespace com.obrivia.ids {
 					case -1:
 						Flags = i;
 
-						if (Modified && (Mask & (int) IDS.PROP_EDITMODE) != 0) RD3Change((int) rdProps.PANELEDITABILITY);
-						if (Modified && (Mask & (int) IDS.PROP_INSERTMODE) != 0) RD3Change((int) rdProps.PANELINSERTABILITY);
-						if (Modified && (Mask & (int) IDS.PROP_AUTOSAVEBEFORE) != 0) RD3Change((int) rdProps.PANELAUTOSAVE);
-						if (Modified && (Mask & (int) IDS.PROP_ONEMPTY) != 0) RD3Change((int) rdProps.PANELONEMPTY);
-						if (Modified && (Mask & (int) IDS.PROP_ALWAYSUPDATABLE) != 0) RD3Change((int) rdProps.PANELALWAYSUPDATABLE);
+						if (Modified && (Mask & (int) Glb.PAN_CANUPDATE) != 0) RD3Change((int) PROP_HIDEUPDATECMD);
+						if (Modified && (Mask & (int) Glb.PAN_CANINSERT) != 0) RD3Change((int) PROP_HIDEINSERTCMD);
+						if (Modified && (Mask & (int) Glb.PAN_AUTOSAVE) != 0) RD3Change((int) PROP_ENCOMMANDS);
+						if (Modified && (Mask & (int) Glb.PAN_NEWINSMODE) != 0) RD3Change((int) PROP_ENCOMMANDS);
+						if (Modified && (Mask & (int) Glb.PAN_CANSELECT) != 0) RD3Change((int) PROP_ENCOMMANDS);
 						// Layout
-						if (Modified && (Mask & (int) IDS.PROP_LAYOUT) != 0) RD3Change((int) rdProps.PANELCHILDSTYLE);
+						if (Modified && (Mask & (int) Glb.PAN_HASFORM) != 0) RD3Change((int) PROP_MODE);
 						break;
-					case (int)idsKeys.IDPAGE:
+					case (int)Glb.OBJ_PAGE:
 						Pages[ObjIndex].Flags = i;
-						Pages[ObjIndex].RD3Change((int) rdProps.PAGEFLAGS);
+						Pages[ObjIndex].RD3Change((int) RD3Glb.PPG_FLAGS);
 						break;
-					case (int)idsKeys.IDGROUP:
+					case (int)Glb.OBJ_GROUP:
 						Groups[ObjIndex].Flags = i;
-						Groups[ObjIndex].RD3Change((int) rdProps.GROUPFLAGS);
+						Groups[ObjIndex].RD3Change((int) RD3Glb.PGR_FLAGS);
 						break;
-					case (int)idsKeys.IDFIELD:
+					case (int)Glb.OBJ_FIELD:
 						// Dynamic flags take the raw vFlags and Mask. The field-level flags, RD3
 						// changes and layout are left untouched.
 						if (fUseDyn) Fields[ObjIndex].SetDynFlags(vFlags,Mask);
 						else {
-						if (Modified && (Mask & (int) IDS.PROP_VISIBLE) != 0) {
-								Fields[ObjIndex].RD3Change((int) rdProps.FIELDVISIBLE);
+						if (Modified && (Mask & (int) Glb.OBJ_VISIBLE) != 0) {
+								Fields[ObjIndex].RD3Change((int) RD3Glb.FLD_VISIBLE);
 								
 								// if it is not an aggregate then maintain consistency with 
 								// aggregates of this field
@@ -791,17 +791,17 @@ namespace com.obrivia.ids {
 									// not propagate further.
 									for (int a=0;a<Fields.Length;a++) {
 										if (Fields[a].AggregateOfField==Fields[ObjIndex].Index) {
-											SetFlags((int) idsKeys.IDFIELD,Fields[a].Index,vFlags,Mask);
+											SetFlags((int) Glb.OBJ_FIELD,Fields[a].Index,vFlags,Mask);
 										}
 									}
 								}
 							}
 							
-							if (Modified && (Mask & (int) IDS.PROP_ENABLED) != 0)
-								Fields[ObjIndex].RD3Change((int) rdProps.FIELDENABLED);
+							if (Modified && (Mask & (int) Glb.OBJ_ENABLED) != 0)
+								Fields[ObjIndex].RD3Change((int) RD3Glb.FLD_ENABLED);
 							
-							if (Modified && (Mask & (int) IDS.PROP_SUPERACTIVE) != 0)
-								Fields[ObjIndex].RD3Change((int) rdProps.FIELDINSERT);
+							if (Modified && (Mask & (int) Glb.FLD_SUPERACTIVE) != 0)
+								Fields[ObjIndex].RD3Change((int) RD3Glb.FLD_SUPERACTIVE);
 							
 							Fields[ObjIndex].Flags = i;
 							
@@ -813,7 +813,7 @@ namespace com.obrivia.ids {
 			EnableRoleFlags(ObjType, ObjIndex);
 
 			//visible update
-			if (ObjType == (int)idsKeys.IDFIELD) {
+			if (ObjType == (int)Glb.OBJ_FIELD) {
 				if (fieldExistsPage && Fields[ObjIndex].IdxPanel!=-1) IsVisible=Fields[ObjIndex].IsPresent();
 			}
 			
@@ -833,7 +833,7 @@ namespace com.obrivia.ids {
 			}
 			
 			// Como al variar el Flags de la propiedad activa tambien se le debe de variar el del campo, se chequea si es el caso
-			if (ObjType == (int)idsKeys.IDFIELD) {
+			if (ObjType == (int)Glb.OBJ_FIELD) {
 				if (Modified && PanelMode!=-1 && fUseDyn==false){
 		    		Fields[ObjIndex].RDCaption=true;
 				}
@@ -850,13 +850,13 @@ namespace com.obrivia.ids {
 					case -1:
 						i = RoleFlags;
 						break;
-					case (int)idsKeys.IDPAGE:
+					case (int)Glb.OBJ_PAGE:
 						i = Pages[ObjIndex].RoleFlags;
 						break;
-					case (int)idsKeys.IDGROUP:
+					case (int)Glb.OBJ_GROUP:
 						i = Groups[ObjIndex].RoleFlags;
 						break;
-					case (int)idsKeys.IDFIELD:
+					case (int)Glb.OBJ_FIELD:
 						i = Fields[ObjIndex].RoleFlags;
 						break;
 				}
@@ -868,13 +868,13 @@ namespace com.obrivia.ids {
 					case -1:
 						RoleFlags = i;
 						break;
-					case (int)idsKeys.IDPAGE:
+					case (int)Glb.OBJ_PAGE:
 						Pages[ObjIndex].RoleFlags = i;
 						break;
-					case (int)idsKeys.IDGROUP:
+					case (int)Glb.OBJ_GROUP:
 						Groups[ObjIndex].RoleFlags = i;
 						break;
-					case (int)idsKeys.IDFIELD:
+					case (int)Glb.OBJ_FIELD:
 						Fields[ObjIndex].RoleFlags = i;
 						break;
 				}
@@ -887,15 +887,15 @@ namespace com.obrivia.ids {
 						if (DesignFlags == -1) DesignFlags = Flags;
 						else Flags = DesignFlags;
 						break;
-					case (int)idsKeys.IDPAGE:
+					case (int)Glb.OBJ_PAGE:
 						if (Pages[ObjIndex].DesignFlags == -1) Pages[ObjIndex].DesignFlags = Pages[ObjIndex].Flags;
 						else Pages[ObjIndex].Flags = Pages[ObjIndex].DesignFlags;
 						break;
-					case (int)idsKeys.IDGROUP:
+					case (int)Glb.OBJ_GROUP:
 						if (Groups[ObjIndex].DesignFlags == -1) Groups[ObjIndex].DesignFlags = Groups[ObjIndex].Flags;
 						else Groups[ObjIndex].Flags = Groups[ObjIndex].DesignFlags;
 						break;
-					case (int)idsKeys.IDFIELD:
+					case (int)Glb.OBJ_FIELD:
 						if (Fields[ObjIndex].DesignFlags == -1) Fields[ObjIndex].DesignFlags = Fields[ObjIndex].Flags;
 						else Fields[ObjIndex].Flags = Fields[ObjIndex].DesignFlags;
 						break;
@@ -909,7 +909,7 @@ namespace com.obrivia.ids {
 			if (PanelMode!=-1) {
 				// Panel visibility is reapplied from the restored flags, which may differ from
 				// before the role change.
-				set_Visible(!((Flags&IDS.PROP_VISIBLE) == 0));	
+				set_Visible(!((Flags&Glb.OBJ_VISIBLE) == 0));	
 				CalcLayout();
 			}
 		}
@@ -923,21 +923,21 @@ namespace com.obrivia.ids {
 				// Role flags can only clear bits that the design allows, because of the AND. For
 				// the panel they affect PROP_RTOLAYOUT and PROP_VISIBLE; for other objects,
 				// PROP_ENABLED and PROP_VISIBLE. Other bits are kept as they are.
-				case -1: Mask =(int) IDS.PROP_RTOLAYOUT | (int) IDS.PROP_VISIBLE; break;
-				default:Mask = (int) IDS.PROP_ENABLED | (int) IDS.PROP_VISIBLE;break;
+				case -1: Mask =(int) Glb.OBJ_ENABLED | (int) Glb.OBJ_VISIBLE; break;
+				default:Mask = (int) Glb.OBJ_ENABLED | (int) Glb.OBJ_VISIBLE;break;
 			}
 			
 			switch (ObjType) {
 					case -1:
 						DesignFlags = Flags;
 						break;
-					case (int)idsKeys.IDPAGE:
+					case (int)Glb.OBJ_PAGE:
 						DesignFlags = Pages[ObjIndex].Flags;
 						break;
-					case (int)idsKeys.IDGROUP:
+					case (int)Glb.OBJ_GROUP:
 						DesignFlags = Groups[ObjIndex].Flags;
 						break;
-					case (int)idsKeys.IDFIELD:
+					case (int)Glb.OBJ_FIELD:
 						DesignFlags = Fields[ObjIndex].Flags;
 						break;
 				}
@@ -946,13 +946,13 @@ namespace com.obrivia.ids {
 					case -1:
 						RoleFlags = DesignFlags & this.RoleFlags;
 						break;
-					case (int)idsKeys.IDPAGE:
+					case (int)Glb.OBJ_PAGE:
 						RoleFlags = DesignFlags & Pages[ObjIndex].RoleFlags;
 						break;
-					case (int)idsKeys.IDGROUP:
+					case (int)Glb.OBJ_GROUP:
 						RoleFlags = DesignFlags & Groups[ObjIndex].RoleFlags;
 						break;
-					case (int)idsKeys.IDFIELD:
+					case (int)Glb.OBJ_FIELD:
 						RoleFlags = DesignFlags & Fields[ObjIndex].RoleFlags;
 						break;
 				}
@@ -966,15 +966,15 @@ namespace com.obrivia.ids {
 					case -1:
 						Flags = DesignFlags;
 						break;
-					case (int)idsKeys.IDPAGE:
+					case (int)Glb.OBJ_PAGE:
 						Pages[ObjIndex].Flags = DesignFlags;
-						Pages[ObjIndex].RD3Change((int) rdProps.PAGEFLAGS);
+						Pages[ObjIndex].RD3Change((int) RD3Glb.PPG_FLAGS);
 						break;
-					case (int)idsKeys.IDGROUP:
+					case (int)Glb.OBJ_GROUP:
 						Groups[ObjIndex].Flags = DesignFlags;
-						Groups[ObjIndex].RD3Change((int) rdProps.GROUPFLAGS);
+						Groups[ObjIndex].RD3Change((int) RD3Glb.PGR_FLAGS);
 						break;
-					case (int)idsKeys.IDFIELD:
+					case (int)Glb.OBJ_FIELD:
 						Fields[ObjIndex].Flags = DesignFlags;
 						break;
 			}
@@ -988,13 +988,13 @@ namespace com.obrivia.ids {
 			switch (ObjType) {
 				case -1:
 					HeaderSize = NewSize;
-					RD3Change((int) rdProps.PANELHEADERWIDTH);
+					RD3Change((int) PROP_HEADERSIZE);
 					break;
-				case (int)idsKeys.IDGROUP:
-					if (PropType == (int) ObjectSize.WIDTH) Groups[ObjIndex].HeaderWidth = NewSize;
+				case (int)Glb.OBJ_GROUP:
+					if (PropType == (int) IDPanel.RT_WIDTH) Groups[ObjIndex].HeaderWidth = NewSize;
 					else Groups[ObjIndex].HeaderHeight = NewSize;
 					break;
-				case (int)idsKeys.IDFIELD:
+				case (int)Glb.OBJ_FIELD:
 					Fields[ObjIndex].SetHeaderSize(PropType, NewSize);
 					break;
 			}
@@ -1006,13 +1006,13 @@ namespace com.obrivia.ids {
 		/// </summary>
 		public void SetHeaderPos(int ObjType, int ObjIndex, int PropType, int NewPos) {
 			switch (ObjType) {
-				case (int) idsKeys.IDGROUP:
-					if (PropType == (int) objProps.LISTHEADER) {
+				case (int) Glb.OBJ_GROUP:
+					if (PropType == (int) Glb.PANEL_LIST) {
 						Groups[ObjIndex].ListHdrPos = NewPos;
-						Groups[ObjIndex].RD3Change((int) rdProps.GROUPEXPLISTHDRPOS);
+						Groups[ObjIndex].RD3Change((int) RD3Glb.PGR_LISTHDERPOS);
 					} else {
 						Groups[ObjIndex].FormHdrPos = NewPos;
-						Groups[ObjIndex].RD3Change((int) rdProps.GROUPEXPFORMHDRPOS);
+						Groups[ObjIndex].RD3Change((int) RD3Glb.PGR_FORMHDRPOS);
 					}
 					break;
 			}
@@ -1023,11 +1023,11 @@ namespace com.obrivia.ids {
 		/// </summary>
 		public string GetImage(int ObjType, int ObjIndex, int PropType) {
 			switch (ObjType) {
-				case (int)idsKeys.IDPAGE:
+				case (int)Glb.OBJ_PAGE:
 					return Pages[ObjIndex].Image;
-				case (int)idsKeys.IDGROUP:
+				case (int)Glb.OBJ_GROUP:
 					return Groups[ObjIndex].Image;
-				case (int)idsKeys.IDFIELD:
+				case (int)Glb.OBJ_FIELD:
 					return Fields[ObjIndex].Image;
 				case -1:
 					return iImage; 
@@ -1046,7 +1046,7 @@ namespace com.obrivia.ids {
 			// Equals is called on the current image, so a null image throws. Bound fields redraw
 			// the whole panel, while unbound fields redraw only their caption.
 			if (GetImage(ObjType, ObjIndex, PropType).Equals(Image) == false) {
-                if (ObjType != (int) idsKeys.IDFIELD) {
+                if (ObjType != (int) Glb.OBJ_FIELD) {
 					set_RD(true);
 				} else {
 				    if (Fields[ObjIndex].IdxPanel == -1) {
@@ -1058,23 +1058,23 @@ namespace com.obrivia.ids {
 			}
 			
 			switch (ObjType) {
-				case (int)idsKeys.IDPAGE:
+				case (int)Glb.OBJ_PAGE:
 					Pages[ObjIndex].Image = Image;
-					Pages[ObjIndex].RD3Change( (int) rdProps.PAGEIMAGE);
+					Pages[ObjIndex].RD3Change( (int) RD3Glb.PPG_IMAGE);
 					break;
-				case (int)idsKeys.IDGROUP:
+				case (int)Glb.OBJ_GROUP:
 					Groups[ObjIndex].Image = Image;
-					Groups[ObjIndex].RD3Change( (int) rdProps.GROUPIMAGE);
+					Groups[ObjIndex].RD3Change( (int) RD3Glb.PGR_IMAGE);
 					break;
-				case (int)idsKeys.IDFIELD:
+				case (int)Glb.OBJ_FIELD:
 					Fields[ObjIndex].Image = Image;
 					Fields[ObjIndex].UseHilight = UseHilight;
-					Fields[ObjIndex].RD3Change( (int) rdProps.FIELDIMAGE);
-					Fields[ObjIndex].RD3Change( (int) rdProps.FIELDIMAGEUH);
+					Fields[ObjIndex].RD3Change( (int) RD3Glb.FLD_IMAGE);
+					Fields[ObjIndex].RD3Change( (int) RD3Glb.FLD_USEHL);
 					break;
 				case -1:
 					iImage = Image;
-					RD3FrameChange((int) rdProps.FRAMEIMAGE);
+					RD3FrameChange((int) RD3Glb.WFR_IMAGE);
 					break;
 			}
 		}
@@ -1086,7 +1086,7 @@ namespace com.obrivia.ids {
 			// Setting the same mode is a no-op, so no RD3 change is sent.
 			if (Fields[FldIdx].ImageResMode == ResMode) return;
 			Fields[FldIdx].ImageResMode = ResMode;
-			Fields[FldIdx].RD3Change((int) rdProps.FIELDIMAGERENDERING);
+			Fields[FldIdx].RD3Change((int) RD3Glb.FLD_IMGRESMODE);
 		}
 
 
@@ -1101,7 +1101,7 @@ namespace com.obrivia.ids {
 			mMstTblIndex = MstTblIndex;
 			// Zeros if new table is on the way (except <Set> & <Find>)
 
-			if (MstTblIndex > -1 & InitStatus != (int) WaitQueryEnum.FINDINGASSIGN & InitStatus != (int) WaitQueryEnum.FINDINGASSIGN2) {
+			if (MstTblIndex > -1 & InitStatus != (int) Glb.INITST_SETFIND & InitStatus != (int) Glb.INITST_SETFINDAL) {
 				for (i = 0; i < IMDB.TblNumField(MstTblIndex)-1; i++) {
 					IMDB.set_Value(MstTblIndex,i,0,new IDVariant());
 				}
@@ -1120,13 +1120,13 @@ namespace com.obrivia.ids {
 		}
 		
 		public void SetQuery(int QueryIndex, int QueryType, StringBuilder Text, int FldIndex, string guid) {
-			if(QueryType == (int) QueryPosChk.ASSIGNQ) {
+			if(QueryType == (int) 1) {
 				Queries[QueryIndex].AIQuery=Text.ToString();
 				Queries[QueryIndex].AIFieldIndex=FldIndex;
 			} else {
 				Queries[QueryIndex].SetText(QueryType, Text.ToString());
 				Queries[QueryIndex].FieldIndex = FldIndex;
-				if (QueryType == (int) QueryPosChk.MAINQ) Queries[QueryIndex].iGuid=guid;
+				if (QueryType == (int) 0) Queries[QueryIndex].iGuid=guid;
 			}	
 		}
 		public void SetQueryText(int QueryIndex, int QueryType, string Text) {
@@ -1146,7 +1146,7 @@ namespace com.obrivia.ids {
 				PField tmpF=Fields[i];
 				// Short-string fields bound to a query that gets a lookup parameter become LOOK
 				// fields.
-				if (tmpF.IdxPanel==QueryIndex && Glb.ClassDT(tmpF.DataType)==(int) DataTypes.SHORTSTRING) tmpF.DataType=(int) DataTypes.LOOK;
+				if (tmpF.IdxPanel==QueryIndex && Glb.ClassDT(tmpF.DataType)==(int) Glb.DTC_CHAR) tmpF.DataType=(int) Glb.DT_CHAR;
 			}
 		}
 		
@@ -1157,12 +1157,12 @@ namespace com.obrivia.ids {
 			// sent only when the state actually changes.
 			if (this.MainFrm.IsMobile()==false) {
 				if (iLocked) {
-					RD3FrameChange((int) rdProps.FRAMELOCKED);
+					RD3FrameChange((int) RD3Glb.WFR_LOCKED);
 					iLocked=false;
 				}
 				if (Lockable) {
 					Lockable=false;
-					RD3FrameChange((int) rdProps.FRAMELOCKABLE);	
+					RD3FrameChange((int) RD3Glb.WFR_LOCKABLE);	
 				}
 			}
 			// disable en query by form/list

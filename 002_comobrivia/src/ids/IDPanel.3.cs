@@ -80,7 +80,7 @@ public sealed partial class IDPanel : com.obrivia.ids.WebFrame {
 				Fields[i] = new PField();	
 				Fields[i].Index = i;
 				Fields[i].Parent = this;
-				Fields[i].MultiSelectionComboBox = MainFrm.ParamsObj().MultiSelectionComboBox;
+				Fields[i].iMultiSelectionComboBox = MainFrm.ParamsObj().MultiSelectionComboBox;
 				break;
 			case 0:
 				Pages[i] = new PPage();
@@ -143,7 +143,7 @@ public sealed partial class IDPanel : com.obrivia.ids.WebFrame {
 	{
 		Fields[FldIndex].AddVLItem(Value, Name, Description, Image, VisIdx);
 		Fields[FldIndex].RD3Change(41);
-		Fields[FldIndex].RD = true;
+		Fields[FldIndex].RDCaption = true;
 		// we have to search all buffers
 		if (!SkipUpdate) {
 			// Every row buffer is searched again so rows pick up the new item; SkipUpdate lets
@@ -157,7 +157,7 @@ public sealed partial class IDPanel : com.obrivia.ids.WebFrame {
 	{
 		Fields[FldIndex].ValueList = new ArrayList();
 				
-		Fields[FldIndex].RD = true;
+		Fields[FldIndex].RDCaption = true;
 		Fields[FldIndex].RD3Change(41);
 		for (int i=0; i<this.NumRows; i++) {
 			// Clearing the list also empties each row's matched items so no row points at removed

@@ -3,7 +3,6 @@ namespace com.obrivia.ids
 using System;
 using System.Text;
 using com.obrivia.doc;
-using com.obrivia.web;
 
 /**Definisce un pannello di dati di tipo griglia.
 @ingroup web

@@ -2,11 +2,8 @@ using System;
 
 using System.Web;
 
-using com.obrivia.rtc;
 using com.obrivia.doc;
 using com.obrivia.idre;
-using com.obrivia.rep;
-using Db = com.obrivia.idre.IDBook;
 
 namespace com.obrivia.ids
 {

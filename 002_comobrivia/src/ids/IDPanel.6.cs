@@ -5,38 +5,8 @@ using System.Web;
 
 namespace com.obrivia.ids
 {
-[Serializable]
-public sealed class IDPanel : WebFrame
+public sealed partial class IDPanel : WebFrame
 {
-	internal int iStatus;
-	public int Flags;
-	public int NumRows;
-	public bool DynamicHeight;
-	public bool QBEEmpty;
-	internal int OrgDynRows;
-	public int AttR;
-	internal PField[] Fields;
-	internal PPage[] Pages;
-	internal PQuery[] Queries;
-	internal int InfoPriority;
-	internal Rect BoundRect;
-	internal bool AutoSaveSamFl;
-	internal bool NeedAutoSave;
-
-	public VisAttrList VS;
-	internal bool WasHidden;
-	internal bool RDScrollbar;
-	internal bool[] SelectedRows;
-	private bool RD3Sendmulti;
-
-	public int PanelMode;
-	public bool ShowStatusbar;
-	public bool ShowRowSelector;
-	internal string IndText;
-	internal int ScrollPos;
-	public string QBETip;
-	public string QBETipText;
-	internal ArrayList GroupingList;
 
 public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpRequest r, bool flData)
 {
@@ -66,7 +36,7 @@ public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpReques
 		for (i = 0 ; i < Fields.Length; i++)
 		{
 			tmpModified = Fields[i].ProcessRequest(w, Parent, r);
-			if (tmpModified && !flField && (VS.ControlType(Fields[i].VisualStyle) == IDVisualItem.IDITEM_BLOB))
+			if (tmpModified && !flField && (VS.ControlType(Fields[i].VisualStyle) == Glb.VISCTRL_HTMLEDIT))
 				flField = true;
 
 			flModified = flModified || tmpModified;
@@ -82,7 +52,7 @@ public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpReques
 			// insert, delete or modify. Unmodified rows past the record count are cleared. If no
 			// row turns out to be modified, the change is dropped so the panel is not marked
 			// dirty.
-			if (flField && iStatus != IDEventList.ONUPDATE && (Flags & IDPF.DELINSMOD) != 0)
+			if (flField && iStatus != Glb.PS_UPDATE && (Flags & (Glb.PAN_CANDELETE | Glb.PAN_CANINSERT | Glb.PAN_CANUPDATE)) != 0)
 			{ 
 				flQueryData = true;
 				row = Queries[0].GetAttRecNumber();
@@ -234,7 +204,7 @@ public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpReques
 		{
 			for (j = 0 ; j < NumRows ; j++)
 			{
-				if (Fields[i].CanActivate(j) && Fields[i].IdxPanel != GLOBAL.UNALLOCATED)
+				if (Fields[i].CanActivate(j) && Fields[i].IdxPanel != -1)
 				{
 					if (w.GetParameter("A" + FrIndex + "C" + i + "R" + j + ".x") != null)
 					{
@@ -251,7 +221,7 @@ public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpReques
 		// changed.
 		if (savedAttR != AttR || flModified)
 		{
-			w.DTTObj.AddMsg(IDLogger.PERFORMANCE, iGuid, 37, "IDPanel.ProcessRequest", "Panel " + GetDTTCaption() + ": selected Row = " + (AttR + 1));
+			w.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 37, "IDPanel.ProcessRequest", "Panel " + GetDTTCaption() + ": selected Row = " + (AttR + 1));
 			Queries[0].UpdateIMDB(AttR, true, true, true);
 		}
 		// The row-selection event fires only for an explicit selector click, not for a cursor or
@@ -263,7 +233,7 @@ public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpReques
 	// A panel that was hidden, collapsed or not exposed gets its first full update here, once.
 	if (WasHidden && !flData)
 	{
-		w.DTTObj.AddMsg(IDLogger.PERFORMANCE, iGuid, 72, "IDPanel.UpdatePanel", "Panel " + GetDTTCaption() + ": update performed for the first time (the panel was either invisible, collapsed or not exposed)");
+		w.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 72, "IDPanel.UpdatePanel", "Panel " + GetDTTCaption() + ": update performed for the first time (the panel was either invisible, collapsed or not exposed)");
 		UpdatePanel(w);
 		WasHidden = false;
 	}
@@ -284,7 +254,7 @@ public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpReques
 		// refused, RDScrollbar stays set so the scrollbar is sent again.
 		if (w.iwrd_wce.StartsWith("PAN" + FrIndex + ":MOV"))
 		{
-			if (PanelCommand(WebFrame.TR_ACT_SELECT | IDS.GOTO_ANYREC, IDEventList.ONAFTERFIND, true))
+			if (PanelCommand(Glb.PCM_NAVIGATION, (int) ENavCmdType.CT_GOTO, true))
 			{
 				ScrollRecTo(int.Parse(w.iwrd_wce.Substring(("PAN" + FrIndex + ":MOV").Length)), w);
 				RDScrollbar = false;
@@ -374,7 +344,7 @@ public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpReques
 		{
 			// For blob fields (DataType 10) in data status, only one delete or upload per request
 			// is handled. The continue skips sorting for these fields.
-			if ((Fields[i].DataType == 10) && Status() == IDEventList.ONSAVE)
+			if ((Fields[i].DataType == 10) && Status() == Glb.PS_DATA)
 			{
 				if (w.GetParameter("delblob" + FrIndex + "_" + i + ".x") != null)
 				{
@@ -415,7 +385,7 @@ public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpReques
 					{
 						w.DTTObj.SetRequestName("Activate Field", "Panel " + GetDTTCaption() + ": field " + Fields[i].GetDTTCaption() + " activated for row" + (j + 1), 50);
 						w.DTTObj.AddTestItem(Fields[i].iGuid, 41, "Panel field " + Fields[i].GetDTTCaption() + " activation", "", (j + "act"));
-						w.DTTObj.AddHelpItem(0, 0, 0, 0, "Attiva il campo " + Fields[i].GetDTTCaption() + (Layout() == FormMode.CARD ? "" : " della riga " + (j + 1)) + " nel panello " + GetDTTCaption());
+						w.DTTObj.AddHelpItem(0, 0, 0, 0, "Attiva il campo " + Fields[i].GetDTTCaption() + (Layout() == Glb.PANEL_FORM ? "" : " della riga " + (j + 1)) + " nel panello " + GetDTTCaption());
 						Fields[i].Activate(j);
 						// The row flag is set only when the field holds a value slot for that row.
 						if (j < Fields[i].UValues())
@@ -452,7 +422,7 @@ public override void ProcessRequest (WebEntryPoint w, WebForm Parent, HttpReques
 	{
 		AutoSaveSamFl = true;
 		if (MainFrm != null)
-			MainFrm.DTTObj.AddMsg(IDLogger.PERFORMANCE, iGuid, 165, "IDPanel.SetStatus", "Panel " + GetDTTCaption() + ": Auto Saving");
+			MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 165, "IDPanel.SetStatus", "Panel " + GetDTTCaption() + ": Auto Saving");
 		UpdateRecords(MainFrm, true);
 		AutoSaveSamFl = false;
 		NeedAutoSave = false;
@@ -504,7 +474,7 @@ public Rect GetBoundRect(bool recalc)
 
 	// In grid mode with a scrollbar, the width is at least ScrollPos + 18. For example, ScrollPos
 	// 200 gives a minimum width of 218.
-	if (PanelMode == FormMode.GRID && (Flags & IDPF.SCROLLBAR) != 0)
+	if (PanelMode == Glb.PANEL_LIST && (Flags & Glb.PAN_SCROLLREC) != 0)
 	{
 		int SCR_WIDTH = ScrollPos + 18;
 		if (rTo.Width < SCR_WIDTH)
@@ -512,8 +482,8 @@ public Rect GetBoundRect(bool recalc)
 	}
 
 	// A margin of GRD_X0 and GRD_Y0 is added on both sides.
-	rTo.Width = rTo.Width + 2 * GLOBAL.GRD_X0;
-	rTo.Height = rTo.Height + 2 * GLOBAL.GRD_Y0;
+	rTo.Width = rTo.Width + 2 * Glb.PAN_OFFS_X;
+	rTo.Height = rTo.Height + 2 * Glb.PAN_OFFS_X;
 
 	return rTo;
 }
@@ -528,14 +498,14 @@ public bool FindData(WebEntryPoint w, bool flEmpty, bool flUpdate)
 
 	// A search needs query status unless it is an update-driven refresh. Otherwise nothing is
 	// searched and false is returned.
-	if (iStatus != IDEventList.ONQUERY && !flUpdate)
+	if (iStatus != Glb.PS_QBE && !flUpdate)
 	{
 		if (MainFrm != null)
-			MainFrm.DTTObj.AddMsg(IDLogger.WARN_ERROR, iGuid, 78, "IDPanel.FindData", "Panel " + GetDTTCaption() + ": can't find data (status <> QBE)");
+			MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_WARN, iGuid, 78, "IDPanel.FindData", "Panel " + GetDTTCaption() + ": can't find data (status <> QBE)");
 		return ret;
 	}
 
-	if (iStatus == IDEventList.ONQUERY)
+	if (iStatus == Glb.PS_QBE)
 		SaveQBE(WebFrame.TR_QBRSAVE);
 
 	if (Queries[0].FindData(w, flEmpty))
@@ -545,24 +515,24 @@ public bool FindData(WebEntryPoint w, bool flEmpty, bool flUpdate)
 		if (QBEEmpty && Queries[0].RecordCount() == 0 && !flUpdate && !flEmpty && Queries[0].NumQBEParameters > 0)
 		{
 			MainFrm.set_AlertMessage(new IDVariant(w.RTCObj.GetConst("D6CE2977-47A4-4BB4-BB6A-D28B1F5D63EB", "Nessun dato trovato. Modificate i criteri di ricerca oppure premete F7 per inserire un nuovo dato")));
-			iStatus = IDEventList.ONSAVE;
-			RD3Change(TabPagePanelForm.RD_RESETINTERNAL);
+			iStatus = Glb.PS_DATA;
+			RD3Change(PROP_STATUS);
 			EnterQBE();
 			RefreshDynProp();
 			return ret;
 		}
 
-		if (Queries[0].IMDBDataSource == IMDBTable.TABLE_LOCAL || iStatus == IDEventList.ONQUERY)
+		if (Queries[0].IMDBDataSource == IMDBTable.TABLE_LOCAL || iStatus == Glb.PS_QBE)
 		{
 			// The status is switched to query only while the QBE tips are built, then restored.
 			int tmpStatus = iStatus;
-			iStatus = IDEventList.ONQUERY;
+			iStatus = Glb.PS_QBE;
 			QBETip = GetQBETips();
 			QBETipText = GetQBETips(false);
-			RD3Change(TabPagePanelForm.RD_SETQBETIPS);
+			RD3Change(PROP_QBETIP);
 			iStatus = tmpStatus;
 		}
-		set_Status(IDEventList.ONSAVE);
+		set_Status(Glb.PS_DATA);
 		Queries[0].FillPanel(w);
 
 		RefreshScrollTips();
@@ -594,19 +564,19 @@ public bool FindData(WebEntryPoint w, bool flEmpty, bool flUpdate)
 
 		int tSaveAtt = AttR;
 		int ap = ActualPosition();
-		FireAfterFind(flEmpty ? IDS.FLAG_FINDEMPTY : IDS.FLAG_FIND);
+		FireAfterFind(flEmpty ? 1 : 0);
 		if (GroupingEnabled() && ShowGroups() && GroupingList.Count > 0)
 			RefreshGrouping(true);
 		
 		// The return value is true when the after-find handler moved the selected row or the
 		// record position.
 		ret = tSaveAtt != AttR || !(ap == ActualPosition());
-		if ((Flags & IDPF.FIRSTSEL) != 0 && !flEmpty)
+		if ((Flags & Glb.PAN_STARTFORM) != 0 && !flEmpty)
 		{
 			// A first-selection panel switches to grid only for multiple records, or always on
 			// mobile, bootstrap or fluid layouts.
 			if (Queries[0].RecordCount() > 1 || MainFrm.IsMobile() || MainFrm.IsBootstrap() || IsFluidPanel())
-				set_Layout(FormMode.GRID);
+				set_Layout(Glb.PANEL_LIST);
 		}
 
 		ReValidate();
@@ -630,7 +600,7 @@ public void ScrollRecBy(int n, WebEntryPoint w, bool flCheckStatus, bool flLKE)
 {
 	// Scrolling happens only in data status unless the check is disabled. In update status a
 	// no-move message is sent instead.
-	if (!flCheckStatus || iStatus == IDEventList.ONSAVE)
+	if (!flCheckStatus || iStatus == Glb.PS_DATA)
 	{
 		set_RDCaption(true);
 		Queries[0].ScrollBy(n);
@@ -639,8 +609,8 @@ public void ScrollRecBy(int n, WebEntryPoint w, bool flCheckStatus, bool flLKE)
 		ReValidate();
 	}
 	else
-		if (iStatus == IDEventList.ONUPDATE)
-			RD3Change(TabPagePanelForm.RD_SETMSGNOPOSCHG);
+		if (iStatus == Glb.PS_UPDATE)
+			RD3Change(PROP_INFOMESSAGE);
 }
 
 public void ScrollRecTo(int n, WebEntryPoint w)
@@ -653,7 +623,7 @@ public void ScrollRecTo(int n, WebEntryPoint w)
 /// </summary>
 public void ScrollRecTo(int n, WebEntryPoint w, bool flCheckStatus)
 {
-	if (!flCheckStatus || iStatus == IDEventList.ONSAVE)
+	if (!flCheckStatus || iStatus == Glb.PS_DATA)
 	{
 		set_RDCaption(true);
 		Queries[0].ScrollTo(n);
@@ -662,15 +632,15 @@ public void ScrollRecTo(int n, WebEntryPoint w, bool flCheckStatus)
 		ReValidate();
 	}
 	else
-		if (iStatus == IDEventList.ONUPDATE)
-			RD3Change(TabPagePanelForm.RD_SETMSGNOPOSCHG);
+		if (iStatus == Glb.PS_UPDATE)
+			RD3Change(PROP_INFOMESSAGE);
 }
 
 public override String GetCaption(String SrcCaption, WebEntryPoint w)
 {
 	Parent.Frames[FrIndex].UseSmallIcon(w);
 
-	string patt = w.ParamsObj().HtmlConstraints == HtmlVersion.TABLE ? "class=abm" : "align=absmiddle";
+	string patt = w.ParamsObj().HtmlConstraints == 1 ? "class=abm" : "align=absmiddle";
 	StringBuilder Caption = new StringBuilder();
 	
 	if (iImage.Length > 0)
@@ -682,9 +652,9 @@ public override String GetCaption(String SrcCaption, WebEntryPoint w)
 	if (IndText.Length > 0 && ShowStatusbar && !Collapsed)
 	{
 		string indclass = "PanIndData";
-		if (Status() == IDEventList.ONQUERY)
+		if (Status() == Glb.PS_QBE)
 			indclass = "PanIndQbe";
-		if (Status() == IDEventList.ONUPDATE)
+		if (Status() == Glb.PS_UPDATE)
 	    indclass = "PanIndUpd";
 		Caption.Append(":&nbsp;<span class=" + indclass + ">" + Glb.HTMLEncode(IndText, false, true) + "</span>");
 	}

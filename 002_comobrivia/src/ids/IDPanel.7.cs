@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
-using ChilkatDotNet2;
 
-using DotNet2JSharp;
 
 
 namespace com.obrivia.ids
@@ -41,11 +39,11 @@ namespace com.obrivia.ids
 						int att = Queries[0].GetAttRecNumber() + AttR;
 						if (num == -1)
 						{
-							IndText = IDL.FormatMessage(MainFrm.RTCObj.GetConst("156D9D40-97F9-461C-B8E5-347E75C471FB", "Riga |1"), att).stringValue();
+							IndText = IDL.FormatMessage(new IDVariant(MainFrm.RTCObj.GetConst("156D9D40-97F9-461C-B8E5-347E75C471FB", "Riga |1")), new IDVariant(att)).stringValue();
 						}
 						else if (att <= num)
 						{
-							IndText = IDL.FormatMessage(MainFrm.RTCObj.GetConst("A681B53C-BE95-4FEC-8BBE-99A4C3C27576", "Riga |1 di |2"), att, num).stringValue();
+							IndText = IDL.FormatMessage(new IDVariant(MainFrm.RTCObj.GetConst("A681B53C-BE95-4FEC-8BBE-99A4C3C27576", "Riga |1 di |2")), new IDVariant(att), new IDVariant(num)).stringValue();
 							if (this.Queries[0].IDColl != null && this.Queries[0].IDColl.HasMoreElements)
 							{
 								// The trailing plus shows that the collection still has rows not
@@ -59,7 +57,7 @@ namespace com.obrivia.ids
 						}
 						else
 						{
-							IndText = IDL.FormatMessage(MainFrm.RTCObj.GetConst("156D9D40-97F9-461C-B8E5-347E75C471FB", "Riga |1"),att).stringValue();
+							IndText = IDL.FormatMessage(new IDVariant(MainFrm.RTCObj.GetConst("156D9D40-97F9-461C-B8E5-347E75C471FB", "Riga |1")), new IDVariant(att)).stringValue();
 						}
 						
 						if (Locked() && Lockable) 
@@ -96,7 +94,7 @@ namespace com.obrivia.ids
 							}
 							else
 							{
-								statusMessage = IDL.FormatMessage(MainFrm.RTCObj.GetConst("C52DA618-C8C9-4FF0-A3A6-81445E3B054E", "Sono state trovate |1 righe; puoi scorrerle con i tasti freccia, oppure modificare i dati"),num).stringValue();
+								statusMessage = IDL.FormatMessage(new IDVariant(MainFrm.RTCObj.GetConst("C52DA618-C8C9-4FF0-A3A6-81445E3B054E", "Sono state trovate |1 righe; puoi scorrerle con i tasti freccia, oppure modificare i dati")), new IDVariant(num)).stringValue();
 							}
 						}
 						
@@ -104,7 +102,7 @@ namespace com.obrivia.ids
 						// them.
 						if (Parent.HasOtherMessages(this))
 						{
-							if (MainFrm != null) MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_MINOR, iGuid, 41, "IDPanel.UpdateIndicator", "Panel " + GetDTTCaption() + ": hide info message " + statusMessage);
+							if (MainFrm != null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 41, "IDPanel.UpdateIndicator", "Panel " + GetDTTCaption() + ": hide info message " + statusMessage);
 							statusMessage = "";
 						}
 						break;
@@ -138,7 +136,7 @@ namespace com.obrivia.ids
 						MasterDocMod = doMaster;
 						set_RDCaption(true);
 						this.RDScrollbar = true;
-						RD3Change(RD3_CAPTION);
+						RD3Change(PROP_RECNUM);
 						// Remove Row Selector Cell and Pre Empty Row Cell
 						SetRDRowSel(-1, true);
 					}
@@ -167,9 +165,9 @@ namespace com.obrivia.ids
 		{
 			// QBE can be entered only from DATA or from status 0; an UPDATED panel must be saved
 			// or cancelled first.
-			if (this.iStatus != WebFrameMgr.PS_DATA && this.iStatus != 0)
+			if (this.iStatus != Glb.PS_DATA && this.iStatus != 0)
 			{
-				if (MainFrm != null) MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_INFO_RUN, iGuid, 42, "IDPanel.EnterQBE", "Panel " + GetDTTCaption() 
+				if (MainFrm != null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 42, "IDPanel.EnterQBE", "Panel " + GetDTTCaption() 
 					+ " status is not DATA (Current status = " + DecodeStatus(iStatus) + ")");
 				return;
 			}
@@ -186,7 +184,7 @@ namespace com.obrivia.ids
 				SaveQBE(2);
 				AttR = 0;
 				Queries[0].UpdateIMDB(0, true, true, true);
-				set_Status(WebFrameMgr.PS_QBE);
+				set_Status(Glb.PS_QBE);
 				ResetRD3Cache();
 				Queries[0].DoUpdateLookups(0, MainFrm);
 				if (MainFrm.ParamsObj().UseRD3) Parent.RemovePanelTempMsg(this);
@@ -212,7 +210,7 @@ namespace com.obrivia.ids
 			ret = true;
 			// Deletion requires DATA status and the flag bit enabling delete; a row past the
 			// record count is an empty new row and cannot be deleted.
-			if ((iStatus != WebFrameMgr.PS_DATA) || ((Flags & 4194304) == 0)) ret = false;
+			if ((iStatus != Glb.PS_DATA) || ((Flags & 4194304) == 0)) ret = false;
 			if ((Queries[0].GetAttRecNumber() + AttR) > Queries[0].RecordCount()) ret = false;
 
 			// Fires BeforeDelete(Cancel)
@@ -224,7 +222,7 @@ namespace com.obrivia.ids
 				{
 					if (MainFrm != null) // Client 0 is the WebFrameMgr output stream : if FM != null then it was created by WebFrameMgr
 					{
-						MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_MINOR, iGuid, 79, "IDPanel.DeleteRecord", "Panel " + GetDTTCaption() + ": record delete canceled");
+						MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 79, "IDPanel.DeleteRecord", "Panel " + GetDTTCaption() + ": record delete canceled");
 					}
 					ret = false;
 				}
@@ -268,10 +266,10 @@ namespace com.obrivia.ids
 				FireAfterDelete();
 
 				ClearRD3Cache(Queries[0].GetAttRecNumber() + AttR);
-				RD3Change(RD3_SCROLLBOUNDS);
+				RD3Change(PROP_COUNT);
 				if (IsDO())
 				{
-					RD3Change(RD3_CAPTION);
+					RD3Change(PROP_RECNUM);
 				}
 
 				if(!flMultiple && this.SortingList != null && this.SortingList.Count>0)
@@ -329,11 +327,11 @@ namespace com.obrivia.ids
 		{
 			bool bRet = true;
 
-			if (iStatus == WebFrameMgr.PS_QBE)
+			if (iStatus == Glb.PS_QBE)
 			{
 				if (MainFrm != null) // Client 0 is the WebFrameMgr output stream : if FM != null then it was created by WebFrameMgr
 				{
-					MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_INFO_RUN, iGuid, 80, "IDPanel.RefreshQuery", "Panel " + GetDTTCaption() + ": refresh not done (status = QBE)");
+					MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 80, "IDPanel.RefreshQuery", "Panel " + GetDTTCaption() + ": refresh not done (status = QBE)");
 				}
 				bRet = false;
 			}
@@ -341,7 +339,7 @@ namespace com.obrivia.ids
 			if (bRet && MainFrm.ParamsObj().UseRD3) Parent.RemovePanelTempMsg(this);
 			if (bRet && Queries[0].RefreshQuery(w))
 			{
-				set_Status(WebFrameMgr.PS_DATA);
+				set_Status(Glb.PS_DATA);
 				ResetRD3Cache();
 				ScrollRecTo(Queries[0].GetAttRecNumber(), w);
 				RefreshScrollTips();
@@ -369,7 +367,7 @@ namespace com.obrivia.ids
 		/// </summary>
 		public void CancelUpdate(WebEntryPoint w)
 		{
-			if (iStatus == WebFrameMgr.PS_QBE)
+			if (iStatus == Glb.PS_QBE)
 			{
 				SaveQBE(3);
 				Queries[0].DoUpdateLookups(0, MainFrm);
@@ -409,15 +407,15 @@ namespace com.obrivia.ids
 				RD3ClearLookups();
 				// ScrollRecBy is run with status forced to DATA and the old status then restored,
 				// so set_Status below sees the real transition.
-				iStatus = WebFrameMgr.PS_DATA;
+				iStatus = Glb.PS_DATA;
 				ScrollRecBy(0, w, false);
 				iStatus = old_status;
-				set_Status(WebFrameMgr.PS_DATA);
+				set_Status(Glb.PS_DATA);
 				this.SetRDRowSel(-1, true);
-				RD3Change(RD3_CAPTION);
+				RD3Change(PROP_RECNUM);
 				if (IsDO())
 				{
-					RD3Change(RD3_SCROLLBOUNDS);
+					RD3Change(PROP_COUNT);
 				}
 
 				// Recover empty rows
@@ -454,13 +452,13 @@ namespace com.obrivia.ids
 			bool bRet = true;
 			bool alreadyFired = false;
 
-			if (iStatus != WebFrameMgr.PS_UPDATED)
+			if (iStatus != Glb.PS_UPDATE)
 			{
 				bRet = Queries[0].IsDO;
 				if (!bRet)
 				{
 					// Test not done for DO because a Commit Command should not stop the operation
-					if (MainFrm != null) MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_INFO_RUN, iGuid, 81, "IDPanel.UpdateRecords", "Panel " + GetDTTCaption() + ": update not done (status <> UPDATED)");
+					if (MainFrm != null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 81, "IDPanel.UpdateRecords", "Panel " + GetDTTCaption() + ": update not done (status <> UPDATED)");
 				}
 			}
 			// An auto-save on a DO is not a final update; CanAddErrMsg of detail panels reads this
@@ -469,9 +467,9 @@ namespace com.obrivia.ids
 
 			ReValidate();
 			
-			if (iStatus == WebFrameMgr.PS_UPDATED && IsPanelInError() && !Queries[0].IsDO)
+			if (iStatus == Glb.PS_UPDATE && IsPanelInError() && !Queries[0].IsDO)
 			{
-				if (MainFrm != null) MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_INFO_RUN, iGuid, 82, "IDPanel.UpdateRecords", "Panel " + GetDTTCaption() + ": update not done (panel is in error state)");
+				if (MainFrm != null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 82, "IDPanel.UpdateRecords", "Panel " + GetDTTCaption() + ": update not done (panel is in error state)");
 				bRet = false;
 			}
 
@@ -493,7 +491,7 @@ namespace com.obrivia.ids
 						NoCollList = new ArrayList();
 					}
 					((IDPanel)Parent.Frames[this.MasterPanelIdx].Content).UpdateRecords(MainFrm, false, NoCollList);
-					RD3Change(RD3_CAPTION);
+					RD3Change(PROP_RECNUM);
 				}
 				else if (Queries[0].IDColl != null)
 				{
@@ -509,7 +507,7 @@ namespace com.obrivia.ids
 				IDVariant cancel = new IDVariant();
 				if (MainFrm != null) // Client 0 is the WebFrameMgr output stream : if FM != null then it was created by WebFrameMgr
 				{
-					MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_MINOR, this.iGuid, 63, "IDPanel.OnPanelCommand", "Panel " + GetDTTCaption() + ": Updating Master Document -> Firing OnPanelCommand(PCM_UPDATE) event");
+					MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, this.iGuid, 63, "IDPanel.OnPanelCommand", "Panel " + GetDTTCaption() + ": Updating Master Document -> Firing OnPanelCommand(PCM_UPDATE) event");
 				}
 				// 128 is passed as the panel command for the master-document update; a cancel from
 				// the handler aborts the save.
@@ -518,7 +516,7 @@ namespace com.obrivia.ids
 				{
 					if (MainFrm != null) // Client 0 is the WebFrameMgr output stream : if FM != null then it was created by WebFrameMgr
 					{
-						MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_MINOR, iGuid, 77, "IDPanel.OnPanelCommand", "Panel " + GetDTTCaption() + ": Updating Master Document canceled");
+						MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 77, "IDPanel.OnPanelCommand", "Panel " + GetDTTCaption() + ": Updating Master Document canceled");
 					}
 					return false;
 				}
@@ -571,7 +569,7 @@ namespace com.obrivia.ids
 
 								this.ReleaseLock();
 							}
-							w.DTTObj.AddMsg(WebFrameMgr.DTT_MINOR, this.iGuid, 59, "IDPanel.FireAfterCommit", "Panel " + GetDTTCaption() + ": Fire AfterCommit After Document Saving");
+							w.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, this.iGuid, 59, "IDPanel.FireAfterCommit", "Panel " + GetDTTCaption() + ": Fire AfterCommit After Document Saving");
 							// AfterCommit fires even when SaveToDB returned false, because it sits
 							// inside the try after the save.
 							Parent.AfterCommit(this, new IDVariant(1L), new IDVariant(0L));
@@ -658,7 +656,7 @@ namespace com.obrivia.ids
 			}
 			if (bRet)
 			{
-				set_Status(WebFrameMgr.PS_DATA);
+				set_Status(Glb.PS_DATA);
 				ScrollRecBy(0, w, true, !AutoSave);
 				if (!AutoSave && (!IsDO() || Queries[0].IsMasterDO)) 
 				{
@@ -720,7 +718,7 @@ namespace com.obrivia.ids
 				}
 			}
 			SetRDRowSel(-1, true);
-			RD3Change(RD3_SCROLLBOUNDS);
+			RD3Change(PROP_COUNT);
 			return bRet;
 		}
 
@@ -731,11 +729,11 @@ namespace com.obrivia.ids
 			bool bRet = true;
 
 			// Clear current selection
-			if (iStatus == WebFrameMgr.PS_UPDATED)
+			if (iStatus == Glb.PS_UPDATE)
 			{
 				if (MainFrm != null) // Client 0 is the WebFrameMgr output stream : if FM != null then it was created by WebFrameMgr
 				{
-					MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_INFO_RUN, iGuid, 83, "IDPanel.GoInsertRecord", "Panel " + GetDTTCaption() + ": insert not done (status = UPDATED)");
+					MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 83, "IDPanel.GoInsertRecord", "Panel " + GetDTTCaption() + ": insert not done (status = UPDATED)");
 				}
 				bRet = false;
 			}
@@ -748,19 +746,19 @@ namespace com.obrivia.ids
 					RD3FrameChange(4); // Can't Unlock
 					if (MainFrm != null) // Client 0 is the WebFrameMgr output stream : if FM != null then it was created by WebFrameMgr
 					{
-						MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_INFO_RUN, iGuid, 83, "IDPanel.GoInsertRecord", "Panel " + GetDTTCaption() + ": insert not done (locked = true)");
+						MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 83, "IDPanel.GoInsertRecord", "Panel " + GetDTTCaption() + ": insert not done (locked = true)");
 					}
 					bRet = false;
 				}
 			}
 			
-			if (bRet && iStatus == WebFrameMgr.PS_QBE)
+			if (bRet && iStatus == Glb.PS_QBE)
 			{
 				// FindData may reset InitStatus; a saved value of 4 is put back so the
 				// insert-default logic below still applies.
 				int ss = InitStatus; //save initstatus cause FindData() change it
 				FindData(w, true, false);
-				if (iStatus != WebFrameMgr.PS_DATA)
+				if (iStatus != Glb.PS_DATA)
 				{
 					bRet = false;
 				}
@@ -839,7 +837,7 @@ namespace com.obrivia.ids
 							this.AutoSaveSamFl = true;
 							if (this.MainFrm != null)
 							{
-								this.MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_MINOR, this.iGuid, 165, "IDPanel.SetStatus", "Panel " + GetDTTCaption() + ": Auto Saving");
+								this.MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, this.iGuid, 165, "IDPanel.SetStatus", "Panel " + GetDTTCaption() + ": Auto Saving");
 							}
 							// AutoSaveSamFl is raised only around this call so CanAddErrMsg hides
 							// final-only errors of the row being auto-inserted.
@@ -857,11 +855,11 @@ namespace com.obrivia.ids
 		{
 			bool bRet = true;
 
-			if (iStatus == WebFrameMgr.PS_UPDATED) 
+			if (iStatus == Glb.PS_UPDATE) 
 			{
 				if (MainFrm != null) // Client 0 is the WebFrameMgr output stream : if FM != null then it was created by WebFrameMgr
 				{
-					MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_INFO_RUN, iGuid, 83, "IDPanel.DuplicateRecord", "Panel " + GetDTTCaption() + ": duplicate not done (status = UPDATED)");
+					MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 83, "IDPanel.DuplicateRecord", "Panel " + GetDTTCaption() + ": duplicate not done (status = UPDATED)");
 				}
 				bRet = false;
 			}
@@ -869,7 +867,7 @@ namespace com.obrivia.ids
 			{
 				if (MainFrm != null) // Client 0 is the WebFrameMgr output stream : if FM != null then it was created by WebFrameMgr
 				{
-					MainFrm.DTTObj.AddMsg(WebFrameMgr.DTT_INFO_RUN, iGuid, 83, "IDPanel.DuplicateRecord", "Panel " + GetDTTCaption() + ": duplicate not done (empty row selected)");
+					MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 83, "IDPanel.DuplicateRecord", "Panel " + GetDTTCaption() + ": duplicate not done (empty row selected)");
 				}
 				bRet = false;
 			}
@@ -947,7 +945,7 @@ namespace com.obrivia.ids
 						// The DO document is added directly, so the cached record count is bumped
 						// before the scroll bounds are resent.
 						Queries[0].LastRC++;
-						RD3Change(RD3_SCROLLBOUNDS);
+						RD3Change(PROP_COUNT);
 						ScrollRecBy(1, MainFrm); // so it updates IMDB too
 					}
 				}

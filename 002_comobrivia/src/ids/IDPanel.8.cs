@@ -3,7 +3,6 @@ using System.Collections;
 using System.Web;
 using System.Web.UI;
 using com.obrivia.doc;
-using com.obrivia.web;
 using System.Web.SessionState;
 
 namespace com.obrivia.ids
@@ -25,17 +24,17 @@ namespace com.obrivia.ids
 			{            
 				set_RDCaption(true);
 				RDScrollbar=true;
-				RD3Change(ChangeFlags.RD_STATUS);
+				RD3Change(PROP_STATUS);
 
 				// After leaving search mode, InitStatus is set back to search.
-				if (NewStatus!=State.STATE_SEARCH) InitStatus=State.STATE_SEARCH;
+				if (NewStatus!=Glb.PS_QBE) InitStatus=Glb.INITST_SEARCH;
 
 				//We need to call RST_GRPSEL when returning from search state, becasue the panel
 				//will most likely sort its data by group filed value when back
-				if(GroupingEnabled() && ShowGroups() && iStatus==State.STATE_SEARCH)
+				if(GroupingEnabled() && ShowGroups() && iStatus==Glb.PS_QBE)
 					MainFrm.RD3AddEvent("rstgrp", GetRD3Ident());
 		
-				if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, 36, "IDPanel.SetStatus", "Panel " + GetDTTCaption() + ": status changed from " + DecodeStatus(OldStatus) + " to " + DecodeStatus(NewStatus));
+				if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 36, "IDPanel.SetStatus", "Panel " + GetDTTCaption() + ": status changed from " + DecodeStatus(OldStatus) + " to " + DecodeStatus(NewStatus));
 				Parent.OnChangeStatus(this,new IDVariant(OldStatus));
 			}
 		}
@@ -79,14 +78,14 @@ namespace com.obrivia.ids
 			while (lstEnum.MoveNext()) 
 			{
 				PField SortPField=(PField)lstEnum.Current;
-				if (SortPField.SortMode!=PField.SORT_NONE) SortPField.RD3Change(ChangeFlags.RD_SORTMODE);
-				SortPField.SortMode=PField.SORT_NONE;
+				if (SortPField.SortMode!=0) SortPField.RD3Change(RD3Glb.FLD_SORTMODE);
+				SortPField.SortMode=0;
 				SortPField.RDCaption=true;
 				// A linked field's sort mode is cleared on its partner field as well.
 				if (SortPField.SortFld!=-1)
 				{
-					if (Fields[SortPField.SortFld].SortMode!=PField.SORT_NONE) Fields[SortPField.SortFld].RD3Change(ChangeFlags.RD_SORTMODE);
-					Fields[SortPField.SortFld].SortMode=PField.SORT_NONE;
+					if (Fields[SortPField.SortFld].SortMode!=0) Fields[SortPField.SortFld].RD3Change(RD3Glb.FLD_SORTMODE);
+					Fields[SortPField.SortFld].SortMode=0;
 					Fields[SortPField.SortFld].RDCaption=true;
 				}
 			}
@@ -109,12 +108,12 @@ namespace com.obrivia.ids
 			if (SortingList.IndexOf(SortPField)==-1) SortingList.Add(SortPField);
 		
 			//Set the sort mode to given field
-			SortPField.RD3Change(ChangeFlags.RD_SORTMODE);
-			SortPField.SortMode=Ascending?PField.SORT_ASC:PField.SORT_DESC;
+			SortPField.RD3Change(RD3Glb.FLD_SORTMODE);
+			SortPField.SortMode=Ascending?1:-1;
 
 			//If the masterfied is linked to another field set the sortmode in the original panel as well
-			Fields[FldIdx].RD3Change(ChangeFlags.RD_SORTMODE);
-			Fields[FldIdx].SortMode=Ascending?PField.SORT_ASC:PField.SORT_DESC;
+			Fields[FldIdx].RD3Change(RD3Glb.FLD_SORTMODE);
+			Fields[FldIdx].SortMode=Ascending?1:-1;
 		}
 
 		public void RemoveFromSortList(int FldIdx)
@@ -128,12 +127,12 @@ namespace com.obrivia.ids
 			if (SortingList.IndexOf(SortPField)>=0) SortingList.Remove(SortPField);
 		
 			//Remove the field sortmodes
-			SortPField.RD3Change(ChangeFlags.RD_SORTMODE);
-			SortPField.SortMode=PField.SORT_NONE;
+			SortPField.RD3Change(RD3Glb.FLD_SORTMODE);
+			SortPField.SortMode=0;
 
 			//If the masterfied is linked to another field remove the sortmode from the original panel as well
-			Fields[FldIdx].RD3Change(ChangeFlags.RD_SORTMODE);
-			Fields[FldIdx].SortMode=PField.SORT_NONE;
+			Fields[FldIdx].RD3Change(RD3Glb.FLD_SORTMODE);
+			Fields[FldIdx].SortMode=0;
 		}
 
 		/// <summary>
@@ -143,7 +142,7 @@ namespace com.obrivia.ids
 		public void EnableSorting()
 		{
 			//If we're just searcing
-			if (iStatus!=State.STATE_DATA) return;
+			if (iStatus!=Glb.PS_DATA) return;
 			//We'll need to refresh the sorting symbols in all headers and sorting positions
 			int i;
 			for (i=0;i<SortingList.Count ;i++ )
@@ -165,7 +164,7 @@ namespace com.obrivia.ids
 			//Set the new sorting list in the query
 			System.Collections.ArrayList tmpSortingList=new System.Collections.ArrayList();
 			//Add grouping fields
-			if(GroupingEnabled() &&  ShowGroups() && iStatus!=State.STATE_SEARCH && GroupingList.Count>0 )
+			if(GroupingEnabled() &&  ShowGroups() && iStatus!=Glb.PS_QBE && GroupingList.Count>0 )
 			{
 				//Add only master table fields
 				for(i=0;i<GroupingList.Count;i++)
@@ -248,7 +247,7 @@ namespace com.obrivia.ids
 					strOper="Clearing";
 					break;
 			}
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, 38, "IDPanel.SaveQBE", "Panel " + GetDTTCaption() + ": " + strOper + " QBE criteria");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 38, "IDPanel.SaveQBE", "Panel " + GetDTTCaption() + ": " + strOper + " QBE criteria");
 			for (int i=0;i<UMaster();i++)
 			{
 				switch(nOper)
@@ -275,14 +274,14 @@ namespace com.obrivia.ids
 						MasterFields[i].iMultiCriteria=false;
 						// Saved filters are always cleared, but the field buffer is cleared only
 						// in search mode.
-						if (iStatus==State.STATE_SEARCH) 
+						if (iStatus==Glb.PS_QBE) 
 						{
 							MasterFields[i].bValues(0).Clear();
 						}						
 						//If we have a tip in fieldname mode reset it as well
 						QBETip="";
 						QBETipText="";
-						RD3Change(ChangeFlags.RD_RESETQBETIP);
+						RD3Change(PROP_QBETIP);
 						break;
 				}
 
@@ -304,8 +303,8 @@ namespace com.obrivia.ids
 		public void set_QBEFilter(int FldIdx, String NewQBEFlt, bool sendSearch)
 		{
 			Fields[FldIdx].LastQBE=NewQBEFlt;
-			Fields[FldIdx].RD3Change(ChangeFlags.RD_QBEFILTER);
-			if (iStatus==State.STATE_SEARCH) 
+			Fields[FldIdx].RD3Change(RD3Glb.FLD_QBEFILTER);
+			if (iStatus==Glb.PS_QBE) 
 			{
 				Fields[FldIdx].bValues(0).SetNewText(NewQBEFlt, false);
 				Queries[0].UpdateIMDB(0,true, false, false);
@@ -365,7 +364,7 @@ namespace com.obrivia.ids
 			if (MaxUploadSize==0 || MaxUploadSize>1024*MainFrm.ParamsObj().MaxRequestSize)
 			{
 				MaxUploadSize=1024*MainFrm.ParamsObj().MaxRequestSize;
-				if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_WARNING,iGuid, DTT.Nr.IDPANEL_197, "PField.SetBlobSize", "Field " + Fields[FldIdx].GetDTTCaption()  + ": MaxUploadSize set to MaxRequestSize = " + MainFrm.ParamsObj().MaxRequestSize + "KB");
+				if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_WARN,iGuid, 197, "PField.SetBlobSize", "Field " + Fields[FldIdx].GetDTTCaption()  + ": MaxUploadSize set to MaxRequestSize = " + MainFrm.ParamsObj().MaxRequestSize + "KB");
 			}
 			Fields[FldIdx].MaxUploadSize=MaxUploadSize;
 			Fields[FldIdx].BlobNewWindow=NewWindow;
@@ -389,7 +388,7 @@ namespace com.obrivia.ids
 				if (MaxSize == 0 || MaxSize > 1024*MainFrm.ParamsObj().MaxRequestSize)
 				{
 					if (MainFrm != null && MaxSize > 0)
-						MainFrm.DTTObj.AddMsg(DTT.DTTLEV_WARNING,iGuid, DTT.Nr.IDPANEL_197, "PField.SetMultiUpload", "Field " + Fields[FldIdx].GetDTTCaption()  + ": MaxSize set to MaxRequestSize = " + MainFrm.ParamsObj().MaxRequestSize + "KB");
+						MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_WARN,iGuid, 197, "PField.SetMultiUpload", "Field " + Fields[FldIdx].GetDTTCaption()  + ": MaxSize set to MaxRequestSize = " + MainFrm.ParamsObj().MaxRequestSize + "KB");
 					MaxSize = 1024*MainFrm.ParamsObj().MaxRequestSize;
 				}
 				Fields[FldIdx].MaxUploadSize=MaxSize;
@@ -408,7 +407,7 @@ namespace com.obrivia.ids
 			// The panel is marked for redraw only when the length really changes.
 			if (MaxLength(FldIdx)!=NewLength) set_RD(true);
 			Fields[FldIdx].MaxLength=NewLength;
-			Fields[FldIdx].RD3Change(ChangeFlags.RD_MAXLENGTH);
+			Fields[FldIdx].RD3Change(RD3Glb.FLD_MAXLENGTH);
 		}
 
 		public void set_FieldCode(int FldIdx, String NewCode)
@@ -440,7 +439,7 @@ namespace com.obrivia.ids
 				{
 					Fields[FldIdx].Header=NewText;
 					Fields[FldIdx].RDCaption=true;
-					Fields[FldIdx].RD3Change(ChangeFlags.RD_HEADER);
+					Fields[FldIdx].RD3Change(RD3Glb.FLD_HEADER);
 				}
 			}
 			else if (ValidatingRow==-1)
@@ -503,7 +502,7 @@ namespace com.obrivia.ids
 			{
 				if (!ForceNoMessage)
 				{
-					Parent.SetMessage(Fields[ColIndex],ErrTyp==PBufferLine.BL_ERROR?State.MSG_ERROR:State.MSG_WARNING,Text,"","VAL",NumRows>1?r+1:0,false, SrcErr);
+					Parent.SetMessage(Fields[ColIndex],ErrTyp==IDValidation.VAL_ERR?3:2,Text,"","VAL",NumRows>1?r+1:0,false, SrcErr);
 					ret=true;
 				}
 			
@@ -511,7 +510,7 @@ namespace com.obrivia.ids
 				if (Fields[ColIndex].IsPresent() && (Fields[ColIndex].IsVisible(r)))
 				{
 					// do only if error means that GUI has to do something (i.e. not happen in ReValidate)
-					if (ErrTyp==PBufferLine.BL_WARNING || ErrTyp==PBufferLine.BL_ERROR) 
+					if (ErrTyp==IDValidation.VAL_WARN || ErrTyp==IDValidation.VAL_ERR) 
 					{
 					
 						int tmpValidatingRow = ValidatingRow;
@@ -519,7 +518,7 @@ namespace com.obrivia.ids
 						// ValidatingRow is set to -1 around SetInput and then restored, so that
 						// SetInput works on row r as a displayed row and not in validation
 						// context.
-						SetInput(r,ColIndex, State.INPUT_DONTKNOW, false);
+						SetInput(r,ColIndex, (int) EFocusPriority.PRIO_SET, false);
 						ValidatingRow = tmpValidatingRow;
 					}
 				}
@@ -539,19 +538,19 @@ namespace com.obrivia.ids
 			{
 				// Uses ValidatingRow+1 as the row number, so outside validation (-1) the message
 				// refers to row 0 even though the text is stored on AttR.
-				Parent.SetMessage(this,State.MSG_ERROR,Text,"","VAL",NumRows>1?ValidatingRow+1:0,false);
+				Parent.SetMessage(this,3,Text,"","VAL",NumRows>1?ValidatingRow+1:0,false);
 			}
 		}
 
 		public void FireValidateCell(IDVariant ColIndex, IDVariant CellModified, IDVariant Cancel,IDVariant FldWasModified,IDVariant RowWasModified,IDVariant IsInsert)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_65, "IDPanel.FireValidateCell", "Panel " + GetDTTCaption() + ": Fire ValidateCell Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 65, "IDPanel.FireValidateCell", "Panel " + GetDTTCaption() + ": Fire ValidateCell Event");
 			Parent.ValidateCell(this, ColIndex, CellModified, Cancel, FldWasModified, RowWasModified, IsInsert);
 		}
 
 		public void FireValidateRow(IDVariant Cancel)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_66, "IDPanel.FireValidateRow", "Panel " + GetDTTCaption() + ": Fire ValidateRow Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 66, "IDPanel.FireValidateRow", "Panel " + GetDTTCaption() + ": Fire ValidateRow Event");
 			Parent.ValidateRow(this, Cancel);
 		}
 
@@ -587,7 +586,7 @@ namespace com.obrivia.ids
 			// sent only if CanAddErrMsg allows.
 			if (e.Length!=0) Msg=CanAddErrMsg();
 			RowErrors[nRow]=e;
-			if (Msg) Parent.SetMessage(this,State.MSG_ERROR,e,"","VAL",NumRows>1?nRow+1:0, false);
+			if (Msg) Parent.SetMessage(this,3,e,"","VAL",NumRows>1?nRow+1:0, false);
 		}
 
 		public bool ReValidate()
@@ -616,7 +615,7 @@ namespace com.obrivia.ids
 				Parent.RemovePanelTempMsg(this);
 			}
 			
-			if (MainFrm!=null && !DisableNotification) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_69, "IDPanel.ReValidate", "Panel " + GetDTTCaption() + ": Fire OnDynamicProperties Event for rows = 1 to " + (NumRows));
+			if (MainFrm!=null && !DisableNotification) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 69, "IDPanel.ReValidate", "Panel " + GetDTTCaption() + ": Fire OnDynamicProperties Event for rows = 1 to " + (NumRows));
 			for (i=0; i<NumRows; i++)
 			{
 				// update IMDB with changes from field buffer
@@ -672,7 +671,7 @@ namespace com.obrivia.ids
 
 				if (bNeedsValidation)
 				{
-					if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_39, "IDPanel.ReValidate", "Panel " + GetDTTCaption() + ": revalidating row " + (ValidatingRow+1));
+					if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 39, "IDPanel.ReValidate", "Panel " + GetDTTCaption() + ": revalidating row " + (ValidatingRow+1));
 					
 					// A row that had a row error forces validation of every modified cell, even
 					// when the value equals LastValue.
@@ -700,7 +699,7 @@ namespace com.obrivia.ids
 						// GetLock is called with a lock time of 9999; when it fails, the lock
 						// message is shown as a row error.
 						if (!LastMasterDocument.GetLock(9999,"",MsgText))
-							Parent.SetMessage(this,State.MSG_ERROR,MsgText.ToString(),"","VAL",NumRows>1?i+1:0,false);
+							Parent.SetMessage(this,3,MsgText.ToString(),"","VAL",NumRows>1?i+1:0,false);
 					}
 
 					// The return value is true when UpdateField changed any master field value in
@@ -758,13 +757,13 @@ namespace com.obrivia.ids
 
 		public void FireCellActivated(IDVariant ColIndex, IDVariant Cancel)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_44, "IDPanel.FireCellActivated", "Panel " + GetDTTCaption() + ": Fire CellActivated Event (Current Row = " + (ValidatingRow+1) + ", Column Index = " + (ColIndex.intValue()+1) + ")");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 44, "IDPanel.FireCellActivated", "Panel " + GetDTTCaption() + ": Fire CellActivated Event (Current Row = " + (ValidatingRow+1) + ", Column Index = " + (ColIndex.intValue()+1) + ")");
 			Parent.CellActivated(this,ColIndex,Cancel);
 		}
 
 		public void FireBeforeFind(IDVariant Cancel)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_45, "IDPanel.FireBeforeFind", "Panel " + GetDTTCaption() + ": Fire BeforeFind Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 45, "IDPanel.FireBeforeFind", "Panel " + GetDTTCaption() + ": Fire BeforeFind Event");
 			Parent.BeforeFind(this,Cancel);
 		}
 
@@ -772,53 +771,53 @@ namespace com.obrivia.ids
 		{
 			if (!DisableNotification && !DisableChangeRow)
 			{
-				if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_46, "IDPanel.FireOnChangeRow", "Panel " + GetDTTCaption() + ": Fire OnChangeRow Event");
+				if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 46, "IDPanel.FireOnChangeRow", "Panel " + GetDTTCaption() + ": Fire OnChangeRow Event");
 				AdjustExtProp();
 				if (AttR!=RDRow) set_RDCaption(true);
 				Parent.OnChangeRow(this);
-				if (IsDO()) RD3Change(ChangeFlags.RD_RDTOOLBARSTATUS);
+				if (IsDO()) RD3Change(PROP_ENCOMMANDS);
 			}
 		}
 
 		public void FireBeforeUpdate(IDVariant Cancel)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_47, "IDPanel.FireBeforeUpdate", "Panel " + GetDTTCaption() + ": Fire BeforeUpdate Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 47, "IDPanel.FireBeforeUpdate", "Panel " + GetDTTCaption() + ": Fire BeforeUpdate Event");
 			Parent.BeforeUpdate(this,Cancel);
 		}
 
 		public void FireBeforeInsert(IDVariant Cancel)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_50, "IDPanel.FireBeforeInsert", "Panel " + GetDTTCaption() + ": Fire BeforeInsert Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 50, "IDPanel.FireBeforeInsert", "Panel " + GetDTTCaption() + ": Fire BeforeInsert Event");
 			Parent.BeforeInsert(this,Cancel);
 		}
 
 		public void FireBeforeDelete(IDVariant Cancel)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_51, "IDPanel.FireBeforeDelete", "Panel " + GetDTTCaption() + ": Fire BeforeDelete Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 51, "IDPanel.FireBeforeDelete", "Panel " + GetDTTCaption() + ": Fire BeforeDelete Event");
 			Parent.BeforeDelete(this,Cancel);
 		}
 
 		public void FireAfterFind(int CmdFind)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_56, "IDPanel.FireAfterFind", "Panel " + GetDTTCaption() + ": Fire AfterFind Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 56, "IDPanel.FireAfterFind", "Panel " + GetDTTCaption() + ": Fire AfterFind Event");
 			Parent.AfterFind(this, new IDVariant(CmdFind));
 		}
 
 		public void FireOnSelectingRow()
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_57, "IDPanel.FireOnSelectingRow", "Panel " + GetDTTCaption() + ": Fire OnSelectingRow Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 57, "IDPanel.FireOnSelectingRow", "Panel " + GetDTTCaption() + ": Fire OnSelectingRow Event");
 			Parent.OnSelectingRow(this);
 		}
 
 		public void FireOnSorting(int FldIdx, IDVariant Cancel)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_172, "IDPanel.FireOnSorting", "Panel " + GetDTTCaption() + ": Fire OnSorting Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 172, "IDPanel.FireOnSorting", "Panel " + GetDTTCaption() + ": Fire OnSorting Event");
 			Parent.OnSorting(this, new IDVariant(FldIdx), Cancel);
 		}
 
 		public void FireOnChangeSelection(int nRow, bool NewVal, bool Final, bool bRepos, IDVariant Cancel)
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_190, "IDPanel.FireOnChangeSelection", "Panel " + GetDTTCaption() + ": Fire OnChangeSelection " + (Final?"final":"") + " Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 190, "IDPanel.FireOnChangeSelection", "Panel " + GetDTTCaption() + ": Fire OnChangeSelection " + (Final?"final":"") + " Event");
 			int oldValidatingRow = ValidatingRow;
 			if (!Final) 
 			{
@@ -837,19 +836,19 @@ namespace com.obrivia.ids
 
 		public void FireAfterUpdate()
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_52, "IDPanel.FireAfterUpdate", "Panel " + GetDTTCaption() + ": Fire AfterUpdate Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 52, "IDPanel.FireAfterUpdate", "Panel " + GetDTTCaption() + ": Fire AfterUpdate Event");
 			Parent.AfterUpdate(this);
 		}
 
 		public void FireAfterInsert()
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_54, "IDPanel.FireAfterInsert", "Panel " + GetDTTCaption() + ": Fire AfterInsert Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 54, "IDPanel.FireAfterInsert", "Panel " + GetDTTCaption() + ": Fire AfterInsert Event");
 			Parent.AfterInsert(this);
 		}
 
 		public void FireAfterDelete()
 		{
-			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTT.DTTLEV_INTERNAL, iGuid, DTT.Nr.IDPANEL_55, "IDPanel.FireAfterDelete", "Panel " + GetDTTCaption() + ": Fire AfterDelete Event");
+			if (MainFrm!=null) MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_VERB, iGuid, 55, "IDPanel.FireAfterDelete", "Panel " + GetDTTCaption() + ": Fire AfterDelete Event");
 			Parent.AfterDelete(this);
 		}
 		

@@ -2,16 +2,8 @@ using System;
 using System.Data.OracleClient;
 using System.Text.RegularExpressions;
 using System.Web;
-using MicrosoftLib;
-using com.obrivia.db;
 using com.obrivia.doc;
-using com.obrivia.doctmpl;
-using com.obrivia.dtt;
-using com.obrivia.ext;
 using com.obrivia.idre;
-using com.obrivia.rtc;
-using com.obrivia.rtf;
-using com.obrivia.xml;
 using com.obrivia.ids;
 
 namespace com.obrivia.ids
@@ -22,14 +14,14 @@ namespace com.obrivia.ids
 		{
 			// Lists without dynamic rows, and VLIST panels, get back the heights saved on the
 			// first resize. Nothing is restored until OriginalListHeight has been set.
-			if ((DynamicRows == 0) || (PanelMode == IDConstants.PANELMODE_VLIST))
+			if ((DynamicRows == 0) || (PanelMode == Glb.PANEL_LIST))
 			{
 				if ((OriginalListHeight > 0) && (BoundRect != null))
 				{
 					ListHeight = OriginalListHeight;
 					BoundRect.Height = OriginalBoundHeight;
-					RD3Change(IDConstants.RD3PNL_HEIGHT);
-					Parent.Frames[FrIndex].RD3Change(IDConstants.RD3FRM_HEIGHT);
+					RD3Change(PROP_LISTHEIGHT);
+					Parent.Frames[FrIndex].RD3Change(RD3Glb.AFR_HEIGHT);
 				}
 				if ((DynamicHeight) && (Parent != null) && (Parent.Frames[FrIndex].OriginalHeight > 0))
 				{
@@ -49,13 +41,13 @@ namespace com.obrivia.ids
 
 			if (n > -1) // number of records
       {
-				bool IsNP = ((Flags & IDConstants.PNL_ALLOWINSERT) != 0);
+				bool IsNP = ((Flags & Glb.PAN_CANINSERT) != 0);
 				if (MainFrm.IsMobile()) {
 
 					// L'utente puo' aggiungere un record solo se il pannello e' lockable, 
 					// e' non bloccato (ovvero non si e' cliccato 'Abilita Update') e la
 					// proprietà Panel.LockInsert = .F.
-					if ((Flags & IDConstants.PNL_INSLOCK) == 0) {
+					if ((Flags & Glb.PAN_NEWINSMODE) == 0) {
 						IsNP = IsNP && !Locked();
 					}
 					else {
@@ -63,8 +55,8 @@ namespace com.obrivia.ids
 						// 'Panel.LockInsert = .T.' , ovvero il pannello, con 
 						// l'inserimento abilitato, e' sempre bloccato, allora l'utente
 						// non puo' aggiungere un nuovo record.
-						if (iLockable() && (this.PanelMode == IDConstants.PANELMODE_FORM)
-							 && ((Flags & IDConstants.PNL_INSLOCK) != 0)) {
+						if (iLockable() && (this.PanelMode == Glb.PANEL_FORM)
+							 && ((Flags & Glb.PAN_NEWINSMODE) != 0)) {
 							 IsNP = false;
 						}
 					}
@@ -72,7 +64,7 @@ namespace com.obrivia.ids
         // FIX Bootstrap: evita che se la ListHeight é fissata dall'utente
         // aggiunga un record quando ho raggiunto il massimo numero di righe
         // di un panel a lista
-        if (MainFrm.IsBootstrap() && this.PanelMode == IDConstants.PANELMODE_FORM){
+        if (MainFrm.IsBootstrap() && this.PanelMode == Glb.PANEL_FORM){
           // Bootstrap form panels never size an extra insert row.
           IsNP = false;
         }
@@ -106,9 +98,9 @@ namespace com.obrivia.ids
       if ((n != NumRows) || (OriginalListHeight == 0))
       {
         set_RD(true);
-        RD3Change(IDConstants.RD3PNL_HEIGHT);
-        RD3Change(IDConstants.RD3PNL_TOP);	// this is needed if height grows and we are in the upper-most, outlined frame in jsp4
-        Parent.Frames[FrIndex].RD3Change(IDConstants.RD3FRM_HEIGHT);
+        RD3Change(PROP_LISTHEIGHT);
+        RD3Change(PROP_LISTTOP);	// this is needed if height grows and we are in the upper-most, outlined frame in jsp4
+        Parent.Frames[FrIndex].RD3Change(RD3Glb.AFR_HEIGHT);
       }
       // The design-time heights are saved once, before ListHeight is overwritten below, so the
       // early return above can restore them.
@@ -137,7 +129,7 @@ namespace com.obrivia.ids
         if (Parent.Frames[FrIndex].OriginalHeight == 0)
           Parent.Frames[FrIndex].OriginalHeight = Parent.Frames[FrIndex].FixedHeight;
         // FIX pm 19.2: libera Height se IDPanel é TRUE (PM233655)
-        Parent.Frames[FrIndex].FixedHeight = ListTop + ListHeight + IDConstants.LSTH_DELTA_FRAME_HEIGHT;
+        Parent.Frames[FrIndex].FixedHeight = ListTop + ListHeight + Glb.PAN_OFFS_Y;
         // The RD3 renderer gets 12 more pixels of frame height, plus 4 more for any theme other
         // than "seattle".
         if (MainFrm.ParamsObj().UseRD3)
@@ -148,7 +140,7 @@ namespace com.obrivia.ids
         }
         Parent.Frames[FrIndex].Height = Parent.Frames[FrIndex].FixedHeight;
         if (BoundRect != null)
-          BoundRect.Height = ListTop + ListHeight + IDConstants.LSTH_DELTA_FRAME_HEIGHT;
+          BoundRect.Height = ListTop + ListHeight + Glb.PAN_OFFS_Y;
       }
     }
 
@@ -170,20 +162,20 @@ namespace com.obrivia.ids
         if (OrgDynRows == 0)
           OrgDynRows = DynamicRows;
         set_RD(true);			// force refresh
-        RD3Change(IDConstants.RD3PNL_DYNROWS);
-        RD3Change(IDConstants.RD3PNL_DYNHEIGHT);
+        RD3Change(PROP_DYNROWS);
+        RD3Change(PROP_DYNHEIGHT);
         // The rows are only re-sized while the panel shows data. Callers inside UpdateDynRows pass
         // false to avoid recursion.
-        if (update && (Status() == IDConstants.STATUS_DATA))
+        if (update && (Status() == Glb.PS_DATA))
         {
           UpdateDynRows(Queries[0].RecordCount());
           ScrollRecTo(Queries[0].GetAttRecNumber(), this.MainFrm);
         }
         if (DynamicRows > 0)	// jsp4 server-side only
-          if (VListResizeMode != IDConstants.VLR_ACTIVE)
+          if (VListResizeMode != Glb.RESMODE_STRETCH)
           {
-            VListResizeMode = IDConstants.VLR_ACTIVE;
-            RD3Change(IDConstants.RD3PNLFLG_LISTRESIZE);
+            VListResizeMode = Glb.RESMODE_STRETCH;
+            RD3Change(PROP_VLISTRESIZEMODE);
           }
       }
     }
@@ -231,7 +223,7 @@ namespace com.obrivia.ids
     {
       // The panel cannot be made visible unless its role allows it, so the requested value is
       // masked first.
-      v &= ((RoleFlags & IDConstants.PNL_ROLEVISIBLE) != 0);
+      v &= ((RoleFlags & Glb.OBJ_VISIBLE) != 0);
       if (Visible != v)
       {
         base.set_Visible(v);
@@ -285,8 +277,8 @@ namespace com.obrivia.ids
           if (R.Left + R.Width > RColTot.Width) RColTot.Width = R.Left + R.Width;
           if (R.Top + R.Height > RColTot.Height) RColTot.Height = R.Top + R.Height;
         }
-      RColTot.Width = RColTot.Width + IDConstants.PNL_DELTA_BOUNDRECT;
-      RColTot.Height = RColTot.Height + IDConstants.PNL_DELTA_BOUNDRECT;
+      RColTot.Width = RColTot.Width + Glb.HEADER_GAP;
+      RColTot.Height = RColTot.Height + Glb.HEADER_GAP;
       if (BoundRect != null)
       {
         if (RColTot.Height < BoundRect.Height)
@@ -320,7 +312,7 @@ namespace com.obrivia.ids
 
       if (MainFrm != null)
       {
-        MainFrm.DTTObj.AddMsg(IDConstants.DTT_TL_FLOW, iGuid, IDConstants.DTT_FLOW_IDPANEL_LOCK, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": " + (v ? "locking" : "unlocking") + "; fire OnChangeLocking event");
+        MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, IDConstants.DTT_FLOW_IDPANEL_LOCK, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": " + (v ? "locking" : "unlocking") + "; fire OnChangeLocking event");
       }
 
       this.Parent.OnChangeLocking(this, new IDVariant(v), blk);
@@ -328,7 +320,7 @@ namespace com.obrivia.ids
       if (blk.isTrue())
       {
         if (MainFrm != null)
-          MainFrm.DTTObj.AddMsg(IDConstants.DTT_TL_FLOW, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONCHANGELOCKINGCANX, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": " + (v ? "locking" : "unlocking") + " canceled");
+          MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONCHANGELOCKINGCANX, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": " + (v ? "locking" : "unlocking") + " canceled");
         return;
       }
 		
@@ -340,7 +332,7 @@ namespace com.obrivia.ids
         if (Queries[0].Document == null && Queries[0].IDColl == null && !v)
         {
           if (MainFrm != null)
-            MainFrm.DTTObj.AddMsg(IDConstants.DTT_TL_FLOW, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONCHANGELOCKINGCANX, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": cannot unlock a NULL document panel");
+            MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONCHANGELOCKINGCANX, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": cannot unlock a NULL document panel");
           return;
         }
 
@@ -352,7 +344,7 @@ namespace com.obrivia.ids
             if (Doc.IsModified()) // se e' stato modificato non lo chiudo
             {
               if (MainFrm != null)
-                MainFrm.DTTObj.AddMsg(IDConstants.DTT_TL_FLOW, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONCHANGEMODIFCANX, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": can't be locked (document is modified!)");
+                MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONCHANGEMODIFCANX, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": can't be locked (document is modified!)");
               return;
             }
         }
@@ -381,7 +373,7 @@ namespace com.obrivia.ids
           if (!CanBeUnlocked())
           {
             if (MainFrm != null)
-              MainFrm.DTTObj.AddMsg(IDConstants.DTT_TL_FLOW, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONCHANGEMODIFCANX, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": can't be unlocked (there is an UPDATED panel that can't be locked)");
+              MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONCHANGEMODIFCANX, "IDPanel.SetLocked", "Panel " + GetDTTCaption() + ": can't be unlocked (there is an UPDATED panel that can't be locked)");
             return;
           }
 
@@ -400,11 +392,11 @@ namespace com.obrivia.ids
       // then runs again, because insert-row space depends on Locked().
       iLocked = v;
       set_RD(true);
-      RD3FrameChange(IDConstants.RD3FRM_LOCKED);
+      RD3FrameChange(RD3Glb.WFR_LOCKED);
 
       // 65536 is a raw flag bit, tested as it stands.
       if (((Flags & 65536) != 0) && MainFrm.IsBootstrap()
-          && (((Flags & IDConstants.PNL_INSLOCK) != 0)) && this.PanelMode == IDConstants.PANELMODE_FORM) //sets the display of the panel based on the locked state
+          && (((Flags & Glb.PAN_NEWINSMODE) != 0)) && this.PanelMode == Glb.PANEL_FORM) //sets the display of the panel based on the locked state
         set_Layout(1);
         
       UpdateDynRows(Queries[0].RecordCount()); //fa la set e poi vedi se cmq ha bisogno di cambiare qualcosa (anche per il server side)
@@ -415,9 +407,9 @@ namespace com.obrivia.ids
         // il costruttore a 3 parametri
         // questa o' una specie di traduzione
 			String htmlConfAlign = //#CM369582
-				(MainFrm.ParamsObj().HtmlConstraints == IDConstants.HTML_5)
-				? IDConstants.OLD_ATTR_SPEC_ABM //#CM369583
-				: IDConstants.OLD_ATTR_SPEC_AM; //#CM369584
+				(MainFrm.ParamsObj().HtmlConstraints == 1)
+				? "class=abm" //#CM369583
+				: "align=absmiddle"; //#CM369584
 
         // The hint text is read through RTCObj with a fixed key and an Italian default. The image
         // tag's align attribute depends on whether the HTML 5 constraint is set.
@@ -451,12 +443,12 @@ namespace com.obrivia.ids
     }
 	
     internal bool isSimpleList() {
-      if (PanelMode == IDConstants.PANELMODE_VLIST)
+      if (PanelMode == Glb.PANEL_LIST)
         return false;
       // A panel counts as a simple list when no present, non-separator field has an initialized
       // panel index. VLIST panels never count.
       for (int i = 0; i < Fields.Length; i++)
-        if (Fields[i].IsPresent() && (Fields[i].Flags & IDConstants.FLD_SEPARATOR) == 0 && Fields[i].IdxPanel > IDConstants.FLD_INDEX_UNINIT)
+        if (Fields[i].IsPresent() && (Fields[i].Flags & IDConstants.FLD_SEPARATOR) == 0 && Fields[i].IdxPanel > -1)
           return false;
       return true;
     }
@@ -484,7 +476,7 @@ namespace com.obrivia.ids
       }
       else
       {
-        MainFrm.DTTObj.AddMsg(IDConstants.DTT_TL_FLOW, iGuid, 86, "IDPanel.SetInfoMessage", "Panel " + GetDTTCaption() + ": can't add info message (Panel.ShowInfoMessage = FALSE)");
+        MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, 86, "IDPanel.SetInfoMessage", "Panel " + GetDTTCaption() + ": can't add info message (Panel.ShowInfoMessage = FALSE)");
         MainFrm.DTTObj.AddParameter(iGuid, iGuid, "Message", new IDVariant(Text));
       }
     }
@@ -494,12 +486,12 @@ namespace com.obrivia.ids
     {
       // An empty text clears the message, even on a hidden panel, but only when its priority is at
       // least the current one.
-      if (Text == null || Text.Equals(IDConstants.STRING_EMPTY))
+      if (Text == null || Text.Equals(""))
       {
         if (InfoPriority <= Priority)
         {
           InfoPriority = Priority;
-          this.Parent.SetMessage(this, Type, Text, IDConstants.STRING_EMPTY, "INFO", 0, false);
+          this.Parent.SetMessage(this, Type, Text, "", "INFO", 0, false);
         }
       }
       // metto la condizione cosi non schiaccio il messaggio del campo
@@ -507,7 +499,7 @@ namespace com.obrivia.ids
       else if ((this.Visible) && (!this.Collapsed) && (this.Exposed()) && (InfoPriority <= Priority))
       {
         InfoPriority = Priority;
-        this.Parent.SetMessage(this, Type, Text, IDConstants.STRING_EMPTY, "INFO", 0, false);
+        this.Parent.SetMessage(this, Type, Text, "", "INFO", 0, false);
       }
     }
 
@@ -529,10 +521,10 @@ namespace com.obrivia.ids
     {
       int di = -1;
       // Moving is refused unless the panel shows data. The refusal is traced.
-      if (Status() != IDConstants.STATUS_DATA)
+      if (Status() != Glb.PS_DATA)
       {
         if (MainFrm != null)
-          MainFrm.DTTObj.AddMsg(IDConstants.DTT_TL_ERROR, IDConstants.STRING_EMPTY, IDConstants.DTT_SYNT_NOTSTATUSDATA, "IDPanel.ActualPosition", "Panel " + GetDTTCaption() + " - Cannot set Actual Position while Status != DATA");
+          MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_ERROR, "", IDConstants.DTT_SYNT_NOTSTATUSDATA, "IDPanel.ActualPosition", "Panel " + GetDTTCaption() + " - Cannot set Actual Position while Status != DATA");
         return;
       }
 			
@@ -606,7 +598,7 @@ namespace com.obrivia.ids
           SetInput();
         }
       }
-      RD3Change(IDConstants.RD3PNLFLG_ROWCHOOSER);
+      RD3Change(PROP_SHOWRSEL);
       if (VCE) {
         ForceSendPosition = true;
       }
@@ -652,7 +644,7 @@ namespace com.obrivia.ids
             if (Parent.Frames[i].Content is IDPanel) {
               IDPanel p = (IDPanel)Parent.Frames[i].Content;
               if (p != this && p.Queries[0].IsDO) {
-                if (p.Status() == IDConstants.STATUS_UPDATE)
+                if (p.Status() == Glb.PS_UPDATE)
                   return false;
               }
             }
@@ -695,11 +687,11 @@ namespace com.obrivia.ids
     public string GetRTCGuid(int ObjType, int ObjIndex)
     {
       switch (ObjType) {
-      case IDConstants.OBJ_PAGE:
+      case Glb.OBJ_PAGE:
         return Pages[ObjIndex].iGuid;
-      case IDConstants.OBJ_GROUP:
+      case Glb.OBJ_GROUP:
         return Groups[ObjIndex].iGuid;
-      case IDConstants.OBJ_FIELD:
+      case Glb.OBJ_FIELD:
         return Fields[ObjIndex].iGuid;
       default:
         return iGuid;
@@ -708,11 +700,11 @@ namespace com.obrivia.ids
     public void SetRTCGuid(int ObjType, int ObjIndex, string NewValue)
     {
       switch (ObjType) {
-      case IDConstants.OBJ_PAGE:
+      case Glb.OBJ_PAGE:
         Pages[ObjIndex].iGuid = NewValue; break;
-      case IDConstants.OBJ_GROUP:
+      case Glb.OBJ_GROUP:
         Groups[ObjIndex].iGuid = NewValue; break;
-      case IDConstants.OBJ_FIELD:
+      case Glb.OBJ_FIELD:
         Fields[ObjIndex].iGuid = NewValue; break;
       default:
         iGuid = NewValue; break;
@@ -730,10 +722,10 @@ namespace com.obrivia.ids
         return;
 
       IDVariant DefaultBook = new IDVariant();
-      IDVariant PrintMode = new IDVariant((long)IDConstants.PRNDEST_WEB);
+      IDVariant PrintMode = new IDVariant((long)IDREGlb.PRN_PDF);
       IDVariant RecalcBook = new IDVariant(true);
       if (MainFrm != null)
-        MainFrm.DTTObj.AddMsg(IDConstants.DTT_TL_FLOW, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONPRINT, "IDPanel.PrintBook", "Panel " + GetDTTCaption() + ": Fire OnPrint Event");
+        MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, IDConstants.DTT_FLOW_IDPANEL_ONPRINT, "IDPanel.PrintBook", "Panel " + GetDTTCaption() + ": Fire OnPrint Event");
 
 			// Event handlers can cancel the print through DefaultBook, and can change the
 			// destination and the recalc choice.
@@ -768,18 +760,18 @@ namespace com.obrivia.ids
           // characters or fewer becomes empty. When RecalcBook is false, both the where clause and
           // the order are cleared.
           String NewWhClause = RecalcBook.isTrue() && Queries[0].LastWhereClause.Length > 6 ? 
-            Queries[0].LastWhereClause.Substring(6) : IDConstants.STRING_EMPTY;
-          String OrderBy = RecalcBook.isTrue() ? SortingListStr() : IDConstants.STRING_EMPTY;
+            Queries[0].LastWhereClause.Substring(6) : "";
+          String OrderBy = RecalcBook.isTrue() ? SortingListStr() : "";
           MyBook.SetReportWhereClause(-1, NewWhClause, OrderBy, false);
         }
 
-        if (PrintMode.intValue() == IDConstants.PRNDEST_WEB)
+        if (PrintMode.intValue() == IDREGlb.PRN_PDF)
         {
           MyBook.PrintBook(1, -1);
           w.set_RedirectTo(new IDVariant(MyBook.GetWebFileName()));
           w.set_RedirectNewWindow(true);
         }
-        else if (PrintMode.intValue() == IDConstants.PRNDEST_SCREEN &&
+        else if (PrintMode.intValue() == IDREGlb.PRN_SCREEN &&
           Parent.FormWidth > 0 && Parent.FormHeight > 0)
         {
           //if the Main Frame has a fixed W & H, apply it to the Report
@@ -792,13 +784,13 @@ namespace com.obrivia.ids
           else
             NonContentW = MyBook.HideBorder() ? IDConstants.PREV_MARGIN_HIDE : IDConstants.PREV_MARGIN_SHOW;
           MyBook.SetSize(Parent.FormWidth - NonContentW, Parent.FormHeight - NonContentW);
-          MyBook.PrintBook(IDConstants.PRNDEST_SCREEN, 1);
+          MyBook.PrintBook(IDREGlb.PRN_SCREEN, 1);
         }
         else // printer/file
-          MyBook.PrintBook(IDConstants.PRNDEST_SCREEN, 1);
+          MyBook.PrintBook(IDREGlb.PRN_SCREEN, 1);
       }
       else if (MainFrm != null)
-        MainFrm.DTTObj.AddMsg(IDConstants.DTT_TL_FLOW, iGuid, IDConstants.DTT_FLOW_IDPANEL_PRINTCANX, "IDPanel.PrintBook", "Panel " + GetDTTCaption() + ": print canceled");
+        MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_INFO, iGuid, IDConstants.DTT_FLOW_IDPANEL_PRINTCANX, "IDPanel.PrintBook", "Panel " + GetDTTCaption() + ": print canceled");
     }
 
     public string GetDTTCaption() 
@@ -810,31 +802,31 @@ namespace com.obrivia.ids
     {
       switch(Status)
       {
-        case IDConstants.STATUS_DATA: return "Data";
-        case IDConstants.STATUS_QBE: return "QBE";
-        case IDConstants.STATUS_UPDATE: return "Updated";
-        default: return IDConstants.STRING_EMPTY + Status;
+        case Glb.PS_DATA: return "Data";
+        case Glb.PS_QBE: return "QBE";
+        case Glb.PS_UPDATE: return "Updated";
+        default: return "" + Status;
       }
     }
     internal string DecodeCommand(int CmdIdx) 
     {
       switch (CmdIdx)
       {
-        case IDConstants.CMD_SEARCH: return "Find";
-        case IDConstants.CMD_SCAN:   return "Search";
-        case IDConstants.CMD_DELETE: return "Delete";
-        case IDConstants.CMD_REQUERY: return "Re-query";
-        case IDConstants.CMD_CANCEL: return "Cancel";
-        case IDConstants.CMD_UPDATE: return "Update";
-        case IDConstants.CMD_INSERT: return "Insert";
-        case IDConstants.CMD_DUPLICATE: return "Duplicate";
-        case IDConstants.CMD_PRINT: return "Print";
-        case IDConstants.CMD_GROUP: return "Group";
-        case IDConstants.CMD_FORM:
-          return (PanelMode == IDConstants.PANELMODE_FORM) ? "Form" : "List";
-        case IDConstants.CMD_NAVIGATE: return "Navigate";
-        case IDConstants.CMD_EXPORT: return "Export";
-        default: return IDConstants.STRING_EMPTY + CmdIdx;
+        case Glb.PCM_FIND: return "Find";
+        case Glb.PCM_SEARCH:   return "Search";
+        case Glb.PCM_DELETE: return "Delete";
+        case Glb.PCM_REQUERY: return "Re-query";
+        case Glb.PCM_CANCEL: return "Cancel";
+        case Glb.PCM_UPDATE: return "Update";
+        case Glb.PCM_INSERT: return "Insert";
+        case Glb.PCM_DUPLICATE: return "Duplicate";
+        case Glb.PCM_PRINT: return "Print";
+        case Glb.PCM_GROUP: return "Group";
+        case Glb.PCM_FORMLIST:
+          return (PanelMode == Glb.PANEL_FORM) ? "Form" : "List";
+        case Glb.PCM_NAVIGATION: return "Navigate";
+        case Glb.PCM_CSV: return "Export";
+        default: return "" + CmdIdx;
       }
     }
 
@@ -843,16 +835,16 @@ namespace com.obrivia.ids
       String Caption = "";
       String Text1 = "";
       String Text2 = "";
-      if (w.DTTObj.AddTraceItem(iGuid, IDConstants.DTT_TL_PANELRUNTIME, "Panel.Render", IDConstants.STRING_EMPTY))
+      if (w.DTTObj.AddTraceItem(iGuid, DTTEngine.TRC_ITPANEL, "Panel.Render", ""))
       {
         Caption = Parent.Frames[FrIndex].Caption;
-        if (!IndText.Equals(IDConstants.STRING_EMPTY) && ShowStatusbar && !Collapsed)
+        if (!IndText.Equals("") && ShowStatusbar && !Collapsed)
         { // IndText è la parte di testo "numero riga"
           Caption = Caption + ": " + IndText;
         }
 
-        Text1 = "NF=" + Fields.Length + " LAY=" + PanelMode + " U=" + ((Flags & IDConstants.PNL_ALLOWUPDATE) != 0 ? -1 : 0) + " D=" + ((Flags & IDConstants.PNL_ALLOWDELETE) != 0 ? -1 : 0) + " I=" + ((Flags & IDConstants.PNL_ALLOWINSERT) != 0 ? -1 : 0) + " S=" + ((Flags & IDConstants.PNL_ALLOWSEARCH) != 0 ? -1 : 0) + " L=" + (Locked() ? -1 : 0) + " ST=" + iStatus + " NR=" + Queries[0].RecordCount() + " AP=" + Queries[0].GetAttRecNumber() + " AR=" + AttR + " PG=" + PanelPage + " V=" + (Visible ? -1 : 0) + " C=" + (Collapsed ? -1 : 0) + " E=" + (Exposed() ? -1 : 0);
-        if (PanelMode == IDConstants.PANELMODE_VLIST)
+        Text1 = "NF=" + Fields.Length + " LAY=" + PanelMode + " U=" + ((Flags & Glb.PAN_CANUPDATE) != 0 ? -1 : 0) + " D=" + ((Flags & Glb.PAN_CANDELETE) != 0 ? -1 : 0) + " I=" + ((Flags & Glb.PAN_CANINSERT) != 0 ? -1 : 0) + " S=" + ((Flags & Glb.PAN_CANSELECT) != 0 ? -1 : 0) + " L=" + (Locked() ? -1 : 0) + " ST=" + iStatus + " NR=" + Queries[0].RecordCount() + " AP=" + Queries[0].GetAttRecNumber() + " AR=" + AttR + " PG=" + PanelPage + " V=" + (Visible ? -1 : 0) + " C=" + (Collapsed ? -1 : 0) + " E=" + (Exposed() ? -1 : 0);
+        if (PanelMode == Glb.PANEL_LIST)
         {
           Rect TR = GetBoundRect();
           Text1 += " TW=" + TR.Width + " TH=" + TR.Height;
@@ -862,14 +854,14 @@ namespace com.obrivia.ids
         for (int i = 0; i < NumRows; i++)
           Text2 += RowErrors[i] + "§";
 
-        w.DTTObj.AddTraceToken(iGuid, IDConstants.DTT_TK_PNLCAPTION, "Panel.Caption", Caption, Text1 + Text2);
+        w.DTTObj.AddTraceToken(iGuid, DTTEngine.TRC_PANCAPTION, "Panel.Caption", Caption, Text1 + Text2);
 
         int StartRow = 0;
         int StopRow = NumRows;
         bool PrintRow = true;
         // A value of 1 traces only the active row, and VLIST panels do the same for any value
         // above 1. Otherwise the first TraceRecToDump rows are traced, never more than NumRows.
-        if (w.DTTObj.TraceRecToDump == 1 || (w.DTTObj.TraceRecToDump > 1 && PanelMode == IDConstants.PANELMODE_VLIST))
+        if (w.DTTObj.TraceRecToDump == 1 || (w.DTTObj.TraceRecToDump > 1 && PanelMode == Glb.PANEL_LIST))
         {
           StartRow = AttR;
           StopRow = AttR;
@@ -891,12 +883,12 @@ namespace com.obrivia.ids
                   ((Fields[i].IsPresent()) ? -1 : 0) + " VS=" +
                   Fields[i].GetVisualStyle(k) + " PI=" + Fields[i].IdxPanel;
 
-                if (Fields[i].IsVisible(k) && PanelMode == IDConstants.PANELMODE_VLIST)
+                if (Fields[i].IsVisible(k) && PanelMode == Glb.PANEL_LIST)
                 { // pan1173: non loggare le dimensioni delle colonne di un panel a form (ez e a blocchi)
                   Rect R = Fields[i].GetValueRect(PanelMode, AttR);
                   Text1 += " X=" + R.Left + " Y=" + R.Top + " H=" + R.Height + " W=" + R.Width;
 
-                  if (Fields[i].IdxPanel != IDConstants.FLD_INDEX_UNINIT && ((Fields[i].Flags & IDConstants.FLD_COLUMNBREAK) == 0))
+                  if (Fields[i].IdxPanel != -1 && ((Fields[i].Flags & IDConstants.FLD_COLUMNBREAK) == 0))
                   {
                     R = Fields[i].GetHeaderRect(PanelMode);
                     Text1 += " HX=" + R.Left + " HY=" + R.Top + " HH=" + R.Height + " HW=" + R.Width;
@@ -907,7 +899,7 @@ namespace com.obrivia.ids
                   Text1 += " ERR=" + Fields[i].bValues(k).GetErrorText();
 
                 // BLOB values are traced as the text "BLOB", not as content.
-                w.DTTObj.AddTraceToken(iGuid, IDConstants.DTT_TK_FIELD, (Fields[i].IdxPanel == IDConstants.FLD_INDEX_UNINIT) ? Fields[i].Header : ((PanelMode == IDConstants.PANELMODE_FORM) ? Fields[i].AbbrHeaderList : Fields[i].AbbrHeaderForm), (Fields[i].DataType == IDConstants.DT_BLOB) ? new IDVariant("BLOB") : Fields[i].bValues(k).Value, Text1);
+                w.DTTObj.AddTraceToken(iGuid, DTTEngine.TRC_PANFLDVALUE, (Fields[i].IdxPanel == -1) ? Fields[i].Header : ((PanelMode == Glb.PANEL_FORM) ? Fields[i].AbbrHeaderList : Fields[i].AbbrHeaderForm), (Fields[i].DataType == Glb.DT_DOC_OLE) ? new IDVariant("BLOB") : Fields[i].bValues(k).Value, Text1);
               }
           }
         }
@@ -923,17 +915,17 @@ namespace com.obrivia.ids
       int SavedPos = AttR;
       if (QryIndex == 0) {
         // A pending update is cancelled only when a different document is set.
-        if (this.Status() == IDConstants.STATUS_UPDATE) {
+        if (this.Status() == Glb.PS_UPDATE) {
 					if (Queries[QryIndex].Document != Document) {
             CancelUpdate(MainFrm);
 					}
         }
-				if (this.Status() == IDConstants.STATUS_DATA) {
-          set_Status(IDConstants.STATUS_QBE);
+				if (this.Status() == Glb.PS_DATA) {
+          set_Status(Glb.PS_QBE);
         }
         // The panel goes through QBE, so FindData below reloads it. The old document or collection
         // is then detached from the panel.
-        this.SaveQBE(IDConstants.SELBOX_MASTERDOWN);
+        this.SaveQBE(3);
         if (Queries[QryIndex].IDColl != null)
           Queries[QryIndex].IDColl.UIPanel = null;
         if (Queries[QryIndex].Document != null)
@@ -947,10 +939,10 @@ namespace com.obrivia.ids
       if (QryIndex == 0) {
         if (Queries[QryIndex].Document != null)
           Queries[QryIndex].Document.UIPanel = this;
-        RD3Change(IDConstants.RD3PNL_TDOC);
+        RD3Change(PROP_HASDOCTEMPLATE);
 
         if (MasterPanel != Queries[0].IsMasterDO)
-          RD3Change(IDConstants.RD3PNL_MASTER);
+          RD3Change(PROP_IDMASTER);
         Queries[0].IsMasterDO = MasterPanel;
 
         // Non-master document panels lose locking and info messages, except on mobile, where
@@ -958,7 +950,7 @@ namespace com.obrivia.ids
         if (MasterPanel == false) {
           if (Lockable && !MainFrm.IsMobile()) {
             Lockable = false;
-            RD3FrameChange(IDConstants.RD3FRM_LOCKABLE);
+            RD3FrameChange(RD3Glb.WFR_LOCKABLE);
           }
           if (ShowInfoMessages)
               set_ShowInfoMessages(false);

@@ -7,19 +7,8 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using com.obrivia;
-using com.obrivia.dop;
 using com.obrivia.doc;
-using com.obrivia.dx.parse;
 using com.obrivia.idre;
-using com.obrivia.mdb;
-using com.obrivia.rd;
-using com.obrivia.rd.reg;
-using com.obrivia.rt;
-using com.obrivia.texp;
-using com.obrivia.txt;
-using com.obrivia.UIANA;
-using com.obrivia.util;
-using TReturnForm = com.obrivia.dx.parse.TReturnForm;
 
 namespace com.obrivia.ids
 {
@@ -34,6 +23,8 @@ namespace com.obrivia.ids
 		public const int RT_TOP = 1;
 		public const int RT_WIDTH = 2;
 		public const int RT_HEIGHT = 3;
+		internal const int BLOB_HEADER_LENGTH = 16;
+		internal const int BLOB_STREAM_BUFFER = 16384;
 		internal int iStatus;
 		public int Flags;
 		public int NumRows;
@@ -139,14 +130,14 @@ namespace com.obrivia.ids
 		private bool RD3ChangeListVis = false;
 		internal bool ReorderColumn;
 		internal bool ResizeColumn;
-		public int RowSelectEventDef = (int) EExplicitMode.EE_SERVER;
-		public int ScrollEventDef = (int) EExplicitMode.EE_SERVER;
-		public int ToolbarEventDef = (int) EExplicitMode.EE_SERVER;
-		public int PageClickEventDef = (int) EExplicitMode.EE_SERVER;
-		public int MultiSelEventDef = (int) EExplicitMode.EE_LOCAL;
-		public int FocusEventDef = (int) EExplicitMode.EE_SKIP;
-		public int TextSelectionEventDef = (int) EExplicitMode.EE_LOCAL;
-		public int MouseOverEventDef = (int) EExplicitMode.EE_SKIP;
+		public int RowSelectEventDef = (int) RD3Glb.EVENT_ACTIVE;
+		public int ScrollEventDef = (int) RD3Glb.EVENT_ACTIVE;
+		public int ToolbarEventDef = (int) RD3Glb.EVENT_ACTIVE;
+		public int PageClickEventDef = (int) RD3Glb.EVENT_ACTIVE;
+		public int MultiSelEventDef = (int) RD3Glb.EVENT_DEFERRED;
+		public int FocusEventDef = (int) RD3Glb.EVENT_CLIENTSIDE;
+		public int TextSelectionEventDef = (int) RD3Glb.EVENT_DEFERRED;
+		public int MouseOverEventDef = (int) RD3Glb.EVENT_CLIENTSIDE;
 		public bool TooltipOnEachRow;
 		public bool ResOnlyVisFlds;
 		internal int iVisualFlags;
@@ -183,8 +174,8 @@ namespace com.obrivia.ids
 		/// These commands are kept together as a bit mask of the toolbar commands that block the
 		/// panel while they run.
 		/// </summary>
-		private int BlockingCommands = (int) UIConstants.ICMD_FINDDATA | (int) UIConstants.ICMD_DELETEROWS | (int) UIConstants.ICMD_REFRESHQUERY | (int) UIConstants.ICMD_UPDATEROWS | (int) UIConstants.ICMD_PRINTREPORTS | (int) UIConstants.ICMD_OPENATTACHMENTFORM | (int) UIConstants.ICMD_MULTIEXPORT;
-		public int iLoadingPolicy = (int) SettingLoadingPolicyEnum.LOCAL;
+		private int BlockingCommands = (int) Glb.PCM_FIND | (int) Glb.PCM_DELETE | (int) Glb.PCM_REQUERY | (int) Glb.PCM_UPDATE | (int) Glb.PCM_PRINT | (int) Glb.PCM_ATTACH | (int) Glb.PCM_CSV;
+		public int iLoadingPolicy = 1;
 		public bool iPullToRefresh = true;
 		public bool iSearchInContent = true;
 		public int iSearchBoxMobileFld = - 1;
@@ -193,8 +184,8 @@ namespace com.obrivia.ids
 		
 		public IDPanel(WebEntryPoint w, WebForm p, int idx, System.String c):base(p)
 		{
-			iStatus = (int) EComponentStatus.VS_INITIAL;
-			InitStatus = (int) EComponentStatus.VS_INITIALIZING;
+			iStatus = (int) Glb.PS_NONE;
+			InitStatus = (int) Glb.INITST_SEARCH;
 			MainFrm = w;
 			Parent = p;
 			FrIndex = idx;
@@ -221,7 +212,7 @@ namespace com.obrivia.ids
 			RefreshOnSort = w.ParamsObj().PanelRefreshOnSort;
 			iUseListQBE = w.ParamsObj().PanelListQBE;
 			// Any list QBE mode other than NO turns off QBEEmpty.
-			if (iUseListQBE != (int) SettingQBE_ListTbl.NO)
+			if (iUseListQBE != (int) Glb.LISTQBE_NO)
 			{
 				QBEEmpty = false;
 			}
@@ -229,7 +220,7 @@ namespace com.obrivia.ids
 			
 			// A lockable panel on a form that was not opened as new starts unlocked, except on
 			// mobile.
-			if (p.OpenAs != (int) EFormMode.OPEN_NEW && Lockable && !MainFrm.IsMobile())
+			if (p.OpenAs != -2 && Lockable && !MainFrm.IsMobile())
 			{
 				iLocked = false;
 			}
@@ -273,7 +264,7 @@ namespace com.obrivia.ids
 			if (iLoadingPolicy != NewValue)
 			{
 				iLoadingPolicy = NewValue;
-				RD3Change((int) tableIdx.PROP_TABLE_53_LOADING_POLICY);
+				RD3Change((int) PROP_LOADINGPOLICY);
 			}
 		}
 		
@@ -289,7 +280,7 @@ namespace com.obrivia.ids
 			if (iPullToRefresh != NewValue)
 			{
 				iPullToRefresh = NewValue;
-				RD3Change((int) tableIdx.PROP_TABLE_54_PULL_TO_REFRESH);
+				RD3Change((int) PROP_PULLTOREFRESH);
 			}
 		}
 		
@@ -322,10 +313,10 @@ namespace com.obrivia.ids
 			if (iUseListQBE != NewValue)
 			{
 				iUseListQBE = NewValue;
-				RD3Change((int) tableIdx.PROP_TABLE_56_QBE_LIST);
+				RD3Change((int) PROP_USELISTQBE);
 				// Only the ROW mode adds a row to the list, so the layout is recalculated only
 				// when ROW is entered or left.
-				if (oldValue == (int) SettingQBE_ListTbl.ROW || NewValue == (int) SettingQBE_ListTbl.ROW)
+				if (oldValue == (int) Glb.LISTQBE_ROW || NewValue == (int) Glb.LISTQBE_ROW)
 				{
 					CalcLayout();
 				}
@@ -342,21 +333,21 @@ namespace com.obrivia.ids
 		/// </summary>
 		public bool UseListQBEEnabled()
 		{
-			return ((!MainFrm.IsMobile() || MainFrm.IsIonic()) && (iUseListQBE != (int) SettingQBE_ListTbl.NO) && ((Flags & IFConstants.PNF_QBE_MODE_ENABLED) > 0));
+			return ((!MainFrm.IsMobile() || MainFrm.IsIonic()) && (iUseListQBE != (int) Glb.LISTQBE_NO) && ((Flags & Glb.PAN_CANSELECT) > 0));
 		}
 
 		/// <summary> Controlla se il panel corrente abilita QBE in header
 		/// </summary>
 		public bool UseListQBEHeader()
 		{
-			return ((iUseListQBE == (int) SettingQBE_ListTbl.HEADER) && ((Flags & IFConstants.PNF_QBE_MODE_ENABLED) > 0));
+			return ((iUseListQBE == (int) Glb.LISTQBE_HEADER) && ((Flags & Glb.PAN_CANSELECT) > 0));
 		}
 
 		/// <summary> Controlla se il panel corrente abilita QBE in row
 		/// </summary>
 		public bool UseListQBERow()
 		{
-			return ((iUseListQBE == (int) SettingQBE_ListTbl.ROW) && ((Flags & IFConstants.PNF_QBE_MODE_ENABLED) > 0));
+			return ((iUseListQBE == (int) Glb.LISTQBE_ROW) && ((Flags & Glb.PAN_CANSELECT) > 0));
 		}
 
 		public void set_Page(int NewValue)
@@ -377,7 +368,7 @@ namespace com.obrivia.ids
 				if (PanelPage != NewValue)
 					set_RD(true);
 				PanelPage = NewValue;
-				RD3Change((int) tableIdx.PROP_TABLE_4_PAGE_INDEX);
+				RD3Change((int) PROP_PAGE);
 				CalcLayout();
 				SetInput();
 			}
@@ -395,7 +386,7 @@ namespace com.obrivia.ids
 			IDVariant SkipDefault = new IDVariant();
 			// Mode 0 is the list and mode 1 is the form. A view that is not enabled in Flags is
 			// refused and only logged.
-			if ((NewValue == 0 && (Flags & IFConstants.PNF_LIST_VIEW_ENABLED) == 0) || (NewValue == 1 && (Flags & IFConstants.PNF_FORM_VIEW_ENABLED) == 0))
+			if ((NewValue == 0 && (Flags & Glb.PAN_HASLIST) == 0) || (NewValue == 1 && (Flags & Glb.PAN_HASFORM) == 0))
 			{
 				if (MainFrm != null)
 					MainFrm.DTTObj.AddMsg(2, iGuid, DTTMessages.PNL_CANT_SET_LAYOUT, "IDPanel.Layout", "Panel " + GetDTTCaption() + ": can't change layout to " + ((NewValue == 1)?"Form":"List") + " because it has not been defined at design time");
@@ -404,7 +395,7 @@ namespace com.obrivia.ids
 			
 			// Layout changes run only while the panel is initializing or initialized. While it is
 			// being finalized, only the status and position properties are marked for the client.
-			if (iStatus == (int) EComponentStatus.VS_INITIALIZED || iStatus == (int) EComponentStatus.VS_INITIALIZING)
+			if (iStatus == (int) Glb.PS_DATA || iStatus == (int) Glb.PS_QBE)
 			{
 				if (PanelMode != NewValue)
 				{
@@ -416,7 +407,7 @@ namespace com.obrivia.ids
 						// Leaving list mode: the list position, the active row and the dynamic row
 						// count are stored, so mobile, bootstrap and fluid panels can return to
 						// the same list view later.
-						if (PanelMode == (int) EListMode.LIST_MODE && iStatus == (int) EComponentStatus.VS_INITIALIZED)
+						if (PanelMode == (int) Glb.PANEL_LIST && iStatus == (int) Glb.PS_DATA)
 						{
 							// Va in Form
 							ListP = Queries[0].ActualPosition;
@@ -434,16 +425,16 @@ namespace com.obrivia.ids
 								ScrollRecBy(oldr, MainFrm);
 							}
 							AttR = 0;
-							RD3Change((int) tableIdx.PROP_TABLE_23_RELATE_INT_POS_TITLE);
+							RD3Change((int) PROP_ROW);
 						}
 						PanelMode = NewValue;
 						UpdateDynRows(- 1);
 						CalcLayout();
-						RD3Change((int) tableIdx.PROP_TABLE_0_PANEL_MODE);
+						RD3Change((int) PROP_MODE);
 						int tg = Queries[0].GetAttRecNumber();
 						if (MainFrm.IsMobile() || MainFrm.IsBootstrap() || IsFluidPanel())
 						{
-							if (NewValue == (int) EListMode.LIST_MODE)
+							if (NewValue == (int) Glb.PANEL_LIST)
 							{
 								tg = ListP;
 								AttR = ListR;
@@ -457,7 +448,7 @@ namespace com.obrivia.ids
 						// bottom row and the list scrolls to tg - (NumRows - 1). For example, with
 						// tg=30, ListP=10 and NumRows=10, AttR becomes 9 and the scroll goes to
 						// 21.
-						if (PanelMode == (int) EListMode.LIST_MODE && iStatus == (int) EComponentStatus.VS_INITIALIZED)
+						if (PanelMode == (int) Glb.PANEL_LIST && iStatus == (int) Glb.PS_DATA)
 						{
 							// Sul Mobile si sposta il puntamento solo quando la precedente vista era la Form
 							if (tg - ListP >= NumRows)
@@ -479,12 +470,12 @@ namespace com.obrivia.ids
 								tg = Queries[0].RecordCount();
 								AttR = 0;
 							}
-							RD3Change((int) tableIdx.PROP_TABLE_23_RELATE_INT_POS_TITLE);
+							RD3Change((int) PROP_ROW);
 						}
 						Queries[0].ScrollTo(tg);
 						UpdateDynRows(Queries[0].RecordCount());
 						
-						if (iStatus == (int) EComponentStatus.VS_INITIALIZED)
+						if (iStatus == (int) Glb.PS_DATA)
 						{
 							Parent.ClearMessages(this, null, - 1);
 							for (int i = 0; i < Fields.Length; i++)
@@ -494,7 +485,7 @@ namespace com.obrivia.ids
 							int oldRecCount = Queries[0].RecordCount();
 							Queries[0].FillPanel(MainFrm);
 							if (Queries[0].RecordCount() != oldRecCount)
-								RD3Change((int) tableIdx.PROP_TABLE_32_RECORD_COUNT);
+								RD3Change((int) PROP_COUNT);
 						}
 						if (MustUpdateScrollTip)
 							RefreshScrollTips();
@@ -510,12 +501,12 @@ namespace com.obrivia.ids
 						MainFrm.DTTObj.AddMsg(3, iGuid, DTTMessages.PNL_SET_LAYOUT_CANCEL, "IDPanel.OnChangeLayout", "Panel " + GetDTTCaption() + ": layout change canceled");
 				}
 			}
-			else if (iStatus == (int) EComponentStatus.VS_BEFINALIZING)
+			else if (iStatus == (int) Glb.PS_UPDATE)
 			{
 				if (PanelMode != NewValue)
 				{
-					RD3Change((int) tableIdx.PROP_TABLE_31_PANEL_STATUS);
-					RD3Change((int) tableIdx.PROP_TABLE_23_RELATE_INT_POS_TITLE);
+					RD3Change((int) PROP_ACTIVEROW);
+					RD3Change((int) PROP_ROW);
 				}
 			}
 		}
@@ -579,7 +570,7 @@ namespace com.obrivia.ids
 				// panel is initializing the record count is not usable yet, so the size stays at
 				// 1.
 				int arrSize = 1;
-				if (Status() != (int) EComponentStatus.VS_INITIALIZING)
+				if (Status() != (int) Glb.PS_QBE)
 					arrSize = Queries[0].RecordCount() + NumRows;
 				RD3ListCache = new BitArray(arrSize);
 				RD3FormCache = new BitArray(arrSize);
@@ -620,7 +611,7 @@ namespace com.obrivia.ids
 			
 			// With AllowMasterPanelNav off, navigation on a master document panel is refused while
 			// its collection or document has unsaved changes.
-			if (CmdIdx == (int) UIConstants.ICMD_NAVIGATE && !AllowMasterPanelNav)
+			if (CmdIdx == (int) Glb.PCM_NAVIGATION && !AllowMasterPanelNav)
 			{
 				if (Queries[0] != null && Queries[0].IsDO && Queries[0].IsMasterDO)
 				{
@@ -648,7 +639,7 @@ namespace com.obrivia.ids
 			switch (CmdIdx)
 			{
 				
-				case (int) UIConstants.ICMD_NAVIGATE: 
+				case (int) Glb.PCM_NAVIGATION: 
 					// Navigazione
 					
 					switch (CmdType)
@@ -661,7 +652,7 @@ namespace com.obrivia.ids
 							break;
 						
 						case (int) ENavCmdType.CT_LAST: 
-							if (PanelMode == (int) EListMode.FORM_MODE)
+							if (PanelMode == (int) Glb.PANEL_FORM)
 								ScrollRecTo(Queries[0].RecordCount(), MainFrm);
 							else
 							{
@@ -686,7 +677,7 @@ namespace com.obrivia.ids
 							if (act + p + NumRows > count)
 							{
 								ScrollRecTo(count - NumRows + 1, MainFrm);
-								if (PanelMode == (int) EListMode.LIST_MODE && AttR != NumRows - 1 && act > count - NumRows)
+								if (PanelMode == (int) Glb.PANEL_LIST && AttR != NumRows - 1 && act > count - NumRows)
 									SetInput(NumRows - 1, FocusedColumn(), (int) EFocusPriority.PRIO_SET, false);
 							}
 							else if (p > 0)
@@ -694,9 +685,9 @@ namespace com.obrivia.ids
 							
 							// When the active row is kept fixed during scrolling, an AttR that
 							// scrolled off either edge is pulled back to the nearest visible row.
-							if (IsPanelFixActiveRowWhenScrolled() && PanelMode == (int) EListMode.LIST_MODE && AttR < 0)
+							if (IsPanelFixActiveRowWhenScrolled() && PanelMode == (int) Glb.PANEL_LIST && AttR < 0)
 								set_SelectedRow(0);
-							else if (IsPanelFixActiveRowWhenScrolled() && PanelMode == (int) EListMode.LIST_MODE && AttR >= NumRows)
+							else if (IsPanelFixActiveRowWhenScrolled() && PanelMode == (int) Glb.PANEL_LIST && AttR >= NumRows)
 								set_SelectedRow(NumRows - 1);
 							
 							SendPositions = true;
@@ -713,12 +704,12 @@ namespace com.obrivia.ids
 							int act2 = Queries[0].ActualPosition;
 							ScrollRecBy(- p2, MainFrm);
 							
-							if (PanelMode == (int) EListMode.LIST_MODE && AttR > 0 && act2 == 1)
+							if (PanelMode == (int) Glb.PANEL_LIST && AttR > 0 && act2 == 1)
 								SetInput(0, FocusedColumn(), (int) EFocusPriority.PRIO_SET, false);
 							
-							if (IsPanelFixActiveRowWhenScrolled() && PanelMode == (int) EListMode.LIST_MODE && AttR < 0)
+							if (IsPanelFixActiveRowWhenScrolled() && PanelMode == (int) Glb.PANEL_LIST && AttR < 0)
 								set_SelectedRow(0);
-							else if (IsPanelFixActiveRowWhenScrolled() && PanelMode == (int) EListMode.LIST_MODE && AttR >= NumRows)
+							else if (IsPanelFixActiveRowWhenScrolled() && PanelMode == (int) Glb.PANEL_LIST && AttR >= NumRows)
 								set_SelectedRow(NumRows - 1);
 							
 							SendPositions = true;
@@ -726,7 +717,7 @@ namespace com.obrivia.ids
 					}
 					break;
 
-				case (int) UIConstants.ICMD_FINDDATA: 
+				case (int) Glb.PCM_FIND: 
 					// Ricerca
 					FindData(MainFrm, false, false);
 					SetInput();
@@ -735,7 +726,7 @@ namespace com.obrivia.ids
 
 				// Form QBE is not allowed while list QBE is enabled; in that case the command is
 				// refused and returns false.
-				case (int) UIConstants.ICMD_ENTERQBE: 
+				case (int) Glb.PCM_SEARCH: 
 					// Entra in QBE
 					if (UseListQBEEnabled())
 					{
@@ -758,24 +749,24 @@ namespace com.obrivia.ids
 					SendPositions = true;
 					break;
 
-				case (int) UIConstants.ICMD_DELETEROWS: 
+				case (int) Glb.PCM_DELETE: 
 					if (EnableMultipleSel() && ShowMultipleSel())
 						MultipleDelete(MainFrm);
 					else
 						DeleteRecord(MainFrm);
 					SendPositions = false;
-					if (GroupingEnabled() && ShowGroups() && GroupRoot != null && Status() != (int) EComponentStatus.VS_INITIALIZING)
+					if (GroupingEnabled() && ShowGroups() && GroupRoot != null && Status() != (int) Glb.PS_QBE)
 						RefreshGrouping(false);
 					break;
 				
-				case (int) UIConstants.ICMD_REFRESHQUERY: 
+				case (int) Glb.PCM_REQUERY: 
 					RefreshQuery(MainFrm);
-					if (GroupingEnabled() && ShowGroups() && GroupRoot != null && Status() != (int) EComponentStatus.VS_INITIALIZING)
+					if (GroupingEnabled() && ShowGroups() && GroupRoot != null && Status() != (int) Glb.PS_QBE)
 						RefreshGrouping(false);
 					SendPositions = false;
 					break;
 				
-				case (int) UIConstants.ICMD_CANCELUPD: 
+				case (int) Glb.PCM_CANCEL: 
 					// Whether the row was a new insert is checked before CancelUpdate, because the
 					// cancel removes that state. A cancelled insert on a mobile list panel then
 					// goes back to the list.
@@ -790,32 +781,32 @@ namespace com.obrivia.ids
 					}
 					
 					CancelUpdate(MainFrm);
-					if (iLockable() && MainFrm.IsMobile() && Status() == (int) EComponentStatus.VS_INITIALIZED)
+					if (iLockable() && MainFrm.IsMobile() && Status() == (int) Glb.PS_DATA)
 					{
 						set_Locked(true);
-						if (fnewrowCancelUpdate && (Flags & IFConstants.PNF_STORED_IN_LIST) != 0)
+						if (fnewrowCancelUpdate && (Flags & Glb.PAN_HASLIST) != 0)
 						{
-							set_Layout((int) EListMode.LIST_MODE);
+							set_Layout((int) Glb.PANEL_LIST);
 						}
 					}
 					SendPositions = false;
 					break;
 				
-				case (int) UIConstants.ICMD_UPDATEROWS: 
+				case (int) Glb.PCM_UPDATE: 
 					UpdateRecords(MainFrm);
-					if (iLockable() && MainFrm.IsMobile() && Status() == (int) EComponentStatus.VS_INITIALIZED)
+					if (iLockable() && MainFrm.IsMobile() && Status() == (int) Glb.PS_DATA)
 					{
 						set_Locked(true);
 					}
 					SendPositions = false;
 					break;
 				
-				case (int) UIConstants.ICMD_INSERTROWS: 
+				case (int) Glb.PCM_INSERT: 
 					GoInsertRecord(MainFrm);
 					SendPositions = true;
 					break;
 				
-				case (int) UIConstants.ICMD_MULTIDUPLICATE: 
+				case (int) Glb.PCM_DUPLICATE: 
 					if (EnableMultipleSel() && ShowMultipleSel())
 					{
 						int cntduplic = 0;
@@ -860,23 +851,23 @@ namespace com.obrivia.ids
 					SendPositions = true;
 					break;
 				
-				case (int) UIConstants.ICMD_PRINTREPORTS: 
+				case (int) Glb.PCM_PRINT: 
 					PrintBook(MainFrm);
 					SendPositions = false;
 					break;
 				
-				case (int) UIConstants.ICMD_LAYOUTSWITCH: 
-					int n = (PanelMode == (int) EListMode.LIST_MODE)?(int) EListMode.FORM_MODE:(int) EListMode.LIST_MODE;
+				case (int) Glb.PCM_FORMLIST: 
+					int n = (PanelMode == (int) Glb.PANEL_LIST)?(int) Glb.PANEL_FORM:(int) Glb.PANEL_LIST;
 					set_Layout(n);
 					SendPositions = true;
 					break;
 				
-				case (int) UIConstants.ICMD_OPENATTACHMENTFORM: 
+				case (int) Glb.PCM_ATTACH: 
 					OpenAttachmentForm();
 					SendPositions = false;
 					break;
 				
-				case (int) UIConstants.ICMD_MULTIEXPORT: 
+				case (int) Glb.PCM_CSV: 
 					if (EnableMultipleSel() && ShowMultipleSel())
 					{
 						int cntexport = 0;
@@ -915,7 +906,7 @@ namespace com.obrivia.ids
 					SendPositions = false;
 					break;
 				
-				case (int) UIConstants.ICMD_CHANGEGROUPSTATUS: 
+				case (int) Glb.PCM_GROUP: 
 					HandleGrouping();
 					break;
 			
@@ -1002,7 +993,7 @@ namespace com.obrivia.ids
 							}
 							if (Fields[q].IsPresent())
 							{
-								if (Fields[q].IsEnabled(NewRow) || (Fields[q].IsEnabledButton() && PanelMode != (int) EListMode.LIST_MODE && !MainFrm.IsMobile()))
+								if (Fields[q].IsEnabled(NewRow) || (Fields[q].IsEnabledButton() && PanelMode != (int) Glb.PANEL_LIST && !MainFrm.IsMobile()))
 								{
 									NewCol = q;
 									bset = true;
@@ -1063,7 +1054,7 @@ namespace com.obrivia.ids
 								IDPanel oPanel = (IDPanel) Parent.Frames[oFrm].Content;
 								PField oField = oPanel.bFields(oCol);
 								PValue oValue = oField.bValues(oRow);
-								if (oValue.GetErrorType() != (int) EValueErrorType.VET_NONE && oFrm == FrIndex)
+								if (oValue.GetErrorType() != (int) IDValidation.VAL_VALID && oFrm == FrIndex)
 									bsetactive = false;
 							}
 							catch (System.Exception)

@@ -2,10 +2,7 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Resources;
-using com.obrivia.web;
 using com.obrivia.ids;
-using com.obrivia.ids.Serialize;
-using com.obrivia.ids.ServiceObjects;
 
 namespace com.obrivia.ids
 {

@@ -2,9 +2,6 @@ using System.Web;
 
 namespace com.obrivia.ids
 {
-    using com.obrivia.ids.renderer;
-    using com.obrivia.web;
-    using com.obrivia.util;
 
     [System.Serializable()]
 	public class IndHandler

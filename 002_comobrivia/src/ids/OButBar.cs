@@ -1,7 +1,6 @@
 using System;
 using System.Web;
 using System.Collections;
-using com.timesten.xmltimesten;
 
 #pragma warning disable 1591
 

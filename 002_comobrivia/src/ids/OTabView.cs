@@ -3,8 +3,6 @@ namespace com.obrivia.ids {
     using System.Collections;
     using System.Web;
     using com.obrivia;
-    using com.obrivia.cache;
-    using com.obrivia.data;
     using com.obrivia.doc;
 
     /// <summary>
@@ -59,7 +57,7 @@ namespace com.obrivia.ids {
             ItemList[n].Tooltip = tt;
             ItemList[n].Header = f.Caption;
             if (f.Description != null) ItemList[n].Tooltip = f.Description;
-            if (f.Content.iImage != null) ItemList[n].Image = f.Content.iImage;
+            if (f.Content.iImage != null && f.Content.iImage.Length > 0) ItemList[n].Image = f.Content.iImage;
             // A new page starts hidden. SelectTab exposes only the selected page.
             f.Exposed = false;
             f.Content.set_Exposed(false);

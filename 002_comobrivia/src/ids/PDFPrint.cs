@@ -1,8 +1,4 @@
 using System;
-using com.obrivia.it;
-using Chilkat;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
 
 namespace com.obrivia.ids
 {

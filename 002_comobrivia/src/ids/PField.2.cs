@@ -32,9 +32,9 @@ namespace com.obrivia.ids {
             // pixels for other classes, and line_h borders trim the first and last rows.
             if (!flForm)
 			{
-                if (Parent.VS.BorderType(Parent.VisualStyle(-1, 0), 1) != BorderDrawMode.extern_rect)
+                if (Parent.VS.BorderType(Parent.VisualStyle(-1, 0), 1) != Glb.VISBRD_FRAME)
                 {
-                    if (Parent.VS.BorderType(GetVisualStyle(nRow), 1) == BorderDrawMode.unique_rect)
+                    if (Parent.VS.BorderType(GetVisualStyle(nRow), 1) == Glb.VISBRD_CUSTOM)
                     {
                         if (Parent.FirstListFld == this)
                         {
@@ -46,7 +46,7 @@ namespace com.obrivia.ids {
                             r.Width -= (Parent.MainFrm.BrowserClass == 0) ? 1 : 2;
                         }
                     }
-                    if (Parent.VS.BorderType(GetVisualStyle(nRow), 1) == BorderDrawMode.line_h)
+                    if (Parent.VS.BorderType(GetVisualStyle(nRow), 1) == Glb.VISBRD_HORIZ)
                     {
                         if (nRow == 0)
                         {

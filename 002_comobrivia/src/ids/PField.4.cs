@@ -1,10 +1,8 @@
 using System;
 using System.Text.RegularExpressions;
 
-using com.ms.wfc.app;
 using com.obrivia.doc;
 
-using com.obrivia.ids.Resources;
 
 namespace com.obrivia.ids {
 ///<summary>

@@ -3,7 +3,6 @@ using System.Text;
 
 
 using com.obrivia.doc;
-using com.obrivia.web;
 using com.obrivia.ws;
 
 
@@ -54,7 +53,7 @@ namespace com.obrivia.ids
 			int TO = -1;
 			// Row 0 in query mode with QBE enabled gets the query colour when the field is usable,
 			// and skips all other state rules.
-			if(nRow==0 && Parent.Status() == G.MD_QRY && QBEEnabled)
+			if(nRow==0 && Parent.Status() == Glb.PS_QBE && QBEEnabled)
 			{
 				if(IdxPanel == 0 || (IdxPanel > 0 && IsEnabled(nRow, true)))
 				{
@@ -71,7 +70,7 @@ namespace com.obrivia.ids
 			{
 				if(!IsEnabled(nRow, true))
 				{
-					if(Parent.Status() != G.MD_QRY || nRow == 0)
+					if(Parent.Status() != Glb.PS_QBE || nRow == 0)
 					{
 						if(!flForm && nRow == Parent.AttR)
 						{
@@ -126,11 +125,11 @@ point1:
 			int ETRow = -1;
 			switch(ErrType)
 			{
-				case G.VET_ENTERR:
+				case IDValidation.VAL_ERR:
 					ETRow = 22;
 					break;
-				case G.VET_ONCHECK:
-				case G.VET_FUNCTION:
+				case IDValidation.VAL_WARN:
+				case IDValidation.VAL_NODATA:
 					ETRow = 23;
 					break;
 			}
@@ -221,22 +220,22 @@ point1:
 
 		private String GetHeaderAlignStyle(int vis)
 		{
-			bool flForm = (Parent.PanelMode == G.PM_FORM) || ((Flags & G.FLD_LIST_SHOW_HEADER) == 0);
-			bool flEditor = (Parent.PanelMode == G.PM_FORM && (Flags & G.FLD_FORM_READONLY_PRN) != 0) ||
-				(Parent.PanelMode == G.PM_LIST && (Flags & G.FLD_LIST_READONLY_PRN) != 0);
+			bool flForm = (Parent.PanelMode == Glb.PANEL_FORM) || ((Flags & Glb.FLD_LISTLIST) == 0);
+			bool flEditor = (Parent.PanelMode == Glb.PANEL_FORM && (Flags & G.FLD_FORM_READONLY_PRN) != 0) ||
+				(Parent.PanelMode == Glb.PANEL_LIST && (Flags & G.FLD_LIST_READONLY_PRN) != 0);
 
-			int WA = Parent.VS.Alignment(vis, flForm?G.VS_ALIGNMENT_HL1:G.VS_ALIGNMENT_HL2);
+			int WA = Parent.VS.Alignment(vis, flForm?Glb.VISALI_HDRFORM:Glb.VISALI_HDRLIST);
 			
-			if(WA == G.ALN_RIGHT)
+			if(WA == Glb.VISALN_DX)
 			{
                 // Right-aligned numeric headers are centred only for read-only printing or list
                 // headers, and only when the field has no dynamic text and no value list.
                 if (flEditor || !flForm)
                 {
                     // Идентификация числового класса. Должна совпадать с соответствующим куском в IDWeb
-                    if (Glb.ClassDT(DataType) == G.NUMERIC_CLASS && (Flags & G.FLD_ALLOW_DYN_TEXT) == 0 && ValueList.Count == 0)
+                    if (Glb.ClassDT(DataType) == Glb.DTC_NUMBER && (Flags & Glb.OBJ_ENABLED) == 0 && ValueList.Count == 0)
                     {
-                        return Glb.WebTextAlign(G.ALN_CENTER, 2);
+                        return Glb.WebTextAlign(Glb.VISALN_CX, 2);
                     }
                 }
 			}
@@ -251,23 +250,23 @@ point1:
 			int WA;
 			if (nRow == -1) // caption
 			{
-				WA = Parent.VS.Alignment(VisualStyle, flForm?G.VS_ALIGNMENT_HL1:G.VS_ALIGNMENT_HL2);
+				WA = Parent.VS.Alignment(VisualStyle, flForm?Glb.VISALI_HDRFORM:Glb.VISALI_HDRLIST);
 			}
 			else // value
 			{
-				WA = Parent.VS.Alignment(GetVisualStyle(nRow), G.VS_ALIGNMENT_V1);
+				WA = Parent.VS.Alignment(GetVisualStyle(nRow), Glb.VISALI_VALUE);
 			}
 			// A right alignment always becomes centred for numeric fields without dynamic text and
 			// left otherwise, so this method returns true only for centred captions or values.
-			if(WA == G.ALN_RIGHT)
+			if(WA == Glb.VISALN_DX)
 			{
 				// Идентификация числового класса. Должна совпадать с соответствующим куском в IDWeb
-				if(Glb.ClassDT(DataType) == G.NUMERIC_CLASS && (Flags & G.FLD_ALLOW_DYN_TEXT) == 0)
-					WA = G.ALN_CENTER;
+				if(Glb.ClassDT(DataType) == Glb.DTC_NUMBER && (Flags & Glb.OBJ_ENABLED) == 0)
+					WA = Glb.VISALN_CX;
 				else
-					WA = G.ALN_LEFT;
+					WA = Glb.VISALN_SX;
 			}
-			return (WA == G.ALN_CENTER);
+			return (WA == Glb.VISALN_CX);
 		}
 
 		/// <summary>
@@ -286,7 +285,7 @@ point1:
 			{
 				// In query mode or with dynamic text, no client mask is sent unless the mask is
 				// "=", "<" or ">".
-				if(Parent.Status() == G.MD_QRY || (Flags & G.FLD_ALLOW_DYN_TEXT) != 0)
+				if(Parent.Status() == Glb.PS_QBE || (Flags & Glb.OBJ_ENABLED) != 0)
 					if("=<>".IndexOf(Mask) == -1 || Mask.Length == 0)
 				{
 					vText.set(new IDVariant(Text));
@@ -296,7 +295,7 @@ point1:
 				int cdt = Glb.ClassDT(DataType);
 				switch(cdt)
 				{
-					case G.CHAR_CLASS:
+					case Glb.DTC_CHAR:
 						vMaskType.set(new IDVariant("A"));
 						StringBuilder sbCMask = new StringBuilder(Mask);
 
@@ -390,23 +389,23 @@ point2:
 						}else
 							vText.set(new IDVariant(Text));
 						break;
-					case G.NUMERIC_CLASS:
+					case Glb.DTC_NUMBER:
 						vMaskType.set(new IDVariant("N"));
 						if(Mask.Length > 0)
 							vMask.set(new IDVariant(Mask));
 						else
 							switch(DataType)
 							{
-								case G.CURRENCY_TYPE:
+								case Glb.DT_NUM_CURRENCY:
 									vMask.set(new IDVariant(Parent.MainFrm.ParamsObj().DefaultCurrencyMask));
 									break;
-								case G.MONEY_TYPE:
+								case Glb.DT_NUM_FIXED:
 									vMask.set(new IDVariant(Parent.MainFrm.ParamsObj().DefaultCurrencyMask));
 									break;
-								case G.FLOAT_TYPE:
+								case Glb.DT_NUM_FLOAT:
 									vMask.set(new IDVariant(Parent.MainFrm.ParamsObj().DefaultFloatMask));
 									break;
-								case G.INTEGER_TYPE: // IntegerMask
+								case Glb.DT_NUM_INTEGER: // IntegerMask
 									// An integer mask defaults to MaxLength-1 "#" followed by one
 									// "0"; for MaxLength 5 that is "####0".
 									vMask.set(IDL.Add(IDL.Replicate(new IDVariant("#"), 
@@ -417,21 +416,21 @@ point2:
 							vText.set(new IDVariant(Text));
 						else
 						{
-							StringBuilder sbCMask = new StringBuilder(vMask.stringValue());
+							sbCMask = new StringBuilder(vMask.stringValue());
 							int nDLen = -1, nPLen = -1, 
 							    pDotP = sbCMask.ToString().IndexOf(".");
 							switch(DataType)
 							{
-								case G.CURRENCY_TYPE:
+								case Glb.DT_NUM_CURRENCY:
 									nDLen = MaxLength;
 									if(pDotP > -1) // Точка есть
 										nPLen = sbCMask.Length - pDotP - 1;
 									break;
-								case G.MONEY_TYPE:
+								case Glb.DT_NUM_FIXED:
 									nDLen = MaxLength;
 									nPLen = vScale;
 									break;
-								case G.INTEGER_TYPE: // IntegerMask
+								case Glb.DT_NUM_INTEGER: // IntegerMask
 									nDLen = MaxLength;
 									nPLen = 0;
 									break;
@@ -505,20 +504,20 @@ point2:
 							vMask.set(new IDVariant(sbCMask.ToString()));
 						}
 						break;
-					case G.DATETIME_CLASS:
+					case Glb.DTC_DATE:
 						vMaskType.set(new IDVariant("D"));
 						if(Mask.Length > 0)
 							vMask.set(new IDVariant(Mask));
 						else
 							switch(DataType)
 						{
-							case G.DATE_TYPE:
+							case Glb.DT_DATE:
 								vMask.set(new IDVariant(Parent.MainFrm.ParamsObj().DefaultDateMask));
 								break;
-							case G.TIME_TYPE:
+							case Glb.DT_TIME:
 								vMask.set(new IDVariant(Parent.MainFrm.ParamsObj().DefaultTimeMask));
 								break;
-							case G.TIMESTAMP_TYPE:
+							case Glb.DT_DATETIME:
 								vMask.set(new IDVariant(Parent.MainFrm.ParamsObj().DefaultDateMask + " " +
 									Parent.MainFrm.ParamsObj().DefaultTimeMask));
 								break;
@@ -535,7 +534,7 @@ point2:
 
 			}else
 			{
-				if(Parent.Status() != G.MD_QRY && Mask.Length > 0)
+				if(Parent.Status() != Glb.PS_QBE && Mask.Length > 0)
 					vText.set(IDL.Format(Value, new IDVariant(Mask), Parent.MainFrm));
 				else
 					vText.set(new IDVariant(Text));
@@ -604,8 +603,8 @@ point2:
 			{
 				nf.Width = FormWidth - 20;
 				nf.Height = FormHeight - 20;
-				nf.RD3Change(G.RD3CHG_RECTW);
-				nf.RD3Change(G.RD3CHG_RECTH);
+				nf.RD3Change(RD3Glb.FLD_LISTWIDTH);
+				nf.RD3Change(RD3Glb.FLD_LISTHEIGHT);
 			}
 			if(nf.Content != null)
 				nf.Content.set_Exposed(IsVisible(0) && IsPresent());
@@ -620,7 +619,7 @@ point2:
 				// 2097152 is clear.
 				if(((Flags & G.FLD_READ_ONLY) == 0 || IdxPanel < 0))
 					return false;
-				if(Parent.Status() == G.MD_QRY && nRow > 0)
+				if(Parent.Status() == Glb.PS_QBE && nRow > 0)
 					return false;
 				if(IdxPanel > 0 && Parent.Queries[IdxPanel].LKEParams == null) // LOOKUP
 					return false;
@@ -669,7 +668,7 @@ point2:
                 int to = Values.Length - 1;
                 bool isList = false;
                 // retrieve ATTACHED row value
-                if (Parent.PanelMode == G.PM_LIST && (Flags & G.FLD_LIST_SHOW_HEADER) == 0)
+                if (Parent.PanelMode == Glb.PANEL_LIST && (Flags & Glb.FLD_LISTLIST) == 0)
                 {
                     from = Parent.AttR;
                     to = Parent.AttR;
@@ -681,7 +680,7 @@ point2:
 						Values[a].RDField = true;
 					else if(IsEnabled(a) != Values[a].RDEnabled) // Изменение СФР -> перерисовать всегда
 						Values[a].RDField = true;
-					else if((Flags & G.FLD_ALLOW_DYN_TEXT) != 0 && IsEnabled(a))
+					else if((Flags & Glb.OBJ_ENABLED) != 0 && IsEnabled(a))
 						// Динамическое поле
 					{
 						// The query feeding a dynamic field is looked up once per call and cleared
@@ -695,7 +694,7 @@ point2:
 							}
 						if(QueryValueSource != null)
 						{
-							if(a == Parent.AttR || Values[a].Value.Type==G.V_UNDEF ||
+							if(a == Parent.AttR || Values[a].Value.Type==IDVariant.IDT_NULL ||
 								!GetRD2Text(a).Equals(Values[a].LastRDText) ||
 								QueryValueSource.GetValueSource(w, a, new IDVariant(""), false, true, true, null))
 							{
@@ -713,11 +712,11 @@ point2:
 						{
 							w.ResBuf.Length = 0;
 							br = GetValueRect(Parent.PanelMode, a);
-							RenderValue(w, a, Parent.PanelMode == G.PM_FORM, br);
+							RenderValue(w, a, Parent.PanelMode == Glb.PANEL_FORM, br);
 							if(EditorType == 1)
-								w.SendRenderCmd("FCKD", G.RD2_REFRESH);
+								w.SendRenderCmd("FCKD", "ApplyHTML");
 							else
-								w.SendRenderCmd("F" + Parent.FrIndex + "C" + Index + "R" + (isList ? Parent.RDRow : a), G.RD2_REFRESH);
+								w.SendRenderCmd("F" + Parent.FrIndex + "C" + Index + "R" + (isList ? Parent.RDRow : a), "ApplyHTML");
 						}else
 						{
 						  RenderOnlyValue(w, a);
@@ -730,15 +729,15 @@ point2:
 				w.ResBuf.Length = 0;
 				if(IdxPanel == -1)
 					RenderStatic(w, pForm);
-				else if(Parent.PanelMode == G.PM_LIST && (Flags & G.FLD_LIST_SHOW_HEADER) > 0)
+				else if(Parent.PanelMode == Glb.PANEL_LIST && (Flags & Glb.FLD_LISTLIST) > 0)
 					RenderList(w, pForm, 0, 0, true);
 				else
 					RenderForm(w, pForm, Parent.AttR, true);
 
 				if(SubFrame != 0) // Проверка subframe
-					w.SendRenderCmd("F" + pForm.FormIdx + "I" + SubFrame, G.RD2_REFRESH);
+					w.SendRenderCmd("F" + pForm.FormIdx + "I" + SubFrame, "ApplyHTML");
 				else
-					w.SendRenderCmd("F" + Parent.FrIndex + "H" + Index, G.RD2_REFRESH);
+					w.SendRenderCmd("F" + Parent.FrIndex + "H" + Index, "ApplyHTML");
 			}
 			QueryValueSource = null;
 		}
@@ -776,14 +775,14 @@ point2:
                 {
                     w.ResBuf.Length = 0;
 					Rect r = GetValueRect(Parent.PanelMode, nRow);
-                    RenderValue(w, nRow, Parent.PanelMode == G.PM_FORM, r);
-                    w.SendRenderCmd("F" + Parent.FrIndex + "C" + Index + "R" + nRow, G.RD2_REFRESH);
+                    RenderValue(w, nRow, Parent.PanelMode == Glb.PANEL_FORM, r);
+                    w.SendRenderCmd("F" + Parent.FrIndex + "C" + Index + "R" + nRow, "ApplyHTML");
                 }
                 else
                 {
                     w.ResBuf.Length = 0;
                     w.WriteStr(Glb.HTMLEncodeRD2(rdText));
-                    w.SendRenderCmd("F" + Parent.FrIndex + "C" + Index + "R" + nRow, G.RD2_REFRESH_TEXT);
+                    w.SendRenderCmd("F" + Parent.FrIndex + "C" + Index + "R" + nRow, "ApplyHTML");
                 }
                 // LastRDText is updated only after sending, so unchanged text is never sent twice.
                 Values[nRow].LastRDText = rdText;
@@ -798,7 +797,7 @@ point2:
             IDVariant vMaskType = new IDVariant();
 
             bool wrapOff;
-            if (Parent.PanelMode == G.PM_LIST)
+            if (Parent.PanelMode == Glb.PANEL_LIST)
                 wrapOff = ListNumRow > 1;
             else
                 wrapOff = FormNumRow > 1;
@@ -806,7 +805,7 @@ point2:
             int wvsi = GetVisualStyle(nRow);
             int ctrlType = CtrlType(nRow);
 
-            if (ctrlType == G.CTRL_TYPE_CHECKBOX && ValueList.Count > 0) // Значок галочки
+            if (ctrlType == Glb.VISCTRL_CHECK && ValueList.Count > 0) // Значок галочки
             {
                 // The checkbox is on only when the row's first selected value is the very same
                 // object as the first list entry.
@@ -819,12 +818,12 @@ point2:
                     str = "no";
                 }
             }
-            else if (ValueList.Count > 0 && (ctrlType == G.CTRL_TYPE_COMBOFIELD || ctrlType == G.CTRL_TYPE_DROPDOWN) && 
+            else if (ValueList.Count > 0 && (ctrlType == Glb.VISCTRL_COMBO || ctrlType == Glb.VISCTRL_OPTION) && 
                 !IsEnabled(nRow)) 
             {
                 str = GetDisabledComboHtml(nRow);
             }
-            else if (IsEnabled(nRow) && (Flags & G.FLD_ALLOW_DYN_TEXT) != 0 && (Flags & G.FLD_COMBO_DEFAULT) == 0)
+            else if (IsEnabled(nRow) && (Flags & Glb.OBJ_ENABLED) != 0 && (Flags & G.FLD_COMBO_DEFAULT) == 0)
             {
                 str = Values[nRow].Value.ToString();
             }
@@ -887,61 +886,61 @@ point2:
 		/// Moves and sizes add the window delta only when the resize flag is set for the mode; list
 		/// fields with a header do not move this way.
 		/// </summary>
-		public void Resize(int ox, int oy, int mode) // mode = G.PM_LIST || G.PM_FORM
+		public void Resize(int ox, int oy, int mode) // mode = Glb.PANEL_LIST || Glb.PANEL_FORM
 		{
 			// Размер и позиция поля изменяются при изменении размера окна
 			bool flResize;
-			if(mode == G.PM_LIST)
-				flResize = (Flags & G.FLD_LIST_RESIZE) != 0 && (Flags & G.FLD_LIST_SHOW_HEADER) == 0;
+			if(mode == Glb.PANEL_LIST)
+				flResize = (Flags & G.FLD_LIST_RESIZE) != 0 && (Flags & Glb.FLD_LISTLIST) == 0;
 			else
 				flResize = (Flags & G.FLD_FORM_RESIZE) != 0;
-			if(flResize && HResMode[mode] == G.AUTO_RESIZE_MOVED_BY_X) // Move axes: X
-				if(mode == G.PM_LIST)
+			if(flResize && HResMode[mode] == Glb.RESMODE_MOVE) // Move axes: X
+				if(mode == Glb.PANEL_LIST)
 				{
 					ListLeft += ox;
-					RD3Change(G.RD3CHG_LISTLEFT);
+					RD3Change(RD3Glb.FLD_LISTLEFT);
 				}else
 				{
 					FormLeft += ox;
-					RD3Change(G.RD3CHG_FORMLEFT);
+					RD3Change(RD3Glb.FLD_FORMLEFT);
 				}
-			if(flResize && HResMode[mode] == G.AUTO_RESIZE_SIZED_BY_X) // Resize axes: X
-				if(mode == G.PM_LIST)
+			if(flResize && HResMode[mode] == Glb.RESMODE_STRETCH) // Resize axes: X
+				if(mode == Glb.PANEL_LIST)
 				{
 					ListWidth += ox;
-					RD3Change(G.RD3CHG_LISTW);
+					RD3Change(RD3Glb.FLD_LISTWIDTH);
 				}else
 				{
 					FormWidth += ox;
-					RD3Change(G.RD3CHG_FORMW);
+					RD3Change(RD3Glb.FLD_FORMWIDTH);
 				}
-			if(flResize && VResMode[mode] == G.AUTO_RESIZE_MOVED_BY_Y) // Move axes: Y
-				if(mode == G.PM_LIST)
+			if(flResize && VResMode[mode] == Glb.RESMODE_MOVE) // Move axes: Y
+				if(mode == Glb.PANEL_LIST)
 				{
 					ListTop += oy;
-					RD3Change(G.RD3CHG_LISTTOP);
+					RD3Change(RD3Glb.FLD_LISTTOP);
 				}else
 				{
 					FormTop += oy;
-					RD3Change(G.RD3CHG_FORMTOP);
+					RD3Change(RD3Glb.FLD_FORMTOP);
 				}
-			if(flResize && VResMode[mode] == G.AUTO_RESIZE_SIZED_BY_Y) // Resize axes: Y
-				if(mode == G.PM_LIST)
+			if(flResize && VResMode[mode] == Glb.RESMODE_STRETCH) // Resize axes: Y
+				if(mode == Glb.PANEL_LIST)
 				{
 					ListHeight += oy;
-					RD3Change(G.RD3CHG_LISTH);
+					RD3Change(RD3Glb.FLD_LISTHEIGHT);
 				} else
 				{
 					FormHeight += oy;
-					RD3Change(G.RD3CHG_FORMH);
+					RD3Change(RD3Glb.FLD_FORMHEIGHT);
 				}
 			// Если поле с компонентом SubFrame меняет свой размер
 			if(SubFrame != 0)
 			{
-				if(VResMode[mode] == G.AUTO_RESIZE_SIZED_BY_Y || HResMode[mode] == G.AUTO_RESIZE_SIZED_BY_X)
+				if(VResMode[mode] == Glb.RESMODE_STRETCH || HResMode[mode] == Glb.RESMODE_STRETCH)
 				{
 					int sw = 0, sh = 0;
-					if(mode == G.PM_LIST)
+					if(mode == Glb.PANEL_LIST)
 					{
 						// The subframe content is 20 pixels narrower and 38 pixels shorter than
 						// the field.
@@ -960,15 +959,15 @@ point2:
 
 		public bool CanResizeList(int oxl, int p) // oxl - long dif
 		{
-			if(Page != G.PAGE_ALL && Page != p)
+			if(Page != -1 && Page != p)
 				return false;
 			if((Flags & G.FLD_LIST_SHOW_ON) == 0)
 				return false;
 			if((Flags & G.FLD_LIST_RESIZE) == 0)
 				return false;
-			if((Flags & G.FLD_LIST_SHOW_HEADER) == 0)
+			if((Flags & Glb.FLD_LISTLIST) == 0)
 				return false;
-			if(HResMode[G.PM_LIST] != G.AUTO_RESIZE_SIZED_BY_X)
+			if(HResMode[Glb.PANEL_LIST] != Glb.RESMODE_STRETCH)
 				return false;
 			// A list column already at its minimum width may still grow but never shrink.
 			if(ListWidth <= G.MIN_LIST_WIDTH && oxl < 0)
@@ -981,12 +980,12 @@ point2:
 		{
 			int etr = Values[nRow].GetErrorType();
 			int pr1 = -1, pr2 = -1;
-			if(etr == G.VET_ENTERR)
+			if(etr == IDValidation.VAL_ERR)
 			{
 				pr1 = 20;
 				pr2 = 4;
 			}
-			if(etr == G.VET_ONCHECK || etr == G.VET_FUNCTION)
+			if(etr == IDValidation.VAL_WARN || etr == IDValidation.VAL_NODATA)
 			{
 				pr1 = 21;
 				pr2 = 5;
@@ -1004,12 +1003,12 @@ point2:
 		public string HandleNNStyle()
 		{
 			// Check for mark NOT NULL
-			if((Flags & G.FLD_CONDENSED_FORM) == 0 && Parent.Status() != G.MD_QRY)
+			if((Flags & G.FLD_CONDENSED_FORM) == 0 && Parent.Status() != Glb.PS_QBE)
 				if((Parent.Flags & G.PNL_DIRECT_ACCESS) != 0 || (Parent.Flags & G.PNL_QUICK_SEARCH) != 0)
 					if(!Parent.Locked() && (Flags & G.FLD_READ_ONLY) != 0)
 			{
-				int WC  = Parent.VS.Color(VisualStyle, G.VS_C_NOTNULL);
-				String WF = Parent.VS.Font(VisualStyle, G.VS_F_NOTNULL);
+				int WC  = Parent.VS.Color(VisualStyle, Glb.VISCLR_FOREHEADNN);
+				String WF = Parent.VS.Font(VisualStyle, Glb.VISFNT_NOTNULL);
 				if(WC != -1)
 					return ";color:" + Glb.GetWebColor(WC) + Glb.GetWebFont(WF);
 			}
@@ -1099,7 +1098,7 @@ point2:
 			// frame are reset before this panel becomes the uploading one.
 			if(bValues(Parent.AttR).Uploading == flUpload)
 				return;
-			AFrame sf = Parent.Parent;
+			WebForm sf = Parent.Parent;
 			sf.ResetUpload();
 			sf.UploadingPanel = (flUpload?Parent:null);
 			bValues(Parent.AttR).Uploading = flUpload;

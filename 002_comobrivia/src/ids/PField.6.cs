@@ -53,7 +53,7 @@ namespace com.obrivia.ids
 
 			// A field hidden both in list and in form sends nothing unless forced, and its pending
 			// change flags stay set until it is rendered.
-			if(!flForce && (Flags & (Consts.CN_FLD_VISIBLE_IN_LIST | Consts.CN_FLD_VISIBLE_IN_FORM)) == 0)
+			if(!flForce && (Flags & (Glb.FLD_INLIST | Glb.FLD_INFORM)) == 0)
 				return false;
 
 			// Refreshes each value's text once the mask changed, except while the panel status is
@@ -102,7 +102,7 @@ namespace com.obrivia.ids
 					node.SetAttribute("uds",UploadDescription);
 				if(AggregateOfField>=0)
 					node.SetAttribute("aof",AggregateOfField.ToString());
-				if(HasConcept(Consts.CN_CONCEPT_DO_ID))
+				if(HasConcept("DO_ID"))
 					node.SetAttribute("cvs", " ");
 
 				// Bit 4 is added to the change event value when the field was clicked as a hot
@@ -120,7 +120,7 @@ namespace com.obrivia.ids
 				if(Parent.MainFrm.RD3CanOWA && !Parent.IsIMDB())
 				{
 					node.SetAttribute("dbc",Code);
-					if((Flags & Consts.CN_FLD_IS_PRIMARY_KEY)!=0)
+					if((Flags & Glb.FLD_ISKEY)!=0)
 						node.SetAttribute("ipk","1");
 				}
 
@@ -128,8 +128,8 @@ namespace com.obrivia.ids
 			// In a full tree the values nest under this field's node; otherwise they go straight
 			// under the caller's node.
 			XMLNode parentnode = (fulltree) ? node : pnode;
-			bool cv2 = (Parent.PanelMode==0 && (Flags & Consts.CN_FLD_VISIBLE_IN_LIST)!=0 ||
-				Parent.PanelMode==1 && (Flags & Consts.CN_FLD_VISIBLE_IN_FORM)!=0 ||
+			bool cv2 = (Parent.PanelMode==0 && (Flags & Glb.FLD_INLIST)!=0 ||
+				Parent.PanelMode==1 && (Flags & Glb.FLD_INFORM)!=0 ||
 				flForce);
 
 			if(IdxPanel > -1 && cv2)
@@ -154,17 +154,17 @@ namespace com.obrivia.ids
 		{
 			switch (idx)
 			{
-				case Consts.CN_FLD_INDEX : t.SetAttribute("idx", Index.ToString());
+				case RD3Glb.FLD_INDEX : t.SetAttribute("idx", Index.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_VIS:
+				case RD3Glb.FLD_VISIBLE:
 					// Visible is the default, so only a hidden field writes "vis" in a full tree.
-					if(((Flags & Consts.CN_FLD_VISIBLE)!=0) && nodef) return;
-					t.SetAttribute("vis", (((Flags & Consts.CN_FLD_VISIBLE)!=0) ? "1" : "0"));
+					if(((Flags & Glb.OBJ_VISIBLE)!=0) && nodef) return;
+					t.SetAttribute("vis", (((Flags & Glb.OBJ_VISIBLE)!=0) ? "1" : "0"));
 					break;
 
-				case Consts.CN_FLD_STA_ENA:
-					bool ena = ((Flags & Consts.CN_FLD_ENABLE)!=0);
+				case RD3Glb.FLD_ENABLED:
+					bool ena = ((Flags & Glb.OBJ_ENABLED)!=0);
 					// A field on a panel above 0 with no lookup parameters is always disabled.
 					if(IdxPanel>0 && Parent.Queries[IdxPanel].LKEParams==null)
 						ena = false;		//Dbdfileds are disabled by default
@@ -172,27 +172,27 @@ namespace com.obrivia.ids
 					t.SetAttribute("ena", (ena ? "1" : "0"));
 					break;
 
-				case Consts.CN_FLD_STA_STYLE :
+				case RD3Glb.FLD_VISATTR :
 					t.SetAttribute("sty", Parent.MainFrm.VisualStyleList.GetTrueIdx(VisualStyle).ToString());
 					break;
 
-				case Consts.CN_FLD_STA_LINKLIST:
+				case RD3Glb.FLD_LISTLIST:
 					if(((Flags & 65536)!=0) && nodef) return;
 					t.SetAttribute("lli", ((Flags & 65536)!=0) ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_ACT :
-					if(((Flags & Consts.CN_FLD_MANDATORY) == 0) && nodef) return;
-					t.SetAttribute("act", (((Flags & Consts.CN_FLD_MANDATORY) != 0) ? "1" : "0"));
+				case RD3Glb.FLD_CANACTIVATE :
+					if(((Flags & Glb.FLD_CANACTIVATE) == 0) && nodef) return;
+					t.SetAttribute("act", (((Flags & Glb.FLD_CANACTIVATE) != 0) ? "1" : "0"));
 					break;
 
-				case Consts.CN_FLD_STA_AUTOCOMPLETEDISABLED :
-					if(((Flags & Consts.CN_FLD_AUTOCOMPLETE_DISABLED)!=0) && nodef) return;
+				case RD3Glb.FLD_ACTIVABLEDISABLED :
+					if(((Flags & Glb.FLD_NOACTD)!=0) && nodef) return;
 					// The attribute is inverted: "1" means autocomplete is allowed.
-					t.SetAttribute("acd", (((Flags & Consts.CN_FLD_AUTOCOMPLETE_DISABLED) == 0) ? "1" : "0"));
+					t.SetAttribute("acd", (((Flags & Glb.FLD_NOACTD) == 0) ? "1" : "0"));
 					break;
 
-				case Consts.CN_FLD_STA_QBEVISIB:
+				case RD3Glb.FLD_QVS:
 					bool qvs = false;
 					// When flag 8388608 is set, "alo" is written and qvs stays false.
 					if((Flags & 8388608)==0)
@@ -210,34 +210,34 @@ namespace com.obrivia.ids
 					t.SetAttribute("qvs", (qvs ? "1" : "0"));
 					break;
 
-				case Consts.CN_FLD_STA_ACT_WIDTH:
+				case RD3Glb.FLD_ACTWIDTH:
 					// CN_CALC_WIDTH means the width is calculated, so it is omitted as the
 					// default.
 					if(ActWidth==Consts.CN_CALC_WIDTH && nodef) return;
 					t.SetAttribute("acw", ActWidth.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_ACT_IMG:
+				case RD3Glb.FLD_ACTIMAGE:
 					if((ActImg==null || ActImg.Equals("")) && nodef) return;
 					t.SetAttribute("aci", (ActImg==null) ? "" : ActImg.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_OPT:
+				case RD3Glb.FLD_OPTIONAL:
 					if(((Flags & 16384)!=0) && nodef) return;
 					t.SetAttribute("opt", (((Flags & 16384)!=0) ? "1" : "0"));
 					break;
 
-				case Consts.CN_FLD_STA_IMAGE:
+				case RD3Glb.FLD_IMAGE:
 					if(Image.Length==0 && nodef) return;
 					t.SetAttribute("img", Image);
 					break;
 
-				case Consts.CN_FLD_STA_IMAGERESMODE:
+				case RD3Glb.FLD_IMGRESMODE:
 					if(ImageResMode==Consts.CN_HRE_IMAGERESMODE_TOSCALE && nodef) return;
 					t.SetAttribute("irm", ImageResMode.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_TEXT :
+				case RD3Glb.FLD_HEADER :
 					// With no own mask, the visual style's mask is used. The header is formatted
 					// only for static fields (IdxPanel < 0).
 					String _msk = (Mask.Equals("")) ? Parent.VS.Mask(VisualStyle) : Mask, _val;
@@ -248,17 +248,17 @@ namespace com.obrivia.ids
 					t.SetAttribute("hdr", _val);
 					break;
 
-				case Consts.CN_FLD_STA_TOOLTIP:
+				case RD3Glb.FLD_TOOLTIP:
 					if(Tooltip.Length==0 && nodef) return;
 					t.SetAttribute("tip", Tooltip);
 					break;
 
-				case Consts.CN_FLD_STA_PAGE:
+				case RD3Glb.FLD_PAGE:
 					if(Page==0 && nodef) return;
 					t.SetAttribute("pag", Page.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_GROUP:
+				case RD3Glb.FLD_GROUP:
 					if(Group==-1 && nodef) return;
 					// Group -1 writes nothing even in a differential render, so the client keeps
 					// its previous group.
@@ -266,16 +266,16 @@ namespace com.obrivia.ids
 						t.SetAttribute("gru", "" + Parent.Groups[Group].GetRD3Ident());
 					break;
 
-				case Consts.CN_FLD_STA_TYPE:
+				case RD3Glb.FLD_DATATYPE:
 					t.SetAttribute("dat", DataType.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_LEN:
+				case RD3Glb.FLD_MAXLENGTH:
 					if(MaxLength==Consts.CN_MAX_FIELD_LENGTH && nodef) return;
 					t.SetAttribute("max", ""+MaxLength);
 					break;
 
-				case Consts.CN_FLD_STA_SORT:
+				case RD3Glb.FLD_SORTMODE:
 					if(SortMode==0 && nodef) return;
 					t.SetAttribute("smo", ""+SortMode);
 					if(Parent.UseListQBEEnabled())
@@ -289,17 +289,17 @@ namespace com.obrivia.ids
 					} 
 					break;
 
-				case Consts.CN_FLD_STA_INLIST:
-					if(((Flags & Consts.CN_FLD_VISIBLE_IN_LIST)!=0) && nodef) return;
-					t.SetAttribute("inl", ((Flags & Consts.CN_FLD_VISIBLE_IN_LIST)!=0) ? "1" : "0");
+				case RD3Glb.FLD_INLIST:
+					if(((Flags & Glb.FLD_INLIST)!=0) && nodef) return;
+					t.SetAttribute("inl", ((Flags & Glb.FLD_INLIST)!=0) ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_CL_TEXT: 
+				case RD3Glb.FLD_LISTHEADER: 
 					if(AbbrHeaderList.Length==0 && nodef) return;
 					t.SetAttribute("lih", AbbrHeaderList);
 					break;
 
-				case Consts.CN_FLD_STA_CLICKABLE_HEADER:
+				case RD3Glb.FLD_HDRLIST:
 					bool flclickable = ((Flags & Consts.CN_FLD_CLICK_ON_HEADER)!=0);
 					if(!flclickable && nodef)
 						return;
@@ -307,135 +307,135 @@ namespace com.obrivia.ids
 					t.SetAttribute("hdl", flclickable ? "0" : "1");
 					break;
 
-				case Consts.CN_FLD_STA_HEADRIGHT:
-					if(((Flags & Consts.CN_FLD_ALLOW_HEADERRIGHT)==0) && nodef) return;
-					t.SetAttribute("hla", ((Flags & Consts.CN_FLD_ALLOW_HEADERRIGHT)!=0) ? "1" : "0");
+				case RD3Glb.FLD_HDRLISTABOVE:
+					if(((Flags & Glb.FLD_VERTHDRLIST)==0) && nodef) return;
+					t.SetAttribute("hla", ((Flags & Glb.FLD_VERTHDRLIST)!=0) ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_CL_X1:
+				case RD3Glb.FLD_LISTLEFT:
 					if(ListLeft==0 && nodef) return;
 					t.SetAttribute("lle", ListLeft.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_CL_Y1:
+				case RD3Glb.FLD_LISTTOP:
 					if(ListTop==0 && nodef) return;
 					t.SetAttribute("lto", ListTop.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_CL_X2:
+				case RD3Glb.FLD_LISTWIDTH:
 					if(ListWidth==0 && nodef) return;
 					t.SetAttribute("lwi", ListWidth.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_CL_Y2:
+				case RD3Glb.FLD_LISTHEIGHT:
 					if(ListHeight==0 && nodef) return;
 					t.SetAttribute("lhe", ListHeight.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_CL_HEADERSIZE:
+				case RD3Glb.FLD_LISTHDRSIZE:
 					// Also omitted in a full tree when the field is shown in the list together
 					// with flag 65536.
-					if(((HeaderSize[Consts.CN_WHERE_LIST]==0) ||
-						(((Flags & Consts.CN_FLD_VISIBLE_IN_LIST)!=0) && ((Flags & 65536)!=0)))
+					if(((HeaderSize[Glb.PANEL_LIST]==0) ||
+						(((Flags & Glb.FLD_INLIST)!=0) && ((Flags & 65536)!=0)))
 						&& nodef) return;
-					t.SetAttribute("lhs", HeaderSize[Consts.CN_WHERE_LIST].ToString());
+					t.SetAttribute("lhs", HeaderSize[Glb.PANEL_LIST].ToString());
 					break;
 
-				case Consts.CN_FLD_STA_CL_NUMROW:
+				case RD3Glb.FLD_LISTNUMROWS:
 					if(ListNumRow==0 && nodef) return;
 					t.SetAttribute("lnr", ListNumRow.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_CL_HRE:
-					if(HResMode[Consts.CN_WHERE_LIST]==Consts.CN_HRE_MASTER_FREE && nodef) return;
-					t.SetAttribute("lhr", HResMode[Consts.CN_WHERE_LIST].ToString());
+				case RD3Glb.FLD_LISTHRESMODE:
+					if(HResMode[Glb.PANEL_LIST]==Glb.FRESMODE_NONE && nodef) return;
+					t.SetAttribute("lhr", HResMode[Glb.PANEL_LIST].ToString());
 					break;
 
-				case Consts.CN_FLD_STA_CL_VRE:
-					if(VResMode[Consts.CN_WHERE_LIST]==Consts.CN_VRE_FIXED_SIZE && nodef) return;
-					t.SetAttribute("lvr", VResMode[Consts.CN_WHERE_LIST].ToString());
+				case RD3Glb.FLD_LISTVRESMODE:
+					if(VResMode[Glb.PANEL_LIST]==Glb.FRESMODE_NONE && nodef) return;
+					t.SetAttribute("lvr", VResMode[Glb.PANEL_LIST].ToString());
 					break;
 
-				case Consts.CN_FLD_STA_INFORM:
-					if(((Flags & Consts.CN_FLD_VISIBLE_IN_FORM)!=0) && nodef) return;
-					t.SetAttribute("inf", ((Flags & Consts.CN_FLD_VISIBLE_IN_FORM)!=0) ? "1" : "0");
+				case RD3Glb.FLD_INFORM:
+					if(((Flags & Glb.FLD_INFORM)!=0) && nodef) return;
+					t.SetAttribute("inf", ((Flags & Glb.FLD_INFORM)!=0) ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_FO_TEXT:
+				case RD3Glb.FLD_FORMHEADER:
 					if(AbbrHeaderForm.Length==0 && nodef) return;
 					t.SetAttribute("foh", AbbrHeaderForm);
 					break;
 
-				case Consts.CN_FLD_STA_FO_HEADER:
-					if(((Flags & Consts.CN_FLD_SHOW_FORMHEADER)==0) && nodef) return;
+				case RD3Glb.FLD_HDRFORM:
+					if(((Flags & Glb.FLD_NOHDRFORM)!=0) && nodef) return;
 					// The attribute is inverted: "1" means the form header is hidden.
-					t.SetAttribute("hdf", (((Flags & Consts.CN_FLD_SHOW_FORMHEADER)==0) ? "1" : "0"));
+					t.SetAttribute("hdf", (((Flags & Glb.FLD_NOHDRFORM)!=0) ? "1" : "0"));
 					break;
 
-				case Consts.CN_FLD_STA_FO_HEADRIGHT:
-					if(((Flags & Consts.CN_FLD_FO_HEADERIGHT)==0) && nodef) return;
-					t.SetAttribute("hfa", (((Flags & Consts.CN_FLD_FO_HEADERIGHT)!=0) ? "1" : "0"));
+				case RD3Glb.FLD_HDRFORMABOVE:
+					if(((Flags & Glb.FLD_VERTHDRFORM)==0) && nodef) return;
+					t.SetAttribute("hfa", (((Flags & Glb.FLD_VERTHDRFORM)!=0) ? "1" : "0"));
 					break;
 
-				case Consts.CN_FLD_STA_FO_X1:
+				case RD3Glb.FLD_FORMLEFT:
 					if(FormLeft==0 && nodef) return;
 					t.SetAttribute("fle", FormLeft.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_FO_Y1:
+				case RD3Glb.FLD_FORMTOP:
 					if(FormTop==0 && nodef) return;
 					t.SetAttribute("fto", FormTop.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_FO_X2:
+				case RD3Glb.FLD_FORMWIDTH:
 					if(FormWidth==0 && nodef) return;
 					t.SetAttribute("fwi", FormWidth.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_FO_Y2:
+				case RD3Glb.FLD_FORMHEIGHT:
 					if(FormHeight==0 && nodef) return;
 					t.SetAttribute("fhe", FormHeight.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_FO_HEADERSIZE:
-					if(HeaderSize[Consts.CN_WHERE_FORM]==0 && nodef) return;
-					t.SetAttribute("fhs", HeaderSize[Consts.CN_WHERE_FORM].ToString());
+				case RD3Glb.FLD_FORMHDRSIZE:
+					if(HeaderSize[Glb.PANEL_FORM]==0 && nodef) return;
+					t.SetAttribute("fhs", HeaderSize[Glb.PANEL_FORM].ToString());
 					break;
 
-				case Consts.CN_FLD_STA_FO_NUMROW:
+				case RD3Glb.FLD_FORMNUMROWS:
 					if(FormNumRow==0 && nodef) return;
 					t.SetAttribute("fnr", FormNumRow.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_FO_HRE:
-					if(HResMode[Consts.CN_WHERE_FORM]==Consts.CN_HRE_MASTER_FREE && nodef) return;
-					t.SetAttribute("fhr", HResMode[Consts.CN_WHERE_FORM].ToString());
+				case RD3Glb.FLD_FORMHRESMODE:
+					if(HResMode[Glb.PANEL_FORM]==Glb.FRESMODE_NONE && nodef) return;
+					t.SetAttribute("fhr", HResMode[Glb.PANEL_FORM].ToString());
 					break;
 
-				case Consts.CN_FLD_STA_FO_VRE:
-					if(VResMode[Consts.CN_WHERE_FORM]==Consts.CN_VRE_FIXED_SIZE && nodef) return;
-					t.SetAttribute("fvr", VResMode[Consts.CN_WHERE_FORM].ToString());
+				case RD3Glb.FLD_FORMVRESMODE:
+					if(VResMode[Glb.PANEL_FORM]==Glb.FRESMODE_NONE && nodef) return;
+					t.SetAttribute("fvr", VResMode[Glb.PANEL_FORM].ToString());
 					break;
 
-				case Consts.CN_FLD_STA_PANEL:
+				case RD3Glb.FLD_IDXPANEL:
 					if(IdxPanel==0 && nodef) return;
 					t.SetAttribute("idp", ""+IdxPanel);
 					break;
 
-				case Consts.CN_FLD_STA_SUBFRAME:
+				case RD3Glb.FLD_SUBFRAME:
 					if(SubFrame==0 && nodef) return;
 					// SubFrame indexes the parent's Frames, and 0 stands for none.
 					t.SetAttribute("sub", Parent.Parent.Frames[SubFrame].Content.GetRD3Ident());
 					break;
 
-				case Consts.CN_FLD_STA_TABORDER:
+				case RD3Glb.FLD_TABORDER:
 					if(Parent.IsAdvTabOrderEnabled()) {
-						t.SetAttribute("lta", Parent.GetFieldIdxTabOrder(Index, Consts.CN_WHERE_LIST).ToString());
-						t.SetAttribute("fta", Parent.GetFieldIdxTabOrder(Index, Consts.CN_WHERE_FORM).ToString());
+						t.SetAttribute("lta", Parent.GetFieldIdxTabOrder(Index, Glb.PANEL_LIST).ToString());
+						t.SetAttribute("fta", Parent.GetFieldIdxTabOrder(Index, Glb.PANEL_FORM).ToString());
 					}
 					break;
 
-				case Consts.CN_FLD_STA_VALUELIST:
+				case RD3Glb.FLD_VALUELIST:
 					if(ValueList.Count==0 && nodef) return;
 					XMLNode cnode = t.AddNewElement("vls");
 					// An empty list in a differential render sends del="1" so that the client
@@ -447,119 +447,119 @@ namespace com.obrivia.ids
 						cnode.SetAttribute("del","1");
 					break;
 
-				case Consts.CN_FLD_STA_EDITORTYPE:
+				case RD3Glb.FLD_EDITORTYPE:
 					if(EditorType==0 && nodef) return;
 					t.SetAttribute("edi",EditorType.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_SCALE:
+				case RD3Glb.FLD_SCALE:
 					if(vScale==0 && nodef) return;
 					t.SetAttribute("fsc",vScale.ToString());
 					break;
 
-				case Consts.CN_FLD_STA_CMD:
+				case RD3Glb.FLD_CMDIDX:
 					if(CmdIdx==0 && nodef) return;
 					t.SetAttribute("cmd", "cmd:"+CmdIdx);
 					break;
 
-				case Consts.CN_FLD_STA_FLD_VALIDATION:
+				case RD3Glb.FLD_CAUSEVALIDATION:
 					if(CauseValidation && nodef) return;
 					t.SetAttribute("cva", ""+((CauseValidation)? "1" : "0"));
 					break;
 
-				case Consts.CN_FLD_STA_CL_SORT:
+				case RD3Glb.FLD_CANSORT:
 					// Sortable by default on panel 0 or with a sort field, but never for image
 					// fields.
-					bool fsort = (IdxPanel==0 || SortFld != -1) && DataType!=Consts.CN_DT_IMAGE;
+					bool fsort = (IdxPanel==0 || SortFld != -1) && DataType!=Glb.DT_DOC_OLE;
 					if(fsort && nodef) return;
 					t.SetAttribute("srt", fsort ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_CL_LKEFIELD:
+				case RD3Glb.FLD_LKE:
 					bool fllke = (IdxPanel>0 && Parent.Queries[IdxPanel].LKEParams!=null);
 					if(!fllke && nodef) return;
 					t.SetAttribute("lke", fllke ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_CL_QBEENABLED:
+				case RD3Glb.FLD_QBEENAB:
 					if(QBEEnabled && nodef) return;
 					t.SetAttribute("qen", QBEEnabled ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_SELECTED_AT_CREATION:
-					bool fc = ((Flags & Consts.CN_FLD_STATE_SELECTED_AT_CREATION)!=0);
+				case RD3Glb.FLD_SUPERACTIVE:
+					bool fc = ((Flags & Glb.FLD_SUPERACTIVE)!=0);
 					if(!fc && nodef)
 						return;
 					t.SetAttribute("sac", fc ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_HILIGHT:
+				case RD3Glb.FLD_USEHL:
 					if(!UseHilight && nodef) return;
 					t.SetAttribute("uhl", (UseHilight) ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_VISUAL_FLAGS:
+				case RD3Glb.FLD_VISPROP:
 					if(iVisualFlags==Consts.CN_INVALID_VISUAL_FLAGS && nodef) return;
 					t.SetAttribute("vfl", ""+iVisualFlags);
 					break;
 
-				case Consts.CN_FLD_STA_UNBOUND:
+				case RD3Glb.FLD_UNBOUND:
 					if(!Unbound && nodef) return;
 					t.SetAttribute("unb", (Unbound) ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_MULTISELCOMBO:
+				case RD3Glb.FLD_COMBOMULTISEL:
 					if(MultiSelectionComboBox() && nodef) return;
 					t.SetAttribute("cms", (MultiSelectionComboBox()) ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_USETEXTSELECTION:
+				case RD3Glb.FLD_USETEXTSELECTION:
 					if(!UseTextSelection() && nodef) return;
 					t.SetAttribute("uts", (UseTextSelection()) ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_BACKCOLOR:
+				case RD3Glb.FLD_BACKCOLOR:
 					if(BackColor==Consts.CN_BGC_DEFAULT_COLOR && nodef) return;
 					// An empty string tells the client to go back to its own default colour.
 					t.SetAttribute("bkc", (BackColor==Consts.CN_BGC_DEFAULT_COLOR) ? "" : Glb.GetWebColor(BackColor));
 					break;
 
-				case Consts.CN_FLD_STA_FORECOLOR:
+				case RD3Glb.FLD_FORECOLOR:
 					if(ForeColor==Consts.CN_FRC_DEFAULT_COLOR && nodef) return;
 					t.SetAttribute("frc", (ForeColor==Consts.CN_FRC_DEFAULT_COLOR) ? "" : Glb.GetWebColor(ForeColor));
 					break;
 
-				case Consts.CN_FLD_STA_MASK:
+				case RD3Glb.FLD_MASK:
 					if(Mask.Length==0 && nodef) return;
 					t.SetAttribute("msk", Mask);
 					break;
 
-				case Consts.CN_FLD_STA_FONTMOD:
+				case RD3Glb.FLD_FONTMOD:
 					if(FontMod.Length==0 && nodef) return;
 					t.SetAttribute("ftm", FontMod);
 					break;
 
-				case Consts.CN_FLD_STA_ALIGNMENT:
+				case RD3Glb.FLD_ALIGN:
 					if(Alignment==-1 && nodef) return;
 					t.SetAttribute("aln", ""+Alignment);
 					break;
 					
-				case Consts.CN_FLD_STA_WATERMARK:
+				case RD3Glb.FLD_WATERMARK:
 					if(iWaterMark.Equals("") && nodef) return;
 					t.SetAttribute("wtm", iWaterMark);
 					break;
 
-				case Consts.CN_FLD_STA_OCBEFORE:
+				case RD3Glb.FLD_OPENCOMBO:
 					if(!nodef)
 						t.SetAttribute("ocb", "1");
 					break;
 
-				case Consts.CN_FLD_STA_BADGE:
+				case RD3Glb.FLD_BADGE:
 					if(iBadge.Length==0 && nodef) return;
 					t.SetAttribute("bdg", iBadge);
 					break;
 
-				case Consts.CN_FLD_STA_COLORLIST:
+				case RD3Glb.FLD_EDCOLORS:
 					if(ColorList==null)
 						break;
 					if(ColorList.Count==0 && nodef) return;
@@ -573,7 +573,7 @@ namespace com.obrivia.ids
 						clnode.SetAttribute("del","1");
 					break;
 
-				case Consts.CN_FLD_STA_FONTLIST:
+				case RD3Glb.FLD_EDFONTS:
 					if(FontList==null)
 						break;
 					if(FontList.Count==0 && nodef) return;
@@ -585,7 +585,7 @@ namespace com.obrivia.ids
 						fnode.SetAttribute("del","1");
 					break;
 
-				case Consts.CN_FLD_STA_TOKENLIST:
+				case RD3Glb.FLD_EDTOKENS:
 					if(TokenList==null)
 						break;
 					if(TokenList.Count==0 && nodef) return;
@@ -597,33 +597,33 @@ namespace com.obrivia.ids
 						tnode.SetAttribute("del","1");
 					break;
 
-				case Consts.CN_FLD_STA_EDITOR_TOOLBAR:
+				case RD3Glb.FLD_EDTOOLBAR:
 					if(ShowEditorToolbar() && nodef) return;
 					t.SetAttribute("uet", ShowEditorToolbar() ? "1" : "0");
 					break;
 
-				case Consts.CN_FLD_STA_TOOLCOMMAND:
+				case RD3Glb.FLD_EDCOMMANDS:
 					if(iToolCommandEnabled==-1 && nodef) return;
 					t.SetAttribute("itc", ""+iToolCommandEnabled);
 					break;
 
-				case Consts.CN_FLD_STA_DEFAULTFORMATTING:
+				case RD3Glb.FLD_DEFFORMAT:
 					if(iDefaultFormatting.Equals("") && nodef) return;
 					t.SetAttribute("def", iDefaultFormatting);
 					break;
 
-				case Consts.CN_FLD_STA_CLASS_NAME:
+				case RD3Glb.FLD_CLASSNAME:
 					if((iClassName==null || iClassName.Length==0) && nodef) return;
 					t.SetAttribute("cln", (iClassName==null) ? "" : iClassName);
 					break;
 
-				case Consts.CN_FLD_STA_POSDIMPERC:
+				case RD3Glb.FLD_POSDIMPERC:
 					if(PosDimPerc==null && nodef) return;
 					// Example: {10,20,30,40} is sent as "10,20,30,40".
 					t.SetAttribute("pdp", (PosDimPerc==null) ? "" : String.Join(",",Array.ConvertAll<int,String>(PosDimPerc,Convert.ToString)));
 					break;
 
-				case Consts.CN_FLD_STA_LASTQBE:
+				case RD3Glb.FLD_QBEFILTER:
 					// Sent only when list QBE is enabled, so in that case the value may be skipped
 					// even in a differential render.
 					if((LastQBE!=null && LastQBE.Length!=0) || !nodef)
@@ -634,7 +634,7 @@ namespace com.obrivia.ids
 					break;
 
 					//The bigger one:
-				case Consts.CN_FLD_STA_VALUEFILTER:
+				case RD3Glb.FLD_QBESENDCOMBO:
 					// Filter values are sent only in differential renders, never in a full tree,
 					// because they answer one client request.
 					if(nodef)
@@ -698,11 +698,11 @@ namespace com.obrivia.ids
 							break;
 						case 2:
 							QueryValueSource.GetValueSource(Parent.MainFrm, _tv.Index, 
-								new IDVariant(), Glb.ClassDT(DataType)==Consts.CN_CLD_NUMERIC, true, false, vnnode);
+								new IDVariant(), Glb.ClassDT(DataType)==Glb.DTC_NUMBER, true, false, vnnode);
 							break;
 						case 3:
 							QueryValueSource.GetValueSource(Parent.MainFrm, _tv.Index, 
-								new IDVariant(), Glb.ClassDT(DataType)==Consts.CN_CLD_NUMERIC, false, false, vnnode);
+								new IDVariant(), Glb.ClassDT(DataType)==Glb.DTC_NUMBER, false, false, vnnode);
 							// QueryValueSource is cleared only for type 3, so a value set
 							// elsewhere stays for type 2. The popup and filter value are one-shot
 							// and are reset after each send.
@@ -713,13 +713,13 @@ namespace com.obrivia.ids
 					QBEComboFilterValue = null;
 					break;
 
-				case Consts.CN_FLD_STA_ONLYQBEFILTER:
+				case RD3Glb.FLD_OPENQBEFILTERPOPUP:
 					if(nodef)
 						break;
 					t.SetAttribute("oqbf", "1");
 					break;
 
-				case Consts.CN_FLD_STA_ROWBREAKBEFORE:
+				case RD3Glb.FLD_ROWBREAKBEFORE:
 					if(!iRowBreakBefore && nodef)
 						break;
 					t.SetAttribute("fbr", iRowBreakBefore ? "1" : "0");
@@ -768,7 +768,7 @@ namespace com.obrivia.ids
 			{
 				// Example: flags 0b0101 with flag 0b0100 set to false gives 0b0001.
 				iVisualFlags = iVisualFlags & ~flag | (value ? flag : 0);
-				RD3Change(Consts.CN_FLD_STA_VISUAL_FLAGS);
+				RD3Change(RD3Glb.FLD_VISPROP);
 				if(flag == Consts.CN_FLG_ROW_SELECT)			//The Row Select Command
 					Parent.SetFieldSuperActive(Index,value);	
 				if(flag == Consts.CN_FLG_IS_FIELD_ACTIVATOR && !value)	//The field is not activator anymore...
@@ -786,7 +786,7 @@ namespace com.obrivia.ids
 			if(iMultiSelectionComboBox != value)
 			{
 				iMultiSelectionComboBox = value;
-				RD3Change(Consts.CN_FLD_STA_MULTISELCOMBO);
+				RD3Change(RD3Glb.FLD_COMBOMULTISEL);
 			}
 		}
 
@@ -798,7 +798,7 @@ namespace com.obrivia.ids
 		{
 			// field that are not belonging to a DO but a document or a pl map don't have a concept
 			if(!Parent.IsDO())
-				return Concept.Equals(Consts.CN_CONCEPT_DO_ID) && DataType==Consts.CN_DT_ALPHANUM && MaxLength == 20;
+				return Concept.Equals("DO_ID") && DataType==Glb.DT_CHAR && MaxLength == 20;
 
 			// In a DO panel, only fields on panel 0 can carry a concept.
 			if(IdxPanel != 0) 
@@ -841,7 +841,7 @@ namespace com.obrivia.ids
 			// because their values can hold semicolons.
 			if(iQBESep==null)
 			{
-				if(HasConcept(Consts.CN_CONCEPT_DO_ID))
+				if(HasConcept("DO_ID"))
 					iQBESep = " ";
 				else
 					iQBESep = ";";
@@ -865,9 +865,9 @@ namespace com.obrivia.ids
 			if(IsStatic != (IdxPanel == -1))
 			{
 				if(IdxPanel != -1)
-					Parent.MainFrm.DTTObj.AddMsg(Consts.CN_IDE_ERROR, iGuid, Consts.CN_DTT_NOISRUNNABLE, "PField.SetSubForm", "Field " + Parent.GetDTTCaption() + "." + GetDTTCaption() + ": can't add a sub-form inside a non-static field. Use the SetValueSubForm method instead");
+					Parent.MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_ERROR, iGuid, Consts.CN_DTT_NOISRUNNABLE, "PField.SetSubForm", "Field " + Parent.GetDTTCaption() + "." + GetDTTCaption() + ": can't add a sub-form inside a non-static field. Use the SetValueSubForm method instead");
 				else
-					Parent.MainFrm.DTTObj.AddMsg(Consts.CN_IDE_ERROR, iGuid, Consts.CN_DTT_NOISRUNNABLE, "PField.SetSubForm", "Field " + Parent.GetDTTCaption() + "." + GetDTTCaption() + ": can't add a sub-form inside a static field. Use the SetLabelSubForm method instead");
+					Parent.MainFrm.DTTObj.AddMsg(DTTEngine.DTTMSG_ERROR, iGuid, Consts.CN_DTT_NOISRUNNABLE, "PField.SetSubForm", "Field " + Parent.GetDTTCaption() + "." + GetDTTCaption() + ": can't add a sub-form inside a static field. Use the SetLabelSubForm method instead");
 				return;
 			}
 
@@ -933,8 +933,8 @@ namespace com.obrivia.ids
 			ASubForm _sform = new ASubForm(Parent.Parent);
 			_Frame.Content = _sform;
 			_sform.FrIndex = _Frame.Index;
-			_sform.Height = (Layout == Consts.CN_LAY_LIST) ? ListHeight : FormHeight;
-			_sform.Width = (Layout == Consts.CN_LAY_LIST) ? ListWidth : FormWidth;
+			_sform.Height = (Layout == Glb.PANEL_LIST) ? ListHeight : FormHeight;
+			_sform.Width = (Layout == Glb.PANEL_LIST) ? ListWidth : FormWidth;
 			_sform.Init(newForm, newForm.MainFrm);
 
 			if(IsStatic)

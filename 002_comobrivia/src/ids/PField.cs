@@ -4,6 +4,8 @@ using System.Collections;
 namespace com.obrivia.ids {
 	[Serializable]
 	public sealed partial class PField {
+		internal const string RD3IDENT_SEPARATOR = "|";
+		internal const string RD3IDENT_SEPARATOR_VALUE = "=";
 		internal IDPanel Parent;
 		internal int	  Index;
 		internal int 	  VisualStyle;
@@ -340,7 +342,7 @@ namespace com.obrivia.ids {
 			// A linked command's foreign-key slot is registered in the main frame once, for row 0.
 			// The script wrapper is left out when RDStatus is 2.
 			if (CmdIdx > (int)0 && AttR == (int)0) {
-				int ComplIdx = ((PCmdLin)w.CmdObj.CmdLin[CmdIdx]).FKNum;
+				int ComplIdx = w.CmdObj.CmdLin[CmdIdx].FKNum;
 				if (w.UseRD && ComplIdx > (int)0) {
 					if (w.RDStatus != (int)2) w.Out.Write("<script>if (!" + "StdFKInit" + ") InitStdFK();");
 					w.Out.Write("window.parent.frames['Main'].CstFK["+(object)ComplIdx+"]='A"+Parent.FrIndex+"C"+Index+"R0';");
@@ -499,7 +501,7 @@ namespace com.obrivia.ids {
 				Parent.Parent.Frames[SubFrame].Render(w, pForm, false);
 			} else {
 				if (((int)(VisFlags((int)0)) & (int)0x00200000) != (int)0 && (Flags & (int)0x00000001) != (int)0) {
-					String onclk = (this.CmdIdx > 0) ? ((PCmdLin)w.CmdObj.CmdLin[CmdIdx]).ConfirmationEvent(w) : "";
+					String onclk = (this.CmdIdx > 0) ? w.CmdObj.CmdLin[CmdIdx].ConfirmationEvent(w) : "";
 					w.WriteStr("<span style=\"position:absolute;" + Parent.VS.GetWebRect(VisualStyle,Parent.PanelMode == 0? (int)1 : (int)6, (int)0, (int)0, (int)(-999), (int)(-999), (int)2, w.BrowserClass) + "\">");
 					w.WriteStr("<input " + w.DTTObj.GetDTTID(this.iGuid, 0 + "act") + "type=image " + onclk);
 					if (Tooltip.Length > 0) w.WriteStr(" title=\"" + Glb.HTMLEncode(Tooltip) + "\"");

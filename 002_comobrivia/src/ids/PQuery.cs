@@ -6,7 +6,6 @@ using System.Text;
 using System.Web;
 
 using com.obrivia.doc;
-using com.obrivia.rd3;
 
 namespace com.obrivia.ids
 {
@@ -176,7 +175,7 @@ namespace com.obrivia.ids
 							// then presumably treats them differently from free LIKE text; the
 							// same marking is applied to DocFilter and to the in-memory filter
 							// below.
-							if (! fld.QBELike || fld.HasConcept("DO_ID") || (fld.Flags & PField.PF_HIDDEN) != 0)
+							if (! fld.QBELike || fld.HasConcept("DO_ID") || (fld.Flags & Glb.FLD_AUTOLOOKUP) != 0)
 							{
 								if (s1.Length > 0) s1 = "\u00a7" + s1;
 							}
@@ -211,7 +210,7 @@ namespace com.obrivia.ids
 							LastWhereClause = "";
 							if (! QueryOK)
 								UpdateParam(false);
-							s = Text[IDPanel.Q_WHCOND];
+							s = Text[Glb.SQL_WHERE];
 							if (s != null)
 							{
 								// Each recordset parameter is inlined as a literal into the first
@@ -276,7 +275,7 @@ namespace com.obrivia.ids
 							w.DTTObj.AddMsg(DTTEngine.MSG_ERROR, "", 90, "PQuery.FindData", "Panel " + Parent.GetDTTCaption() + ": Find data error (" + e.Message + ")");
 							CloneOk = false;
 							ActualPosition = 0;
-							Parent.FireDBError(new IDVariant(true), new IDVariant(false), e, IDPanel.IDPANEL_QUERY, null);
+							Parent.FireDBError(new IDVariant(true), new IDVariant(false), e, Glb.PANOP_FIND, null);
 						}
 					}
 				}
@@ -290,7 +289,7 @@ namespace com.obrivia.ids
 						PField fld = Parent.bMaster(k);
 						string s1 = fld.LastQBE;
 						int propIndex = fld.GetDOIdx(DocFilter);
-						if (! fld.QBELike || fld.HasConcept("DO_ID") || (fld.Flags & PField.PF_HIDDEN) != 0)
+						if (! fld.QBELike || fld.HasConcept("DO_ID") || (fld.Flags & Glb.FLD_AUTOLOOKUP) != 0)
 						{
 							if (s1.Length > 0) s1 = "\u00a7" + s1;
 						}
@@ -337,7 +336,7 @@ namespace com.obrivia.ids
 			
 			if (IMDBDataSource > -1)
 			{
-				if ((Parent.Flags & ID2Impl.IJ_FILTER) != 0)
+				if ((Parent.Flags & Glb.PAN_CANSELECT) != 0)
 				{
 					ArrayList fldlist = new ArrayList();
 					ArrayList vallist = new ArrayList();
@@ -345,7 +344,7 @@ namespace com.obrivia.ids
 					{
 						PField fld = Parent.bMaster(i);
 						s = fld.LastQBE;
-						if (! fld.QBELike || fld.HasConcept("DO_ID") || (fld.Flags & PField.PF_HIDDEN) != 0)
+						if (! fld.QBELike || fld.HasConcept("DO_ID") || (fld.Flags & Glb.FLD_AUTOLOOKUP) != 0)
 						{
 							if (s.Length > 0) s = "\u00a7" + s;
 						}
@@ -396,7 +395,7 @@ namespace com.obrivia.ids
 			{
 				switch (i)
 				{
-					case IDPanel.Q_WHCOND:
+					case Glb.SQL_WHERE:
 						if (! EmptyRS)
 						{
 							// This relies on the WHERE part either being empty or already starting
@@ -414,7 +413,7 @@ namespace com.obrivia.ids
 							sClause = sClause + "where 0=1\r\n";
 						}
 						break;
-					case IDPanel.Q_HAVING:
+					case Glb.SQL_HAVING:
 						if (hv.Length == 0)
 							sClause = sClause + Text[i] + "\r\n";
 						else if (Text[i].Length == 0)
@@ -451,7 +450,7 @@ namespace com.obrivia.ids
 				catch (Exception e)
 				{}
 				// A panel that allows no insert, update or delete gets a read-only recordset.
-				if ((Parent.Flags & IDPanel.IJ_INSERT) == 0 && (Parent.Flags & IDPanel.IJ_UPDATE) == 0 && (Parent.Flags & IDPanel.IJ_DELETE) == 0)
+				if ((Parent.Flags & Glb.PAN_CANINSERT) == 0 && (Parent.Flags & Glb.PAN_CANUPDATE) == 0 && (Parent.Flags & Glb.PAN_CANDELETE) == 0)
 					RS.setReadOnly();
 				else
 					RS.setUpdatable();
@@ -489,7 +488,7 @@ namespace com.obrivia.ids
 				w.DTTObj.AddMsg(DTTEngine.MSG_ERROR, "", 90, "PQuery.FindData", "Panel " + Parent.GetDTTCaption() + ": Find data error (" + e.Message + ")");
 				CloneOk = false;
 				ActualPosition = 0;
-				Parent.FireDBError(new IDVariant(true), new IDVariant(false), e, IDPanel.IDPANEL_QUERY, null);
+				Parent.FireDBError(new IDVariant(true), new IDVariant(false), e, Glb.PANOP_FIND, null);
 			}
 			finally
 			{
@@ -519,11 +518,11 @@ namespace com.obrivia.ids
 			{
 				PField fld = Parent.bMaster(i);
 				bool flLike = true;
-				if (! fld.QBELike || (fld.Flags & PField.PF_HIDDEN) != 0) flLike = false;
+				if (! fld.QBELike || (fld.Flags & Glb.FLD_AUTOLOOKUP) != 0) flLike = false;
 				// A hidden single-criterion field is searched by its stored value, with an
 				// equality prefix added. The "." and "!" markers are left as they are, so they
 				// still mean not-null and null.
-				if (! fld.iMultiCriteria && (fld.Flags & PField.PF_HIDDEN) != 0)
+				if (! fld.iMultiCriteria && (fld.Flags & Glb.FLD_AUTOLOOKUP) != 0)
 				{
 					s = fld.bValues(0).Value.stringValue();
 					if (s.Length > 0 && ! s.Equals(".") && ! s.Equals("!"))
@@ -533,8 +532,8 @@ namespace com.obrivia.ids
 				{
 					s = fld.bValues(0).Text;
 				}
-				if ((nr == 0 && (fld.Flags & PField.PF_FILTERISHAVING) == 0) ||
-					(nr == 1 && (fld.Flags & PField.PF_FILTERISHAVING) != 0))
+				if ((nr == 0 && (fld.Flags & Glb.FLD_ISAGGR) == 0) ||
+					(nr == 1 && (fld.Flags & Glb.FLD_ISAGGR) != 0))
 					if (s.Length > 0)
 					{
 						string swf = "";
@@ -639,7 +638,7 @@ namespace com.obrivia.ids
 											if (flLike && Glb.ClassDT(fld.DataType) == Glb.DT_STRING)
 											{
 												ss = ss.Replace('%', '*');
-												if ((fld.Flags & PField.PF_HIDDEN) == 0)
+												if ((fld.Flags & Glb.FLD_AUTOLOOKUP) == 0)
 												{
 													// With no wildcard present, a trailing one is added.
 													// When PanelsLikeMode is 2 a leading one is added as
@@ -937,7 +936,7 @@ namespace com.obrivia.ids
 													else if (flLike && Glb.ClassDT(fld.DataType) == Glb.DT_STRING)
 													{
 														ss = ss.Replace('%', '*');
-														if ((fld.Flags & PField.PF_HIDDEN) == 0)
+														if ((fld.Flags & Glb.FLD_AUTOLOOKUP) == 0)
 														{
 															if (ss.IndexOf("*") == -1) ss = ((mask == 2) ? "*" : "") + ss + "*";
 														}
@@ -1046,8 +1045,8 @@ namespace com.obrivia.ids
 		/// </summary>
 		internal void FillPanel(WebEntryPoint w, bool flLKE)
 		{
-			Parent.RD3Change(IDPanel.IJPROP_SHOWN_ROW);
-			Parent.RD3Change(IDPanel.IJPROP_RECORDCOUNT);
+			Parent.RD3Change(RD3Glb.PAN_NUMROWS);
+			Parent.RD3Change(RD3Glb.PAN_TOTALROWS);
 			int i;
 			for (i = 0; i < Parent.UFields(); i++)
 				Parent.bFields(i).ClearBuffer(flLKE);
@@ -1196,7 +1195,7 @@ namespace com.obrivia.ids
 		/// </summary>
 		internal void ScrollTo(int n)
 		{
-			bool IsTable = (Parent.PanelMode == IDPanel.PMODE_TABLE) && ((Parent.Flags & PField.PF_HIDDEN) != 0);
+			bool IsTable = (Parent.PanelMode == Glb.PANEL_LIST) && ((Parent.Flags & Glb.FLD_AUTOLOOKUP) != 0);
 			bool reposstop = false;
 			ActualPosition = n;
 			if (IsTable)
@@ -1292,7 +1291,7 @@ namespace com.obrivia.ids
 				r = 0; rf = Parent.NumRows - 1;
 			}
 			
-			if (! QueryOK || LastPreparedQueryIndex != 0) PrepareLookup(IDPanel.Q_QUERY);
+			if (! QueryOK || LastPreparedQueryIndex != 0) PrepareLookup(0);
 
 			if (IsDO && Document != null)
 			{
@@ -1334,7 +1333,7 @@ namespace com.obrivia.ids
 			{
 				PLookupParam elm = null;
 				string[] vals = null;
-				if (Parent.Status() == IDPanel.MODE_INSERTTABLE)
+				if (Parent.Status() == Glb.PS_QBE)
 				{
 					foreach (PLookupParam el in LookupParams)
 					{
@@ -1342,7 +1341,7 @@ namespace com.obrivia.ids
 						{
 							if (el.MstField != null)
 							{
-								if (! el.MstField.iMultiCriteria && (el.MstField.Flags & PField.PF_HIDDEN) != 0)
+								if (! el.MstField.iMultiCriteria && (el.MstField.Flags & Glb.FLD_AUTOLOOKUP) != 0)
 								{
 									string s = el.MstField.bValues(ir).Value.stringValue();
 									char[] cc = {el.MstField.GetQBESep()[0]};
@@ -1484,7 +1483,7 @@ namespace com.obrivia.ids
 						}
 						else if (flNoRow && mdp.PK && Document.GetPropByIndex(i).Type == IDVariant.IDT_NULL)
 						{
-							string[] masterQuery = new string[IDPanel.MAX_QUERY];
+							string[] masterQuery = new string[Glb.SQL_MAXQUERIES];
 							ArrayList propIdxList = new ArrayList();
 							Document.GetMasterQuery(masterQuery, new IDVariant(), propIdxList);
 							if (propIdxList.IndexOf(mdp.Index) == -1)
@@ -1500,7 +1499,7 @@ namespace com.obrivia.ids
 					{
 						Document.Clear();
 						bool flNewRow = false;
-						if (Parent.IsDO() && Parent.Status() != IDPanel.MODE_UPDATETABLE)
+						if (Parent.IsDO() && Parent.Status() != Glb.PS_UPDATE)
 						{
 							flNewRow = Parent.GetDocument(riga) == null;
 						}
@@ -1508,7 +1507,7 @@ namespace com.obrivia.ids
 						{
 							flNewRow = Parent.IsNewRow(riga) && ! Parent.IsRowModified(riga);
 						}
-						if (Parent.Status() != IDPanel.MODE_INSERTTABLE && ! flNewRow)
+						if (Parent.Status() != Glb.PS_QBE && ! flNewRow)
 						{
 							w.DTTObj.AddMsg(DTTEngine.MSG_WARNING, "", 88, "PQuery.UpdateLookup", "Panel " + Parent.GetDTTCaption() + ": the lookup query was not performed for row " + (riga + 1) + " because the primary key is non complete.");
 						}
@@ -1529,7 +1528,7 @@ namespace com.obrivia.ids
 							Document.LoadLookupValues(true);
 					}
 					
-					if (IsMultiSelect() && Parent.Status() == IDPanel.MODE_INSERTTABLE)
+					if (IsMultiSelect() && Parent.Status() == Glb.PS_QBE)
 					{
 						if (LkeMS == null)
 						{
@@ -1601,7 +1600,7 @@ namespace com.obrivia.ids
 									Fld.SetDOBuffer(riga, Document, this, giro);
 								if (giro > 0)
 									Fld.bValues(riga).LastValue = new IDVariant(lasto);									
-								if (v0 != Parent.bFields(i).bValues(riga).Text) Parent.bFields(i).bValues(riga).RD3Change(PField.PROP_VALUE);
+								if (v0 != Parent.bFields(i).bValues(riga).Text) Parent.bFields(i).bValues(riga).RD3Change(RD3Glb.VAL_TEXT);
 							}
 						}
 						return;
@@ -1701,7 +1700,7 @@ namespace com.obrivia.ids
 
 						if (newrs)
 						{
-							if (LkeMS == null && IsMultiSelect() && Parent.Status() == IDPanel.MODE_INSERTTABLE)
+							if (LkeMS == null && IsMultiSelect() && Parent.Status() == Glb.PS_QBE)
 							{
 								LkeMS = new IDCachedRowSet();
 								LkeMS.setMetaData(RS.getMetaDataCloned());
@@ -1762,7 +1761,7 @@ namespace com.obrivia.ids
 						if (!RSNew.Equals(RSBak)) RS.setCommand(RSBak);						
 					}
 				}
-				if (LkeMS != null && IsMultiSelect() && Parent.Status() == IDPanel.MODE_INSERTTABLE)
+				if (LkeMS != null && IsMultiSelect() && Parent.Status() == Glb.PS_QBE)
 				{
 					if (giro <= 0) LkeMS.RemoveAllRows();
 					if (pls.ValueList.Count > 0)
@@ -1788,11 +1787,11 @@ namespace com.obrivia.ids
 								Fld.bValues(riga).LastValue = new IDVariant(lasto);
 							if (Fld.SortFld != -1)
 							{
-								if (Parent.Status() != IDPanel.MODE_INSERTTABLE)
+								if (Parent.Status() != Glb.PS_QBE)
 								{
 									Parent.bFields(Fld.SortFld).bValues(riga).SetNewValue(new IDVariant(v1));
-									if (! Parent.Queries[IDPanel.Q_QUERY].IsDO)
-										Parent.Queries[IDPanel.Q_QUERY].WriteUnboundValue(riga, Parent.bFields(Fld.SortFld));
+									if (! Parent.Queries[0].IsDO)
+										Parent.Queries[0].WriteUnboundValue(riga, Parent.bFields(Fld.SortFld));
 								}
 							}
 
@@ -1829,15 +1828,15 @@ namespace com.obrivia.ids
 									Fld.bValues(riga).OrgValue = new IDVariant(Fld.bValues(riga).Value);
 									if (giro > 0)
 										Fld.bValues(riga).LastValue = new IDVariant(lasto);
-									if (v != Fld.bValues(riga).Text) Fld.bValues(riga).RD3Change(PField.PROP_VALUE);
+									if (v != Fld.bValues(riga).Text) Fld.bValues(riga).RD3Change(RD3Glb.VAL_TEXT);
 
-									if (Fld.SortFld != -1 && Parent.Status() != IDPanel.MODE_INSERTTABLE)
+									if (Fld.SortFld != -1 && Parent.Status() != Glb.PS_QBE)
 									{
 										v = Parent.bFields(Fld.SortFld).bValues(riga).Text;
 										Parent.bFields(Fld.SortFld).bValues(riga).SetNewValue(new IDVariant(o));
-										if (! Parent.Queries[IDPanel.Q_QUERY].IsDO)
-											Parent.Queries[IDPanel.Q_QUERY].WriteUnboundValue(riga, Parent.bFields(Fld.SortFld));
-										if (v != Parent.bFields(Fld.SortFld).bValues(riga).Text) Parent.bFields(Fld.SortFld).bValues(riga).RD3Change(PField.PROP_VALUE);
+										if (! Parent.Queries[0].IsDO)
+											Parent.Queries[0].WriteUnboundValue(riga, Parent.bFields(Fld.SortFld));
+										if (v != Parent.bFields(Fld.SortFld).bValues(riga).Text) Parent.bFields(Fld.SortFld).bValues(riga).RD3Change(RD3Glb.VAL_TEXT);
 									}
 									j++;
 								}
@@ -1846,15 +1845,15 @@ namespace com.obrivia.ids
 									string v = Fld.bValues(riga).Text;
 									Fld.bValues(riga).SetValue(new IDVariant());
 									Fld.bValues(riga).OrgValue = new IDVariant();
-									if (v != Fld.bValues(riga).Text) Fld.bValues(riga).RD3Change(PField.PROP_VALUE);
+									if (v != Fld.bValues(riga).Text) Fld.bValues(riga).RD3Change(RD3Glb.VAL_TEXT);
 
-									if (Fld.SortFld != -1 && Parent.Status() != IDPanel.MODE_INSERTTABLE)
+									if (Fld.SortFld != -1 && Parent.Status() != Glb.PS_QBE)
 									{
 										v = Parent.bFields(Fld.SortFld).bValues(riga).Text;
 										Parent.bFields(Fld.SortFld).bValues(riga).SetNewValue(new IDVariant());
-										if (! Parent.Queries[IDPanel.Q_QUERY].IsDO)
-											Parent.Queries[IDPanel.Q_QUERY].WriteUnboundValue(riga, Parent.bFields(Fld.SortFld));
-										if (v != Parent.bFields(Fld.SortFld).bValues(riga).Text) Parent.bFields(Fld.SortFld).bValues(riga).RD3Change(PField.PROP_VALUE);
+										if (! Parent.Queries[0].IsDO)
+											Parent.Queries[0].WriteUnboundValue(riga, Parent.bFields(Fld.SortFld));
+										if (v != Parent.bFields(Fld.SortFld).bValues(riga).Text) Parent.bFields(Fld.SortFld).bValues(riga).RD3Change(RD3Glb.VAL_TEXT);
 									}
 								}
 							}
@@ -1968,7 +1967,7 @@ namespace com.obrivia.ids
 						if (! CloneOk)
 						{
 							Parent.DumpDocErrors(mdd, Parent.AttR, false, null);
-							Parent.FireDBError(new IDVariant(true), new IDVariant(true), null, IDPanel.IDPANEL_RD3_DELETE, mdd.GetFailedDoc());
+							Parent.FireDBError(new IDVariant(true), new IDVariant(true), null, Glb.PANOP_DELETE, mdd.GetFailedDoc());
 						}
 					}
 					else if (IDColl == null) Parent.SetDocument(null);
@@ -2038,7 +2037,7 @@ namespace com.obrivia.ids
 				catch (Exception e)
 				{
 					CloneOk = false;
-					Parent.FireDBError(new IDVariant(true), new IDVariant(false), e, IDPanel.IDPANEL_RD3_DELETE, null);
+					Parent.FireDBError(new IDVariant(true), new IDVariant(false), e, Glb.PANOP_DELETE, null);
 				}
 				// On failure the row is read again from the database, which throws away the
 				// pending delete in the recordset.
@@ -2161,12 +2160,12 @@ namespace com.obrivia.ids
 				}
 				w.DTTObj.AddDBDataSource(RS, new StringBuilder(RS.getCommand()));
 				w.DTTObj.EndQuery(iGuid);
-				for (i = IDPanel.Q_LOOKUP; i < Parent.UQueries(); i++)
+				for (i = 1; i < Parent.UQueries(); i++)
 				{
 					if (Parent.bQueries(i).FieldIndex == -1)
 						Parent.bQueries(i).ClearLookupBuffer();
 					else
-						if ((Parent.bFields(Parent.bQueries(i).FieldIndex).Flags & PField.PF_HIDDEN) != 0)
+						if ((Parent.bFields(Parent.bQueries(i).FieldIndex).Flags & Glb.FLD_AUTOLOOKUP) != 0)
 							Parent.bQueries(i).ClearLookupBuffer();
 				}
 				BlobCache.Clear();
@@ -2280,7 +2279,7 @@ namespace com.obrivia.ids
 							// The current row is copied to the in-memory master table before the
 							// events, so handlers can read and change it. Any change they make is
 							// copied back into the buffers below.
-							Parent.bQueries(IDPanel.Q_QUERY).UpdateIMDB(ri, true, false, false);
+							Parent.bQueries(0).UpdateIMDB(ri, true, false, false);
 							v = new IDVariant();
 							if (InitialPosition + ri > InitialRC)
 							{
@@ -2472,10 +2471,10 @@ namespace com.obrivia.ids
 									{
 										PField Fld = Parent.Fields[i];
 										if (ri < Fld.Values.Length)
-											Fld.Values[ri].RD3Change(IDPanel.IJPROP_VALUE);
+											Fld.Values[ri].RD3Change(RD3Glb.VAL_TEXT);
 										int RecCount = RecordCount() + 1 - InitialPosition;
 										if (RecCount < Fld.Values.Length && RecCount >= 0)
-											Fld.Values[RecCount].RD3Change(IDPanel.IJPROP_VALUE);
+											Fld.Values[RecCount].RD3Change(RD3Glb.VAL_TEXT);
 									}
 								}
 								if (IMDBDataSource == -1 && ! IsDO)
@@ -2543,7 +2542,7 @@ namespace com.obrivia.ids
 													Fld.bValues(ri).SetValue(newv);
 													Fld.bValues(ri).SetOriginal();
 													if (Fld.Index == AIFieldIndex)
-														Fld.bValues(ri).RD3Change(PField.PROP_VALUE);
+														Fld.bValues(ri).RD3Change(RD3Glb.VAL_TEXT);
 												}
 											}
 										}
@@ -2589,7 +2588,7 @@ namespace com.obrivia.ids
 												{
 													IDVariant Errmsg1 = new IDVariant();
 													if (! IDColl.Parent().GetLock(9999, "", Errmsg1))
-														Parent.Parent.SetMessage(Parent, com.obrivia.rd3.RD3FormHandler.MSG_INVALID_FIELD, Errmsg1.stringValue(), "", "VAL", Parent.NumRows > 1 ? ri + 1 : 0, false);
+														Parent.Parent.SetMessage(Parent, 3, Errmsg1.stringValue(), "", "VAL", Parent.NumRows > 1 ? ri + 1 : 0, false);
 												}
 											}
 										}
@@ -2607,7 +2606,7 @@ namespace com.obrivia.ids
 					NumErrors++;
 					upOk = false;
 					v = new IDVariant(true);
-					Parent.FireDBError(v, new IDVariant(false), e, IDPanel.IDPANEL_RD3_SAVE, null);
+					Parent.FireDBError(v, new IDVariant(false), e, Glb.PANOP_UPDATE, null);
 					if (v.isTrue())
 					{
 						w.DTTObj.AddMsg(DTTEngine.MSG_DEBUG, "", 98, "PQuery.UpdateRecords", "Panel " + Parent.GetDTTCaption() + ": update operation interrupted after a DB error");
@@ -3337,7 +3336,7 @@ namespace com.obrivia.ids
 			{
 				if (! QueryOK || LastPreparedQueryIndex != 1)
 				{
-					PrepareLookup(IDPanel.Q_QBE);
+					PrepareLookup(1);
 					flReQbe = true;
 				}
 			}
@@ -3345,7 +3344,7 @@ namespace com.obrivia.ids
 			{
 				if (! QueryOK || LastPreparedQueryIndex != 0) 
 				{
-					PrepareLookup(IDPanel.Q_QUERY);
+					PrepareLookup(0);
 					flReQbe = true;
 				}
 			}
@@ -3438,7 +3437,7 @@ namespace com.obrivia.ids
 						{
 							// In insert-table mode visible fields are compared by their typed
 							// text, because their values may not be validated yet.
-							if (Parent.Status() == IDPanel.MODE_INSERTTABLE && (elm.MstField.Flags & PField.PF_HIDDEN) == 0)
+							if (Parent.Status() == Glb.PS_QBE && (elm.MstField.Flags & Glb.FLD_AUTOLOOKUP) == 0)
 								flReQbe |= ! (v.Equals(new IDVariant(elm.MstField.bValues(nRow).Text)));
 							else
 								flReQbe |= ! (v.Equals(elm.MstField.bValues(nRow).Value));
@@ -3466,7 +3465,7 @@ namespace com.obrivia.ids
 							}
 							else
 							{
-								if (Parent.Status() == IDPanel.MODE_INSERTTABLE && (elm.MstField.Flags & PField.PF_HIDDEN) == 0)
+								if (Parent.Status() == Glb.PS_QBE && (elm.MstField.Flags & Glb.FLD_AUTOLOOKUP) == 0)
 									RSParam.Add(new IDVariant(elm.MstField.bValues(nRow).Text));
 								else
 									RSParam.Add(elm.MstField.bValues(nRow).Value);
@@ -3651,12 +3650,12 @@ namespace com.obrivia.ids
 		{
 			if (Parent.DisableLookups)
 				return;
-			for (int i = IDPanel.Q_LOOKUP; i < Parent.UQueries(); i++)
+			for (int i = 1; i < Parent.UQueries(); i++)
 			{
 				if (Parent.bQueries(i).FieldIndex == -1)
 					Parent.bQueries(i).UpdateLookup(riga, w);
 				else
-					if ((Parent.bFields(Parent.bQueries(i).FieldIndex).Flags & PField.PF_HIDDEN) != 0)
+					if ((Parent.bFields(Parent.bQueries(i).FieldIndex).Flags & Glb.FLD_AUTOLOOKUP) != 0)
 						Parent.bQueries(i).UpdateLookup(riga, w);
 			}
 		}
@@ -3860,7 +3859,7 @@ namespace com.obrivia.ids
 				catch (Exception e)
 				{
 					w.DTTObj.AddMsg(DTTEngine.MSG_ERROR, Parent.iGuid, 84, "PQuery.UploadBlob", "Panel " + Parent.GetDTTCaption() + ": blob not uploaded (Error = " + e.Message + ")");
-					Parent.SetInfoMessage(RD3FormHandler.MSG_ERROR, w.RTCObj.GetConst("93D4A2C8-F406-4B9C-9D48-3B54247F2412", "Il file NON è stato caricato."), RD3FormHandler.DURATION_MSG_DEFAULT);
+					Parent.SetInfoMessage(3, w.RTCObj.GetConst("93D4A2C8-F406-4B9C-9D48-3B54247F2412", "Il file NON è stato caricato."), 0);
 				}
 			}
 			return CloneOk;
@@ -4069,7 +4068,7 @@ namespace com.obrivia.ids
 				Idx[i] = i + 1;
 			}
 			
-			IComparer MyComparer = new SortRS(SortColumns, SortAscending, NumSort, Parent, RS);
+			IComparer MyComparer = new com.obrivia.idre.SortRS(SortColumns, SortAscending, NumSort, RS);
 			Array.Sort(Idx, MyComparer);
 			LookupRows = new int[RS.size()];
 			for (int i = 0; i < Idx.Length; i++)
@@ -4250,7 +4249,7 @@ namespace com.obrivia.ids
 									IDVariant v;
 									if (QBEComboQuery)
 										v = new IDVariant(elm.MstField.LastQBE);
-									else if (Parent.Status() == IDPanel.MODE_INSERTTABLE)
+									else if (Parent.Status() == Glb.PS_QBE)
 										v = new IDVariant(elm.MstField.bValues(nRow).Text);
 									else
 										v = elm.MstField.bValues(nRow).Value;
@@ -4341,7 +4340,7 @@ namespace com.obrivia.ids
 						for (int i = 0; i < Parent.UFields(); i++)
 						{
 							if (Parent.bFields(i).IdxPanel == Index)
-								flProt |= (Parent.bFields(i).Flags & PField.PF_AUTOLOOKUP) != 0;
+								flProt |= (Parent.bFields(i).Flags & Glb.FLD_AUTOLOOKUP) != 0;
 						}
 					}
 					if (!flMulti && RS.RecordCount() == 1 && !flProt && ! QBEComboQuery)
@@ -4387,7 +4386,7 @@ namespace com.obrivia.ids
 		/// </summary>
 		private bool UpdateLKERow(WebEntryPoint w, int nRow)
 		{
-			if (! QueryOK || LastPreparedQueryIndex != 1) PrepareLookup(IDPanel.Q_QBE);
+			if (! QueryOK || LastPreparedQueryIndex != 1) PrepareLookup(1);
 			RSParam.Clear();
 			
 			foreach (PLookupParam elm in LookupParams)
@@ -4400,7 +4399,7 @@ namespace com.obrivia.ids
 				{
 					if (QBEComboQuery)
 						RSParam.Add(new IDVariant(elm.MstField.LastQBE));
-					else if (Parent.Status() == IDPanel.MODE_INSERTTABLE)
+					else if (Parent.Status() == Glb.PS_QBE)
 						RSParam.Add(new IDVariant(elm.MstField.bValues(nRow).Text));
 					else
 						RSParam.Add(elm.MstField.bValues(nRow).Value);
@@ -4543,7 +4542,7 @@ namespace com.obrivia.ids
 				for (int i = 0; i < Parent.UFields(); i++)
 				{
 					if (Parent.bFields(i).IdxPanel == Index)
-						flProt |= (Parent.bFields(i).Flags & PField.PF_AUTOLOOKUP) != 0;
+						flProt |= (Parent.bFields(i).Flags & Glb.FLD_AUTOLOOKUP) != 0;
 				}
 			}
 			if (!flMulti && RS.RecordCount() == 1 && !flProt && ! QBEComboQuery)
@@ -4598,17 +4597,17 @@ namespace com.obrivia.ids
 					PField fld = Parent.bFields(elm.FldIdx);
 					fld.iMultiCriteria = false;
 					if (nullv)
-						flRetval |= fld.bValues(nRow).SetNewText("", (Parent.Status () != IDPanel.MODE_INSERTTABLE));
+						flRetval |= fld.bValues(nRow).SetNewText("", (Parent.Status () != Glb.PS_QBE));
 					else
 					{
 						IDVariant lasto = fld.bValues(nRow).LastValue;
 						string o;
-						if (giro <= 0 && ((fld.Flags & PField.PF_HIDDEN) != 0))
+						if (giro <= 0 && ((fld.Flags & Glb.FLD_AUTOLOOKUP) != 0))
 							o = fld.bValues(nRow).Value.stringValue();
 						else
 							o = fld.bValues(nRow).Text;
 						string v = (giro > 0 ? o + fld.GetQBESep() : "") + RS.Get(elm.PropName).stringValue();
-						flRetval |= fld.bValues(nRow).SetNewText(v, (Parent.Status () != IDPanel.MODE_INSERTTABLE));
+						flRetval |= fld.bValues(nRow).SetNewText(v, (Parent.Status () != Glb.PS_QBE));
 						if (giro > 0)
 						{
 							fld.bValues(nRow).LastValue = new IDVariant(lasto);
@@ -4917,7 +4916,7 @@ namespace com.obrivia.ids
 				IDCachedRowSet rsl = rs;
 				if (! rs.IsOpen() && LkeMS != null) 
 					rsl = LkeMS;
-				if (LkeMS != null && Parent.Status() != IDPanel.MODE_INSERTTABLE)
+				if (LkeMS != null && Parent.Status() != Glb.PS_QBE)
 					LkeMS.RemoveAllRows();
 	
 				int cnt;
@@ -4956,7 +4955,7 @@ namespace com.obrivia.ids
 							for (int j = 0; j < Parent.Fields.Length; j++)
 							{
 								PField f = Parent.bFields(j);
-								if (f.IdxPanel > -1 && ((f.Flags & PField.PF_AUTOLOOKUP_QBE) != 0) && string.Compare(f.Code, rsl.GetName(i), true) == 0)
+								if (f.IdxPanel > -1 && ((f.Flags & Glb.FLD_AUTOLOOKUP) != 0) && string.Compare(f.Code, rsl.GetName(i), true) == 0)
 								{
 									flVisibleColumn = true;
 									flCheckVal = false;
@@ -5243,7 +5242,7 @@ namespace com.obrivia.ids
 						{
 							w.WriteStr("<option value=\"LKEPREC\">(" + Glb.HTMLEncode(vorg.ToString()) + ")");
 						}
-						else if (!IsMultiSelect() || Parent.Status() != IDPanel.MODE_INSERTTABLE)
+						else if (!IsMultiSelect() || Parent.Status() != Glb.PS_QBE)
 						{
 							XMLNode vli0 = rd3node.AddNewElement("vli");
 							vli0.SetAttribute("txt", "(" + vorg + ")");
@@ -5322,7 +5321,7 @@ namespace com.obrivia.ids
 						flNull = true;
 						if (elm.MstField.IsVisible(r))
 							flVisible = true;
-						else if ((elm.MstField.Flags & PField.PF_AUTOFILL) == 0)
+						else if ((elm.MstField.Flags & Glb.FLD_ISDESCR) == 0)
 		    				flHidden = true;
 					}
 					if (elm.MstField.IsVisible(r))
@@ -5349,7 +5348,7 @@ namespace com.obrivia.ids
 				if (! flPWO)
 				{
 					for (int i = 0; i < Parent.Fields.Length; i++)
-						if (Parent.bFields(i).IdxPanel == Index && (Parent.bFields(i).Flags & PField.PF_AUTOFILL) == 0 && Parent.bFields(i).bValues(r).Value.Type == IDVariant.IDT_NULL)
+						if (Parent.bFields(i).IdxPanel == Index && (Parent.bFields(i).Flags & Glb.FLD_ISDESCR) == 0 && Parent.bFields(i).bValues(r).Value.Type == IDVariant.IDT_NULL)
 						{
 							string v;
 							int hR = psr;
@@ -5385,9 +5384,9 @@ namespace com.obrivia.ids
 									pf0.Values[r].SetError(v, DTTEngine.MSG_ERROR);
 								if (Parent.CanAddErrMsg(r, 1))
 								{
-									Parent.Parent.SetMessage(pf0, com.obrivia.rd3.RD3FormHandler.MSG_INVALID_FIELD, pf0.Values[r].GetErrorText(), "", "VAL", Parent.NumRows > 1 ? r + 1 : 0, false);
-									if (Parent.Parent.FocusPriority == IDPanel.PRIORITY_ERRORS)
-										Parent.SetInput(r, pf0.Index, IDPanel.SETINPUT_BACKWARD, false);
+									Parent.Parent.SetMessage(pf0, 3, pf0.Values[r].GetErrorText(), "", "VAL", Parent.NumRows > 1 ? r + 1 : 0, false);
+									if (Parent.Parent.FocusPriority == (int) EFocusPriority.PRIO_SET)
+										Parent.SetInput(r, pf0.Index, (int) EFocusPriority.PRIO_FORCE, false);
 								}
 								Parent.MainFrm.DTTObj.AddMsg (DTTEngine.MSG_WARNING, Parent.bFields(i).iGuid, 180, "PQuery.ValidateLookup", "Panel " + Parent.GetDTTCaption() + ": error for field " + Parent.bFields(i).GetDTTCaption() + " at row " + (r+1) + " - " + pf0.Values[r].GetErrorText());								
 							}

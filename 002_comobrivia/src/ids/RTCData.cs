@@ -1,6 +1,5 @@
 using System;
 using System.IO.Compression;
-using com.obrivia.webforms;
 
 namespace com.obrivia.ids
 {
@@ -552,7 +551,7 @@ namespace com.obrivia.ids
 				{
 					ConfigureFrame(f.Frames[p.FrIndex], RSTrees);
 					p.Visible = RSTrees.Get("RTC_Visible").stringValue().Equals("Y");
-					p.Collapsed = RSTrees.Get("RTC_Collapsed").stringValue().Equals("Y");
+					p.set_Collapsed(RSTrees.Get("RTC_Collapsed").stringValue().Equals("Y"));
 					if (RSTrees.Get("RTC_Width").intValue() > 0)
 					{
 						// The stored size is the outer frame size. The tree area is 8 narrower and

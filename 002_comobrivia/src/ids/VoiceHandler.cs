@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
-using com.obrivia.reports;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace com.obrivia.ids

@@ -215,7 +215,7 @@ namespace com.obrivia.ids
             w.DTTObj.AddParameter("", "", "command score", res);
             if (res > 0)
             {
-                List<Object> panels = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_PANEL);
+                List<Object> panels = w.VoiceObj.FindOnScreen(VoiceHandler.OT_PANEL);
                 w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1082, "VoiceRecognizerAction.EvaluatePanelCommands", "Command " + command.Name + ": " + panels.Count + " panels found on screen.");
                 // remove from the panel list the unapproriate panels
                 int i;
@@ -243,10 +243,10 @@ namespace com.obrivia.ids
                                 modi = doc.IsModified();
                         }
                     }
-                    // A panel counts as active in AFTERCHANGE status. A master panel with unsaved
+                    // A panel counts as active in PS_DATA status. A master panel with unsaved
                     // changes to its document or collection counts as active only if it allows
                     // master navigation.
-                    bool active = p.Status() == (int)DBBase.Status.AFTERCHANGE &&
+                    bool active = p.Status() == (int)Glb.PS_DATA &&
                         (p.AllowMasterPanelNav || !p.Queries[0].IsMasterDO || !modi);
                     bool toolbarEnabled = false;
                     // Panels that hide their toolbar are dropped for every command except the
@@ -273,38 +273,38 @@ namespace com.obrivia.ids
                     }
                     if (command.Index == VRA_DUPLICATE)
                     {
-                        if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLDUPLICATE) || p.Locked() || p.Status() != (int)DBBase.Status.AFTERCHANGE ||
-                            (p.Flags & (int)IFConst.IFF_PNLINSERT) == 0)
+                        if (!p.IsCommandEnabled(Glb.PCM_DUPLICATE) || p.Locked() || p.Status() != (int)Glb.PS_DATA ||
+                            (p.Flags & (int)Glb.PAN_CANINSERT) == 0)
                         {
                             toolbarEnabled = true;
                         }
                     } 
                     if (command.Index == VRA_DELETE)
                     {
-                        if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLDELETE) || p.Locked() || p.Status() != (int)DBBase.Status.AFTERCHANGE ||
-                            (p.Flags & (int)IFConst.IFF_PNLDELETE) == 0)
+                        if (!p.IsCommandEnabled(Glb.PCM_DELETE) || p.Locked() || p.Status() != (int)Glb.PS_DATA ||
+                            (p.Flags & (int)Glb.PAN_CANDELETE) == 0)
                         {
                             toolbarEnabled = true;
                         }
                     }
                     if (command.Index == VRA_SAVE)
                     {
-                        if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_EDT_CHANGE) || p.Status() != (int)DBBase.Status.AFTERINSERT)
+                        if (!p.IsCommandEnabled(Glb.PCM_UPDATE) || p.Status() != (int)Glb.PS_UPDATE)
                         {
                             toolbarEnabled = true;
                         }
                     }
                     if (command.Index == VRA_CANCEL)
                     {
-                        if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLCANCEL) || p.Status() == (int)DBBase.Status.AFTERCHANGE)
+                        if (!p.IsCommandEnabled(Glb.PCM_CANCEL) || p.Status() == (int)Glb.PS_DATA)
                         {
                             toolbarEnabled = true;
                         }
                     }
                     if (command.Index == VRA_REFRESH)
                     {
-                        if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLREFRESH) ||
-                            ((p.Status() != (int)DBBase.Status.AFTERINSERT && p.Status() != (int)DBBase.Status.AFTERCHANGE) ||
+                        if (!p.IsCommandEnabled(Glb.PCM_REQUERY) ||
+                            ((p.Status() != (int)Glb.PS_UPDATE && p.Status() != (int)Glb.PS_DATA) ||
                             ((p.Queries[0].IsDO && p.Queries[0].DocTempl == null))))
                         {
                             toolbarEnabled = true;
@@ -312,21 +312,21 @@ namespace com.obrivia.ids
                     }
                     if (command.Index == VRA_EXPORT)
                     {
-                        if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLEXPORT) || !active || p.PanelMode != (int)IWidget.ProducerModes.Instance)
+                        if (!p.IsCommandEnabled(Glb.PCM_CSV) || !active || p.PanelMode != Glb.PANEL_LIST)
                         {
                             toolbarEnabled = true;
                         }
                     }
                     if (command.Index == VRA_PRINT)
                     {
-                        if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLPRINT) || p.MyBook == null || !active)
+                        if (!p.IsCommandEnabled(Glb.PCM_PRINT) || p.MyBook == null || !active)
                         {
                             toolbarEnabled = true;
                         }
                     }
                     if (command.Index == VRA_CANCELSELECTION || command.Index == VRA_REVERTSELECTION || command.Index == VRA_SELECTALL)
                     {
-                        if (p.Status() != (int)DBBase.Status.AFTERCHANGE || p.GetNumRows() <= 0 || !p.EnableMultipleSel())
+                        if (p.Status() != (int)Glb.PS_DATA || p.GetNumRows() <= 0 || !p.EnableMultipleSel())
                         {
                             toolbarEnabled = true;
                         }
@@ -459,7 +459,7 @@ namespace com.obrivia.ids
             // dictation can still fill a field.
             if (res > 0 || (res == 0 && command.Index == VRA_WRITE))
             {
-                List<Object> panels = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_PANEL);
+                List<Object> panels = w.VoiceObj.FindOnScreen(VoiceHandler.OT_PANEL);
                 w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1090, "VoiceRecognizerAction.EvaluateInsertCommand", "Command " + command.Name + ": " + panels.Count + " panels found on screen.");
                 // remove from the panel list the unapproriate panels
                 int i;
@@ -474,22 +474,22 @@ namespace com.obrivia.ids
 
                     if (command.Index == VRA_INSERT)
                     {
-                        if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLINSERT)
+                        if (!p.IsCommandEnabled(Glb.PCM_INSERT)
                             || (p.Locked() && !p.EnableInsertWhenLocked() && (!p.Queries[0].IsDO || p.Queries[0].Document != null || p.Queries[0].IDColl != null)) 
-                            || (p.Status() != (int)DBBase.Status.BEFORECHANGE && 
-                                p.Status() != (int)DBBase.Status.AFTERCHANGE) 
-                            || (p.Flags & (int)IFConst.IFF_PNLINSERT) == 0)
+                            || (p.Status() != (int)Glb.PS_QBE && 
+                                p.Status() != (int)Glb.PS_DATA) 
+                            || (p.Flags & (int)Glb.PAN_CANINSERT) == 0)
                         {
                             remove = true;
                         }
                     }
                     if (command.Index == VRA_WRITE)
                     {
-                        if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLSAVE)
+                        if (!p.IsCommandEnabled(Glb.PCM_UPDATE)
                             || (p.Locked() && !p.EnableInsertWhenLocked() && (!p.Queries[0].IsDO || p.Queries[0].Document != null || p.Queries[0].IDColl != null))
-                            || (p.Status() != (int)DBBase.Status.AFTERINSERT &&
-                                p.Status() != (int)DBBase.Status.AFTERCHANGE)
-                            || (p.Flags & (int)IFConst.IFF_CHANGE) == 0) 
+                            || (p.Status() != (int)Glb.PS_UPDATE &&
+                                p.Status() != (int)Glb.PS_DATA)
+                            || (p.Flags & (int)Glb.PAN_CANUPDATE) == 0) 
                         {
                             // A panel that fails the write conditions is still kept if it can be
                             // unlocked, because ExecuteWriteCommand unlocks it first.
@@ -738,7 +738,7 @@ namespace com.obrivia.ids
                     // at the end.
                     if (row > 0)            // a row number has been found
                     {
-                        List<Object> panels = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_PANEL);
+                        List<Object> panels = w.VoiceObj.FindOnScreen(VoiceHandler.OT_PANEL);
                         w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1101, "VoiceRecognizerNavigator.EvaluateGotoRowCommand", "Command " + command.Name + ": " + panels.Count + " panels found on screen.");
 
                         // remove from the list the inappropriate panels
@@ -746,13 +746,13 @@ namespace com.obrivia.ids
                         {
                             IDPanel p = (IDPanel)panels[i];
                             bool remove = false;
-                            // Only list panels in AFTERCHANGE status with at least that many rows
+                            // Only list panels in PS_DATA status with at least that many rows
                             // stay candidates.
-                            if (p.Layout() == IFAttrib.PLAY_FORM)
+                            if (p.Layout() == Glb.PANEL_FORM)
                             {
                                 remove = true;
                             }
-                            else if (p.Status() != (int)DBBase.Status.AFTERCHANGE)
+                            else if (p.Status() != (int)Glb.PS_DATA)
                             {
                                 remove = true;
                             }
@@ -764,16 +764,16 @@ namespace com.obrivia.ids
                             {
                                 if (command.Index == VRA_DUPLICATEROW)
                                 {
-                                    if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLDUPLICATE) || p.Locked() || p.Status() != (int)DBBase.Status.AFTERCHANGE ||
-                                        (p.Flags & (int)IFConst.IFF_PNLINSERT) == 0)
+                                    if (!p.IsCommandEnabled(Glb.PCM_DUPLICATE) || p.Locked() || p.Status() != (int)Glb.PS_DATA ||
+                                        (p.Flags & (int)Glb.PAN_CANINSERT) == 0)
                                     {
                                         remove = true;
                                     }
                                 }
                                 else if (command.Index == VRA_DELETEROW)
                                 {
-                                    if (!p.IsCommandEnabled(BIBinaryEngine.MenuProducer.MID_PNLDELETE) || p.Locked() || p.Status() != (int)DBBase.Status.AFTERCHANGE ||
-                                        (p.Flags & (int)IFConst.IFF_PNLDELETE) == 0)
+                                    if (!p.IsCommandEnabled(Glb.PCM_DELETE) || p.Locked() || p.Status() != (int)Glb.PS_DATA ||
+                                        (p.Flags & (int)Glb.PAN_CANDELETE) == 0)
                                     {
                                         remove = true;
                                     }
@@ -884,14 +884,14 @@ namespace com.obrivia.ids
                 return 0;
             }
 
-            List<Object> panels = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_PANEL);
+            List<Object> panels = w.VoiceObj.FindOnScreen(VoiceHandler.OT_PANEL);
             w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1107, "VoiceRecognizerAction.EvaluateSelectCommand", "Command " + command.Name + ": " + panels.Count + " panels found on screen.");
             // remove from the list the inappropriate panels
             for (int i = 0; i < panels.Count; )
             {
                 IDPanel p = (IDPanel)panels[i];
                 bool remove = false;
-                if (p.Status() != (int)DBBase.Status.AFTERCHANGE)
+                if (p.Status() != (int)Glb.PS_DATA)
                 {
                     remove = true;
                 }
@@ -1017,7 +1017,7 @@ namespace com.obrivia.ids
             List<VoiceParameter> bestparams = new List<VoiceParameter>();
             float bestscore = 0;
             List<string> listGuids = new List<string>();
-            List<Object> panels = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_PANEL);
+            List<Object> panels = w.VoiceObj.FindOnScreen(VoiceHandler.OT_PANEL);
             string activeFormGuid = "";
             if (panels.Count > 0)
             {
@@ -1027,12 +1027,12 @@ namespace com.obrivia.ids
             }
 			
 			// panel columns and hyperlink buttons that activate a procedure
-            List<VoiceIndeObj> cmds = w.VoiceObj.FindIndeObjByType(IBaseIvlView.OBJ_COLUMN);
-            cmds.AddRange(w.VoiceObj.FindIndeObjByType(IBaseIvlView.OBJ_CMD_HYPERLBUTTON));
+            List<VoiceIndeObj> cmds = w.VoiceObj.FindIndeObjByType(VoiceHandler.OT_PFIELD);
+            cmds.AddRange(w.VoiceObj.FindIndeObjByType(VoiceHandler.OT_CMD));
             
             foreach (VoiceIndeObj cmd in cmds)
             {
-                if (cmd.Type == IBaseIvlView.OBJ_COLUMN)
+                if (cmd.Type == VoiceHandler.OT_PFIELD)
                 {
                     // Columns whose CustomData ends two or fewer characters after the last '|'
                     // carry no procedure reference and are skipped.
@@ -1050,7 +1050,7 @@ namespace com.obrivia.ids
                     if (!found)
                         continue;
                 }
-                if (cmd.Type == IBaseIvlView.OBJ_CMD_HYPERLBUTTON)
+                if (cmd.Type == VoiceHandler.OT_CMD)
                 {
                     if (cmd.CustomData == null || cmd.CustomData.Length == 0)
                         continue;
@@ -1058,7 +1058,7 @@ namespace com.obrivia.ids
                     VoiceIndeObj tmp = w.VoiceObj.FindIndeObjByGuid(procID);
                     // A button whose GUID resolves to something other than a defined procedure
                     // does not run a procedure. A GUID that resolves to nothing is still accepted.
-                    if (tmp != null && tmp.Type != IIdView.OBJ_CMD_DEFPROC)
+                    if (tmp != null && tmp.Type != VoiceHandler.OT_PROC)
                         continue;
                     listGuids.Add(procID);
 
@@ -1073,7 +1073,7 @@ namespace com.obrivia.ids
                         foreach (ACommand c in w.CmdObj.CmdSets)
                         {
                             if (c != null && 
-                                c.IdxForm == (int)WebEntryPoint.CMD_IDX_VALUES.CMD_IDX_DOCUMENTS &&
+                                c.IdxForm == 0 &&
                                 c.iGuid == pnlGuid)
                             {
                                 if (c.IsMenu || c.IsToolbar)
@@ -1107,7 +1107,7 @@ namespace com.obrivia.ids
             string appGuid = w.RTCObj.AppGuid;
 
 			// the procedures defined in the application or in the active form
-            List<VoiceIndeObj> procs = w.VoiceObj.FindIndeObjByType(IIdView.OBJ_CMD_DEFPROC);
+            List<VoiceIndeObj> procs = w.VoiceObj.FindIndeObjByType(VoiceHandler.OT_PROC);
             foreach (VoiceIndeObj proc in procs)
             {
                 // Procedures already reached through a column or button are skipped here, so they
@@ -1190,7 +1190,7 @@ namespace com.obrivia.ids
                         {
                             formSswl.Add(new VoiceWord(s));
                         }
-                        List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(indForm.GUID, indForm.Type, IBaseIvlView.OBJ_PANEL); // returns the panels defined in the form (vocab)
+                        List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(indForm.GUID, indForm.Type, VoiceHandler.OT_PANEL); // returns the panels defined in the form (vocab)
                         for (int j = 0; j < panels.Count; j++)
                         {
                             VoiceIndeObj p = panels[j];
@@ -1257,7 +1257,7 @@ namespace com.obrivia.ids
                     }
                 }
 
-                List<VoiceIndeObj> cmds = w.VoiceObj.FindIndeObjByType(IBaseIvlView.OBJ_CMD_HYPERLBUTTON);			// visible button commands on screen
+                List<VoiceIndeObj> cmds = w.VoiceObj.FindIndeObjByType(VoiceHandler.OT_CMD);			// visible button commands on screen
                 for (int i = 0; i < cmds.Count; i++)
                 {
                     // the words describing the command name
@@ -1282,7 +1282,7 @@ namespace com.obrivia.ids
                             VoiceHandler.MatchWordList(form.Words, cmdSswl, formWords);
                             if (formWords.Count == cmdSswl.Count)
                             {
-                                List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(form.GUID, form.Type, IBaseIvlView.OBJ_PANEL);
+                                List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(form.GUID, form.Type, VoiceHandler.OT_PANEL);
                                 for (int j = 0; j < panels.Count; j++)
                                 {
                                     VoiceIndeObj p = panels[j];
@@ -1483,7 +1483,7 @@ namespace com.obrivia.ids
 
             VoiceIndeObj result = null;
             float maxScore = 0;
-            List<Object> panels = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_PANEL);
+            List<Object> panels = w.VoiceObj.FindOnScreen(VoiceHandler.OT_PANEL);
             string activeFormGuid="";
             if (panels.Count > 0)
             {
@@ -1491,7 +1491,7 @@ namespace com.obrivia.ids
             }
 			
 			// visible button commands on screen
-            List<VoiceIndeObj> objs = w.VoiceObj.FindIndeObjByType(IBaseIvlView.OBJ_CMD_HYPERLBUTTON);
+            List<VoiceIndeObj> objs = w.VoiceObj.FindIndeObjByType(VoiceHandler.OT_CMD);
             foreach (VoiceIndeObj obj in objs)
             {
                 if (obj.CustomData == null || obj.CustomData.Length == 0)
@@ -1507,7 +1507,7 @@ namespace com.obrivia.ids
                     foreach (ACommand c in w.CmdObj.CmdSets)
                     {
                         if (c != null && 
-                            c.IdxForm == (int)WebEntryPoint.CMD_IDX_VALUES.CMD_IDX_DOCUMENTS &&
+                            c.IdxForm == 0 &&
                             c.iGuid.Equals(parent))
                         {
                             found = true;
@@ -1608,7 +1608,7 @@ namespace com.obrivia.ids
 
             if (res > 0)
             {
-                List<Object> books = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_TERMINAL);
+                List<Object> books = w.VoiceObj.FindOnScreen(VoiceHandler.OT_BOOK);
                 w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1052, "VoiceRecognizerNavigator.GoToSectionBookCommand", "Command " + command.Name + ": " + books.Count + " book found on screen.");
                 float bestScore = 0;
                 OBook bestBook = null;
@@ -1731,7 +1731,7 @@ namespace com.obrivia.ids
                         {
                             formSswl.Add(new VoiceWord(s));
                         }
-                        List<Object> panels = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_PANEL);
+                        List<Object> panels = w.VoiceObj.FindOnScreen(VoiceHandler.OT_PANEL);
                         for (int j = 0; j < panels.Count; j++)
                         {
                             IDPanel p = (IDPanel)panels[j];
@@ -1834,7 +1834,7 @@ namespace com.obrivia.ids
                     }
                 }
 
-                List<VoiceIndeObj> cmds = w.VoiceObj.FindIndeObjByType(IBaseIvlView.OBJ_CMD_HYPERLBUTTON);			// visible button commands on screen
+                List<VoiceIndeObj> cmds = w.VoiceObj.FindIndeObjByType(VoiceHandler.OT_CMD);			// visible button commands on screen
                 for (int i = 0; i < cmds.Count; i++)
                 {
                     // the words describing the command name
@@ -1859,7 +1859,7 @@ namespace com.obrivia.ids
                             VoiceHandler.MatchWordList(form.Words, cmdSswl, formWords);
                             if (formWords.Count == cmdSswl.Count)
                             {
-                                List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(form.GUID, form.Type, IBaseIvlView.OBJ_PANEL);
+                                List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(form.GUID, form.Type, VoiceHandler.OT_PANEL);
                                 for (int j = 0; j < panels.Count; j++)
                                 {
                                     VoiceIndeObj p = panels[j];
@@ -1988,7 +1988,7 @@ namespace com.obrivia.ids
 
             if (res > 0)
             {
-                List<Object> books = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_TERMINAL);
+                List<Object> books = w.VoiceObj.FindOnScreen(VoiceHandler.OT_BOOK);
                 w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1057, "VoiceRecognizerNavigator.EvaluateReadBookCommand", "Command " + command.Name + ": " + books.Count + " book found on screen.");
                 float bestScore = 0;
                 OBook bestBook = null;
@@ -2102,7 +2102,7 @@ namespace com.obrivia.ids
                         {
                             formSswl.Add(new VoiceWord(s));
                         }
-                        List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(indForm.GUID, indForm.Type, IBaseIvlView.OBJ_PANEL); // returns the panels defined in the form (vocab)
+                        List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(indForm.GUID, indForm.Type, VoiceHandler.OT_PANEL); // returns the panels defined in the form (vocab)
                         for (int j = 0; j < panels.Count; j++)
                         {
                             VoiceIndeObj p = panels[j];
@@ -2167,7 +2167,7 @@ namespace com.obrivia.ids
                                         {
                                             paramsTokenized.Add(param);
                                         }
-                                        if (param.Type==Columns.CHK_CHAR || param.Type == Columns.CHK_NCHAR)
+                                        if (param.Type==Glb.DT_CHAR || param.Type == Glb.DT_CHAR_FIXED)
                                         {
                                             paramsAllChar.Add(param);
                                         }
@@ -2203,7 +2203,7 @@ namespace com.obrivia.ids
                     }
                 }
 
-                List<VoiceIndeObj> cmds = w.VoiceObj.FindIndeObjByType(IBaseIvlView.OBJ_CMD_HYPERLBUTTON);			// visible button commands on screen
+                List<VoiceIndeObj> cmds = w.VoiceObj.FindIndeObjByType(VoiceHandler.OT_CMD);			// visible button commands on screen
                 for (int i = 0; i < cmds.Count; i++)
                 {
                     // the words describing the command name
@@ -2228,7 +2228,7 @@ namespace com.obrivia.ids
                             VoiceHandler.MatchWordList(form.Words, cmdSswl, formWords);
                             if (formWords.Count == cmdSswl.Count)
                             {
-                                List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(form.GUID, form.Type, IBaseIvlView.OBJ_PANEL);
+                                List<VoiceIndeObj> panels = w.VoiceObj.FindIndeObjChildren(form.GUID, form.Type, VoiceHandler.OT_PANEL);
                                 for (int j = 0; j < panels.Count; j++)
                                 {
                                     VoiceIndeObj p = panels[j];
@@ -2349,7 +2349,7 @@ namespace com.obrivia.ids
             w.DTTObj.AddParameter("", "", "command score", res);
             if (res > 0)
             {
-                List<Object> panels = w.VoiceObj.FindOnScreen(AIndexArr.AIDX_PANEL);
+                List<Object> panels = w.VoiceObj.FindOnScreen(VoiceHandler.OT_PANEL);
                 w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1090, "VoiceRecognizerAction.EvaluateDeleteFieldCommand", "Command " + command.Name + ": " + panels.Count + " panels found on screen.");
                 // remove from the panel list the unapproriate panels
                 int i;
@@ -2361,8 +2361,8 @@ namespace com.obrivia.ids
                 {
                     IDPanel p = (IDPanel)panels[i];
                     
-                    // Only panels in AFTERINSERT status can have a field cleared.
-                    if (p.Status() != (int)DBBase.Status.AFTERINSERT)
+                    // Only panels in PS_UPDATE status can have a field cleared.
+                    if (p.Status() != (int)Glb.PS_UPDATE)
                     {
                         w.DTTObj.AddParameter("", "", "panel", ((IDPanel)panels[i]).GetDTTCaption() + " (removed)");
                         panels.Remove(p);
@@ -2601,8 +2601,8 @@ namespace com.obrivia.ids
                         for (int j = 0; j < text.Count; j++)
                         {
                             // Long dictated values are cut in the spoken reply after more than
-                            // DBA.MAX_LEN_DYNLKE words, marked with "...".
-                            if (j > DBA.MAX_LEN_DYNLKE)
+                            // MAX_LEN_DYNLKE words, marked with "...".
+                            if (j > MAX_LEN_DYNLKE)
                             {
                                 sb.Append("...");
                                 break;
@@ -2631,7 +2631,7 @@ namespace com.obrivia.ids
                         sb.Append(" ");
                         for (int j = 0; j < text.Count; j++)
                         {
-                            if (j > DBA.MAX_LEN_DYNLKE)
+                            if (j > MAX_LEN_DYNLKE)
                             {
                                 sb.Append("...");
                                 break;
@@ -2811,38 +2811,38 @@ namespace com.obrivia.ids
             // The current position is captured before duplicating, so the reply reports the source
             // row.
             int row = p.ActualPosition();
-            ((IDPanel)bestCmd.Param).PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLDUPLICATE, 0, true);
+            ((IDPanel)bestCmd.Param).PanelCommand((int)Glb.PCM_DUPLICATE, 0, true);
             return row;
         }
 
         private void ExecuteDeleteCommand()
         {
-            ((IDPanel)bestCmd.Param).PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLDELETE, 0, true);
+            ((IDPanel)bestCmd.Param).PanelCommand((int)Glb.PCM_DELETE, 0, true);
         }
 
         private void ExecuteSaveCommand()
         {
-            ((IDPanel)bestCmd.Param).PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLSAVE, 0, true);
+            ((IDPanel)bestCmd.Param).PanelCommand((int)Glb.PCM_UPDATE, 0, true);
         }
 
         private void ExecuteCancelCommand()
         {
-            ((IDPanel)bestCmd.Param).PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLCANCEL, 0, true);
+            ((IDPanel)bestCmd.Param).PanelCommand((int)Glb.PCM_CANCEL, 0, true);
         }
 
         private void ExecuteRefreshCommand()
         {
-            ((IDPanel)bestCmd.Param).PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLREFRESH, 0, true);
+            ((IDPanel)bestCmd.Param).PanelCommand((int)Glb.PCM_REQUERY, 0, true);
         }
 
         private void ExecuteExportCommand()
         {
-            ((IDPanel)bestCmd.Param).PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLEXPORT, 0, true);
+            ((IDPanel)bestCmd.Param).PanelCommand((int)Glb.PCM_CSV, 0, true);
         }
 
         private void ExecutePrintCommand()
         {
-            ((IDPanel)bestCmd.Param).PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLPRINT, 0, true);
+            ((IDPanel)bestCmd.Param).PanelCommand((int)Glb.PCM_PRINT, 0, true);
         }
 
         private void ExecuteCancelSelectionCommand()
@@ -2854,7 +2854,7 @@ namespace com.obrivia.ids
             {
                 p.set_ShowMultipleSel(true, true);
             }
-            p.ChangeSelection((int)DBBase.SelUpdate.SELCLEAR);
+            p.ChangeSelection(0);
         }
 
         private void ExecuteSelectAllCommand()
@@ -2864,7 +2864,7 @@ namespace com.obrivia.ids
             {
                 p.set_ShowMultipleSel(true, true);
             }
-            p.ChangeSelection((int)DBBase.SelUpdate.SELALL);
+            p.ChangeSelection(2);
         }
 
         private void ExecuteRevertSelectionCommand()
@@ -2874,7 +2874,7 @@ namespace com.obrivia.ids
             {
                 p.set_ShowMultipleSel(true, true);
             }
-            p.ChangeSelection((int)DBBase.SelUpdate.SELREVERT);
+            p.ChangeSelection(1);
         }
 
         private void ExecuteCloseCommand(WebEntryPoint w)
@@ -2898,7 +2898,7 @@ namespace com.obrivia.ids
 
             // The panel enters insert mode before the values are typed into the selected row.
             // ReValidate runs only after all fields are set.
-            p.PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLINSERT, 0, true);
+            p.PanelCommand((int)Glb.PCM_INSERT, 0, true);
 
             for (int k = 0; k < values.Count; k++)
             {
@@ -2923,8 +2923,8 @@ namespace com.obrivia.ids
                     string insertedValue = "";
                     // Fields shown on more than one row keep their last text, and the dictated
                     // words are appended after it.
-                    if ((p.Layout() == IFAttrib.PLAY_LIST && pf.ListNumRow > 0) ||
-                        (p.Layout() == IFAttrib.PLAY_FORM && pf.FormNumRow > 0))
+                    if ((p.Layout() == Glb.PANEL_LIST && pf.ListNumRow > 0) ||
+                        (p.Layout() == Glb.PANEL_FORM && pf.FormNumRow > 0))
                     {
                         insertedValue = pf.bValues(p.SelectedRow()).LastRDText + " ";
                     }
@@ -3083,8 +3083,8 @@ namespace com.obrivia.ids
                     String insertedValue = "";
                     // Unlike insert, write appends only when the field spans more than one row,
                     // and it reads the existing text from row 0.
-                    if ((p.Layout() == IFAttrib.PLAY_LIST && pf.ListNumRow > 1) ||
-                        (p.Layout() == IFAttrib.PLAY_FORM && pf.FormNumRow > 1))
+                    if ((p.Layout() == Glb.PANEL_LIST && pf.ListNumRow > 1) ||
+                        (p.Layout() == Glb.PANEL_FORM && pf.FormNumRow > 1))
                     {
                         insertedValue = pf.bValues(0).Text;
                     }
@@ -3136,7 +3136,7 @@ namespace com.obrivia.ids
                 pan.ForceSendPosition = true;
             }
             pan.SetInput();
-            pan.PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLDUPLICATE, 0, true);
+            pan.PanelCommand((int)Glb.PCM_DUPLICATE, 0, true);
         }
 
 
@@ -3153,7 +3153,7 @@ namespace com.obrivia.ids
                 pan.ForceSendPosition = true;
             }
             pan.SetInput();
-            pan.PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLDELETE, 0, true);
+            pan.PanelCommand((int)Glb.PCM_DELETE, 0, true);
         }
 
         private void ExecuteSelectCommand()
@@ -3260,7 +3260,7 @@ namespace com.obrivia.ids
                 for (int i = 0; i < w.CmdObj.CmdLin.Length; i++)
                 {
                     ACommand c = w.CmdObj.CmdLin[i];
-                    if (c != null && c.IdxForm == ((int)WebEntryPoint.CMD_IDX_VALUES.CMD_IDX_DOCUMENTS)
+                    if (c != null && c.IdxForm == (0)
                         && String.Compare(c.iGuid, indeCmd.GUID, true) == 0 && c.bVisible(0) && c.IsEnabled(0))
                     {
                         w.CmdClickCB(c.Index);
@@ -3337,20 +3337,20 @@ namespace com.obrivia.ids
             int count = 0;
             if (validated > 0)
             {
-                // The search needs the panel in BEFORECHANGE (query) status. MID_PNLNEW is tried
+                // The search needs the panel in PS_QBE (query) status. PCM_SEARCH is tried
                 // once, and if the status still differs the command gives up with -1.
-                if (pan.Status() != (int)(DBBase.Status.BEFORECHANGE))
+                if (pan.Status() != (int)(Glb.PS_QBE))
                 {
-                    pan.PanelCommand((int)(BIBinaryEngine.MenuProducer.MID_PNLNEW));
+                    pan.PanelCommand((int)(Glb.PCM_SEARCH));
                 }
-                if (pan.Status() != (int)(DBBase.Status.BEFORECHANGE))
+                if (pan.Status() != (int)(Glb.PS_QBE))
                 {
                     w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1126, "VoiceRecognizerAction.ExecuteFind", "VoiceRecognizerAction: can't place the panel in QBE status");
                     return -1;
                 }
                 // Once the panel is in query status, the cancel command is sent before the loop
                 // below enters QBE and types the conditions.
-                pan.PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLCANCEL);
+                pan.PanelCommand((int)Glb.PCM_CANCEL);
                 Hashtable values = new Hashtable();
                 for (int k = 0; k < paramList.Count; k++)
                 {
@@ -3374,7 +3374,7 @@ namespace com.obrivia.ids
                 pan.QBEEmpty = false;
                 int decr = 0;
                 // Each pass cuts every condition by one more character, and past the first pass
-                // only values still longer than DBA.MAX_LEN_DYNLKE are rewritten. The loop ends
+                // only values still longer than MAX_LEN_DYNLKE are rewritten. The loop ends
                 // when a search finds rows, or returns 0 once no value was rewritten on a pass
                 // (return_void). If a field's text ends up empty, the search is skipped for that
                 // pass. Example: at decr 2 the value "Milano" is written as "Mila".
@@ -3386,15 +3386,15 @@ namespace com.obrivia.ids
                     foreach (int f2 in values.Keys)
                     {
                         String str = (String)values[f2];
-                        if (str.Length - decr > DBA.MAX_LEN_DYNLKE || decr == 0)
+                        if (str.Length - decr > MAX_LEN_DYNLKE || decr == 0)
                         {
                             str = str.Substring(0, str.Length - decr);
                             PField pf = pan.Fields[f2];
                             // Only string fields of the main query that search with LIKE and have
                             // no value list get wrapped in '*' wildcards, so a spoken fragment
                             // matches anywhere in the value.
-                            if (str.Length > 0 && Glb.ClassDT(pf.DataType) == DTK.DT_CLS_STRINGA
-                                && pf.QBELike && pf.IdxPanel == DBA.IDX_FROM && pf.ValueList.Count == 0)
+                            if (str.Length > 0 && Glb.ClassDT(pf.DataType) == Glb.DTC_CHAR
+                                && pf.QBELike && pf.IdxPanel == 0 && pf.ValueList.Count == 0)
                             {
                                 str = "*" + str + "*";
                             }
@@ -3419,8 +3419,8 @@ namespace com.obrivia.ids
                             pan.QBEEmpty = qbeEmptySetting;
                             return 0;
                         }
-                        pan.PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLFIND);
-                        count = pan.Queries[DBA.IDX_FROM].RecordCount();
+                        pan.PanelCommand((int)Glb.PCM_FIND);
+                        count = pan.Queries[0].RecordCount();
                     }
                 }
                 // restore the original qbe empty setting
@@ -3438,7 +3438,7 @@ namespace com.obrivia.ids
                 for (int i = 0; i < w.CmdObj.CmdLin.Length; i++)
                 {
                     ACommand c = w.CmdObj.CmdLin[i];
-                    if (c != null && c.IdxForm == ((int)WebEntryPoint.CMD_IDX_VALUES.CMD_IDX_DOCUMENTS)
+                    if (c != null && c.IdxForm == (0)
                             && String.Compare(c.iGuid, btn.GUID, true) == 0 && c.bVisible(0) && c.IsEnabled(0))
                     {
                         w.CmdClickCB(c.Index);
@@ -3457,7 +3457,7 @@ namespace com.obrivia.ids
             List<Object> param = (List<Object>)bestCmd.Param;
             OBook b = (OBook)param[0];
             int curPage = (int)param[1];
-            b.BookCommand((int)DBBase.DBCommands.REF_CURRCUST, (int)BIBinaryEngine.MenuProducer.MID_RPT_FIRSTPAGE, false, curPage);
+            b.BookCommand(2, 4, false, curPage);
         }
 		
 		// Reads the values of a panel: the form and the panel are located by their titles,
@@ -3480,7 +3480,7 @@ namespace com.obrivia.ids
                 for (int i = 0; i < w.CmdObj.CmdLin.Length; i++)
                 {
                     ACommand c = w.CmdObj.CmdLin[i];
-                    if (c != null && c.IdxForm == ((int)WebEntryPoint.CMD_IDX_VALUES.CMD_IDX_DOCUMENTS)
+                    if (c != null && c.IdxForm == (0)
                         && String.Compare(c.iGuid, indeCmd.GUID, true) == 0 && c.bVisible(0) && c.IsEnabled(0))
                     {
                         w.CmdClickCB(c.Index);
@@ -3581,16 +3581,16 @@ namespace com.obrivia.ids
             int count = 0;
             if (validated > 0)
             {
-                if (pan.Status() != (int)(DBBase.Status.BEFORECHANGE))
+                if (pan.Status() != (int)(Glb.PS_QBE))
                 {
-                    pan.PanelCommand((int)(BIBinaryEngine.MenuProducer.MID_PNLNEW));
+                    pan.PanelCommand((int)(Glb.PCM_SEARCH));
                 }
-                if (pan.Status() != (int)(DBBase.Status.BEFORECHANGE))
+                if (pan.Status() != (int)(Glb.PS_QBE))
                 {
                     w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1126, "VoiceRecognizerAction.ExecuteFind", "VoiceRecognizerAction: can't place the panel in QBE status");
                     return null;
                 }
-                pan.PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLCANCEL);
+                pan.PanelCommand((int)Glb.PCM_CANCEL);
                 Hashtable values = new Hashtable();
                 for (int k = 0; k < paramList.Count; k++)
                 {
@@ -3622,12 +3622,12 @@ namespace com.obrivia.ids
 					foreach (int f2 in values.Keys)
                     {
                         String str = (String)values[f2];
-                        if (str.Length - decr > DBA.MAX_LEN_DYNLKE || decr == 0)
+                        if (str.Length - decr > MAX_LEN_DYNLKE || decr == 0)
                         {
                             str = str.Substring(0, str.Length - decr);
                             PField pf = pan.Fields[f2];
-                            if (str.Length > 0 && Glb.ClassDT(pf.DataType) == DTK.DT_CLS_STRINGA
-                                && pf.QBELike && pf.IdxPanel == DBA.IDX_FROM && pf.ValueList.Count == 0)
+                            if (str.Length > 0 && Glb.ClassDT(pf.DataType) == Glb.DTC_CHAR
+                                && pf.QBELike && pf.IdxPanel == 0 && pf.ValueList.Count == 0)
                             {
                                 str = "*" + str + "*";
                             }
@@ -3650,8 +3650,8 @@ namespace com.obrivia.ids
                             pan.QBEEmpty = qbeEmptySetting;
                             return null;
                         }
-                        pan.PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLFIND);
-                        count = pan.Queries[DBA.IDX_FROM].RecordCount();
+                        pan.PanelCommand((int)Glb.PCM_FIND);
+                        count = pan.Queries[0].RecordCount();
                     }
                 }
                 // restore the original qbe empty setting
@@ -3699,7 +3699,7 @@ namespace com.obrivia.ids
                 for (int i = 0; i < w.CmdObj.CmdLin.Length; i++)
                 {
                     ACommand c = w.CmdObj.CmdLin[i];
-                    if (c != null && c.IdxForm == ((int)WebEntryPoint.CMD_IDX_VALUES.CMD_IDX_DOCUMENTS)
+                    if (c != null && c.IdxForm == (0)
                         && String.Compare(c.iGuid, indeCmd.GUID, true) == 0 && c.bVisible(0) && c.IsEnabled(0))
                     {
                         w.CmdClickCB(c.Index);
@@ -3792,7 +3792,7 @@ namespace com.obrivia.ids
                             {
                                 paramsTokenized.Add(param);
                             }
-                            if( param.Type==Columns.CHK_CHAR || param.Type == Columns.CHK_NCHAR )
+                            if( param.Type==Glb.DT_CHAR || param.Type == Glb.DT_CHAR_FIXED )
                             {
                                 paramsAllChar.Add(param);
                             }
@@ -3806,17 +3806,17 @@ namespace com.obrivia.ids
                 int count = 0;
                 if (validated > 0)
                 {
-                    if (pan.Status() != (int)(DBBase.Status.BEFORECHANGE))
+                    if (pan.Status() != (int)(Glb.PS_QBE))
                     {
-                        pan.PanelCommand((int)(BIBinaryEngine.MenuProducer.MID_PNLNEW));
+                        pan.PanelCommand((int)(Glb.PCM_SEARCH));
                     }
-                    if (pan.Status() != (int)(DBBase.Status.BEFORECHANGE))
+                    if (pan.Status() != (int)(Glb.PS_QBE))
                     {
                         w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1126, "VoiceRecognizerAction.ExecuteFind", "VoiceRecognizerAction: can't place the panel in QBE status");
                         return -1;
                     }
 
-                    pan.PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLCANCEL);
+                    pan.PanelCommand((int)Glb.PCM_CANCEL);
 
                     Hashtable values = new Hashtable();
                     for (int k = 0; k < paramList.Count; k++)
@@ -3849,12 +3849,12 @@ namespace com.obrivia.ids
                         foreach (int f2 in values.Keys)
                         {
                             String str = (String)values[f2];
-                            if (str.Length - decr > DBA.MAX_LEN_DYNLKE || decr == 0)
+                            if (str.Length - decr > MAX_LEN_DYNLKE || decr == 0)
                             {
                                 str = str.Substring(0, str.Length - decr);
                                 PField pf = pan.Fields[f2];
-                                if (str.Length > 0 && Glb.ClassDT(pf.DataType) == DTK.DT_CLS_STRINGA
-                                    && pf.QBELike && pf.IdxPanel == DBA.IDX_FROM && pf.ValueList.Count == 0)
+                                if (str.Length > 0 && Glb.ClassDT(pf.DataType) == Glb.DTC_CHAR
+                                    && pf.QBELike && pf.IdxPanel == 0 && pf.ValueList.Count == 0)
                                 {
                                     str = "*" + str + "*";
                                 }
@@ -3877,8 +3877,8 @@ namespace com.obrivia.ids
                                 pan.QBEEmpty = qbeEmptySetting;
                                 return 0;
                             }
-                            pan.PanelCommand((int)BIBinaryEngine.MenuProducer.MID_PNLFIND);
-                            count = pan.Queries[DBA.IDX_FROM].RecordCount();
+                            pan.PanelCommand((int)Glb.PCM_FIND);
+                            count = pan.Queries[0].RecordCount();
                         }
                     }
                     // restore the original qbe empty setting
@@ -3887,7 +3887,7 @@ namespace com.obrivia.ids
                 return count;
             }
             // With no conditions spoken, the current record count of the main query is returned.
-            return pan.Queries[DBA.IDX_FROM].RecordCount();
+            return pan.Queries[0].RecordCount();
         }
         #endregion
 
@@ -3935,17 +3935,17 @@ namespace com.obrivia.ids
             float ris = 1;
 
             VoiceIndeObj proc = null;
-            if (f.Type == IBaseIvlView.OBJ_COLUMN || f.Type == IBaseIvlView.OBJ_CMD_HYPERLBUTTON)
+            if (f.Type == VoiceHandler.OT_PFIELD || f.Type == VoiceHandler.OT_CMD)
             {
                 string s = "";
-                if (f.Type == IBaseIvlView.OBJ_COLUMN)
+                if (f.Type == VoiceHandler.OT_PFIELD)
                 {
                     // For a column the procedure GUID is the text after the last '|' in
                     // CustomData. For a button the whole CustomData is the GUID.
                     int p = f.CustomData.LastIndexOf("|");
                     s = f.CustomData.Substring(p + 1);
                 }
-                else if (f.Type == IBaseIvlView.OBJ_CMD_HYPERLBUTTON)
+                else if (f.Type == VoiceHandler.OT_CMD)
                 {
                     s = f.CustomData;
                 }
@@ -4024,19 +4024,19 @@ namespace com.obrivia.ids
                 // Kept fields are non-logical and bound to a query, on a visible page and group,
                 // visible to the user, and shown in the panel's current layout. Unbound fields are
                 // excluded for insert.
-                if (pf.DataType != DBA.DT_LOG &&
+                if (pf.DataType != Glb.DT_BOOLEAN &&
                     pf.IdxPanel >= 0 &&
                     (pf.Page == -1 ||
-                    (pf.Parent.bPages(pf.Page).Flags & (int)(IFGroup.IFGRP_PAGVISIBLE)) != 0 &&
-                    (pf.Parent.bPages(pf.Page).Flags & (int)(IFGroup.IFGRP_PAGUSERVISIBLE)) != 0) &&
+                    (pf.Parent.bPages(pf.Page).Flags & (int)(Glb.OBJ_VISIBLE)) != 0 &&
+                    (pf.Parent.bPages(pf.Page).Flags & (int)(Glb.OBJ_VISIBLE)) != 0) &&
                     (pf.Group == -1 ||
-                    (pf.Parent.bGroups(pf.Group).Flags & (int)(IFGroup.IFGRP_PAGVISIBLE)) != 0 &&
-                    (pf.Parent.bGroups(pf.Group).Flags & (int)(IFGroup.IFGRP_PAGUSERVISIBLE)) != 0) &&
-                    (pf.Flags & (int)(IFConst.IFF_VISIBLE)) != 0 &&
+                    (pf.Parent.bGroups(pf.Group).Flags & (int)(Glb.OBJ_VISIBLE)) != 0 &&
+                    (pf.Parent.bGroups(pf.Group).Flags & (int)(Glb.OBJ_VISIBLE)) != 0) &&
+                    (pf.Flags & (int)(Glb.OBJ_VISIBLE)) != 0 &&
                     !(cmd == VRA_INSERT && pf.Unbound) &&
-                    (pf.Flags & (int)(IFConst.IFF_USERVISIBLE)) != 0 &&
-                    ((pf.Flags & (int)(IFConst.IFF_PANELZFORM)) != 0 || pan.Layout() != ((int)IFAttrib.PLAY_FORM)) &&
-                    ((pf.Flags & (int)IFConst.IFF_PANELZLIST) != 0 || pan.Layout() != ((int)IFAttrib.PLAY_LIST)))
+                    (pf.Flags & (int)(Glb.OBJ_VISIBLE)) != 0 &&
+                    ((pf.Flags & (int)(Glb.FLD_INFORM)) != 0 || pan.Layout() != ((int)Glb.PANEL_FORM)) &&
+                    ((pf.Flags & (int)Glb.FLD_INLIST) != 0 || pan.Layout() != ((int)Glb.PANEL_LIST)))
                 {
                     VoiceParameter vp = new VoiceParameter();
                     vp.Obj = pf;
@@ -4044,8 +4044,8 @@ namespace com.obrivia.ids
                     vp.Description = pf.Tooltip;
                     vp.Type = pf.DataType;
                     vp.Length = pf.MaxLength;
-                    // IFF_DESCRIPTIVE marks fields that free text can be fitted into.
-                    if ((pf.Flags & (int)IFConst.IFF_DESCRIPTIVE) > 0)
+                    // FLD_ISDESCR marks fields that free text can be fitted into.
+                    if ((pf.Flags & (int)Glb.FLD_ISDESCR) > 0)
                         vp.Descriptive = true;
                     ris.Add(vp);
                 }
@@ -4064,7 +4064,7 @@ namespace com.obrivia.ids
         private List<VoiceParameter> GetFieldsArrayFromVoiceObj(WebEntryPoint w, VoiceIndeObj pan)
         {
             List<VoiceParameter> ris = new List<VoiceParameter>();
-            List<VoiceIndeObj> props = w.VoiceObj.FindIndeObjByType(IBaseIvlView.OBJ_COLUMN);
+            List<VoiceIndeObj> props = w.VoiceObj.FindIndeObjByType(VoiceHandler.OT_PFIELD);
             String panguid = pan.GUID;
             for (int i = 0; i < props.Count; i++)
             {
@@ -4072,7 +4072,7 @@ namespace com.obrivia.ids
                 VoiceIndeObj pind = w.VoiceObj.FindIndeObjByGuid(prop.ParentGuid);
                 // Walks up the parents until a panel is reached, since a column may sit inside
                 // groups or pages.
-                while (pind.Type != IBaseIvlView.OBJ_PANEL)
+                while (pind.Type != VoiceHandler.OT_PANEL)
                 {
                     pind = w.VoiceObj.FindIndeObjByGuid(pind.ParentGuid);
                 }
@@ -4118,7 +4118,7 @@ namespace com.obrivia.ids
         private List<VoiceParameter> GetParametersArray(WebEntryPoint w, VoiceIndeObj proc)
         {
             List<VoiceParameter> ris = new List<VoiceParameter>();
-            List<VoiceIndeObj> props = w.VoiceObj.FindIndeObjByType(IBaseIvlView.OBJ_PARAM);
+            List<VoiceIndeObj> props = w.VoiceObj.FindIndeObjByType(VoiceHandler.OT_PARAM);
             String panguid = proc.GUID;
             for (int i = 0; i < props.Count; i++)
             {
@@ -4168,5 +4168,8 @@ namespace com.obrivia.ids
         private static int VRA_COUNT = 25;
         private static int VRA_READBOOK = 26;
         private static int VRA_DELETEFIELD = 27;
+        // Shortest search text a dictated condition is cut down to, and the most words of a
+        // dictated value read back in a reply.
+        private const int MAX_LEN_DYNLKE = 3;
     }
 }

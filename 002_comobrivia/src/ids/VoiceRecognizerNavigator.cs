@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using com.obrivia.dtt.util; 
 
 namespace com.obrivia.ids
 {
@@ -705,7 +704,7 @@ namespace com.obrivia.ids
 			w.DTTObj.AddParameter("","", "command score", (double)score); 
 			if (score > 0)
 			{
-				List<Object> books = w.VoiceObj.FindOnScreen(1118208); 
+				List<Object> books = w.VoiceObj.FindOnScreen(VoiceHandler.OT_BOOK); 
 				w.DTTObj.AddMsg(4,"",1035,"VoiceRecognizerNavigator.EvaluateGoBook","Command " + command.Name + ": " + books.Count + " books found on screen.");
 				OBook bestBook = null;
 				float bestScore = 0;
@@ -829,7 +828,7 @@ namespace com.obrivia.ids
 				}
 				if (pageNum > 0)
 				{
-					List<Object> books = w.VoiceObj.FindOnScreen(1118208); 
+					List<Object> books = w.VoiceObj.FindOnScreen(VoiceHandler.OT_BOOK); 
 					w.DTTObj.AddMsg(4,"",1046,"VoiceRecognizerNavigator.GoToPageBookCommand","Command " + command.Name + ": " + books.Count + " books found on screen.");
 					float bestScore = 0;
 					OBook winner = null;

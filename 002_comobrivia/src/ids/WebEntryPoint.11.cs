@@ -25,6 +25,10 @@ public partial class WebEntryPoint : IWebEntryPoint
     public const int BROWSER_IARM     = 9;
     public const int BROWSER_EDGEPHONE = 10;
     public const int BROWSER_EDGE      = 11;
+    // Named by the checks of SupportsHTML5Upload and IsSmartPhone; BrowserInfo reports no agent as
+    // these yet (Opera's agent is found as Chrome).
+    public const int BROWSER_OPERA     = 12;
+    public const int BROWSER_IWATCH    = 13;
 
    /// <summary>
    /// Builds the preload list. A leading "-" marks a background image: with flDesktop true, these

@@ -60,10 +60,6 @@ namespace com.obrivia.ids
 			{
 				CompAlreadyNotified = ((WebEntryPoint)app).CompAlreadyNotified;
 			}
-			else if (app is com.obrivia.svc.WebEntryPoint)
-			{
-				CompAlreadyNotified = ((com.obrivia.svc.WebEntryPoint)app).CompAlreadyNotified;
-			}
 			else if (app is com.obrivia.ws.WebEntryPoint)
 			{
 				CompAlreadyNotified = ((com.obrivia.ws.WebEntryPoint)app).CompAlreadyNotified;
@@ -77,10 +73,6 @@ namespace com.obrivia.ids
 				if (app is WebEntryPoint)
 				{
 					((WebEntryPoint)app).CompAlreadyNotified = CompAlreadyNotified;
-				}
-				else if (app is com.obrivia.svc.WebEntryPoint)
-				{
-					((com.obrivia.svc.WebEntryPoint)app).CompAlreadyNotified = CompAlreadyNotified;
 				}
 				else if (app is com.obrivia.ws.WebEntryPoint)
 				{
@@ -146,10 +138,6 @@ namespace com.obrivia.ids
 				if (app is WebEntryPoint)
 				{
 					((WebEntryPoint)app).CompAlreadyNotified = null;
-				}
-				else if (app is com.obrivia.svc.WebEntryPoint)
-				{
-					((com.obrivia.svc.WebEntryPoint)app).CompAlreadyNotified = null;
 				}
 				else if (app is com.obrivia.ws.WebEntryPoint)
 				{
@@ -313,9 +301,9 @@ namespace com.obrivia.ids
 			// only for compatibility with old application that did not had ScreenHeight and ScreenWidth
 			if (ScreenHeight() == 0 || ScreenWidth() == 0)
 			{
-				return (BrowserInfo() == (int)RD3_Browser_Info.ID_BROWSER_IWATCH
-					|| BrowserInfo() == (int)RD3_Browser_Info.ID_BROWSER_IPHONE 
-					|| BrowserInfo() == (int)RD3_Browser_Info.ID_BROWSER_ANDROID_PHONE);
+				return (BrowserInfo() == BROWSER_IWATCH
+					|| BrowserInfo() == BROWSER_IPHONE 
+					|| BrowserInfo() == BROWSER_ANDF);
 			}
 			// Both sides must be at most 915: 412 x 915 is a phone, while 768 x 1024 is not,
 			// because the height exceeds the limit.
@@ -657,7 +645,7 @@ namespace com.obrivia.ids
 		public virtual void CreateServiceWorker()
 		{
 			System.Collections.ArrayList CachedFiles = GetManifestFileList();
-			string fileName = RealPath + "\\serviceWorker.json";
+			string fileName = RealPath + "/serviceWorker.json";
 			try 
 			{
 				// The writer opens in append mode, so the JSON array is added after any existing

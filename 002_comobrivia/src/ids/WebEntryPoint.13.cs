@@ -141,7 +141,7 @@ namespace com.obrivia.ids {
         public virtual void IWQuery_UserEvent(String EventName) {
             String reqData = new StreamReader(Request.InputStream).ReadToEnd();
             XMLDoc Doc = new XMLDoc();
-            Doc.LoadFromString(reqData, (int)SSConst.XML_READ_ADDMSG);
+            Doc.LoadFromString(reqData, XMLDoc.FT_XML);
             XMLNode XmlRoot = Doc.GetRootNode();
 
             String stmName  = XmlRoot.GetAttribute("name");
@@ -152,7 +152,7 @@ namespace com.obrivia.ids {
             IDConnection stm = (IDConnection)remoteSQLite.get_Object(new IDVariant(stmName));
             if (stm==null) {
                 stm = new IDConnection();
-                stm.Open("Data Source="+RealPath+"\\DB\\"+stmName, "", "", (int)SSConst.LOC_OPEN);
+                stm.Open("Data Source="+Path.Combine(RealPath, "DB", stmName), "", "", Glb.DBT_SQLITE);
                 remoteSQLite.set_Object(new IDVariant(stmName), stm);
             }
             
@@ -181,8 +181,8 @@ namespace com.obrivia.ids {
                         resJson.Append("{\"rowsAffected\": ");
                         resJson.Append(stm.RecordsAffected());
                         if (cmdType.Equals("insert")) {
-                            IDVariant newKey = Glb.GetLIV(stm, (int)SSConst.LOC_OPEN, "", "");
-                            if (newKey.Type!=(int)SSConst.NULLVAR) resJson.Append(", \"insertId\": "+newKey.intValue());
+                            IDVariant newKey = Glb.GetLIV(stm, Glb.DBT_SQLITE, "", "");
+                            if (newKey.Type!=IDVariant.NULL) resJson.Append(", \"insertId\": "+newKey.intValue());
                         }
                         resJson.Append("}");
                         SendHtml(resJson.ToString());
@@ -338,10 +338,10 @@ namespace com.obrivia.ids {
 			if (ParamsObj().UseHTML5Upload) {
 				int IEMajor = BrowserInfo(false);
 				int IEMinor = BrowserInfo(true);
-				if (IEMajor == (int)SSConst.BROWSER_FIREFOX || IEMajor == 11) Res = true;
-				if (IEMajor == (int)SSConst.BROWSER_SAFARI && IEMinor >= 6) Res = true;
-				if (IEMajor == (int)SSConst.BROWSER_OPERA && IEMinor >= 4) Res = true;
-                if (IEMajor == (int)SSConst.BROWSER_CHROME && IEMinor >= 10) Res = true;   // 10.0 e' chrome for android, in teoria supporta da sempre 
+				if (IEMajor == BROWSER_FIREFOX || IEMajor == 11) Res = true;
+				if (IEMajor == BROWSER_SAFARI && IEMinor >= 6) Res = true;
+				if (IEMajor == BROWSER_OPERA && IEMinor >= 4) Res = true;
+                if (IEMajor == BROWSER_CHROME && IEMinor >= 10) Res = true;   // 10.0 e' chrome for android, in teoria supporta da sempre 
 			}
 			return Res;
 		}

@@ -8,7 +8,6 @@ using System.Collections;
 using System.Threading;
 using System.Reflection;
 using com.obrivia.doc;
-using com.obrivia.web;
 using System.Text.RegularExpressions;
 
 /// <summary>
@@ -230,7 +229,7 @@ public partial class WebEntryPoint : IWebEntryPoint
 		string LogFileName
 		)
 	{
-		string fname = RealPath + "\\logs\\" + LogFileName + ".log";
+		string fname = Path.Combine(RealPath, "logs", LogFileName + ".log");
 		try
 		{
 			FileInfo info = new FileInfo(fname);
@@ -240,7 +239,7 @@ public partial class WebEntryPoint : IWebEntryPoint
 				if (dt.Date != DateTime.Now.Date)
 					File.Move(
 						fname,
-						RealPath + "\\logs\\" + LogFileName + "_" + info.LastWriteTime.Date.ToString("ddMMyyyy") + ".log"
+						Path.Combine(RealPath, "logs", LogFileName + "_" + info.LastWriteTime.Date.ToString("ddMMyyyy") + ".log")
 						);
 			}
 		}
@@ -752,7 +751,7 @@ public partial class WebEntryPoint : IWebEntryPoint
 			// in quanto non era ancora stato chiamato BEGINREQUEST
 			Out = new StreamWriter(
 				OutStr,
-				Encoding.Default
+				Response.ContentEncoding
 				);
 			Response.ContentType = "text/html";
 			RenderPage();
@@ -797,7 +796,7 @@ public partial class WebEntryPoint : IWebEntryPoint
 					// in quanto non era ancora stato chiamato BEGINREQUEST
 					Out = new StreamWriter(
 						OutStr,
-						Encoding.Default
+						Response.ContentEncoding
 						);
 					Response.ContentType = "text/html";
 					RenderPage();

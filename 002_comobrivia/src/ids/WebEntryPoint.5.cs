@@ -2,12 +2,7 @@ using System;
 using System.Web;
 using System.Collections;
 using System.Collections;
-using com.obrivia.web;
 using com.obrivia.idre;
-using com.ms.activeX;
-using com.ms.com;
-using com.obrivia.incorededllex;
-using com.obrivia.ItextSharp;
 namespace com.obrivia.ids {
 public partial class WebEntryPoint : IWebEntryPoint
 {
@@ -167,23 +162,41 @@ public partial class WebEntryPoint : IWebEntryPoint
     if (!iwrd_pd.Equals("") && !iwrd_wci.Equals("IWForm")) {
       if (this.ActiveForm() != null || this.DockedForm() != null) {
         this.IWForm_UserEvent("."); } }
-    if (iwrd_wci.Equals(Glb.ITEM_APP)) { this.IWApp_UserEvent(iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_MENU)) { this.IWMenu_UserEvent(iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_SBIND)) { this.IWSbInd_UserEvent(iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_FORM)) { this.IWForm_UserEvent(iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_BLOB)) { this.IWBlob_UserEvent(iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_UPLOAD)) { this.IWUpload_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_FILES)) { this.IWFiles_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_FORMLIST)) { this.IWFormList_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_TREE_EXP)) { this.IWTreeExp_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_TREE_CLICK)) { this.IWTreeClick_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_TREE_DROP)) { this.IWTreeDrop_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_GRAPH_CLICK)) { this.IWGraphClick_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_DTT)) { this.IWDTT_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_TEST)) { this.IWTest_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_LOGOFF)) { this.IWLogoff_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_W3C)) { this.IW3C_UserEvent(this.iwrd_wce); }
-    else if (iwrd_wci.Equals(Glb.ITEM_RD)) { this.RDPopupClosedForcibly = true; this.UnloadForm(new IDVariant(iwrd_wce).intValue()); this.RDPopupClosedForcibly = false; this.RDClosePopup = false; this.RDDelayPopup = false; this.IWApp_Respond(); }
+    if (iwrd_wci.Equals(Glb.ITEM_RD)) { this.RDPopupClosedForcibly = true; this.UnloadForm(new IDVariant(iwrd_wce).intValue()); this.RDPopupClosedForcibly = false; this.RDClosePopup = false; this.RDDelayPopup = false; this.IWApp_Respond(); }
+    else { this.DispatchWCI(iwrd_wci, iwrd_wce); }
+  }
+
+   /// <summary>
+   /// Hands a request to the handler its WCI names (WCE is the event): the entry calls it for
+   /// each request, IWRD_UserEvent for the one carried inside an RD request.
+   /// </summary>
+   public virtual void DispatchWCI (string wci, string wce)  {
+    if (wci.Equals(Glb.ITEM_APP)) { this.IWApp_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_MENU)) { this.IWMenu_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_SBIND)) { this.IWSbInd_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_FORM)) { this.IWForm_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_BLOB)) { this.IWBlob_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_UPLOAD)) { this.IWUpload_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_FILES)) { this.IWFiles_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_FORMLIST)) { this.IWFormList_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_TREE_EXP)) { this.IWTreeExp_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_TREE_CLICK)) { this.IWTreeClick_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_TREE_DROP)) { this.IWTreeDrop_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_GRAPH_CLICK)) { this.IWGraphClick_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_DTT)) { this.IWDTT_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_TEST)) { this.IWTest_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_LOGOFF)) { this.IWLogoff_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_W3C)) { this.IW3C_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_SYNC)) { this.IWSync_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_OAUTH)) { this.IWOAuth_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_RD3)) { this.IWRD3_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_HELP)) { this.IWHelp_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_LOGIN)) { this.IWLogin_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_FRAMES)) { this.IWFrames_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_STREAM)) { this.IWStream_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_OWA)) { this.IWOwa_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_QUERY)) { this.IWQuery_UserEvent(wce); }
+    else if (wci.Equals(Glb.ITEM_SSCMD)) { this.IWSSCmd_UserEvent(wce); }
     else { this.IWApp_Respond(); }
   }
 

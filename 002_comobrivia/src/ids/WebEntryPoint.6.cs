@@ -49,7 +49,7 @@ namespace com.obrivia.ids
 			pdf.PrintDlg  = PrintDlg;
         }
 
-		internal void RTCReset()
+		public void RTCReset()
 		{
 			RDHeader = true;
 			CmdObj.RDAll = true;
@@ -121,13 +121,33 @@ namespace com.obrivia.ids
 		}
 
 		// --- Events
+		/// <summary>
+		/// Links iINDE_X, once, to the running IDE: the class that the setting "InstDev.PGIDX" (the
+		/// IDE's ProgId) names, created by reflection, with its OnCBTEvent and OnDisconnect events
+		/// hooked. Without the setting INDE_X stays null.
+		/// </summary>
+		private void ConnectToInde()
+		{
+			if (iINDE_X != null)
+				return;
+			string ProgIdClass = GetSetting(new IDVariant("APP"), new IDVariant("InstDev.PGIDX")).stringValue();
+			if (ProgIdClass.Length == 0)
+				return;
+			iINDE_X = (InstDev.PGIDX)Activator.CreateInstance(Type.GetType(ProgIdClass, true));
+			iINDE_X.OnCBTEvent += new InstDev._IPGIDXEvents_OnCBTEventEventHandler(x_OnCBTEvent);
+			iINDE_X.OnDisconnect += new InstDev._IPGIDXEvents_OnDisconnectEventHandler(x_OnDisconnect);
+		}
+
 		private void x_OnDisconnect()
 		{
 			if (iINDE_X != null) 
 			{
-				// The COM reference is released and nulled so a later disconnect does not release
-				// it twice.
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(iINDE_X);
+				// The link is unhooked, released (a COM object only) and nulled, so a later
+				// disconnect does not release it twice and the next read of INDE_X connects again.
+				iINDE_X.OnCBTEvent -= new InstDev._IPGIDXEvents_OnCBTEventEventHandler(x_OnCBTEvent);
+				iINDE_X.OnDisconnect -= new InstDev._IPGIDXEvents_OnDisconnectEventHandler(x_OnDisconnect);
+				if (System.Runtime.InteropServices.Marshal.IsComObject(iINDE_X))
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(iINDE_X);
 				iINDE_X = null;
 			}
 		}

@@ -230,7 +230,7 @@ namespace com.obrivia.ids
         /// </summary>
         public virtual void OnBrowserMessage(IDVariant Message, XMLNode Node, IDVariant Skip)
         {
-            DispatchToComp("OnBrowserMessage", Message, Node, Skip);
+            DispatchToComp("OnBrowserMessage", new object[] { Message, Node, Skip });
         }
         /// <summary>
         /// Passes the error report to attached components under the name "OnException", with all
@@ -238,7 +238,7 @@ namespace com.obrivia.ids
         /// </summary>
         public virtual void OnException(IDVariant Header, IDVariant Number, IDVariant Description, IDVariant Effects, IDVariant Actions, IDVariant Source, IDVariant Skip)
         {
-            DispatchToComp("OnException", Header, Number, Description, Effects, Actions, Source, Skip);
+            DispatchToComp("OnException", new object[] { Header, Number, Description, Effects, Actions, Source, Skip });
         }
     }
 }

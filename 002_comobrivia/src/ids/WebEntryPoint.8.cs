@@ -7,7 +7,6 @@ using System.Web.Services;
 using System.Security.Principal;
 using System.Text;
 using System.Text.RegularExpressions;
-using Interop.InstDev;
 using System.Security.Cryptography;
 namespace com.obrivia.ids
 {
@@ -153,11 +152,11 @@ namespace com.obrivia.ids
 						Response.Cache.SetETag(eTag);
 						
 						// Font files go out as raw bytes; the other files are decoded with the
-						// default code page and written as text.
+						// Windows code page 1252 and written as text.
 						if (sFn.EndsWith(".ttf") || sFn.EndsWith(".idf"))
 							OutStr.Write(buff, 0, buff.Length);
 						else
-							WriteStr(Encoding.Default.GetString(buff));
+							WriteStr(Encoding.GetEncoding(1252).GetString(buff));
 					}
 					else
 					{

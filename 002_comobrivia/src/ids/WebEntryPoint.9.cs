@@ -9,12 +9,7 @@ namespace com.obrivia.ids
 	using System.Web.UI;
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
-	using com.obrivia.ids.Forms;
-	using com.obrivia.ide;
 	using com.obrivia.idre;
-	using  com.obrivia.ids.Comm;
-	using Chilkat;
-	using Barcode39;
 	using System.Collections.Generic;
 
 	/// <summary>

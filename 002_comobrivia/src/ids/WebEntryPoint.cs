@@ -8,6 +8,10 @@ namespace com.obrivia.ids
 	[Serializable]
 	public partial class WebEntryPoint : IWebEntryPoint
 	{
+		/// <summary>
+		/// IdxForm of the command sets that belong to documents rather than to a form: outside
+		/// 1..65535, so ACommand shows them on every form.</summary>
+		public enum CMD_IDX_VALUES { CMD_IDX_DOCUMENTS = -1 }
 		public	WebEntryPoint MainFrm=null;
 		public	bool AlreadyDestroyed=false;
 		/// <summary>
@@ -652,8 +656,6 @@ namespace com.obrivia.ids
 				owncl=((com.obrivia.ids.WebEntryPoint)Owner).CompList;
 			else if(Owner is com.obrivia.ws.WebEntryPoint)
 				owncl=((com.obrivia.ws.WebEntryPoint)Owner).CompList;
-			else if(Owner is com.obrivia.svc.WebEntryPoint)
-				owncl=((com.obrivia.svc.WebEntryPoint)Owner).CompList;
 
 			owncl.Add(this);
 			// A shared instance is added to every owner's list but keeps only its first owner, so
@@ -839,29 +841,7 @@ namespace com.obrivia.ids
 				InitComps.Add(GetType().FullName);
 			InitComponents();
 		}
-		/// <summary>
-		/// Owners of svc type share logging, temp files and the in-memory database.
-		/// </summary>
-		public void SetOwner(com.obrivia.svc.WebEntryPoint own)
-		{
-			if(CompOwnerNT==null)
-				CompOwnerNT=own;
 
-			DTTObj=own.DTTObj;
-			TempFiles=own.TempFiles;
-			InitComps=own.InitComps;
-			bool bnu=InitComps.IndexOf(GetType().FullName)!=-1;
-
-			if(!bnu)
-				IwImdb.AppendTo(own.IwImdb);
-			else
-				IwImdb.IMDB=own.IwImdb.IMDB;
-			IMDB=IwImdb.IMDB;
-
-			if(!bnu)
-				InitComps.Add(GetType().FullName);
-			InitComponents();
-		}
 
 		public virtual void BeginCompRequest()
 		{
@@ -960,7 +940,7 @@ namespace com.obrivia.ids
 
 		/// <summary>
 		/// An empty name returns this type's assembly. A bare file name is resolved under
-		/// RealPath\Bin, and a name containing a slash is passed to LoadFrom as given.
+		/// the site's bin folder, and a name containing a slash is passed to LoadFrom as given.
 		/// </summary>
 		private System.Reflection.Assembly GetLoader(String LibName)
 		{
@@ -968,7 +948,7 @@ namespace com.obrivia.ids
 				return this.GetType().Assembly;
 			
 			if(LibName.IndexOf('\\')==-1 && LibName.IndexOf('/')==-1)
-				LibName=RealPath+"\\Bin\\"+LibName;
+				LibName=System.IO.Path.Combine(RealPath, "bin", LibName);
             return System.Reflection.Assembly.LoadFrom(LibName);
 		}
 	}

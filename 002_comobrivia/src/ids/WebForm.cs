@@ -20,6 +20,8 @@ namespace com.obrivia.ids {
 		public int Owner;
 		/// <summary>Tipo di apertura della videata</summary>
 		public int OpenAs;
+		/// <summary>OpenAs of a form shown in its own frame rather than as a modal or popup one.</summary>
+		public const int OPEN_NONE = Glb.FRM_MAIN;
 
 		public string HelpFile = "";  // File di help contesto-sensitivo
 		// Stile di autosalvataggio dei documenti della videata
@@ -1260,7 +1262,7 @@ namespace com.obrivia.ids {
 		}
 
 		/// <summary>Reads and applies the run-time configuration to the form and frames</summary>
-		internal void RTCReset() {
+		public void RTCReset() {
 			// The form must be selected before it is configured, because the Configure calls apply
 			// to the selected form. Roles are applied last, so they override the configuration.
 			MainFrm.RTCObj.SelectForm(RTCGuid);

@@ -19,6 +19,14 @@ namespace com.obrivia.ids
         /// slot 0 and bit 25 in slot 7.
         /// </summary>
         internal const int FIRST_CUSTOMCOMMANDS = 0x12;
+        /// <summary>Flag of the custom command in slot 0 (bit FIRST_CUSTOMCOMMANDS); slot n is this shifted by n.</summary>
+        public const int TR_CUSTOMCOMMAND = 1 << FIRST_CUSTOMCOMMANDS;
+        /// <summary>SaveQBE operation that stores the criteria (1 saving, 2 loading, 3 clearing).</summary>
+        public const int TR_QBRSAVE = 1;
+        /// <summary>IdxPanel of a field of the panel's own query (lookups have 1 and up, unbound -1).</summary>
+        public const int IDX_PANEL_MASTER = 0;
+        /// <summary>CanAddErrMsg type of a warning: shown unless the error mode asks for final updates only.</summary>
+        public const int VMODE_WARN = 1;
         internal const int MAX_TBZONES = 10;
         /// <summary>
         /// Pseudo-command slots 0x20 to 0x24 sit in CommandZones above the bit-index range of

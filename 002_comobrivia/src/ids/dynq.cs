@@ -395,7 +395,7 @@ namespace com.obrivia.ids
             {
                 Caption = v;
                 set_RDCaption(true);
-                RD3Change((int)RD3.FRAME.CAPTION);
+                RD3Change((int)RD3Glb.AFR_CAPTION);
             }
         }
 
@@ -618,7 +618,7 @@ namespace com.obrivia.ids
         public void set_PUseSmallIcon(bool b)
         {
             iUseSmallIcon = b ? 1 : 0;
-            RD3Change((int)RD3.FRAME.P_USESMALLICON);
+            RD3Change((int)RD3Glb.AFR_USESMALLICON);
         }
 
         //ClassName
@@ -631,7 +631,7 @@ namespace com.obrivia.ids
         public void set_ClassName(String c)
         {
             iClassName = c;
-            RD3Change((int)RD3.FRAME.P_CLASS);
+            RD3Change((int)RD3Glb.AFR_CLASSNAME);
         }
 
 
@@ -906,24 +906,24 @@ namespace com.obrivia.ids
         {
             switch (idx)
             {
-                case (int)RD3.FRAME.CAPTION:
+                case (int)RD3Glb.AFR_CAPTION:
                     // When nodef is set, default values (empty, false, 0, or 9999 for the
                     // maximums) are omitted to keep full trees small.
                     if (Caption.Length == 0 && nodef) return;
                     t.SetAttribute("cap", Caption);
                     break;
 
-                case (int)RD3.FRAME.VERTICAL:
+                case (int)RD3Glb.AFR_VERTICAL:
                     if (!Vertical && nodef) return;
                     t.SetAttribute("ver", Vertical ? "1" : "0");
                     break;
 
-                case (int)RD3.FRAME.WIDTH:
+                case (int)RD3Glb.AFR_WIDTH:
                     if (Width == 0 && nodef) return;
                     t.SetAttribute("wid", Width.ToString());
                     break;
 
-                case (int)RD3.FRAME.HEIGHT:
+                case (int)RD3Glb.AFR_HEIGHT:
                     if (Height == 0 && nodef) return;
                     int tmpRD3Height = Height;
                     if ((Content is IDPanel))
@@ -945,65 +945,65 @@ namespace com.obrivia.ids
                     t.SetAttribute("hei", tmpRD3Height.ToString());
                     break;
 
-                case (int)RD3.FRAME.MINWIDTH:
+                case (int)RD3Glb.AFR_MINWIDTH:
                     if (MinWidth == 0 && nodef) return;
                     t.SetAttribute("miw", MinWidth.ToString());
                     break;
 
-                case (int)RD3.FRAME.MINHEIGHT:
+                case (int)RD3Glb.AFR_MINHEIGHT:
                     if (MinHeight == 0 && nodef) return;
                     t.SetAttribute("mih", MinHeight.ToString());
                     break;
 
-                case (int)RD3.FRAME.MAXWIDTH:
+                case (int)RD3Glb.AFR_MAXWIDTH:
                     if (MaxWidth == 9999 && nodef) return;
                     t.SetAttribute("maw", MaxWidth.ToString());
                     break;
 
-                case (int)RD3.FRAME.MAXHEIGHT:
+                case (int)RD3Glb.AFR_MAXHEIGHT:
                     if (MaxHeight == 9999 && nodef) return;
                     t.SetAttribute("mah", MaxHeight.ToString());
                     break;
 
-                case (int)RD3.FRAME.HIDDEN:
+                case (int)RD3Glb.AFR_FRHIDDEN:
                     if (!FrHidden && nodef) return;
                     t.SetAttribute("ocn", FrHidden ? "1" : "0");
                     break;
 
-                case (int)RD3.FRAME.P_USESMALLICON:
+                case (int)RD3Glb.AFR_USESMALLICON:
                     if (UseSmallIcon(Parent.MainFrm) == false && nodef) return;
                     t.SetAttribute("smi", UseSmallIcon(Parent.MainFrm) ? "1" : "0");
                     break;
 
-                case (int)RD3.FRAME.CHILDFRAME1:
+                case (int)RD3Glb.AFR_CHILD1:
                     // The child frame references are sent whenever the child exists, whatever
                     // nodef is.
                     if (ChildFrame1 == null) break;
                     t.SetAttribute("fr1", ChildFrame1.GetRD3Ident());
                     break;
 
-                case (int)RD3.FRAME.CHILDFRAME2:
+                case (int)RD3Glb.AFR_CHILD2:
                     if (ChildFrame2 == null) break;
                     t.SetAttribute("fr2", ChildFrame2.GetRD3Ident());
                     break;
 
-                case (int)RD3.FRAME.FRBORDER:
+                case (int)RD3Glb.AFR_FRBORDER:
                     // The border flag is only ever sent as "1"; a false value is never sent.
                     if (FrBorder == false) break;
                     t.SetAttribute("frb", FrBorder ? "1" : "0");
                     break;
 
-                case (int)RD3.FRAME.ORIGINAL_WIDTH:
+                case (int)RD3Glb.AFR_ORGWIDTH:
                     if (OriginalWidth == 0 && nodef) return;
                     t.SetAttribute("orw", OriginalWidth.ToString());
                     break;
 
-                case (int)RD3.FRAME.ORIGINAL_HEIGHT:
+                case (int)RD3Glb.AFR_ORGHEIGHT:
                     if (OriginalHeight == 0 && nodef) return;
                     t.SetAttribute("orh", OriginalHeight.ToString());
                     break;
 
-                case (int)RD3.FRAME.P_CLASS:
+                case (int)RD3Glb.AFR_CLASSNAME:
                     if ((iClassName == null || iClassName.Length == 0) && nodef) return;
                     t.SetAttribute("cln", "" + iClassName);
                     break;

@@ -343,7 +343,7 @@ namespace com.obrivia.ids
                     }
                     // Truncation to MaxLength is skipped in find mode and in panel rows, so search
                     // criteria can be longer than the stored field.
-                    if (Parent.MaxLength > 0 && TextValue.Length > Parent.MaxLength && Parent.Parent.Status() != TBConstants.QRY_FIND && Parent.IdxPanel == 0)
+                    if (Parent.MaxLength > 0 && TextValue.Length > Parent.MaxLength && Parent.Parent.Status() != Glb.PS_QBE && Parent.IdxPanel == 0)
                     {
                         TextValue = TextValue.Substring(0, Parent.MaxLength);
                     }
@@ -353,7 +353,7 @@ namespace com.obrivia.ids
             String TV = TextValue;
             // In find mode the date text is left as typed, because it may hold criteria rather
             // than a single date.
-            if (Parent.Parent.Status() != TBConstants.QRY_FIND)
+            if (Parent.Parent.Status() != Glb.PS_QBE)
             {
                 if (Mask.Length > 0 && Glb.ClassDT(Parent.DataType) == Glb.DATA_CLASS_DATE)
                 {
@@ -401,7 +401,7 @@ namespace com.obrivia.ids
             Value = new IDVariant(TV);
             // The value-level mask takes precedence over the field mask when parsing dates.
             // Without any mask, the plain type conversion is used.
-            if (ValueType == IDVariant.DATETIME && Parent.Parent.Status() != TBConstants.QRY_FIND && (Mask.Length > 0 || Parent.Mask.Length > 0))
+            if (ValueType == IDVariant.DATETIME && Parent.Parent.Status() != Glb.PS_QBE && (Mask.Length > 0 || Parent.Mask.Length > 0))
             {
                 Value = IDL.ToDateTime(Value, new IDVariant(Mask.Length > 0 ? Mask : Parent.Mask));
             }
@@ -841,7 +841,7 @@ namespace com.obrivia.ids
         public String GetRD3Ident()
         {
             int recNr = Parent.Parent.bQueries(0).GetAttRecNumber();
-            if (recNr == 0 || Parent.Parent.Status() == TBConstants.QRY_FIND)
+            if (recNr == 0 || Parent.Parent.Status() == Glb.PS_QBE)
             {
                 recNr = 1;
             }
@@ -1080,8 +1080,8 @@ namespace com.obrivia.ids
 				    int idxVisStyle = VisualStyle == -1 ? Parent.VisualStyle : VisualStyle;
 				    bool isOldIE = Parent.Parent.MainFrm.BrowserInfo(false) == 1 && Parent.Parent.MainFrm.BrowserInfo(true) < 10 || Parent.Parent.MainFrm.BrowserInfo(false) == 3 && Parent.Parent.MainFrm.BrowserInfo(true) < 6;
 				    // In find mode an empty combo shows the "all" marker instead of blank text.
-				    if (Parent.Parent.Status() == TBConstants.QRY_FIND && s.Length == 0 && !isOldIE && Parent.ValueList != null
-						    && Parent.ValueList.Count > 0 && Parent.Parent.VS.ControlType(idxVisStyle) == IDVisualInterface.VCT_COMBOBOX)
+				    if (Parent.Parent.Status() == Glb.PS_QBE && s.Length == 0 && !isOldIE && Parent.ValueList != null
+						    && Parent.ValueList.Count > 0 && Parent.Parent.VS.ControlType(idxVisStyle) == Glb.VISCTRL_COMBO)
 				    {
 					    t.SetAttribute(IDRenderDifferences.RD3_ATT_TXT, IDRenderDifferences.RD3_TXT_ALL);
 						    return;
@@ -1097,7 +1097,7 @@ namespace com.obrivia.ids
 				    // Without a decimal dot, floating values use a comma, so 1.5 is sent as "1,5".
 				    if ((Parent.Flags & Glb.FLD_VALUESOURCE) != 0 || (Parent.ValueList != null && Parent.ValueList.Count > 0))
 				    {
-					    if (Parent.Parent.Status() != TBConstants.QRY_FIND || !Parent.iMultiCriteria) {	
+					    if (Parent.Parent.Status() != Glb.PS_QBE || !Parent.iMultiCriteria) {	
 						    s = Value.ToString();
 						    if (!Parent.Parent.MainFrm.UseDecimalDot() && (Value.Type == IDVariant.FLOAT || Value.Type == IDVariant.DOUBLE))
 							    s = s.Replace('.', ',');
@@ -1107,7 +1107,7 @@ namespace com.obrivia.ids
 				    if (!valueListText)
 				    {
 					    int viewStyle = VisualStyle == -1 ? Parent.VisualStyle : VisualStyle;
-				        bool pswfl = (Parent.Parent.VS.Flags(viewStyle) & IDVisualInterface.FL_PSWFORM) != 0;
+				        bool pswfl = (Parent.Parent.VS.Flags(viewStyle) & Glb.FL_VIS_PASSWORD) != 0;
 					    if (pswfl)
 					    {
 						    if (s.Length > 0)
@@ -1144,7 +1144,7 @@ namespace com.obrivia.ids
 						    if (Parent.Parent.MainFrm != null)
 						    {
 							    int browserClass = Parent.Parent.MainFrm.BrowserClass;
-							    if (browserClass == TBConstants.BR_NETSCAPE || browserClass == TBConstants.BR_OLDMOZILLA)
+							    if (browserClass == Glb.BRWCLS_FIREFOX || browserClass == Glb.BRWCLS_FIREFOX)
 							    {
 								    s = s.Replace("\r\n", "\n");
 							    }
@@ -1211,7 +1211,7 @@ namespace com.obrivia.ids
 		    case Glb.RD3_ATT_IDX:
 			    {
 				    int recNr = Parent.Parent.bQueries(0).GetAttRecNumber();
-				    if (recNr == 0 || Parent.Parent.Status() == TBConstants.QRY_FIND)
+				    if (recNr == 0 || Parent.Parent.Status() == Glb.PS_QBE)
 				    {
 					    recNr = 1;
                     }
@@ -1228,7 +1228,7 @@ namespace com.obrivia.ids
 			    bool isRowInserted = false;
 			    if (!isRowErrComplete)
 			    {
-				    if (Parent.Parent.Status() == TBConstants.QRY_MULT)
+				    if (Parent.Parent.Status() == Glb.PS_UPDATE)
 			    	{
 					    isRowModified = Parent.Parent.IsRowModified(Index);
 				    }
@@ -1241,7 +1241,7 @@ namespace com.obrivia.ids
                         }
                     }
 			    }
-			    if (Parent.Parent.Status() != TBConstants.QRY_MULT)
+			    if (Parent.Parent.Status() != Glb.PS_UPDATE)
 			    {
 				    IDDocument rowDocDB = Parent.Parent.GetDocument(Index);
 				    if (rowDocDB != null)

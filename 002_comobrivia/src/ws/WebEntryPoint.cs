@@ -201,7 +201,7 @@ namespace com.obrivia.ws
 			if (LibName.Equals(""))
 				return this.GetType().Assembly;
 			if (LibName.IndexOf('\\') == -1 && LibName.IndexOf('/') == -1) // not absolute path
-				LibName = RealPath + @"\Bin\" + LibName;
+				LibName = Path.Combine(RealPath, "bin", LibName);
 			return Assembly.LoadFrom(LibName);
 		}
 		
@@ -449,11 +449,11 @@ namespace com.obrivia.ws
 		public string ID_ReceiveFileINT(byte[] FileData, string Extension)
 		{
 			DTTObj.AddRequest(this, true);
-			string tmpFile = RealPath + "\\" + new GUID().ToString() + "." + Extension;
+			string tmpFile = Path.Combine(RealPath, new GUID().ToString() + "." + Extension);
 			IDVariant tmpFileVar = new IDVariant(tmpFile);
 			IDVariant allow = new IDVariant();
 			OnFileOperation(new IDVariant("RECEIVE"), tmpFileVar, allow);
-			if (!allow.isFalse() && (allow.Type != IDVariant.VAR_NULL || IsInsideRealPath(tmpFileVar.stringValue())))
+			if ((allow.Type == IDVariant.VAR_NULL || !allow.isFalse()) && (allow.Type != IDVariant.VAR_NULL || IsInsideRealPath(tmpFileVar.stringValue())))
 				File.WriteAllBytes(tmpFileVar.stringValue(), FileData);
 			else {
 				tmpFileVar = new IDVariant();
@@ -470,7 +470,7 @@ namespace com.obrivia.ws
 			IDVariant allow = new IDVariant();
 			OnFileOperation(new IDVariant("SEND"), fileNameVar, allow);
 			byte[] ris;
-			if (!allow.isFalse() && (allow.Type != IDVariant.VAR_NULL || IsInsideRealPath(fileNameVar.stringValue()))) {
+			if ((allow.Type == IDVariant.VAR_NULL || !allow.isFalse()) && (allow.Type != IDVariant.VAR_NULL || IsInsideRealPath(fileNameVar.stringValue()))) {
 				ris = File.ReadAllBytes(fileNameVar.stringValue());
 			} else {
 				ris = new byte[0];

@@ -82,7 +82,7 @@ namespace com.obrivia.ws
 				{
 					fileExt = "";
 				}
-				Dest = Dest + "\\" + new GUID().ToString() + "." + fileExt;
+				Dest = System.IO.Path.Combine(Dest, new GUID().ToString() + "." + fileExt);
 			}
 			System.IO.File.WriteAllBytes(Dest, FileData);
 			return new IDVariant(Dest);

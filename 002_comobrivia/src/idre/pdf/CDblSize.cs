@@ -1,6 +1,3 @@
-using java.lang;
-using java.security;
-using java.awt;
 
 namespace com.obrivia.idre.pdf
 {

@@ -27,7 +27,7 @@ namespace com.obrivia.idre.pdf
 				Text = "[ ";
 				// Text.Length is used as the byte count, which matches only while the encoding
 				// writes one byte per character.
-				mem.Write(System.Text.Encoding.Default.GetBytes(Text), 0, Text.Length);
+				mem.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Text), 0, Text.Length);
                 for (int i = 0; i < this.ObjArray.Count; i++)
                 {
                     // A single space separates elements; none goes before the first.
@@ -38,7 +38,7 @@ namespace com.obrivia.idre.pdf
                 }
 
 				Text = " ]";
-				mem.Write(System.Text.Encoding.Default.GetBytes(Text), 0, Text.Length);
+				mem.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Text), 0, Text.Length);
 				mem.Flush();
 				// DataSize and Data are set together so callers can write Data with DataSize as
 				// the length.

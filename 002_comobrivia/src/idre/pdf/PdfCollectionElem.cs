@@ -110,7 +110,7 @@ namespace com.obrivia.idre.pdf
 					ar.Write((byte[]) this.Value, 0, this.ValueLen);
 					return;
 			}
-			ar.Write(System.Text.Encoding.Default.GetBytes(s), 0, s.Length);
+			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(s), 0, s.Length);
 		}
 
 		/// <summary>

@@ -28,7 +28,7 @@ namespace com.obrivia.idre.pdf
 				String Text;
 				MemoryStream mem = new MemoryStream();
 				Text = "<< ";
-				mem.Write(System.Text.Encoding.Default.GetBytes(Text), 0, Text.Length);
+				mem.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Text), 0, Text.Length);
 				System.Collections.IEnumerator Enum = this.Dictionary.Keys.GetEnumerator();
 				// Hashtable order is not fixed, so entry order in the output can vary between
 				// runs.
@@ -40,13 +40,13 @@ namespace com.obrivia.idre.pdf
 					// Keys are written as given, so they must already carry the leading slash of a
 					// PDF name.
 					Text = NextKey + " ";
-					mem.Write(System.Text.Encoding.Default.GetBytes(Text), 0, Text.Length);
+					mem.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Text), 0, Text.Length);
 					Val.WriteData(mem);
-					mem.Write(System.Text.Encoding.Default.GetBytes("\n"), 0, com.obrivia.idre.pdf.PdfDocument.CR_LEN);
+					mem.Write(System.Text.Encoding.GetEncoding(1252).GetBytes("\n"), 0, com.obrivia.idre.pdf.PdfDocument.CR_LEN);
 				}
 
 				Text = ">>";
-				mem.Write(System.Text.Encoding.Default.GetBytes(Text), 0, Text.Length);
+				mem.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Text), 0, Text.Length);
 				mem.Flush();
 				this.DataSize = (int) mem.Length;
 				this.Data = mem.ToArray();

@@ -442,7 +442,7 @@ namespace com.obrivia.idre.pdf
 			String Str = "%PDF-" + Version.ToString(@"0.0", nfi) + CR;
 			// The byte count is taken from the string length, which matches only while the header
 			// stays plain ASCII.
-			ar.Write(System.Text.Encoding.Default.GetBytes(Str), 0, Str.Length);
+			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Str), 0, Str.Length);
 
 			// comment that also allows to detect binary files (4 signal bytes >= 128)
 			ar.WriteByte(0x25);		// "%"
@@ -454,7 +454,7 @@ namespace com.obrivia.idre.pdf
 			ar.WriteByte(0xD3);
 			// The line is closed with the same single-character line end used elsewhere in the
 			// file.
-			ar.Write(System.Text.Encoding.Default.GetBytes(CR), 0, CR.Length);
+			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(CR), 0, CR.Length);
 		}
 
 		/// <summary>
@@ -473,20 +473,20 @@ namespace com.obrivia.idre.pdf
 			String Str = "xref" + CR;
 			// LastXREFPos points to the start of this "xref" keyword, which is the offset the
 			// trailer must report.
-			ar.Write(System.Text.Encoding.Default.GetBytes(Str), 0, Str.Length);
+			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Str), 0, Str.Length);
 
 			// XREF item string
 			Str = "0 " + (LastID+1) + CR;
 			// One subsection starting at object 0 with LastID + 1 entries: entry 0 plus one entry
 			// per numbered object. With 3 objects this writes "0 4".
-			ar.Write(System.Text.Encoding.Default.GetBytes(Str), 0, Str.Length);
+			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Str), 0, Str.Length);
 	
 			// empty item at index 0 marking the beginning of the free list
 			Str = "0000000000 65536 f\r\n";
 			// Each entry is exactly 20 bytes: 10 digits, space, 5 digits, space, one letter, then
 			// CR LF. The CR LF ending here is required for that fixed width, unlike the "\n" used
 			// elsewhere.
-			ar.Write(System.Text.Encoding.Default.GetBytes(Str), 0, Str.Length);
+			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Str), 0, Str.Length);
 
 			IEnumerator Enum = Children.GetEnumerator();
 			while (Enum.MoveNext())
@@ -497,7 +497,7 @@ namespace com.obrivia.idre.pdf
 
 				// xref object string
 				Str = obj.PosOnFile.ToString("0000000000") + " 00000 n\r\n";
-				ar.Write(System.Text.Encoding.Default.GetBytes(Str), 0, Str.Length);
+				ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Str), 0, Str.Length);
 			}
 		}
 
@@ -513,7 +513,7 @@ namespace com.obrivia.idre.pdf
 
 			// "trailer" string
 			String Str = "trailer" + CR;
-			ar.Write(System.Text.Encoding.Default.GetBytes(Str), 0, Str.Length);
+			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Str), 0, Str.Length);
 
             // formatting Trailer (correct references)
             Trailer.FormatObject();
@@ -523,11 +523,11 @@ namespace com.obrivia.idre.pdf
 
 			// position of XREF table within the file
 			Str = CR + "startxref" + CR + LastXREFPos + CR;
-			ar.Write(System.Text.Encoding.Default.GetBytes(Str), 0, Str.Length);
+			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Str), 0, Str.Length);
 
 			// "%%EOF" string (end of document)
 			Str = "%%EOF" + CR;
-			ar.Write(System.Text.Encoding.Default.GetBytes(Str), 0, Str.Length);
+			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Str), 0, Str.Length);
 		}
 
 		/// <summary>
@@ -2032,10 +2032,10 @@ namespace com.obrivia.idre.pdf
 			obj.Add("/Rect", Rect);
 			// The rectangle is stored as two corners: X = 100, Y = 200, Width = 50, Height = 20
 			// gives [100 200 150 220].
-			Rect.Add((float) X);
-			Rect.Add((float) Y);
-			Rect.Add((float) (X + Width));
-			Rect.Add((float) (Y + Height));
+			Rect.Add((float) X, false);
+			Rect.Add((float) Y, false);
+			Rect.Add((float) (X + Width), false);
+			Rect.Add((float) (Y + Height), false);
 
 			PdfDictionary URLDef = new PdfDictionary();
 			// The URI action is stored inline in the annotation, not as a separate object.

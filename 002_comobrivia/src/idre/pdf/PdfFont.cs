@@ -7,7 +7,6 @@ using System.Collections;
 using System.Text;
 using System.IO;
 using System.Globalization;
-using com.obrivia.idre.pdf.visual;
 
 
 namespace com.obrivia.idre.pdf
@@ -354,7 +353,7 @@ namespace com.obrivia.idre.pdf
 						int fmt = PdfObject.GetSHORT(fntStream, true);
 						if (fmt == 4)
 						{
-							int cmaplen = PdfObject.GetSHORT(fntStream, true);
+							int cmaplen = PdfObject.GetSHORT(fntStream, true) & 0xFFFF;
 							fntStream.Seek(2, System.IO.SeekOrigin.Current); // reserved
 							int cmapsegcnt = PdfObject.GetSHORT(fntStream, true) / 2;
 
@@ -377,9 +376,9 @@ namespace com.obrivia.idre.pdf
 							for (int i = 0; i < cmapsegcnt; i++)
 							{
 								startcount[i] = (int) PdfObject.GetSHORT(fntStream, true);
-								if (endcount[i] < 0)
+								if (startcount[i] < 0)
 								{
-									endcount[i] = endcount[i] + System.UInt16.MaxValue + 1;
+									startcount[i] = startcount[i] + System.UInt16.MaxValue + 1;
 								}
 							}
 							
@@ -1088,7 +1087,7 @@ namespace com.obrivia.idre.pdf
 				return;
 			}
 			System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(path);
-			System.IO.FileSystemInfo[] dir = di.GetFileSystemInfos("*.TTF");
+			System.IO.FileSystemInfo[] dir = di.GetFileSystemInfos("*.*");
 
 			if (dir == null) { return; }
 
@@ -1166,6 +1165,7 @@ namespace com.obrivia.idre.pdf
             else
             {
                 ArrayList fntfamily = (ArrayList)FontsMap[FontName];
+                if (fntfamily == null) fntfamily = (ArrayList)FontsMap[FontName.Replace("Arial", "Liberation Sans").Replace("Times New Roman", "Liberation Serif").Replace("Courier New", "Liberation Mono")];
                 if (fntfamily != null)
                 {
                     IEnumerator et = fntfamily.GetEnumerator();
@@ -1454,7 +1454,7 @@ namespace com.obrivia.idre.pdf
 				toUni.Append("CMapName currentdict /CMap defineresource pop\n");
 				toUni.Append("end end");
 				
-				ToUnicode.Data = System.Text.Encoding.Default.GetBytes(toUni.ToString());
+				ToUnicode.Data = System.Text.Encoding.GetEncoding(1252).GetBytes(toUni.ToString());
 				ToUnicode.DataSize = ToUnicode.Data.Length;
 				ToUnicode.HasStream = true;
 				ToUnicode.Dict.Add("/Length", ToUnicode.DataSize);

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Globalization;
-using com.obrivia.util;
 
 namespace com.obrivia.idre.pdf
 {
@@ -125,7 +124,7 @@ namespace com.obrivia.idre.pdf
 
 			if (CurrentLen > 0)
 			{
-				CharData = Encoding.Default.GetBytes("\n");
+				CharData = Encoding.GetEncoding(1252).GetBytes("\n");
 				Buffer.BlockCopy(CharData, 0, Data, CurrentLen, CharData.Length); 
 				CurrentLen += PdfDocument.CR_LEN;
 			}

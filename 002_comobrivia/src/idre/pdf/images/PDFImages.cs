@@ -729,8 +729,8 @@ namespace com.obrivia.idre.pdf.images
             int num2 = 0;
             int num3 = 0;
             float single = 1f;
-            java.util.zip.Inflater inflater = new java.util.zip.Inflater();
-            sbyte[] numArray = null;
+            MemoryStream idat = new MemoryStream();
+            byte[] numArray = null;
             int width = 0;
             int num4 = 0;
             bool flag = false;
@@ -847,12 +847,9 @@ namespace com.obrivia.idre.pdf.images
                                     throw new Exception(string.Concat(new object[] { "[Png::Init] IDAT table: Image too large (", this.Width, "x", this.Height, ")" }));
                                 }
                                 width = (int)bufferSize;
-                                numArray = new sbyte[width];
+                                numArray = new byte[width];
                             }
-                            sbyte[] len = new sbyte[pngChunk.Len];
-                            Buffer.BlockCopy(pngChunk.DataBytes, 0, len, 0, pngChunk.Len);
-                            inflater.setInput(len);
-                            num4 += inflater.inflate(numArray, num4, (int)numArray.Length - num4);
+                            idat.Write(pngChunk.DataBytes, 0, pngChunk.Len);
                             break;
                         }
                     case 1732332865:
@@ -918,7 +915,7 @@ namespace com.obrivia.idre.pdf.images
                         }
                 }
             }
-            inflater.end();
+            if (numArray != null) { idat.Position = 2; System.IO.Compression.DeflateStream z = new System.IO.Compression.DeflateStream(idat, System.IO.Compression.CompressionMode.Decompress); for (int n; num4 < numArray.Length && (n = z.Read(numArray, num4, numArray.Length - num4)) > 0; ) num4 += n; }
             if (numArray == null || ((long)this.Width * 3 + 1) * (long)this.Height > (long)numArray.Length)
             {
                 throw new Exception("[Png::Init] Image data missing or too short");
