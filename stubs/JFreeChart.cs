@@ -331,7 +331,10 @@ namespace org.jfree.chart.title
 				{
 					float ix = lr.X + (float)margin.left + pad / 2 + at[i].X, iy = lr.Y + (float)margin.top + 1 + at[i].Y;
 					SD.RectangleF br = new SD.RectangleF(ix, iy + (lineH - box) / 2, box, box);
-					using (SD.Brush b = items[i].Value.ToBrush(br)) g.FillRectangle(b, br);
+					// A gradient is shown from its start to its end colour across the box.
+					java.awt.GradientPaint gp = items[i].Value as java.awt.GradientPaint;
+					java.awt.Paint p = gp == null ? items[i].Value : new java.awt.GradientPaint(br.Left, br.Top, gp.c1, br.Left, br.Bottom, gp.c2);
+					using (SD.Brush b = p.ToBrush(br)) g.FillRectangle(b, br);
 					g.DrawString(items[i].Key, itemFont, tb, ix + box + 4, iy);
 				}
 			return new SD.RectangleF(rest.X, rest.Y, Math.Max(rest.Width, 1), Math.Max(rest.Height, 1));
