@@ -980,7 +980,7 @@ namespace com.obrivia {
                 IDVariant arg = (IDVariant)iter.Current;
                 var dt = DbType.AnsiString;
                 switch (arg.Type) {
-                    case 0: dt = DbType.String; break;
+                    case 0: dt = DBType == Glb.DBC_POSTGRES ? DbType.Object : DbType.String; break;
                     case 1: dt = DbType.Int32; break;
                     case 3: dt = DbType.DateTime; break;
                     case 5: dt = DbType.String; break;

@@ -22,7 +22,7 @@ namespace com.obrivia
         
         public static bool ConvertNullToValue = false;
         public static string DefaultDateMask = "dd/MM/yyyy";
-        public static string DefaultTimeMask = "hh:mm";
+        public static string DefaultTimeMask = "HH:mm";
         public static readonly IDVariant TRUE = new IDVariant(-1L);
         public static readonly IDVariant FALSE = new IDVariant(0L);
         

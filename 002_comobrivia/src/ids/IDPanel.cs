@@ -187,6 +187,7 @@ namespace com.obrivia.ids
 			iStatus = (int) Glb.PS_NONE;
 			InitStatus = (int) Glb.INITST_SEARCH;
 			MainFrm = w;
+			VS = w.VisualStyleList;
 			Parent = p;
 			FrIndex = idx;
 			Code = c;
