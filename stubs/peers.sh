@@ -63,8 +63,10 @@ if [ ! -f "$dir/apns-server.pfx" ]; then
   openssl pkcs12 -export -legacy -out "$dir/apns-server.pfx" -inkey "$dir/apns-server.key" -in "$dir/apns-server.crt" -passout pass:pw
   openssl req -x509 -newkey rsa:2048 -nodes -keyout "$dir/apns-client.key" -out "$dir/apns-client.crt" -days 30 -subj "/CN=pushclient" 2>/dev/null
   openssl pkcs12 -export -legacy -out "$dir/apns-client.pfx" -inkey "$dir/apns-client.key" -in "$dir/apns-client.crt" -passout pass:pw
-  cert-sync --quiet --user "$dir/apns-server.crt"
 fi
+# Mono keeps one trusted certificate a subject: drop an earlier CN=localhost before trusting this one.
+rm -f ~/.config/.mono/new-certs/Trust/$(openssl x509 -subject_hash -noout -in "$dir/apns-server.crt").0
+cert-sync --quiet --user "$dir/apns-server.crt"
 
 for port in 2121 2222; do
   for i in $(seq 50); do (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.1; done
