@@ -301,18 +301,18 @@ namespace com.obrivia.ids
                 return true;
             }
 
-            int ValueType = Glb.TYP_STRING;
+            int ValueType = IDVariant.STRING;
             switch (Parent.DataType)
             {
                 case Glb.TYP_INTEGER:
-                    ValueType = Glb.TYP_INTEGER;
+                    ValueType = IDVariant.INTEGER;
                     break;
                 case Glb.TYP_SINGLE:
-                    ValueType = Glb.TYP_SINGLE;
+                    ValueType = IDVariant.FLOAT;
                     break;
                 case Glb.TYP_CURRENCY:
                 case Glb.TYP_DOUBLE:
-                    ValueType = Glb.TYP_DOUBLE;
+                    ValueType = IDVariant.DOUBLE;
                     break;
                 case Glb.TYP_TIME:
                 case Glb.TYP_DATE:

@@ -1,0 +1,1 @@
+<%@ Application Inherits="com.obrivia.ids.WebApplication" %>

@@ -1,0 +1,43 @@
+using System;
+using com.obrivia;
+using com.obrivia.ids;
+
+namespace example
+{
+	/// <summary>
+	/// The in-memory database of the example: a record table for a database panel, holding its
+	/// current row (PRODUCTS, CATEGORIES, NOTESREC), and NOTES, the rows of the notes panel.
+	/// </summary>
+	[Serializable]
+	public class ExampleImdb : ImdbInit
+	{
+		public const int TBL_PRODUCTS = 0;
+		public const int TBL_CATEGORIES = 1;
+		public const int TBL_NOTES = 2;
+		public const int TBL_NOTESREC = 3;
+
+		public ExampleImdb(WebEntryPoint p) : base(p)
+		{
+			IMDB.set_DBSize(4);
+			AddTable(TBL_PRODUCTS, "PRODUCTS", ProductsPanel.Codes, ProductsPanel.Types);
+			IMDB.TblAddNew(TBL_PRODUCTS, 0);
+			AddTable(TBL_CATEGORIES, "CATEGORIES", CategoriesPanel.Codes, CategoriesPanel.Types);
+			IMDB.TblAddNew(TBL_CATEGORIES, 0);
+			AddTable(TBL_NOTES, "NOTES", NotesPanel.Codes, NotesPanel.Types);
+			NotesPanel.Fill(IMDB);
+			AddTable(TBL_NOTESREC, "NOTESREC", NotesPanel.Codes, NotesPanel.Types);
+			IMDB.TblAddNew(TBL_NOTESREC, 0);
+		}
+
+		private void AddTable(int Tbl, string Code, string[] Fields, int[] Types)
+		{
+			IMDB.set_TblCode(Tbl, Code);
+			IMDB.set_TblNumField(Tbl, Fields.Length);
+			for (int i = 0; i < Fields.Length; i++)
+			{
+				IMDB.set_FldCode(Tbl, i, Fields[i]);
+				IMDB.SetFldParams(Tbl, i, Types[i], Types[i] == Glb.DT_CHAR ? 80 : 10, Types[i] == Glb.DT_NUM_CURRENCY ? 2 : 0);
+			}
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using System;
+using com.obrivia;
+using com.obrivia.ids;
+
+namespace example
+{
+	/// <summary>
+	/// The products form: one frame, where the products panel goes.
+	/// </summary>
+	[Serializable]
+	public class ProductsForm : WebForm
+	{
+		public ProductsForm()
+		{
+			FormIdx = App.FRM_PRODUCTS;
+			RTCGuid = "5A0E2C61-8B3F-4C7A-A1D2-7E6F90B3C101";
+		}
+
+		public override void Init(WebEntryPoint p, bool flMulti, bool flSubForm)
+		{
+			base.Init(p, flMulti, flSubForm);
+			set_Caption(new IDVariant("Products"));
+			Frames = new AFrame[2];
+			Frames[1] = new AFrame(1);
+			Frames[1].Parent = this;
+			Frames[1].Caption = "Products";
+			Frames[1].Content = ProductsPanel.Create((App) p, this, 1);
+			UpdateControls(); // the panels start with their rows
+		}
+
+		/// <summary>
+		/// The in-memory data changed (or the form was opened): the panels follow it.
+		/// </summary>
+		public override void UpdateControls()
+		{
+			base.UpdateControls();
+			((IDPanel) Frames[1].Content).UpdatePanel(MainFrm);
+		}
+	}
+}
