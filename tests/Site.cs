@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace comobrivia.Tests
@@ -14,21 +15,28 @@ namespace comobrivia.Tests
     public class SiteFixture : IDisposable
     {
         public readonly string BaseUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("PORT") ?? "8080") + "/";
-        static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        static readonly string Root = Path.GetFullPath(Path.Combine(SourceDir(), ".."));
+        /// <summary>The site's folder: the repository's example/, or EXAMPLE_DIR (a built copy of it).</summary>
+        static readonly string Example = Environment.GetEnvironmentVariable("EXAMPLE_DIR") ?? Path.Combine(Root, "example");
 
         public SiteFixture()
         {
-            Run("example/start.sh");
+            Run(Path.Combine(Example, "start.sh"));
         }
 
         public void Dispose()
         {
-            Run("example/stop.sh");
+            Run(Path.Combine(Example, "stop.sh"));
+        }
+
+        static string SourceDir([CallerFilePath] string file = "")
+        {
+            return Path.GetDirectoryName(file);
         }
 
         static void Run(string script)
         {
-            var psi = new ProcessStartInfo("bash", script) { WorkingDirectory = Root, UseShellExecute = false };
+            var psi = new ProcessStartInfo("bash", script) { WorkingDirectory = Example, UseShellExecute = false };
             psi.EnvironmentVariables["NO_BUILD"] = "1";
             using (var p = Process.Start(psi))
                 p.WaitForExit();

@@ -36,11 +36,11 @@ namespace example
 		{
 			IDVer = "21.5.8300";
 			iParamsObj = new Params();
-			ParamsObj().MAX_FORMS = 2;
-			ParamsObj().MAX_COMMAND_SETS = 1;
-			ParamsObj().MAX_COMMANDS = 2;
-			ParamsObj().MAX_INDICATORS = 0;
-			ParamsObj().MAX_TIMERS = 0;
+			ParamsObj().MAX_FORMS = 60;
+			ParamsObj().MAX_COMMAND_SETS = 10;
+			ParamsObj().MAX_COMMANDS = 60;
+			ParamsObj().MAX_INDICATORS = 5;
+			ParamsObj().MAX_TIMERS = 5;
 			// Classic HTML: the RD3 browser files are not part of the example.
 			ParamsObj().UseRD = false;
 			ParamsObj().UseRD3 = false;
