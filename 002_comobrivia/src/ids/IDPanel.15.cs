@@ -412,11 +412,11 @@ namespace com.obrivia.ids
 				{						
 					if(MainFrm.ParamsObj().Theme.Equals("classic"))
 					{
-						first = (yp > 0); 
+						first = (yp > 6); 
 					}
 					else
 					{
-						first = (yp < 1);
+						first = (yp < 6);
 					}
 				}
 				else
@@ -495,7 +495,7 @@ namespace com.obrivia.ids
 					{
 						// With grouping shown, clicking the border or description zone of the cell
 						// moves the field from grouping to sorting.
-						if((UseListQBEHeader() || HasListVisibilityControl() ) && (yp == 2 || yp == 3))
+						if((UseListQBEHeader() || HasListVisibilityControl() ) && (yp == -1 || yp == -2))
 						{
 							RemoveFromGroupingList(fldidx);
 							AddToSortList(fldidx, first);
