@@ -39,7 +39,11 @@ namespace comobrivia.Tests
             var psi = new ProcessStartInfo("bash", script) { WorkingDirectory = Example, UseShellExecute = false };
             psi.EnvironmentVariables["NO_BUILD"] = "1";
             using (var p = Process.Start(psi))
+            {
                 p.WaitForExit();
+                if (p.ExitCode != 0)
+                    throw new InvalidOperationException(script + " failed with exit code " + p.ExitCode);
+            }
         }
 
         /// <summary>A new browser: its own cookie jar, so its own session.</summary>
