@@ -46,10 +46,14 @@ http {
     listen 127.0.0.1:$PORT;
     root $EX;
     # The site's sources, settings and binaries are ASP.NET's to refuse, never served as files.
-    location ~ ^/(bin|obj|src|App_Code|App_Data)/ {
+    location ~ ^/(bin|obj|src|component|App_Code|App_Data)/ {
       $MONO
     }
     location ~* \.(config|asax|cs|csproj|sql|sh|dll|pdb)\$ {
+      $MONO
+    }
+    # Web services (.asmx: their code is compiled and answered by ASP.NET).
+    location ~* \.asmx\$ {
       $MONO
     }
     location = /favicon.ico {

@@ -2484,6 +2484,7 @@ namespace com.obrivia
 	        if ((RecordRunning || TestRunning))
 	        {
 		        SaveSession(flSaveBlob,true, false);
+		        MainFrm = w; // SaveSession lets go of it; UpdateFlags and the trace below still use it
 		        if (DB != null && TestRunning)
 		        {
 			        UpdateFlags();
@@ -3569,6 +3570,7 @@ namespace com.obrivia
                 return;
             }
             ComputeDiff(RefDTTObj, this);
+            SnapshotLoaded = true; // as OpenDebugWindow: the loaded sessions are shown by the debug window
             Render(w, "");
             MainFrm = null;
         }

@@ -203,7 +203,7 @@ namespace com.obrivia
       switch (Format)
       {
         case FT_XML:
-          StringWriter sw = new StringWriter();
+          StringWriter sw = new Utf8StringWriter();
           XMLdoc.Save(sw);
           sw.Close();
           if (FromJSON)
@@ -220,6 +220,9 @@ namespace com.obrivia
           return "";
       }
     }
+
+    // The text is sent and stored as UTF-8, so its declaration says utf-8 (not a StringWriter's utf-16).
+    private class Utf8StringWriter : StringWriter { public override Encoding Encoding { get { return Encoding.UTF8; } } }
 
     public void SaveToStream(StreamWriter outstr)
     {

@@ -16,16 +16,25 @@ namespace example
 	/// a case in CreateFormByIndex, and a menu command (raise MAX_COMMANDS) in InitCommands.
 	/// </summary>
 	[Serializable]
-	public class App : WebEntryPoint
+	public partial class App : WebEntryPoint
 	{
 		// Forms
 		public const int FRM_PRODUCTS = 1;
 		public const int FRM_CATEGORIES = 2;
+		public const int FRM_TREE = 10;
+		public const int FRM_TABS = 11;
 		// Command sets
 		public const int CMS_MAIN = 1;
+		public const int CMS_FRAMES = 2;
 		// Commands
 		public const int CMD_PRODUCTS = 1;
 		public const int CMD_CATEGORIES = 2;
+		public const int CMD_TREE = 10;
+		public const int CMD_TABS = 11;
+		public const int CMD_PREVPAGE = 12;
+		public const int CMD_NEXTPAGE = 13;
+		public const int CMD_PRINT = 14;
+		public const int CMD_LIBRARY = 15;
 
 		/// <summary>
 		/// The example's PostgreSQL database, its connection string from the appSetting "ExampleDB".
@@ -41,6 +50,7 @@ namespace example
 			ParamsObj().MAX_COMMANDS = 60;
 			ParamsObj().MAX_INDICATORS = 5;
 			ParamsObj().MAX_TIMERS = 5;
+			ParamsObj().EnableVoice = true;
 			// Classic HTML: the RD3 browser files are not part of the example.
 			ParamsObj().UseRD = false;
 			ParamsObj().UseRD3 = false;
@@ -59,10 +69,21 @@ namespace example
 			IMDB = IwImdb.IMDB;
 
 			ExampleDB = new IDBObject(WebConfigurationManager.AppSettings["ExampleDB"] ?? "", "", "", Glb.DBT_POSTG8);
+			// Translations and customisation from the example's database (rtc.sql)
+			RTCObj.AppGuid = "6D3B9E20-4A7C-4F18-B2E5-8C1D0A9F3E00";
+			RTCObj.DB = ExampleDB.GetDB();
+			RTCObj.Enabled = true;
+			// The admin channel (HandleComRequest) answers when the appSetting "ComPassword" is set.
+			set_ComPassword(WebConfigurationManager.AppSettings["ComPassword"] ?? "");
 
 			set_Caption(new IDVariant("Obrivia Example"));
 			InitCommands();
 			InitRoles();
+			InitWeb();
+			InitWebServices();
+			InitReports();
+			InitDocuments();
+			InitDtt();
 		}
 
 		public override WebEntryPoint CreateWEP()
@@ -95,6 +116,37 @@ namespace example
 			CmdObj.CmdSets[CMS_MAIN] = cms;
 			AddCommand(cms, CMD_PRODUCTS, "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C02", "PRODUCTS", "Products", "Opens the products form");
 			AddCommand(cms, CMD_CATEGORIES, "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C03", "CATEGORIES", "Categories", "Opens the categories form");
+
+			// Frames: a menu opening the tree and the tabbed view; the tabbed view's button bar
+			// shows this set, where the commands bound to that form (not in the menu) move its pages
+			ACommand frm = new ACommand();
+			frm.Index = CMS_FRAMES;
+			frm.iGuid = "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E01";
+			frm.Code = "FramesMenu";
+			frm.Caption = "Frames";
+			frm.ToolTip = "Trees, tabs, graphs";
+			frm.IsCmdSet = true;
+			frm.IsMenu = true;
+			frm.Level = 1;
+			frm.Expanded = true;
+			frm.SetNumCommands(6);
+			frm.InitStatus(true, true, false);
+			CmdObj.CmdSets[CMS_FRAMES] = frm;
+			AddCommand(frm, CMD_TREE, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E02", "TREE", "Catalogue tree", "Opens the catalogue tree");
+			AddCommand(frm, CMD_TABS, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E03", "TABS", "Chart", "Opens the tabbed view with the chart");
+			AddCommand(frm, CMD_PREVPAGE, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E04", "PREVPAGE", "Previous page", "Shows the previous page");
+			AddCommand(frm, CMD_NEXTPAGE, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E05", "NEXTPAGE", "Next page", "Shows the next page");
+			AddCommand(frm, CMD_PRINT, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E06", "PRINT", "Print", "Prints the chart (PDF print queue)");
+			AddCommand(frm, CMD_LIBRARY, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E07", "LIBRARY", "Chart library", "Draws the chart with the next library");
+			for (int i = CMD_TREE; i <= CMD_LIBRARY; i++)
+			{
+				CmdObj.CmdLin[i].Width = 100;
+				if (i >= CMD_PREVPAGE)
+				{
+					CmdObj.CmdLin[i].IsMenu = false;
+					CmdObj.CmdLin[i].IdxForm = FRM_TABS;
+				}
+			}
 		}
 
 		private void AddCommand(ACommand cms, int Index, string Guid, string Code, string Caption, string ToolTip)
@@ -135,6 +187,13 @@ namespace example
 				Directory.CreateDirectory(TempPath());
 			set_UserName(new IDVariant("user"));
 			set_UserRole(new IDVariant("USER"));
+			RolObj.ApplyRoles(0, null);
+			// Voice commands: DB/voice_eng.xml (the command words), DB/prjVoice.xml (the objects)
+			VoiceObj.Init();
+			SyncObject.SetSyncDB(ExampleDB);
+			SyncObject.AddDocToSync("Order");
+			SyncObject.AddDocToSync("OrderLine");
+			InitDocServices();
 		}
 
 		/// <summary>
@@ -143,6 +202,11 @@ namespace example
 		public override com.obrivia.doc.IDDocument CreateDocument(string ClassName, ArrayList compAlreadyNotified)
 		{
 			return Documents.Create(this, ClassName) ?? base.CreateDocument(ClassName, compAlreadyNotified);
+		}
+
+		public override com.obrivia.doc.IDDocument GetFromDNA(IDVariant DNA, bool FromCache, int NumLevel, bool SkipLoad)
+		{
+			return com.obrivia.doc.IDDocument.GetFromDNA(DNA, FromCache, NumLevel, this, getIMDB(), SkipLoad);
 		}
 
 		public override IDBObject GetDBObjByName(string Name)
@@ -156,6 +220,8 @@ namespace example
 		{
 			if (DB == ExampleDB.GetDB())
 				ExampleDB.DBO();
+			if (DttDB != null && DB == DttDB.GetDB())
+				DttDB.DBO();
 			base.OpenConnection(DB);
 		}
 
@@ -173,9 +239,33 @@ namespace example
 				case FRM_CATEGORIES:
 					f = new CategoriesForm();
 					break;
+				case FRM_TREE:
+					f = new FramesTreeForm();
+					break;
+				case FRM_TABS:
+					f = new FramesTabForm();
+					break;
+				case FRM_FILES:
+					f = new WebFilesForm();
+					break;
+				case FRM_REPORTBOOK:
+					f = new ReportsBookForm();
+					break;
+				case FRM_REPORTSOURCES:
+					f = new ReportsSourcesForm();
+					break;
+				case FRM_ORDERS:
+					f = new DocumentsOrdersForm();
+					break;
+				case FRM_CONTACTS:
+					f = new DocumentsContactsForm();
+					break;
 			}
 			if (f != null)
+			{
 				f.Init(this, false, false);
+				f.RTCReset();
+			}
 			return f;
 		}
 
@@ -211,6 +301,43 @@ namespace example
 						break;
 					case CMD_CATEGORIES:
 						Show(FRM_CATEGORIES, Glb.FRM_MAIN);
+						break;
+					case CMD_TREE:
+						Show(FRM_TREE, Glb.FRM_MAIN);
+						break;
+					case CMD_TABS:
+						Show(FRM_TABS, Glb.FRM_MAIN);
+						break;
+					case CMD_PREVPAGE:
+					case CMD_NEXTPAGE:
+					case CMD_PRINT:
+					case CMD_LIBRARY:
+						// the tabbed view's buttons (an RD3 click reaches the application: its set is the menu's)
+						if (GetFormByIndex(FRM_TABS) != null)
+							GetFormByIndex(FRM_TABS).CmdClickCB(CmdIdx);
+						break;
+					case CMD_MESSAGE:
+					case CMD_CONFIRM:
+					case CMD_INPUT:
+					case CMD_ERROR:
+					case CMD_ADMIN:
+					case CMD_FILES:
+						WebCmdClick(CmdIdx);
+						break;
+					case CMD_SERVERSESSION:
+					case CMD_COMPONENT:
+						WebServicesCmdClick(CmdIdx);
+						break;
+					case CMD_REPORTBOOK:
+					case CMD_XMLREPORT:
+					case CMD_REPORTSOURCES:
+						ReportsCmdClick(CmdIdx);
+						break;
+					case CMD_ORDERS:
+						Show(FRM_ORDERS, Glb.FRM_MAIN);
+						break;
+					case CMD_CONTACTS:
+						Show(FRM_CONTACTS, Glb.FRM_MAIN);
 						break;
 				}
 			}
@@ -248,6 +375,17 @@ namespace example
 				DisableRender = false;
 				return;
 			}
+			// An RD3 request (WCI=RD3, its XML events posted) answers the XML differences, once:
+			// the events may render the page again within the same request.
+			if (Request != null && "RD3".Equals(Request.QueryString["WCI"]))
+			{
+				if (HttpContext.Current.Items["RD3Rendered"] == null)
+				{
+					HttpContext.Current.Items["RD3Rendered"] = true;
+					RenderDifferences3();
+				}
+				return;
+			}
 			WriteStr("<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.01 Transitional//EN\">");
 			WriteStr("<html><head>");
 			WriteStr("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\">");
@@ -256,6 +394,24 @@ namespace example
 			WriteStr("<script type=\"text/javascript\" src=\"example.js\"></script>");
 			WriteStr("</head><body>");
 			RenderPageTable();
+			// A pending message box shows once. A classic page cannot answer a confirm or an input
+			// box (their answer comes back through RD3): their text shows as a message too.
+			if (AlertMessage().stringValue().Length > 0)
+			{
+				WriteStr("<script type=\"text/javascript\">alert(" + Glb.JSEncode(AlertMessage().stringValue()) + ");</script>");
+				set_AlertMessage(new IDVariant());
+				set_AlertType(Glb.ALERT_NONE);
+			}
+			// A file to show (a printed book, an export) opens in a window of its own, or in this one.
+			if (RedirectTo().stringValue().Length > 0)
+			{
+				WriteStr("<script type=\"text/javascript\">" + (RedirectNewWindow() ? "OpenDoc(" + Glb.JSEncode(RedirectTo().stringValue()) + ",'','');" : "location.href=" + Glb.JSEncode(RedirectTo().stringValue()) + ";") + "</script>");
+				set_RedirectTo(new IDVariant());
+			}
+			// The PDF print queue
+			WriteStr("<script type=\"text/javascript\">");
+			RenderPDFPrints();
+			WriteStr("</script>");
 			WriteStr("</body></html>");
 		}
 

@@ -63,6 +63,14 @@ public static class Documents
 	}
 
 	/// <summary>
+	/// The address of the OData service that keeps the contacts (appSetting "ContactService").
+	/// </summary>
+	public static string ContactEndpoint()
+	{
+		return System.Web.Configuration.WebConfigurationManager.AppSettings["ContactService"] ?? "http://127.0.0.1:8391/odata";
+	}
+
+	/// <summary>
 	/// The documents' database: the application's ExampleDB, opened when asked.
 	/// </summary>
 	internal static IDConnection GetDBObj(WebEntryPoint w, bool Open)
@@ -435,7 +443,7 @@ public class Contact : IDDocument
 		md.ObjGUID = "7D3A52E1-4C8B-4F0A-9B6E-1A2C3D4E5F04";
 		md.UIName = "Contact";
 		md.Services = MDOInit.SERV_WEBAPI;
-		string Endpoint = System.Web.Configuration.WebConfigurationManager.AppSettings["ContactService"] ?? "http://127.0.0.1:8391/odata";
+		string Endpoint = Documents.ContactEndpoint();
 		md.SetTag(new IDVariant(IOTConnector.IOT_TAG), new IDVariant("<IOT Endpoint=\"" + Endpoint + "\" Code=\"Contact\" Type=\"" + IOTConnector.SERTYPE_ODATA
 			+ "\" Format=\"1\" ODataVersion=\"4\" ODataEntitySet=\"Contacts\" ODataNamespace=\"Demo\"/>"));
 		md.SetNumProp(4);

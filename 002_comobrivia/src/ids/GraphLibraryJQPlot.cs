@@ -616,9 +616,10 @@ namespace com.obrivia.ids
 			for (int s=0;s<series;s++)
 			{
 				sb.Append(((s!=0) ? "," : "") + "[");
-				int count=0;
+				int count=0, pos=-1;
 				foreach (IDVariant varY in yValues[s])
 				{
+					pos++;
 					// For XY types 10 and 11, null Y values are skipped entirely, so that series
 					// has fewer points; for every other type a null is written as the literal null
 					// to keep positions aligned with the X categories.
@@ -633,7 +634,7 @@ namespace com.obrivia.ids
 						sb.Append(((count!=0) ? "," : ""));
 						if (tipoGrafico==10 ||
                 tipoGrafico == 11) 
-						  sb.Append("[" + ReplaceSpecialChars(((IDVariant)xValues[count]).stringValue()) + "," + yVal + "]");
+						  sb.Append("[" + ReplaceSpecialChars(((IDVariant)xValues[pos]).stringValue()) + "," + yVal + "]");
 						else if( tipoGrafico == 8 ||
                        tipoGrafico == 9){
 							// Time charts (8 and 9) format the X date as text; timePeriod 0 gives

@@ -629,6 +629,7 @@ public sealed partial class IDPanel : WebFrame {
 
         DisableNotification = false;
         DisableLookups = false;
+        Queries[0].DoUpdateLookups(-1, MainFrm); // the rows shown again were filled without their lookups
         RD3Change(44);
 
         // Expansion state is carried over from the old tree to the new one.

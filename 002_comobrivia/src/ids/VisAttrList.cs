@@ -76,14 +76,14 @@ namespace com.obrivia.ids
 			for (int i = 0; i < MAXELEMENTS; i++)
 			{
 				iFont[i] = "Arial,,10";
-				iColor[i] = black;
+				iColor[i] = -1;
 				iGradCol[i] = -1;
 				iOpacity[i] = 100;
 				iAlignment[i] = ALIGNDEFAULT;
 				iBorderType[i] = NONE_BORDER;
 			}
-			// a body has no background of its own, canvas and legend are white
-			iColor[VisAttrList.ATT_BODY] = -1;
+			// no backgrounds but canvas and legend, which are white; texts and borders are black
+			iColor[Glb.VISCLR_FOREVALUE] = iColor[Glb.VISCLR_FOREHEAD] = iColor[Glb.VISCLR_FOREGROUP] = iColor[Glb.VISCLR_BORDERS] = black;
 			iColor[CANVAS] = Glb.RGB(255, 255, 255);
 			iColor[LEGENDBACKGR] = Glb.RGB(255, 255, 255);
 		}

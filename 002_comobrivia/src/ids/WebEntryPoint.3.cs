@@ -170,6 +170,8 @@ namespace com.obrivia.ids
           ExtractUrlParams2("CMD=AUTH&"+Request.QueryString);
           OnCommand(new IDVariant("AUTH"));
         }
+        // A shutdown scheduled on the admin channel (SHUT) warns the browser sessions.
+        CheckRestartWarning();
       }
       else {
         //For workflows

@@ -568,8 +568,8 @@ namespace com.obrivia.ids
 							httpFile.SaveAs(filePath);
 							// The handler can change this value. An empty result means the file is
 							// deleted. A bare name means the file is moved to TempPath, a relative
-							// path means it is moved under RealPath, and any path with a colon is
-							// used as it is.
+							// path means it is moved under RealPath, and a rooted path (or one with
+							// a colon) is used as it is.
 							FileContentType = new IDVariant(filePath);
 							MainFrm.OnFileUploaded(
 								new IDVariant(sForm), // text : Event Name
@@ -589,7 +589,7 @@ namespace com.obrivia.ids
 									// Da spostare in Temp
 									SaveTo = TempPath() + Path.DirectorySeparatorChar + SaveTo;
 								}
-								else if (SaveTo.IndexOf(":") == - 1)
+								else if (SaveTo.IndexOf(":") == - 1 && !Path.IsPathRooted(SaveTo))
 								{
 									SaveTo = RealPath + Path.DirectorySeparatorChar + SaveTo;
 								}

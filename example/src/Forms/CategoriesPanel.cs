@@ -21,7 +21,7 @@ namespace example
 
 		public static IDPanel Create(App w, WebForm f, int FrIndex)
 		{
-			IDBObject db = new IDBObject(WebConfigurationManager.AppSettings["ExampleMyDB"] ?? "Server=127.0.0.1;Port=3306;Database=obrivia;Uid=obrivia;Pwd=obrivia", "", "", Glb.DBT_MYSQL5);
+			IDBObject db = new IDBObject(WebConfigurationManager.AppSettings["ExampleMyDB"] ?? "", "", "", Glb.DBT_MYSQL5);
 			db.DBO();
 
 			IDPanel p = new IDPanel(w, f, FrIndex, "CATEGORIES");

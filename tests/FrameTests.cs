@@ -1,0 +1,260 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Xml;
+using com.obrivia;
+using com.obrivia.ids;
+using Xunit;
+
+namespace comobrivia.Tests
+{
+    /// <summary>
+    /// The other frames (issue 7) over HTTP against the example site: the catalogue tree (J8), the tabbed view
+    /// with its button bar and sub-form (J9), the graph over a query in each client library (J12), the REST
+    /// front (J20), voice commands (J31), the PDF print queue (J39); the progress bar in-process.
+    /// </summary>
+    [Collection("site")]
+    public class FrameTests
+    {
+        readonly SiteFixture site;
+
+        public FrameTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        static string Post(Browser b, string url, string form)
+        {
+            var req = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded") };
+            return b.Send(req).Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>An RD3 request carrying the given events; the answer's XML differences.</summary>
+        static XmlDocument Rd3(Browser b, string events)
+        {
+            var req = new HttpRequestMessage(HttpMethod.Post, "/?WCI=RD3") { Content = new StringContent("<?xml version=\"1.0\"?><rd3 num=\"1\">" + events + "</rd3>", Encoding.UTF8, "text/xml") };
+            var doc = new XmlDocument();
+            doc.LoadXml(b.Send(req).Content.ReadAsStringAsync().Result);
+            return doc;
+        }
+
+        /// <summary>The attribute of the last element with that id in an RD3 answer ("" when none carries it).</summary>
+        static string Attr(XmlDocument doc, string id, string name)
+        {
+            string v = "";
+            foreach (XmlElement e in doc.SelectNodes("//*[@id='" + id + "'][@" + name + "]"))
+                v = e.GetAttribute(name);
+            return v;
+        }
+
+        static string Voice(Browser b, string text)
+        {
+            return Attr(Rd3(b, "<voice par1=\"txt\" par2=\"" + text + "\"/>"), "voice", "rsp");
+        }
+
+        // J8: the categories are the first level; expanding one loads its products (the query takes the category
+        // from the IMDB row the tree set); a click reaches the form's NodeClick; a drop reaches OnTreeDropNode.
+        [Fact]
+        public void Tree_ExpandsANodeFromTheDatabaseAndHandlesClickAndDrop()
+        {
+            Browser b = site.NewBrowser();
+            b.Get("/");
+            string page = b.Get("/?WCI=IWMenu&WCE=M10");
+            Assert.Contains("WCE=01T000012\">Condiments</a>", page);
+            Assert.DoesNotContain("Aniseed Syrup", page);
+            page = b.Get("/?WCI=IWTreeExp&WCE=01T000012");
+            Assert.Matches("Condiments.*WCE=01T000021\">Aniseed Syrup<.*WCE=01T000022\">Cajun Seasoning<.*WCE=01T000023\">Gumbo Mix<.*Confections", page);
+            Assert.DoesNotContain(">Chai<", page);
+            page = b.Get("/?WCI=IWTreeClick&WCE=01T000023");
+            Assert.Contains("<title>Obrivia Example - Catalogue tree - product Gumbo Mix</title>", page);
+            // RD3: Cajun Seasoning (hash = its product_id 4) dropped on Beverages (category 1)
+            XmlDocument xml = Rd3(b, "<drp oid=\"trn:T000011:1:10\" obn=\"trn:T000022:1:10\"/>");
+            Assert.Equal("Catalogue tree - dropped 4 on 1", Attr(xml, "frm:10", "cap"));
+        }
+
+        // J9: the button bar's "Next page" and a tab click switch the page, in HTML and through RD3; the second
+        // page is a sub-form holding the categories form.
+        [Fact]
+        public void Tabs_SwitchPagesByTabAndButtonBarAndShowTheSubForm()
+        {
+            const string Selected = "class=SelTabView>&nbsp;&nbsp;<span[^>]*>";
+            Browser b = site.NewBrowser();
+            b.Get("/");
+            string page = b.Get("/?WCI=IWMenu&WCE=M11");
+            Assert.Matches(Selected + "Chart<", page);
+            Assert.Contains("name=\"M13\" value=\"Next page\"", page);
+            Assert.Matches(Selected + "Categories<", Post(b, "/?WCI=IWForm&WCE=F11", "M13=x"));
+            Assert.Matches(Selected + "Chart<", Post(b, "/?WCI=IWForm&WCE=F11", "page2_1.x=1&page2_1.y=1"));
+
+            Assert.Equal("2", Attr(Rd3(b, "<tab oid=\"tab:4:11\" obn=\"tbv:2:11\"/>"), "tbv:2:11", "sel"));
+            Assert.Equal("1", Attr(Rd3(b, "<btb obn=\"cmd:12\"/>"), "tbv:2:11", "sel"));
+            XmlDocument full = Rd3(b, "<start/>");
+            XmlNode suf = full.SelectSingleNode("//suf[@id='suf:4:11']");
+            Assert.NotNull(suf);
+            Assert.NotNull(suf.SelectSingleNode("frm[@id='frm:2']/pan[@id='pan:2:2']//val[@txt='Beverages']"));
+        }
+
+        // J12: the graph over the categories query (X = name, series = product count and average price) in
+        // ChartJs (the default), JQPlot, GoogleChart and FusionChart; a click on a point reaches OnGraphClick.
+        [Fact]
+        public void Graph_EmitsTheQuerySeriesInEachLibraryAndHandlesAClick()
+        {
+            const string Labels = "\"Beverages\",\"Condiments\",\"Confections\",\"Dairy\",\"Grains\"";
+            const string Counts = "6,5,3,3,3", Prices = "17,18.27,11.95,26.433333333333333,23.166666666666667";
+            Browser b = site.NewBrowser();
+            b.Get("/");
+            b.Get("/?WCI=IWMenu&WCE=M11");
+            XmlDocument xml = Rd3(b, "<start/>");
+            Assert.Equal("6", Attr(xml, "gra:3:11", "lib"));
+            string fil = Attr(xml, "gra:3:11", "fil");
+            Assert.Contains("\"labels\": [" + Labels + "]", fil);
+            Assert.Contains("{\"label\":\"Products\", \"data\":[" + Counts + "]},{\"label\":\"Average price\", \"data\":[" + Prices + "]}", fil);
+
+            xml = Rd3(b, "<btb obn=\"cmd:15\"/>");
+            Assert.Equal("5", Attr(xml, "gra:3:11", "lib"));
+            fil = Attr(xml, "gra:3:11", "fil");
+            Assert.StartsWith("[[" + Counts + "],[" + Prices + "]]", fil);
+            Assert.Contains("ticks: [" + Labels.Replace('"', '\'') + "]", fil);
+
+            xml = Rd3(b, "<btb obn=\"cmd:15\"/>");
+            Assert.Equal("7", Attr(xml, "gra:3:11", "lib"));
+            Assert.Contains("{\"c\": [{\"v\": \"Dairy\"},{\"v\": 3},{\"v\": 26.433333333333333}]}", Attr(xml, "gra:3:11", "fil"));
+
+            xml = Rd3(b, "<btb obn=\"cmd:15\"/>");
+            Assert.Equal("2", Attr(xml, "gra:3:11", "lib"));
+            Assert.Equal("MSColumn2D.swf", Attr(xml, "gra:3:11", "swf"));
+            var chart = new XmlDocument();
+            chart.LoadXml(b.Get("/" + Attr(xml, "gra:3:11", "fil")).TrimStart('\uFEFF'));
+            Assert.Equal("Condiments", chart.SelectSingleNode("/chart/categories/category[2]/@label").Value);
+            XmlNode set = chart.SelectSingleNode("/chart/dataset[@seriesName='Average price']/set[4]");
+            Assert.Equal("26.433333333333333", set.Attributes["value"].Value);
+            // the point's link is the click: its row goes to TGRA, the form shows it
+            Assert.Contains("<title>Obrivia Example - Tabs, graph and button bar - clicked Dairy (series 2, point 4)</title>", b.Get("/" + set.Attributes["link"].Value));
+            Assert.Equal("Tabs, graph and button bar - clicked Condiments (series 1, point 2)",
+                Attr(Rd3(b, "<graclk oid=\"gra:3:11\" obn=\"S01_2\"/>"), "frm:11", "cap"));
+        }
+
+        // J20 (front): a REST request reaches WebApiHandler, which answers the service's metadata (EDMX).
+        [Fact]
+        public void WebApi_AnswersMetadata()
+        {
+            HttpResponseMessage r = site.NewBrowser().Send(new HttpRequestMessage(HttpMethod.Get, "/$metadata"));
+            Assert.Equal(HttpStatusCode.OK, r.StatusCode);
+            Assert.Equal("text/xml", r.Content.Headers.ContentType.MediaType);
+            // read as an XML client reads it: from the bytes, by its declaration
+            var doc = new XmlDocument();
+            doc.Load(r.Content.ReadAsStreamAsync().Result);
+            var ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("edmx", "http://docs.oasis-open.org/odata/ns/edmx");
+            Assert.NotNull(doc.SelectSingleNode("/edmx:Edmx/edmx:DataServices", ns));
+        }
+
+        // J31: a spoken command is matched against the command words (DB/voice_eng.xml) and the application's
+        // objects (DB/prjVoice.xml): "open" runs the menu command of the named object, "close" closes the
+        // active form, "go bottom" moves the panel on screen to its last row; words matching nothing are not
+        // understood.
+        [Fact]
+        public void Voice_CommandsRunActionsAndNavigate()
+        {
+            Browser b = site.NewBrowser();
+            b.Get("/");
+            Assert.Equal("Catalogue tree opened", Voice(b, "open the catalogue tree"));
+            Assert.Contains("WCE=A10\"> Catalogue tree", b.Get("/"));
+            Assert.Equal("Catalogue tree closed", Voice(b, "close"));
+            Assert.DoesNotContain("WCE=A10", b.Get("/"));
+            Assert.Equal("Mi dispiace, non ho capito.", Voice(b, "blah blah"));
+
+            b.Get("/?WCI=IWMenu&WCE=M1");
+            string tot = Attr(Rd3(b, "<start/>"), "pan:1:1", "tot");
+            XmlDocument xml = Rd3(b, "<voice par1=\"txt\" par2=\"go bottom\"/>");
+            Assert.Equal("Moved to the last row of Products", Attr(xml, "voice", "rsp"));
+            Assert.NotNull(xml.SelectSingleNode("//val[@id='val:" + tot + ":0:1:1']"));
+        }
+
+        // J39: the print command queues its PDF (AddPDFPrint); the page hands it to the browser's PrintPDF
+        // (RenderPDFPrints) once, and the next page deletes the printed auto-delete file.
+        [Fact]
+        public void PdfPrint_IsHandedToTheBrowserOnceThenDeleted()
+        {
+            Browser b = site.NewBrowser();
+            b.Get("/");
+            b.Get("/?WCI=IWMenu&WCE=M11");
+            string page = Post(b, "/?WCI=IWForm&WCE=F11", "M14=x");
+            Assert.Contains("PrintPDF('temp/chart11.pdf','Chart',1,1,true,false);", page);
+            Assert.StartsWith("%PDF", b.Get("/temp/chart11.pdf"));
+            Assert.DoesNotContain("PrintPDF(", b.Get("/"));
+            Assert.NotEqual(HttpStatusCode.OK, b.Send(new HttpRequestMessage(HttpMethod.Get, "/temp/chart11.pdf")).StatusCode);
+        }
+
+        // J39: the progress bar of a request keeps its state in a temp XML file the browser polls; a ".kill"
+        // file beside it aborts the phase.
+        [Fact]
+        public void ProgressBar_TracksThePhaseInItsFileAndAborts()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "frt-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var w = new WebEntryPoint();
+                w.iParamsObj = new Params();
+                w.set_TempPath(dir);
+                string file = Path.Combine(dir, w.ProgrBarFileName());
+                w.StartPhase(4, "Preparing", true);
+                Assert.Equal(new[] { "0", "4", "-1", "Preparing" }, Values(file));
+                Assert.True(w.TrackPhase(-1, -1));
+                Assert.Equal("1", Values(file)[0]);
+                Assert.True(w.TrackPhase(9, -1));
+                Assert.Equal("4", Values(file)[0]);
+                File.WriteAllText(file + ".kill", "");
+                Assert.False(w.TrackPhase(-1, -1));
+                Assert.False(File.Exists(file));
+                Assert.False(File.Exists(file + ".kill"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // Series building: an XY chart merges the series' X values into one axis, a series missing a point gets
+        // an empty value there; JQPlot drops those points and must pair each kept Y with its own X.
+        [Fact]
+        public void GraphJQPlot_XYSeriesKeepTheirOwnXWhereAnotherSeriesHasPoints()
+        {
+            var db = new IMDBObj();
+            db.set_DBSize(1);
+            db.set_TblCode(0, "XY");
+            db.set_TblNumField(0, 4);
+            string[] codes = { "X1", "Y1", "X2", "Y2" };
+            for (int i = 0; i < 4; i++)
+            {
+                db.set_FldCode(0, i, codes[i]);
+                db.SetFldParams(0, i, Glb.DT_NUM_INTEGER, 10, 0);
+            }
+            int[][] rows = { new[] { 1, 10, 2, 200 }, new[] { 2, 20, 3, 300 } };
+            foreach (int[] r in rows)
+            {
+                db.TblAddNew(0, 0);
+                for (int i = 0; i < 4; i++)
+                    db.set_Value(0, i, 0, new IDVariant(r[i]));
+            }
+            var lib = new GraphLibraryJQPlot();
+            lib.setChartType(AGraph.XYLINECHART);
+            lib.setNumSeries(2);
+            lib.drawGraph(db, 0, 300, 200, 0);
+            Assert.StartsWith("[[[1,10],[2,20]],[[2,200],[3,300]]]", lib.getGraphFile());
+        }
+
+        static string[] Values(string file)
+        {
+            var doc = new XmlDocument();
+            doc.Load(file);
+            var v = new List<string>();
+            foreach (string n in new[] { "PRESENT", "TOTAL", "CANABORT", "MESSAGE" })
+                v.Add(doc.SelectSingleNode("/ROOT/" + n).InnerText);
+            return v.ToArray();
+        }
+    }
+}
