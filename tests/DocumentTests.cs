@@ -29,17 +29,19 @@ namespace comobrivia.Tests
         const string Pg = "Host=127.0.0.1;Port=5432;Database=obrivia;Username=obrivia;Password=obrivia";
         readonly SiteFixture site;
         readonly IDConnection db = new IDConnection();
+        readonly string syncFrom;
 
         public DocumentTests(SiteFixture site)
         {
             this.site = site;
             db.Open(Pg, "", "", Glb.DBT_POSTG8);
+            syncFrom = Rows("select max(id) from zz_sync");
         }
 
         public void Dispose()
         {
             db.Execute("delete from orders where customer like 'doctests%'");
-            db.Execute("delete from zz_sync where content like '%doctests%' or (dna like '{\"Order%' and id > 1 and dna not in (select '{\"Order\",' || order_id || '}' from orders))");
+            db.Execute("delete from zz_sync where id > " + syncFrom); // the variations this test's saves recorded
             db.Close(true);
         }
 
@@ -190,6 +192,11 @@ namespace comobrivia.Tests
             Assert.Contains("[many]", Err(l, "QUANTITY"));
             Set(l, "QUANTITY", 2);
             Assert.True(o.Validate(), MDOInit.GetDocErrors(o));
+            // The line's check: its product must exist
+            Set(l, "PRODUCT_ID", 999);
+            Assert.False(o.SaveToDB());
+            Assert.NotNull(Err(l, "PRODUCT_ID"));
+            Assert.Equal("0", Rows("select count(*) from orders where customer = 'doctests ok'"));
         }
 
         [Fact]

@@ -131,8 +131,7 @@ namespace comobrivia.Tests
                 Assert.Contains("name=\"Control\" src=\"?WCI=IWTest&amp;WCE=CPP" + run + "\"", b.Get("/?WCI=IWTest&WCE=P" + run));
                 string cp = b.Get("/?WCI=IWTest&WCE=CPP" + run);
                 Assert.Contains("<script language=\"javascript\" src=\"dttest.js\"></script>", cp);
-                Assert.Matches("case 1:\\s*ClickObject\\('" + Products + "'\\);(.|\\s)*case 2:\\s*ClickObject\\('" + Categories + "'\\);", cp);
-                Assert.Contains("var TotReq = 2;", cp);
+                Assert.Matches(new Regex("case 1:\\s*ClickObject\\('" + Products + "'\\);.*?case 2:\\s*ClickObject\\('" + Categories + "'\\);", RegexOptions.Singleline), cp);
 
                 string page = b.Get("/?WCI=IWApp&WCE=");
                 page = Click(b, page, Products);

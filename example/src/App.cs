@@ -41,6 +41,11 @@ namespace example
 		/// </summary>
 		public IDBObject ExampleDB;
 
+		/// <summary>
+		/// The example's MariaDB database, its connection string from the appSetting "ExampleMyDB".
+		/// </summary>
+		public IDBObject ExampleMyDB;
+
 		public App()
 		{
 			IDVer = "21.5.8300";
@@ -69,6 +74,7 @@ namespace example
 			IMDB = IwImdb.IMDB;
 
 			ExampleDB = new IDBObject(WebConfigurationManager.AppSettings["ExampleDB"] ?? "", "", "", Glb.DBT_POSTG8);
+			ExampleMyDB = new IDBObject(WebConfigurationManager.AppSettings["ExampleMyDB"] ?? "", "", "", Glb.DBT_MYSQL5);
 			// Translations and customisation from the example's database (rtc.sql)
 			RTCObj.AppGuid = "6D3B9E20-4A7C-4F18-B2E5-8C1D0A9F3E00";
 			RTCObj.DB = ExampleDB.GetDB();
@@ -220,9 +226,23 @@ namespace example
 		{
 			if (DB == ExampleDB.GetDB())
 				ExampleDB.DBO();
+			if (DB == ExampleMyDB.GetDB())
+				ExampleMyDB.DBO();
 			if (DttDB != null && DB == DttDB.GetDB())
 				DttDB.DBO();
 			base.OpenConnection(DB);
+		}
+
+		/// <summary>
+		/// At the end of each request the session gives its connections back to the pool;
+		/// OpenConnection opens them again when a query needs them.
+		/// </summary>
+		public override void CloseAllDBConnections()
+		{
+			ExampleDB.CloseConnection(false);
+			ExampleMyDB.CloseConnection(false);
+			if (DttDB != null)
+				DttDB.CloseConnection(false);
 		}
 
 		/// <summary>

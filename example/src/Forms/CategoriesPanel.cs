@@ -8,7 +8,7 @@ namespace example
 {
 	/// <summary>
 	/// The categories panel: the same kind of panel as the products one, over the MariaDB table
-	/// categories (connection string from the appSetting "ExampleMyDB").
+	/// categories (the application's ExampleMyDB).
 	/// </summary>
 	public static class CategoriesPanel
 	{
@@ -21,7 +21,7 @@ namespace example
 
 		public static IDPanel Create(App w, WebForm f, int FrIndex)
 		{
-			IDBObject db = new IDBObject(WebConfigurationManager.AppSettings["ExampleMyDB"] ?? "", "", "", Glb.DBT_MYSQL5);
+			IDBObject db = w.ExampleMyDB;
 			db.DBO();
 
 			IDPanel p = new IDPanel(w, f, FrIndex, "CATEGORIES");

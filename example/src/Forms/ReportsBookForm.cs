@@ -111,6 +111,12 @@ namespace example
 			set_Caption(new IDVariant("Products report - " + ev));
 		}
 
+		/// <summary>The book is about to read a closed connection: the application opens it.</summary>
+		public override void OnConnecting(OBook SrcObj, IDConnection DBConn)
+		{
+			MainFrm.OpenConnection(DBConn);
+		}
+
 		/// <summary>A click on a product's name: the report stands on the clicked row.</summary>
 		public override void Activated(OBook SrcObj, int ObjID, String BoxName)
 		{
