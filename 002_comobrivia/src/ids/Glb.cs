@@ -3499,6 +3499,40 @@ public class Glb
 		return absolutePath.Replace('/', Path.DirectorySeparatorChar);
 	}
 
+	/// <summary>
+	/// The application's URL as the browser reaches it: scheme, host, the port unless it is the
+	/// scheme's default (defPort), the application path and, with defDoc, the page.
+	/// </summary>
+	public static string GetAppUrl(bool defDoc, bool defPort)
+	{
+		HttpRequest req = HttpContext.Current.Request;
+		if (req == null)
+			return "";
+
+		string scheme = req.Url.Scheme + "://";
+		string host = req.Url.Host;
+
+		string appUrl = scheme + host;
+		if (req.Url.Port > 0)
+		{
+			if (defPort)
+			{
+				if ((req.Url.Scheme == "http" && req.Url.Port != 80) || 
+					(req.Url.Scheme == "https" && req.Url.Port != 443))
+					appUrl += ":" + req.Url.Port;
+			}
+		}
+		appUrl += req.ApplicationPath;
+
+		if (!appUrl.EndsWith("/"))
+			appUrl += "/";
+		
+		if (defDoc)
+			appUrl += req.FilePath.Substring(req.FilePath.LastIndexOf("/") + 1);
+
+		return appUrl;
+	}
+
 	public static String ITEM_MENU = "IWMenu";
 	public static String ITEM_SBIND = "IWSbInd";
 	public static String ITEM_FORM = "IWForm";

@@ -985,7 +985,7 @@ public partial class WebEntryPoint : IWebEntryPoint
 
    public virtual String GetAppUrl(bool defDoc, bool defPort)
    {
-      return null;
+      return Glb.GetAppUrl(defDoc, defPort);
    }
 
    public IWebEntryPoint GetApplication()

@@ -87,32 +87,7 @@ namespace com.obrivia.ws
 
 		public virtual string GetAppUrl(bool defDoc, bool defPort)
 		{
-			HttpRequest req = HttpContext.Current.Request;
-			if (req == null)
-				return "";
-
-			string scheme = req.Url.Scheme + "://";
-			string host = req.Url.Host;
-
-			string appUrl = scheme + host;
-			if (req.Url.Port > 0)
-			{
-				if (defPort)
-				{
-					if ((req.Url.Scheme == "http" && req.Url.Port != 80) || 
-						(req.Url.Scheme == "https" && req.Url.Port != 443))
-						appUrl += ":" + req.Url.Port;
-				}
-			}
-			appUrl += req.ApplicationPath;
-
-			if (!appUrl.EndsWith("/"))
-				appUrl += "/";
-			
-			if (defDoc)
-				appUrl += req.FilePath.Substring(req.FilePath.LastIndexOf("/") + 1);
-
-			return appUrl;
+			return com.obrivia.ids.Glb.GetAppUrl(defDoc, defPort);
 		}
 		
 		public virtual IDDocument CreateDocument(string ClassName)
