@@ -858,3 +858,35 @@ create table if not exists RTCU_SubForm (
 insert into RTC_Constants (RTC_Guid, RTC_Form, RTC_Parent, RTC_Sequence, RTC_Value)
   values ('BCEBD1D9-23E1-4087-9AE0-1FBE3143E84C', '6D3B9E20-4A7C-4F18-B2E5-8C1D0A9F3E00', null, 1, 'Open forms')
   on conflict do nothing;
+
+-- The design values of the products panel's fields (ProductsPanel.cs, form ProductsForm), so that the
+-- list layout a user saves (RTCU_PanelFields: width, order, visibility) is read back in the next session.
+insert into RTC_PanelFields (RTC_Guid, RTC_Form, RTC_Parent, RTC_Sequence, RTC_MaxAutoShow, RTC_Description, RTC_Name,
+  RTC_ListHeader, RTC_FormHeader, RTC_DataType, RTC_Length, RTC_Scale, RTC_Icon, RTC_Pos1, RTC_Pos2, RTC_Dim1, RTC_Dim2, RTC_Dim3,
+  RTC_HdrHL, RTC_HdrVL, RTC_HResMode1, RTC_VResMode1, RTC_Pos3, RTC_Pos4, RTC_Dim4, RTC_Dim5, RTC_Dim6, RTC_HdrHF, RTC_HdrVF,
+  RTC_HResMode2, RTC_VResMode2, RTC_Visible, RTC_InForm, RTC_InList, RTC_Enabled, RTC_Vertical, RTC_IsOptional, RTC_NoActDis,
+  RTC_VStyle, RTC_IsActive, RTC_MaxUpload, RTC_TabOrder1, RTC_TabOrder2, RTC_CanSort, RTC_AutoGroup, RTC_OnEachKey, RTC_OnlyIcon,
+  RTC_ShowAct, RTC_BackColor, RTC_ForeColor, RTC_Align, RTC_Mask, RTC_FontMod, RTC_Watermark, RTC_ResImg, RTC_Hidden, RTC_CanHide)
+  values
+  ('7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F00', '5A0E2C61-8B3F-4C7A-A1D2-7E6F90B3C101', '7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A4F01', 1, 0, '', 'Code', 'Code', 'Code', 1, 10, 0, '',
+   28, 24, 60, 20, 0, 'N', 'N', 1, 1, 8, 28, 230, 22, 120, 'N', 'N', 1, 1, 'Y', 'Y', 'Y', 'Y', 'N', 'N', 'N',
+   '', 'N', 0, -1, -1, 'N', 'N', 'N', 'N', 'N', -1, -1, 1, '', '', '', 1, 'N', 'N'),
+  ('7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F01', '5A0E2C61-8B3F-4C7A-A1D2-7E6F90B3C101', '7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A4F01', 2, 0, '', 'Product', 'Product', 'Product', 5, 80, 0, '',
+   88, 24, 200, 20, 0, 'N', 'N', 1, 1, 8, 54, 330, 22, 120, 'N', 'N', 1, 1, 'Y', 'Y', 'Y', 'Y', 'N', 'N', 'N',
+   '', 'N', 0, -1, -1, 'N', 'N', 'N', 'N', 'N', -1, -1, 1, '', '', '', 1, 'N', 'N'),
+  ('7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F02', '5A0E2C61-8B3F-4C7A-A1D2-7E6F90B3C101', '7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A4F01', 3, 0, '', 'Category', 'Category', 'Category', 1, 10, 0, '',
+   288, 24, 70, 20, 0, 'N', 'N', 1, 1, 8, 80, 230, 22, 120, 'N', 'N', 1, 1, 'Y', 'Y', 'Y', 'Y', 'N', 'Y', 'N',
+   '', 'N', 0, -1, -1, 'N', 'N', 'N', 'N', 'N', -1, -1, 1, '', '', '', 1, 'N', 'N'),
+  ('7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F03', '5A0E2C61-8B3F-4C7A-A1D2-7E6F90B3C101', '7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A4F01', 4, 0, '', 'Category name', 'Category name', 'Category name', 5, 50, 0, '',
+   358, 24, 150, 20, 0, 'N', 'N', 1, 1, 8, 106, 280, 22, 120, 'N', 'N', 1, 1, 'Y', 'Y', 'Y', 'N', 'N', 'Y', 'N',
+   '', 'N', 0, -1, -1, 'N', 'N', 'N', 'N', 'N', -1, -1, 1, '', '', '', 1, 'N', 'N'),
+  ('7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F04', '5A0E2C61-8B3F-4C7A-A1D2-7E6F90B3C101', '7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A4F01', 5, 0, '', 'Price', 'Price', 'Price', 4, 12, 2, '',
+   508, 24, 80, 20, 0, 'N', 'N', 1, 1, 8, 132, 230, 22, 120, 'N', 'N', 1, 1, 'Y', 'Y', 'Y', 'Y', 'N', 'Y', 'N',
+   '', 'N', 0, -1, -1, 'N', 'N', 'N', 'N', 'N', -1, -1, 1, '', '', '', 1, 'N', 'N'),
+  ('7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F05', '5A0E2C61-8B3F-4C7A-A1D2-7E6F90B3C101', '7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A4F01', 6, 0, '', 'Stock', 'Stock', 'Stock', 1, 10, 0, '',
+   588, 24, 60, 20, 0, 'N', 'N', 1, 1, 8, 158, 230, 22, 120, 'N', 'N', 1, 1, 'Y', 'Y', 'Y', 'Y', 'N', 'Y', 'N',
+   '', 'N', 0, -1, -1, 'N', 'N', 'N', 'N', 'N', -1, -1, 1, '', '', '', 1, 'N', 'N'),
+  ('7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F06', '5A0E2C61-8B3F-4C7A-A1D2-7E6F90B3C101', '7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A4F01', 7, 0, '', 'Discontinued', 'Discontinued', 'Discontinued', 1, 5, 0, '',
+   648, 24, 90, 20, 0, 'N', 'N', 1, 1, 8, 184, 230, 22, 120, 'N', 'N', 1, 1, 'Y', 'Y', 'Y', 'Y', 'N', 'Y', 'N',
+   '', 'N', 0, -1, -1, 'N', 'N', 'N', 'N', 'N', -1, -1, 1, '', '', '', 1, 'N', 'N')
+  on conflict do nothing;

@@ -270,6 +270,23 @@ namespace comobrivia.Tests
             }
         }
 
+        // The layout save (IDPanel.17) where RTC is enabled: a list column resized through an RD3 request
+        // is stored for the user in RTCU_PanelFields, and the user's next session shows it with that width.
+        [Fact]
+        public void Products_ResizedColumnIsSavedInRtcuAndReadBackByTheNextSession()
+        {
+            try
+            {
+                Page.Open(site, 1).Rd3("<rescol oid=\"fld:1:1:1\" par1=\"260\"/>");
+                Assert.Equal(new object[] { 260, "Y", "N" }, Pg("select rtc_dim1, rtc_visible, rtc_hidden from rtcu_panelfields where rtc_guid = '7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F01' and rtc_language = '.' and rtc_group = 0 and rtc_user = 0").Single());
+                Assert.Matches("name=F1C1R0 [^>]*width:261px", Page.Open(site, 1).Html);
+            }
+            finally
+            {
+                Pg("delete from rtcu_panelfields where rtc_guid like '7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F0%'");
+            }
+        }
+
         static List<object[]> Pg(string sql)
         {
             using (var c = new NpgsqlConnection(PgConn))

@@ -107,37 +107,13 @@ namespace example
 		/// </summary>
 		private void InitCommands()
 		{
-			ACommand cms = new ACommand();
-			cms.Index = CMS_MAIN;
-			cms.iGuid = "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C01";
-			cms.Code = "MainMenu";
-			cms.Caption = "Archives";
-			cms.ToolTip = "The example's archives";
-			cms.IsCmdSet = true;
-			cms.IsMenu = true;
-			cms.Level = 1;
-			cms.Expanded = true;
-			cms.SetNumCommands(2);
-			cms.InitStatus(true, true, false);
-			CmdObj.CmdSets[CMS_MAIN] = cms;
+			ACommand cms = AddCommandSet(CMS_MAIN, "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C01", "MainMenu", "Archives", "The example's archives", 2);
 			AddCommand(cms, CMD_PRODUCTS, "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C02", "PRODUCTS", "Products", "Opens the products form");
 			AddCommand(cms, CMD_CATEGORIES, "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C03", "CATEGORIES", "Categories", "Opens the categories form");
 
 			// Frames: a menu opening the tree and the tabbed view; the tabbed view's button bar
 			// shows this set, where the commands bound to that form (not in the menu) move its pages
-			ACommand frm = new ACommand();
-			frm.Index = CMS_FRAMES;
-			frm.iGuid = "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E01";
-			frm.Code = "FramesMenu";
-			frm.Caption = "Frames";
-			frm.ToolTip = "Trees, tabs, graphs";
-			frm.IsCmdSet = true;
-			frm.IsMenu = true;
-			frm.Level = 1;
-			frm.Expanded = true;
-			frm.SetNumCommands(6);
-			frm.InitStatus(true, true, false);
-			CmdObj.CmdSets[CMS_FRAMES] = frm;
+			ACommand frm = AddCommandSet(CMS_FRAMES, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E01", "FramesMenu", "Frames", "Trees, tabs, graphs", 6);
 			AddCommand(frm, CMD_TREE, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E02", "TREE", "Catalogue tree", "Opens the catalogue tree");
 			AddCommand(frm, CMD_TABS, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E03", "TABS", "Chart", "Opens the tabbed view with the chart");
 			AddCommand(frm, CMD_PREVPAGE, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E04", "PREVPAGE", "Previous page", "Shows the previous page");
@@ -153,6 +129,27 @@ namespace example
 					CmdObj.CmdLin[i].IdxForm = FRM_TABS;
 				}
 			}
+		}
+
+		/// <summary>
+		/// A menu (command set) of the application, expanded, with room for NumCommands commands.
+		/// </summary>
+		private ACommand AddCommandSet(int Index, string Guid, string Code, string Caption, string ToolTip, int NumCommands)
+		{
+			ACommand cms = new ACommand();
+			cms.Index = Index;
+			cms.iGuid = Guid;
+			cms.Code = Code;
+			cms.Caption = Caption;
+			cms.ToolTip = ToolTip;
+			cms.IsCmdSet = true;
+			cms.IsMenu = true;
+			cms.Level = 1;
+			cms.Expanded = true;
+			cms.SetNumCommands(NumCommands);
+			cms.InitStatus(true, true, false);
+			CmdObj.CmdSets[Index] = cms;
+			return cms;
 		}
 
 		private void AddCommand(ACommand cms, int Index, string Guid, string Code, string Caption, string ToolTip)

@@ -20,19 +20,7 @@ namespace example
 
 		private void InitDocuments()
 		{
-			ACommand cms = new ACommand();
-			cms.Index = CMS_DOCS;
-			cms.iGuid = "7D3A52E1-4C8B-4F0A-9B6E-1A2C3D4E5F20";
-			cms.Code = "DocumentsMenu";
-			cms.Caption = "Documents";
-			cms.ToolTip = "Orders kept as documents";
-			cms.IsCmdSet = true;
-			cms.IsMenu = true;
-			cms.Level = 1;
-			cms.Expanded = true;
-			cms.SetNumCommands(2);
-			cms.InitStatus(true, true, false);
-			CmdObj.CmdSets[CMS_DOCS] = cms;
+			ACommand cms = AddCommandSet(CMS_DOCS, "7D3A52E1-4C8B-4F0A-9B6E-1A2C3D4E5F20", "DocumentsMenu", "Documents", "Orders kept as documents", 2);
 			AddCommand(cms, CMD_ORDERS, "7D3A52E1-4C8B-4F0A-9B6E-1A2C3D4E5F21", "ORDERS", "Orders", "Opens the orders form");
 			AddCommand(cms, CMD_CONTACTS, "7D3A52E1-4C8B-4F0A-9B6E-1A2C3D4E5F26", "CONTACTS", "Contacts", "Opens the contacts form (an OData service)");
 		}

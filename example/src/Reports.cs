@@ -22,19 +22,7 @@ namespace example
 
 		private void InitReports()
 		{
-			ACommand cms = new ACommand();
-			cms.Index = CMS_REPORTS;
-			cms.iGuid = "9E4A1C70-3B5D-4E2F-8A61-5C7D9B0E4010";
-			cms.Code = "ReportsMenu";
-			cms.Caption = "Reports";
-			cms.ToolTip = "Books and printed reports";
-			cms.IsCmdSet = true;
-			cms.IsMenu = true;
-			cms.Level = 1;
-			cms.Expanded = true;
-			cms.SetNumCommands(3);
-			cms.InitStatus(true, true, false);
-			CmdObj.CmdSets[CMS_REPORTS] = cms;
+			ACommand cms = AddCommandSet(CMS_REPORTS, "9E4A1C70-3B5D-4E2F-8A61-5C7D9B0E4010", "ReportsMenu", "Reports", "Books and printed reports", 3);
 			AddCommand(cms, CMD_REPORTBOOK, "9E4A1C70-3B5D-4E2F-8A61-5C7D9B0E4011", "REPORTBOOK", "Products report", "Opens the book of the products");
 			AddCommand(cms, CMD_XMLREPORT, "9E4A1C70-3B5D-4E2F-8A61-5C7D9B0E4012", "XMLREPORT", "Products PDF", "Prints the products list from its XML definition");
 			AddCommand(cms, CMD_REPORTSOURCES, "9E4A1C70-3B5D-4E2F-8A61-5C7D9B0E4013", "REPORTSOURCES", "Notes and orders", "Opens the books over the notes (IMDB) and the orders (documents)");

@@ -27,19 +27,7 @@ namespace example
 
 		private void InitWeb()
 		{
-			ACommand cms = new ACommand();
-			cms.Index = CMS_WEB;
-			cms.iGuid = "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C40";
-			cms.Code = "ToolsMenu";
-			cms.Caption = "Tools";
-			cms.ToolTip = "Messages, errors and files";
-			cms.IsCmdSet = true;
-			cms.IsMenu = true;
-			cms.Level = 1;
-			cms.Expanded = true;
-			cms.SetNumCommands(8); // and 36-37 (InitWebServices, WebServices.cs)
-			cms.InitStatus(true, true, false);
-			CmdObj.CmdSets[CMS_WEB] = cms;
+			ACommand cms = AddCommandSet(CMS_WEB, "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C40", "ToolsMenu", "Tools", "Messages, errors and files", 8); // and 36-37 (InitWebServices, WebServices.cs)
 			AddCommand(cms, CMD_MESSAGE, "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C41", "MESSAGE", "Message", "Shows a message box");
 			AddCommand(cms, CMD_CONFIRM, "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C42", "CONFIRM", "Confirm", "Asks for a confirmation");
 			AddCommand(cms, CMD_INPUT, "3C1F7A52-6E0B-4D2B-9E51-0F4B8D2A1C43", "INPUT", "Input box", "Asks for a name");

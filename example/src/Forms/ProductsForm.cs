@@ -25,7 +25,27 @@ namespace example
 			Frames[1].Parent = this;
 			Frames[1].Caption = "Products";
 			Frames[1].Content = ProductsPanel.Create((App) p, this, 1);
+			RTCReset(); // the layout this user saved (rtc.sql)
 			UpdateControls(); // the panels start with their rows
+		}
+
+		/// <summary>
+		/// A column resized, moved, shown or hidden by the user: the panel saves its layout for
+		/// this user in the RTCU_ tables, which RTCReset reads back in the next session.
+		/// </summary>
+		public override void OnResizeColum(IDPanel SrcObj, IDVariant sourcefield, IDVariant oldwidth)
+		{
+			SrcObj.SaveRTCPanelConfiguration();
+		}
+
+		public override void OnReorderColum(IDPanel SrcObj, IDVariant sourcefield, IDVariant targetfield)
+		{
+			SrcObj.SaveRTCPanelConfiguration();
+		}
+
+		public override void OnFieldListVisibilityChanged(IDPanel SrcObj, IDVariant FieldIndex, IDVariant NewValue, IDVariant Final)
+		{
+			SrcObj.SaveRTCPanelConfiguration();
 		}
 
 		/// <summary>

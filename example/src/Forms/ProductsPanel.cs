@@ -46,6 +46,7 @@ namespace example
 				if (i == FLD_CATNAME) flags &= ~Glb.OBJ_ENABLED;
 				p.SetFieldPanel(i, i == FLD_CATNAME ? 1 : 0, Exprs[i], Codes[i], Types[i], Lengths[i], Types[i] == Glb.DT_NUM_CURRENCY ? 2 : 0, 0);
 				p.set_Header(Glb.OBJ_FIELD, i, Headers[i]);
+				p.SetRTCGuid(Glb.OBJ_FIELD, i, "7B3D9E10-4C2A-4F61-9A0E-5D1C2B3A5F0" + i);	// its rows in RTC_PanelFields/RTCU_PanelFields
 				p.SetFlags(Glb.OBJ_FIELD, i, flags, -1);
 				p.SetFieldPage(i, -1, -1);
 				p.SetNumRow(Glb.OBJ_FIELD, i, 0, 1);
