@@ -222,7 +222,7 @@ namespace com.obrivia
     }
 
     // The text is sent and stored as UTF-8, so its declaration says utf-8 (not a StringWriter's utf-16).
-    private class Utf8StringWriter : StringWriter { public override Encoding Encoding { get { return Encoding.UTF8; } } }
+    internal class Utf8StringWriter : StringWriter { public override Encoding Encoding { get { return Encoding.UTF8; } } }
 
     public void SaveToStream(StreamWriter outstr)
     {

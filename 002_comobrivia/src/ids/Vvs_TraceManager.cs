@@ -623,7 +623,7 @@ namespace com.obrivia.ids
 			Events.Clear();
 
 			// Convert the XML DOM into an XML String
-			StringWriter sw = new StringWriter();
+			StringWriter sw = new XMLDoc.Utf8StringWriter();
 			xdoc.Save(sw);
 			sw.Close();
 
