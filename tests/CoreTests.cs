@@ -14,13 +14,15 @@ namespace comobrivia.Tests
     /// </summary>
     public class CoreTests
     {
-        const string Pg = "pg", My = "my";
+        const string Pg = "pg", My = "my", Lite = "lite";
 
         static IDConnection Open(string db)
         {
             IDConnection c = new IDConnection();
             if (db == Pg)
                 c.Open("Host=127.0.0.1;Port=5432;Database=obrivia", "obrivia", "obrivia", Glb.DBT_POSTG8);
+            else if (db == Lite)
+                c.Open("Data Source=" + Path.Combine(Path.GetTempPath(), "ct_lite.db"), "", "", Glb.DBT_SQLITE);
             else
                 c.Open("Server=127.0.0.1;Port=3306;Database=obrivia;SslMode=None", "obrivia", "obrivia", Glb.DBT_MYSQL5);
             return c;
@@ -63,7 +65,7 @@ namespace comobrivia.Tests
         }
 
         // J3 / J26: open, write with a prepared statement, read back typed values, a parameter query, the row limit
-        [Theory, InlineData(Pg), InlineData(My)]
+        [Theory, InlineData(Pg), InlineData(My), InlineData(Lite)]
         public void DataAccess_ReadsWhatPreparedStatementsWrote(string db)
         {
             IDConnection c = Open(db);
@@ -103,7 +105,7 @@ namespace comobrivia.Tests
         }
 
         // J3 / J26: update, insert and delete on a cached row set reach the table; a rolled back change does not
-        [Theory, InlineData(Pg), InlineData(My)]
+        [Theory, InlineData(Pg), InlineData(My), InlineData(Lite)]
         public void RowSet_AcceptChangesAndRollback(string db)
         {
             IDConnection c = Open(db);
