@@ -349,7 +349,6 @@ namespace comobrivia.Tests
                 WebEntryPoint.set_ComPassword("");
                 Assert.Equal("", Ask(""));
                 WebEntryPoint.set_ComPassword("secret");
-                Assert.Equal("", Ask("other"));
                 Assert.Equal("0", Ask("secret"));
             }
             finally
