@@ -178,6 +178,21 @@ namespace comobrivia.Tests
             Assert.Equal(@"{\rtf1 Items: [alpha x1] [beta x2] end}", File.ReadAllText(output));
         }
 
+        // J33: a missing RTF template answers 1 and its exception is recorded in the debug trace
+        [Fact]
+        public void Mangler_MissingTemplateAnswersOne()
+        {
+            string dir = NewDir();
+            var w = new App();
+            DTTEngine dtt = w.getDTTObj();
+            dtt.Level = DTTEngine.LEV_STATEM; dtt.DTTStarted = true; dtt.FixedDebugFile = Path.Combine(dir, "dtt.xml");
+            dtt.AddRequest(null);
+            Assert.Equal(1, new FileMangler(w).TranslateFile(Path.Combine(dir, "none.rtf"), Path.Combine(dir, "o.rtf")));
+            dtt.EndRequest();
+            dtt.TakeSnapshot(false, true);
+            Assert.Contains("none.rtf", File.ReadAllText(dtt.FixedDebugFile));
+        }
+
         // J33: a PDF form is filled (only the field of that name) and flattened
         [Fact]
         public void Mangler_FillsAndFlattensPdfForm()

@@ -1173,9 +1173,10 @@ namespace com.obrivia
             }
             AddItem(Handled ? DTTMSG_WARN : DTTMSG_ERROR, IT_EXCEPTION, Guid, 0, ProcName, e.Message);
             
-            StackFrame[] st = new StackTrace(e, true).GetFrames();
+            StackFrame[] st = new StackTrace(e, true).GetFrames() ?? new StackFrame[0];
             for (int i = 0; i < st.Length; i++)
             {
+                if (st[i].GetMethod() == null) continue;
                 if (st[i].GetMethod().Name.ToUpper().IndexOf("IDHTTPHANDLER") != -1) return;
                 if (st[i].GetFileName() != null && st[i].GetFileLineNumber() > 0) {
                     AddParameter(Guid, "", ""+i, st[i].GetMethod().DeclaringType.FullName + "." + st[i].GetMethod().Name +
