@@ -281,6 +281,18 @@ namespace comobrivia.Tests
             Assert.DoesNotContain("started 2", page);
             Assert.Contains("Component form (examplecomp.Component, started 1)", page);
         }
+
+        [Fact]
+        public void Component_AndProductsOpenTogetherAndSwitchThroughTheFormList()
+        {
+            var b = new Session(site.BaseUrl);
+            b.Get("/");
+            b.Get("/?CMD=COMPONENT");
+            string page = b.Get("/?CMD=PRODUCTS");
+            Assert.Contains("<title>Obrivia Example - Products</title>", page);
+            Assert.Contains("WCE=A65537\"> Component form", page);
+            Assert.Contains("<title>Obrivia Example - Component form", b.Get("/?WCI=IWFormList&WCE=A65537"));
+        }
     }
 
     /// <summary>

@@ -32,6 +32,7 @@ namespace examplecomp
 			RolObj = new Roles(this);
 			IwImdb = new ImdbInit(this);
 			IMDB = IwImdb.IMDB;
+			IMDB.set_DBSize(0);
 		}
 
 		/// <summary>The number of times the component was started (InitApp).</summary>

@@ -40,8 +40,7 @@ namespace example
 					if (f == null)
 						break;
 					f.Init(f.MainFrm, false, false);
-					f.ActivedTick = ClickCounter() + 1;
-					StackForm.Insert(0, f);
+					AddMultipleForm(f, false);
 					ShowMultipleForm(f, Glb.FRM_MAIN, null);
 					break;
 			}
