@@ -242,6 +242,17 @@ namespace comobrivia.Tests
             Assert.Equal("Riga 3 di 4", p.Status(3));
         }
 
+        // J25: the first search of a session over the notes panel finds only the matching note: the
+        // IMDB's changes from the session's start are handled before its first form event.
+        [Fact]
+        public void Notes_FirstSearchOfTheSessionFilters()
+        {
+            Page p = Page.Open(site, 2);
+            p.Post("search3");
+            p.Post("find3", ("F3C1R0", "*Monday*"));
+            Assert.Equal(new[] { "Stock is counted every Monday" }, p.Column(3, 1));
+        }
+
         // J26: the categories panel over MariaDB lists, searches, inserts, edits and deletes.
         [Fact]
         public void Categories_MariaDbPanelSearchesAndChangesTheTable()

@@ -61,10 +61,15 @@ namespace com.obrivia.ids
 						MethodInfo initApp = wep.GetType().GetMethod("InitApp");
 						if (initApp != null)
 							initApp.Invoke(wep, null);
+						// The IMDB's changes of the session's start, like those of a command below, reach the forms before the page.
+						wep.UpdateIMDBState();
 					}
 					wep.ExtractUrlParams(req);
 					if (req["CMD"] != null)
+					{
 						wep.OnCommand(new IDVariant(req["CMD"]));
+						wep.UpdateIMDBState();
+					}
 					string wci = req["WCI"] == null ? "" : req["WCI"];
 					string wce = req["WCE"] == null ? "" : req["WCE"];
 					if (!wep.WebApiObject.HandleRequest())
