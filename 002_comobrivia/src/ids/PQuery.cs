@@ -2317,13 +2317,17 @@ namespace com.obrivia.ids
 										RS.moveToInsertRow();
 									else 
 									{	
-										Parent.IMDB.TblAddNew(this.IMDBPrimaryTable, IMDBTable.ATT_DB);
 										Parent.IMDB.TblAddNew(this.IMDBDataSource, IMDBTable.ATT_DB);
-										Parent.IMDB.TblLinkRow(IMDBDataSource, IMDBTable.ATT_DB, IMDBPrimaryTable, IMDBTable.ATT_DB);
-										for (i = 0; i < Parent.UMaster(); i++)
+										// A panel over its primary table itself adds the row there once, with no link.
+										if (IMDBPrimaryTable != IMDBDataSource)
 										{
-											if (Parent.bMaster(i).PriIdx > -1)
-												Parent.IMDB.TblLinkField(IMDBDataSource, Parent.bMaster(i).GetIMDBIdx(), IMDBTable.ATT_DB, IMDBPrimaryTable, Parent.bMaster(i).PriIdx, IMDBTable.ATT_DB);
+											Parent.IMDB.TblAddNew(this.IMDBPrimaryTable, IMDBTable.ATT_DB);
+											Parent.IMDB.TblLinkRow(IMDBDataSource, IMDBTable.ATT_DB, IMDBPrimaryTable, IMDBTable.ATT_DB);
+											for (i = 0; i < Parent.UMaster(); i++)
+											{
+												if (Parent.bMaster(i).PriIdx > -1)
+													Parent.IMDB.TblLinkField(IMDBDataSource, Parent.bMaster(i).GetIMDBIdx(), IMDBTable.ATT_DB, IMDBPrimaryTable, Parent.bMaster(i).PriIdx, IMDBTable.ATT_DB);
+											}
 										}
 									}
 								}

@@ -37,7 +37,7 @@ namespace example
 			p.SetSize(Glb.OBJ_FIELD, Codes.Length);
 			p.SetSize(Glb.OBJ_QUERY, 1);
 			p.SetIMDB(w.IMDB, "NOTESREC");
-			p.Flags = Glb.OBJ_ENABLED | Glb.OBJ_VISIBLE | Glb.PAN_HASLIST | Glb.PAN_CANSELECT | Glb.PAN_SCROLLREC;
+			p.Flags = Glb.OBJ_ENABLED | Glb.OBJ_VISIBLE | Glb.PAN_HASLIST | Glb.PAN_CANUPDATE | Glb.PAN_CANDELETE | Glb.PAN_CANINSERT | Glb.PAN_CANSELECT | Glb.PAN_SCROLLREC;
 			p.InitStatus = Glb.INITST_DATA;
 			p.SetRect(Glb.OBJ_RECT, 0, 0, 0, 0, 620, 130, Glb.RESMODE_NONE, Glb.RESMODE_NONE);
 			p.SetRect(Glb.OBJ_PANEL, 0, 0, 8, 4, 604, 110, Glb.RESMODE_NONE, Glb.RESMODE_NONE);
