@@ -18,3 +18,10 @@ function OpenDoc(url, name, features)
   window.open(url, name, features);
   return false;
 }
+
+// Called for a PDF the server queued to print (RenderPDFPrints): opens it in a window of its own,
+// whose PDF viewer prints it; the pages, fit and dialog choices are left to that viewer.
+function PrintPDF(file, msg, fromPage, toPage, fitToPaper, printDlg)
+{
+  OpenDoc(file, "", "");
+}

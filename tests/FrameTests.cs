@@ -174,7 +174,7 @@ namespace comobrivia.Tests
         }
 
         // J39: the print command queues its PDF (AddPDFPrint); the page hands it to the browser's PrintPDF
-        // (RenderPDFPrints) once, and the next page deletes the printed auto-delete file.
+        // (RenderPDFPrints, defined in example.js) once, and the next page deletes the printed auto-delete file.
         [Fact]
         public void PdfPrint_IsHandedToTheBrowserOnceThenDeleted()
         {
@@ -182,6 +182,7 @@ namespace comobrivia.Tests
             b.Get("/");
             b.Get("/?WCI=IWMenu&WCE=M11");
             string page = Post(b, "/?WCI=IWForm&WCE=F11", "M14=x");
+            Assert.Contains("function PrintPDF(file, msg, fromPage, toPage, fitToPaper, printDlg)", b.Get("/example.js"));
             Assert.Contains("PrintPDF('temp/chart11.pdf','Chart',1,1,true,false);", page);
             Assert.StartsWith("%PDF", b.Get("/temp/chart11.pdf"));
             Assert.DoesNotContain("PrintPDF(", b.Get("/"));
