@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using com.obrivia;
 using com.obrivia.ids;
@@ -173,8 +175,9 @@ namespace comobrivia.Tests
             Assert.NotNull(xml.SelectSingleNode("//val[@id='val:" + tot + ":0:1:1']"));
         }
 
-        // J39: the print command queues its PDF (AddPDFPrint); the page hands it to the browser's PrintPDF
-        // (RenderPDFPrints, defined in example.js) once, and the next page deletes the printed auto-delete file.
+        // J39: the print command queues its PDF (AddPDFPrint), the products list printed to a file of its own;
+        // the page hands it to the browser's PrintPDF (RenderPDFPrints, defined in example.js) once, and the next page deletes the
+        // printed auto-delete file.
         [Fact]
         public void PdfPrint_IsHandedToTheBrowserOnceThenDeleted()
         {
@@ -183,10 +186,15 @@ namespace comobrivia.Tests
             b.Get("/?WCI=IWMenu&WCE=M11");
             string page = Post(b, "/?WCI=IWForm&WCE=F11", "M14=x");
             Assert.Contains("function PrintPDF(file, msg, fromPage, toPage, fitToPaper, printDlg)", b.Get("/example.js"));
-            Assert.Contains("PrintPDF('temp/chart11.pdf','Chart',1,1,true,false);", page);
-            Assert.StartsWith("%PDF", b.Get("/temp/chart11.pdf"));
+            string pdf = Regex.Match(page, @"PrintPDF\('(temp/[^']+\.pdf)','Products',1,1,true,false\);").Groups[1].Value;
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, b.Send(new HttpRequestMessage(HttpMethod.Get, "/" + pdf)).Content.ReadAsByteArrayAsync().Result);
+            var psi = new ProcessStartInfo("pdftotext", "\"" + file + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process p = Process.Start(psi))
+                Assert.Matches(@"Chai[\s\S]*Original Frankfurter Sauce", p.StandardOutput.ReadToEnd());
+            File.Delete(file);
             Assert.DoesNotContain("PrintPDF(", b.Get("/"));
-            Assert.NotEqual(HttpStatusCode.OK, b.Send(new HttpRequestMessage(HttpMethod.Get, "/temp/chart11.pdf")).StatusCode);
+            Assert.NotEqual(HttpStatusCode.OK, b.Send(new HttpRequestMessage(HttpMethod.Get, "/" + pdf)).StatusCode);
         }
 
         // J39: the progress bar of a request keeps its state in a temp XML file the browser polls; a ".kill"

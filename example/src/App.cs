@@ -118,7 +118,7 @@ namespace example
 			AddCommand(frm, CMD_TABS, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E03", "TABS", "Chart", "Opens the tabbed view with the chart");
 			AddCommand(frm, CMD_PREVPAGE, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E04", "PREVPAGE", "Previous page", "Shows the previous page");
 			AddCommand(frm, CMD_NEXTPAGE, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E05", "NEXTPAGE", "Next page", "Shows the next page");
-			AddCommand(frm, CMD_PRINT, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E06", "PRINT", "Print", "Prints the chart (PDF print queue)");
+			AddCommand(frm, CMD_PRINT, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E06", "PRINT", "Print", "Prints the products list (PDF print queue)");
 			AddCommand(frm, CMD_LIBRARY, "7B2D4E10-1C3A-4F5B-9D6E-2A8B0C4D3E07", "LIBRARY", "Chart library", "Draws the chart with the next library");
 			for (int i = CMD_TREE; i <= CMD_LIBRARY; i++)
 			{

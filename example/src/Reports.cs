@@ -39,9 +39,19 @@ namespace example
 					Show(FRM_REPORTSOURCES, Glb.FRM_MAIN);
 					break;
 				case CMD_XMLREPORT:
-					PrintReport(RealPath + Path.DirectorySeparatorChar + "DB" + Path.DirectorySeparatorChar + "products.rpt.xml");
+					PrintProducts();
 					break;
 			}
+		}
+
+		/// <summary>
+		/// Prints the products list from its XML definition to a PDF of its own in temp, where the page is sent (RedirectTo);
+		/// its boxes take their fonts from the application's visual styles, which the books fill.
+		/// </summary>
+		public void PrintProducts()
+		{
+			ReportsBookForm.InitStyles(VisualStyleList);
+			PrintReport(RealPath + Path.DirectorySeparatorChar + "DB" + Path.DirectorySeparatorChar + "products.rpt.xml");
 		}
 	}
 }

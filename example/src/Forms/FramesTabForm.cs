@@ -120,13 +120,14 @@ namespace example
 					Tabs.MovePrev();
 					break;
 				case App.CMD_PRINT:
-					// A long job reports its progress (the progress bar), then queues its PDF
+					// A long job reports its progress (the progress bar), then queues its PDF: the products
+					// list, printed to a file of its own, goes to the print queue instead of the page
 					MainFrm.StartPhase(3, "Preparing the print", false);
 					for (int i = 1; i <= 3; i++)
 						MainFrm.TrackPhase(i, -1);
-					string pdf = "temp/chart" + FormIdx + ".pdf";
-					System.IO.File.WriteAllText(MainFrm.RealPath + "/" + pdf, "%PDF-1.4\n%%EOF\n");
-					MainFrm.AddPDFPrint(pdf, "Chart", 1, 1, true, true, false);
+					((App)MainFrm).PrintProducts();
+					MainFrm.AddPDFPrint(MainFrm.RedirectTo().stringValue(), "Products", 1, 1, true, true, false);
+					MainFrm.set_RedirectTo(new IDVariant());
 					break;
 				case App.CMD_LIBRARY:
 					// ChartJs -> JQPlot -> GoogleChart -> FusionChart -> JFreeChart -> ChartJs
