@@ -4,8 +4,10 @@
 // Each web method hands on to the runtime's ...INT method of com.obrivia.ws.WebEntryPoint.
 using System;
 using System.Collections;
+using System.Web.Configuration;
 using System.Web.Services;
 using System.Web.Services.Protocols;
+using com.obrivia;
 using com.obrivia.doc;
 
 namespace example
@@ -30,6 +32,20 @@ namespace example
 		public byte[] ID_SendFile(string FileName)
 		{
 			return ID_SendFileINT(FileName);
+		}
+
+		/// <summary>The example's database, as the application has it (appSetting "ExampleDB"): the documents' database.</summary>
+		public IDBObject ExampleDB = new IDBObject(WebConfigurationManager.AppSettings["ExampleDB"] ?? "", "", "", com.obrivia.ids.Glb.DBT_POSTG8);
+
+		public override IDBObject GetDBObjByName(string Name)
+		{
+			return Name == "ExampleDB" ? ExampleDB : base.GetDBObjByName(Name);
+		}
+
+		/// <summary>At the end of each call the service gives its connection back to the pool.</summary>
+		public override void CloseDBConnections()
+		{
+			ExampleDB.CloseConnection(false);
 		}
 
 		/// <summary>The example's documents (src/Documents.cs).</summary>

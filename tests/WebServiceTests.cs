@@ -216,6 +216,29 @@ namespace comobrivia.Tests
             }
         }
 
+        // J29: the service's documents reach the example's database: a load answers the order's row, a new order's save adds its row
+        [Fact]
+        public void Soap_LoadsAndSavesAnOrderInTheExampleDatabase()
+        {
+            var ws = new com.obrivia.ws.IDWebService { Url = site.BaseUrl + "ExampleService.asmx" };
+            var docXml = new IDVariant("");
+            ws.ID_DOExecute("<Order ORDER_ID=\"1\"/>", "LoadFromDB", "Order", new object[0], true, docXml);
+            Assert.Contains("CUSTOMER=\"Alfreds Futterkiste\"", docXml.stringValue());
+
+            var db = new IDConnection();
+            db.Open("Host=127.0.0.1;Port=5432;Database=obrivia;Username=obrivia;Password=obrivia", "", "", Glb.DBT_POSTG8);
+            try
+            {
+                Assert.Equal(true, ws.ID_DOExecute("<Order CUSTOMER=\"wstests soap\" ORDER_DATE=\"2024-06-01\" do_inserted=\"True\"/>", "SaveToDB", "Order", new object[0], false, docXml));
+                Assert.False(db.OpenRS("select order_id from orders where customer = 'wstests soap'").EOF());
+            }
+            finally
+            {
+                db.Execute("delete from orders where customer = 'wstests soap'");
+                db.Close(true);
+            }
+        }
+
         [Fact]
         public void Rtc_TranslatesTheConstantsFromTheDatabase()
         {

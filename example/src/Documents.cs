@@ -46,20 +46,20 @@ public static class Documents
 	}
 
 	/// <summary>
-	/// What SetMainFrm does for each document: its collections get the session's application too,
-	/// and the service metadata (IOTConnector) of its class is read once.
+	/// What SetMainFrm does for each document: its collections get the session's application (or
+	/// the SOAP service, example/ExampleService.asmx) too, and the service metadata (IOTConnector)
+	/// of its class is read once.
 	/// </summary>
-	internal static WebEntryPoint SetMainFrm(IDDocument d, object mainfrm, object imdb)
+	internal static IWebEntryPoint SetMainFrm(IDDocument d, object mainfrm, object imdb)
 	{
-		WebEntryPoint w = mainfrm as WebEntryPoint;
-		if (w != null)
-			IOTConnector.InitMetadata(w, d.GetMD());
+		if (mainfrm is WebEntryPoint)
+			IOTConnector.InitMetadata(mainfrm, d.GetMD());
 		for (int i = 1; i <= d.GetMD().GetNumColl(); i++)
 		{
 			d.GetCollByIndex(i).set_MainFrm(mainfrm);
 			d.GetCollByIndex(i).set_imdb(imdb);
 		}
-		return w;
+		return mainfrm as IWebEntryPoint;
 	}
 
 	/// <summary>
@@ -71,11 +71,12 @@ public static class Documents
 	}
 
 	/// <summary>
-	/// The documents' database: the application's ExampleDB, opened when asked.
+	/// The documents' database: the ExampleDB of the application or of the SOAP service, opened when asked.
 	/// </summary>
-	internal static IDConnection GetDBObj(WebEntryPoint w, bool Open)
+	internal static IDConnection GetDBObj(IWebEntryPoint w, bool Open)
 	{
-		IDBObject db = w != null ? w.GetDBObjByName("ExampleDB") : null;
+		IDBObject db = w is WebEntryPoint ? ((WebEntryPoint)w).GetDBObjByName("ExampleDB")
+			: w is com.obrivia.ws.WebEntryPoint ? ((com.obrivia.ws.WebEntryPoint)w).GetDBObjByName("ExampleDB") : null;
 		if (db == null)
 			return null;
 		return Open ? db.DBO() : db.GetDB();
@@ -117,7 +118,7 @@ public class Order : IDDocument
 		MDOInit.Initialize(this);
 	}
 
-	private WebEntryPoint MainFrm;
+	private IWebEntryPoint MainFrm;
 	private object Imdb;
 
 	public override void SetMainFrm(object mainfrm, object imdb)
@@ -153,7 +154,7 @@ public class Order : IDDocument
 
 	public override Hashtable GetSchemaCache()
 	{
-		return MainFrm != null ? MainFrm.SchemaCache : new Hashtable();
+		return MainFrm is WebEntryPoint ? ((WebEntryPoint)MainFrm).SchemaCache : new Hashtable();
 	}
 
 	public override DOMDObj GetMD()
@@ -225,7 +226,7 @@ public class OrderLine : IDDocument
 		MDOInit.Initialize(this);
 	}
 
-	private WebEntryPoint MainFrm;
+	private IWebEntryPoint MainFrm;
 	private object Imdb;
 
 	public override void SetMainFrm(object mainfrm, object imdb)
@@ -261,7 +262,7 @@ public class OrderLine : IDDocument
 
 	public override Hashtable GetSchemaCache()
 	{
-		return MainFrm != null ? MainFrm.SchemaCache : new Hashtable();
+		return MainFrm is WebEntryPoint ? ((WebEntryPoint)MainFrm).SchemaCache : new Hashtable();
 	}
 
 	public override DOMDObj GetMD()
@@ -313,7 +314,7 @@ public class Product : IDDocument
 		MDOInit.Initialize(this);
 	}
 
-	private WebEntryPoint MainFrm;
+	private IWebEntryPoint MainFrm;
 	private object Imdb;
 
 	public override void SetMainFrm(object mainfrm, object imdb)
@@ -349,7 +350,7 @@ public class Product : IDDocument
 
 	public override Hashtable GetSchemaCache()
 	{
-		return MainFrm != null ? MainFrm.SchemaCache : new Hashtable();
+		return MainFrm is WebEntryPoint ? ((WebEntryPoint)MainFrm).SchemaCache : new Hashtable();
 	}
 
 	public override DOMDObj GetMD()
@@ -392,7 +393,7 @@ public class Contact : IDDocument
 		MDOInit.Initialize(this);
 	}
 
-	private WebEntryPoint MainFrm;
+	private IWebEntryPoint MainFrm;
 	private object Imdb;
 
 	public override void SetMainFrm(object mainfrm, object imdb)
@@ -428,7 +429,7 @@ public class Contact : IDDocument
 
 	public override Hashtable GetSchemaCache()
 	{
-		return MainFrm != null ? MainFrm.SchemaCache : new Hashtable();
+		return MainFrm is WebEntryPoint ? ((WebEntryPoint)MainFrm).SchemaCache : new Hashtable();
 	}
 
 	public override DOMDObj GetMD()
