@@ -366,6 +366,20 @@ namespace comobrivia.Tests
             Assert.Equal("from the client", Rows("select notes from orders where order_id = " + id));
         }
 
+        // J19: an order locked by one SYNC user (each SYNC request is a session of its own) is refused to another until released
+        [Fact]
+        public void Lock_IsRefusedToAnotherUserUntilReleased()
+        {
+            db.Execute("insert into orders (customer, order_date) values ('doctests lock', date '2024-06-01')");
+            string dna = "&quot;Order&quot;," + Rows("select order_id from orders where customer = 'doctests lock'");
+            Func<string, string, string> lockAs = (user, get) => Regex.Match(Sync(site.NewBrowser(),
+                "<gl username=\"" + user + "\" password=\"\" dom=\"\" get=\"" + get + "\" dna=\"" + dna + "\"></gl>"), "ris=\"(.)\"").Groups[1].Value;
+            Assert.Equal("1", lockAs("u1", "1"));
+            Assert.Equal("0", lockAs("u2", "1"));
+            Assert.Equal("1", lockAs("u1", "0"));
+            Assert.Equal("1", lockAs("u2", "1"));
+        }
+
         // J38: after the OAuth callback the Contact documents load and save through the OData service
         [Fact]
         public void Contacts_ThroughTheODataServiceAfterOAuth()

@@ -157,6 +157,14 @@ public class Order : IDDocument
 		return MainFrm is WebEntryPoint ? ((WebEntryPoint)MainFrm).SchemaCache : new Hashtable();
 	}
 
+	/// <summary>
+	/// The application's helper, which keeps the orders' locks (src/DocHelper.cs).
+	/// </summary>
+	public override IDDocHelper GetDocHelper()
+	{
+		return MainFrm is WebEntryPoint ? ((WebEntryPoint)MainFrm).DocHelper : null;
+	}
+
 	public override DOMDObj GetMD()
 	{
 		return MD;
@@ -189,7 +197,7 @@ public class Order : IDDocument
 		md.UIName = "Order";
 		md.DBCode = "orders";
 		md.DBType = Glb.DBT_POSTG8;
-		md.Services = MDOInit.SERV_SYNC | MDOInit.SERV_WEBAPI;
+		md.Services = MDOInit.SERV_SYNC | MDOInit.SERV_WEBAPI | MDOInit.SERV_LOCKING;
 		md.SetNumProp(4);
 		DOMDProp p = Documents.Prop(md, ORDER_ID, "ORDER_ID", "Order No.", "order_id", Glb.DT_NUM_INTEGER, 9, false);
 		p.PK = true;

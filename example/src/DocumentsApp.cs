@@ -8,7 +8,8 @@ namespace example
 	/// <summary>
 	/// The document jobs of the example (command set 3): forms whose panel is bound to the
 	/// collection of Order (or Contact) documents (src/Forms/DocumentsOrdersForm.cs); the sync service records
-	/// the variations of Order and OrderLine (InitApp); the OAuth client of the Contact service.
+	/// the variations of Order and OrderLine (InitApp); the OAuth client of the Contact service; the
+	/// helper that keeps the orders' locks (src/DocHelper.cs).
 	/// </summary>
 	public partial class App
 	{
@@ -23,6 +24,7 @@ namespace example
 			ACommand cms = AddCommandSet(CMS_DOCS, "7D3A52E1-4C8B-4F0A-9B6E-1A2C3D4E5F20", "DocumentsMenu", "Documents", "Orders kept as documents", 2);
 			AddCommand(cms, CMD_ORDERS, "7D3A52E1-4C8B-4F0A-9B6E-1A2C3D4E5F21", "ORDERS", "Orders", "Opens the orders form");
 			AddCommand(cms, CMD_CONTACTS, "7D3A52E1-4C8B-4F0A-9B6E-1A2C3D4E5F26", "CONTACTS", "Contacts", "Opens the contacts form (an OData service)");
+			DocHelper = new ExampleDocHelper();
 		}
 
 		/// <summary>

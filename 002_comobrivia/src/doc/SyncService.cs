@@ -2246,6 +2246,7 @@ namespace com.obrivia.doc
 				}
 				else
 				{
+					Doc.set_Locked(true);	// the lock was kept by the get="1" request, not by this instance
 					bool Success = Doc.ReleaseLock(Glb.DO_ORIG_MAXLEVEL);
 					ris.SetAttribute("ris", Success ? "1" : "0");
 				}
