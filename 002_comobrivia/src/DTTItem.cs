@@ -386,9 +386,9 @@ namespace com.obrivia
 					return "end if";
 				case DTI_ASSIGNMENT:
 					fm = (txtfmt ? ObjName : Glb.HTMLEncode(ObjName));
-					if (SubItem != null) {
-						// Only the last subitem is shown as the assigned value. An empty but
-						// non-null SubItem would fail at index -1.
+					if ((SubItem != null) && (SubItem.Count > 0)) {
+						// Only the last subitem is shown as the assigned value. An empty
+						// SubItem adds no value.
 						t1 = (DTTItem) SubItem[SubItem.Count-1];
 						if (txtfmt)
 							fm += "     ";
@@ -436,7 +436,7 @@ namespace com.obrivia
 					return fm;
 				case DTI_UITRACE:
 					fm = Glb.HTMLEncode(ObjName);
-					if (SubItem != null)
+					if ((SubItem != null) && (SubItem.Count > 0))
 						if (txtfmt)
 							fm = fm + "     [" + ((DTTItem)SubItem[0]).ObjValue.stringValue() + "]";
 						else
