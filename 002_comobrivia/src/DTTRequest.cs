@@ -62,7 +62,7 @@ namespace com.obrivia
 		/***********************************************************************/
 		internal virtual void RenderCaption(WebEntryPoint w, bool flRefreshDetails, bool flTest)
 		{
-			w.WriteStr("<script src=\"dtt.js\" type=\"text/javascript\">");
+			w.WriteStr("<script src=\"dtt.js\" type=\"text/javascript\"></script><script type=\"text/javascript\">");
 			w.WriteStr("function rotateView() {");
 			w.WriteStr(" gf(window.parent.parent.frames,'Detail').location.href=\""+
         w.UrlFor(Glb.ITEM_DTT, "ROTATE", true)+ID+"\";");
