@@ -203,6 +203,8 @@ namespace org.jfree.data.time
 			items.Add(new KeyValuePair<RegularTimePeriod, double>(period, value));
 			items.Sort((a, b) => a.Key.CompareTo(b.Key));
 		}
+		public int getItemCount() { return items.Count; }
+		public int getIndex(RegularTimePeriod period) { return items.FindIndex(p => p.Key.Equals(period)); }
 	}
 
 	public class TimeSeriesCollection : org.jfree.data.xy.XYDataset
@@ -210,6 +212,7 @@ namespace org.jfree.data.time
 		private readonly List<TimeSeries> series = new List<TimeSeries>();
 		public void addSeries(TimeSeries s) { series.Add(s); }
 		public int getSeriesCount() { return series.Count; }
+		public TimeSeries getSeries(int s) { return series[s]; }
 		public string getSeriesKey(int s) { return series[s].key; }
 		public int getItemCount(int s) { return series[s].items.Count; }
 		public double getXValue(int s, int i) { return series[s].items[i].Key.Middle; }

@@ -977,6 +977,47 @@ public class GraphDesignerJFreeChart
 			}
 		return 40;
 	}
+	private RegularTimePeriod periodoDi(DateTime d)
+	{
+		if(timePeriod==Constants.YEAR)
+			return new Year(d.Year);
+		if(timePeriod==Constants.MONTH)
+			return new Month(d.Month,d.Year);
+		if(timePeriod==Constants.DAY)
+			return new Day(d.Day,d.Month,d.Year);
+		if(timePeriod==Constants.HOUR)
+			return new Hour(d.Hour,d.Day,d.Month,d.Year);
+		if(timePeriod==Constants.MINUTE)
+			return new Minute(d.Minute,d.Hour,d.Day,d.Month,d.Year);
+		if(timePeriod==Constants.WEEK)
+			return new Week(d);
+		return null;
+	}
+
+	// Reorders the row URLs to follow the items of the series just added, keeping the first row of
+	// each period.
+	private java.util.List allineaURL(int index, java.util.List urlList, ArrayList date)
+	{
+		TimeSeriesCollection coll=(SeriesGraphTypes[index]==-1 && !SerieDoppioAsse[index])?(TimeSeriesCollection)data:(TimeSeriesCollection)SeriesDataset[index];
+		TimeSeries series=coll.getSeries(coll.getSeriesCount()-1);
+		string[] urls=new string[series.getItemCount()];
+		for(int i=0;i<date.Count;i++)
+		{
+			try
+			{
+				int k=series.getIndex(periodoDi((DateTime)date[i]));
+				if(k>=0 && urls[k]==null)
+					urls[k]=(string)urlList.get(i);
+			}
+			catch(Exception)
+			{}
+		}
+		java.util.List ordered=new java.util.ArrayList();
+		for(int k=0;k<urls.Length;k++)
+			ordered.add(urls[k]==null?"":urls[k]);
+		return ordered;
+	}
+
 	public int addXYSerie(int index, String nomeserie, double[] valoriX, double[] valoriY)
 	{
 		if(valoriX.Length!=valoriY.Length)
@@ -3052,6 +3093,7 @@ public class GraphDesignerJFreeChart
 					recordSet.MoveNext();
 				}
 				addTimeSerie(j,seriesName[j],(int)timePeriod,(System.DateTime[])date.ToArray(typeof(System.DateTime)),(double[])valoridata.ToArray(typeof(double)));
+				urlList=allineaURL(j,urlList,date);
 				idIndex++;
 				if(SeriesGraphTypes[j]==-1 && !SerieDoppioAsse[j])
 				{
@@ -3096,9 +3138,9 @@ public class GraphDesignerJFreeChart
 							{
 								csClick="javascript:RD3_DesktopManager.CallEventHandler('gra:"+frameIndex+":"+formIndex+"', 'OnGraphClick', null,'S"+((j+1)<=9?"0":"")+(j+1)+"I"+ind+"');";
 							}
-							// Hashtable.Add throws on a repeated key, so a category label
-							// appearing twice in one series stops the update with an exception.
-							hashtabInner.Add(valserie.stringValue(),csClick);
+							// A category label appearing twice in one series keeps the URL of
+							// its last row, like its value.
+							hashtabInner[valserie.stringValue()]=csClick;
 						}
 						else
 						{
@@ -3117,11 +3159,12 @@ public class GraphDesignerJFreeChart
 				idIndex++;
 				ValoriURL[j]=hashtabInner;
 			}
-			// URLs must follow the column order of the shared dataset, not row order. After all
+			// URLs must follow the column order of the series' dataset, not row order. After all
 			// series are added, the distinct category keys give that order.
-			List distinctLabels=((DefaultCategoryDataset)data).getColumnKeys();
+			List mainLabels=((DefaultCategoryDataset)data).getColumnKeys();
 			for(int j=0;j<seriesName.Length;j++)
 			{
+				List distinctLabels=(SeriesGraphTypes[j]==-1 && !SerieDoppioAsse[j])?mainLabels:((DefaultCategoryDataset)SeriesDataset[j]).getColumnKeys();
 				java.util.ArrayList urlserie=new java.util.ArrayList();
 				for(int i=0;i<distinctLabels.size();i++)
 				{
@@ -3317,6 +3360,7 @@ public class GraphDesignerJFreeChart
 					imdbObj.TblMoveNext(IMDBDataSource,0);
 				}
 				addTimeSerie(j,seriesName[j],(int)timePeriod,(System.DateTime[])date.ToArray(typeof(System.DateTime)),(double[])valoridata.ToArray(typeof(double)));
+				urlList=allineaURL(j,urlList,date);
 				idIndex++;
 				if(SeriesGraphTypes[j]==-1 && !SerieDoppioAsse[j])
 				{
@@ -3359,7 +3403,7 @@ public class GraphDesignerJFreeChart
 							{
 								csClick="javascript:RD3_DesktopManager.CallEventHandler('gra:"+frameIndex+":"+formIndex+"', 'OnGraphClick', null,'S"+((j+1)<=9?"0":"")+(j+1)+"I"+ind+"');";
 							}
-							hashtabInner.Add(valserie.stringValue(),csClick);
+							hashtabInner[valserie.stringValue()]=csClick;
 						}
 						else
 						{
@@ -3378,9 +3422,10 @@ public class GraphDesignerJFreeChart
 				idIndex++;
 				ValoriURL[j]=hashtabInner;
 			}
-			List distinctLabels=((DefaultCategoryDataset)data).getColumnKeys();
+			List mainLabels=((DefaultCategoryDataset)data).getColumnKeys();
 			for(int j=0;j<seriesName.Length;j++)
 			{
+				List distinctLabels=(SeriesGraphTypes[j]==-1 && !SerieDoppioAsse[j])?mainLabels:((DefaultCategoryDataset)SeriesDataset[j]).getColumnKeys();
 				java.util.ArrayList urlserie=new java.util.ArrayList();
 				for(int i=0;i<distinctLabels.size();i++)
 				{
