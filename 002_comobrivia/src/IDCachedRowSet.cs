@@ -644,7 +644,7 @@ namespace com.obrivia {
 		public void updateBinaryStream(int i, MemoryStream inputstream) {
 			checkIndex(i);
 			checkCursor();
-			getCurrentRow()[i-1] = inputstream.GetBuffer();
+			getCurrentRow()[i-1] = inputstream.ToArray();
 		}
 
 		public void updateNull(int i) {
@@ -1448,7 +1448,7 @@ namespace com.obrivia {
 							break;
 						case kIdvBlob:
 							byte[] bytes = (byte[])X.Value;
-							value = "\"" + System.Text.Encoding.Default.GetString(bytes, 0, bytes.Length) + "\"";
+							value = "\"" + XMLDoc.SafeJSON(System.Text.Encoding.Default.GetString(bytes, 0, bytes.Length)) + "\"";
 							break;
 					}
 					sb.Append("\"" + cols[i] + "\": " + value);
