@@ -462,6 +462,7 @@ namespace com.obrivia {
                 DataSet ds = RemoteWS.OpenRS(crypter.Encrypt(RemoteWS_CryptPwd, ApplySubstitutions(SQL)), MaxRows);
                 // The remote service returns a DataSet. Only its first table is used.
                 rs.populate(ds.Tables[0]);
+                MaxRows = 0;
             } else {
                 IDbCommand cmd = IntCon.CreateCommand();
                 try {
@@ -803,6 +804,7 @@ namespace com.obrivia {
         public void Close(bool force) {
             if (RemoteWS != null) {
                 RemoteWS.Close();
+                RemoteWS_IsOpen = false;
                 return;
             }
             /* Rollback any active transaction in all cases
@@ -1083,10 +1085,11 @@ namespace com.obrivia {
                 return null;
             try {
                 string[] TblTypes = { "TABLE", "VIEW" };
-                // The connection is reopened before the schema read and closed afterwards, so it
-                // is left closed after a schema call even if it was open before.
-                IntCon.Close();
-                IntCon.Open();
+                // The connection is opened for the schema read if needed, and closed afterwards
+                // only when it was closed before.
+                bool wasOpen = IntCon.State != ConnectionState.Closed;
+                if (!wasOpen)
+                    IntCon.Open();
                 System.Data.Common.DbConnection dbconn = ((System.Data.Common.DbConnection)IntCon);
                 // The restriction order is catalog, schema, table and type. An empty schema
                 // becomes null, meaning no filter. Tables and views are fetched separately and
@@ -1101,7 +1104,8 @@ namespace com.obrivia {
                         sch.ImportRow(others.Rows[i]);
                     }
                 }
-                IntCon.Close();
+                if (!wasOpen)
+                    IntCon.Close();
                 IDCachedRowSet rs = new IDCachedRowSet();
                 rs.populate(sch);
                 return rs;
@@ -1121,12 +1125,14 @@ namespace com.obrivia {
             if (IntCon is System.Data.Common.DbConnection == false)
                 return null;
             try {
-                IntCon.Close();
-                IntCon.Open();
+                bool wasOpen = IntCon.State != ConnectionState.Closed;
+                if (!wasOpen)
+                    IntCon.Open();
                 System.Data.Common.DbConnection dbconn = ((System.Data.Common.DbConnection)IntCon);
                 string[] TabFltr = { null, null, TableCode, FiledFilter };
                 DataTable tblsch = dbconn.GetSchema("Columns", TabFltr);
-                IntCon.Close();
+                if (!wasOpen)
+                    IntCon.Close();
                 IDCachedRowSet rs = new IDCachedRowSet();
                 rs.populate(tblsch);
                 return rs;
@@ -1146,12 +1152,14 @@ namespace com.obrivia {
                 return null;
             }
             try {
-                IntCon.Close();
-                IntCon.Open();
+                bool wasOpen = IntCon.State != ConnectionState.Closed;
+                if (!wasOpen)
+                    IntCon.Open();
                 System.Data.Common.DbConnection dbconn = ((System.Data.Common.DbConnection)IntCon);
                 string[] TabFltr = { null, null, TableCode };
                 DataTable pk = dbconn.GetSchema("Primary_Keys", TabFltr);
-                IntCon.Close();
+                if (!wasOpen)
+                    IntCon.Close();
                 IDCachedRowSet rs = new IDCachedRowSet();
                 rs.populate(pk);
                 return rs;
@@ -1173,15 +1181,17 @@ namespace com.obrivia {
                 return null;
             }
             try {
-                IntCon.Close();
-                IntCon.Open();
+                bool wasOpen = IntCon.State != ConnectionState.Closed;
+                if (!wasOpen)
+                    IntCon.Open();
                 System.Data.Common.DbConnection dbconn = ((System.Data.Common.DbConnection)IntCon);
                 // The ForeignKeys restriction puts the destination table in slot 2 and the source
                 // in slot 5. An empty string becomes null, meaning any. A null argument throws
                 // inside the try and yields null.
                 string[] TabFltr = { null, null, DestTableCode.Length > 0 ? DestTableCode : null, null, null, SrcTableCode.Length > 0 ? SrcTableCode : null };
                 DataTable fk = dbconn.GetSchema("ForeignKeys", TabFltr);
-                IntCon.Close();
+                if (!wasOpen)
+                    IntCon.Close();
                 IDCachedRowSet rs = new IDCachedRowSet();
                 rs.populate(fk);
                 return rs;
@@ -1395,7 +1405,7 @@ namespace com.obrivia {
                 }
                 if (OldFldFullSql != null) {
                     // check for not null column, if it changed from null to not null, fill it with the default value
-                    if (fullsql.IndexOf("not null") > 0 && OldFldFullSql.IndexOf("not null") == -1) {
+                    if (fullsql.ToLower().IndexOf("not null") > 0 && OldFldFullSql.ToLower().IndexOf("not null") == -1) {
                         // try to use the default value from schema
                         final += "COALESCE([" + fldname + "], " + ExtractSqlFieldDefault(fullsql) + ")";
                     } else {
@@ -1417,7 +1427,8 @@ namespace com.obrivia {
         /// Returns an SQL expression for filling a NOT NULL column, or "NULL" for a nullable one.
         /// The default is read as the text between the first '(' after "default" and the next ')'.
         /// For example, "qty integer not null default (5)" gives "5". A default written without
-        /// parentheses, such as "default 5", makes the Substring throw, because IndexOf(")") is -1.
+        /// parentheses, such as "default 5", is read up to the next space, or a quoted one to its
+        /// closing quote.
         /// </summary>
         private string ExtractSqlFieldDefault(string sql) {
             sql = sql.ToLower();
@@ -1428,7 +1439,13 @@ namespace com.obrivia {
                 if (dfp > -1) {
                     NullVal = sql.Substring(dfp + 8).Trim();
                     int opp = NullVal.IndexOf("(");
-                    NullVal = NullVal.Substring(opp + 1, NullVal.IndexOf(")") - opp - 1);
+                    if (opp == 0) {
+                        NullVal = NullVal.Substring(opp + 1, NullVal.IndexOf(")") - opp - 1);
+                    } else if (NullVal.StartsWith("'")) {
+                        NullVal = NullVal.Substring(0, NullVal.IndexOf("'", 1) + 1);
+                    } else if (NullVal.IndexOf(" ") > 0) {
+                        NullVal = NullVal.Substring(0, NullVal.IndexOf(" "));
+                    }
                 } else if (sql.IndexOf("varchar") > -1) {
                     NullVal = "'.'";
                 } else if (sql.IndexOf("date") > -1) {
