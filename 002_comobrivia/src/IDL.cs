@@ -605,8 +605,8 @@ namespace com.obrivia {
 				// carries into 2024-01-01 on the second pass. A zero or negative part ends in
 				// ArgumentOutOfRangeException.
 				if (month > 12) {
-					year += (month / 12);
-					month = month % 12;
+					year += ((month - 1) / 12);
+					month = ((month - 1) % 12) + 1;
 				}
 				if (day > DateTime.DaysInMonth(year, month)) {
 					day -= DateTime.DaysInMonth(year, month);
@@ -2845,7 +2845,7 @@ namespace com.obrivia {
 			} else {
 				if (Params != null && Params.get_Value(new IDVariant("ID_SAVETO")).stringValue().Length > 0) {
 					String s = Params.get_Value(new IDVariant("ID_SAVETO")).stringValue();
-					BinaryWriter wr = new BinaryWriter(File.OpenWrite(s));
+					BinaryWriter wr = new BinaryWriter(File.Create(s));
 					Byte[] buf = new byte[4096];
 					while (true) {
 						int l = responseStream.Read(buf, 0, 4096);
@@ -2911,6 +2911,7 @@ namespace com.obrivia {
 						eof += l;
 					}
 					responseStream.Close();
+					Array.Resize(ref buffer, eof);
 					return new IDVariant(buffer);
 				}
 			}
@@ -3004,7 +3005,7 @@ namespace com.obrivia {
 		/// <param name="base64">stringa codificata in base64</param>
 		/// <param name="filepath">file in uscita</param>
 		public static void Base64ToFile(string base64, string filepath) {
-			System.IO.FileStream fs = System.IO.File.OpenWrite(filepath);
+			System.IO.FileStream fs = System.IO.File.Create(filepath);
 			byte[] bin = System.Convert.FromBase64String(base64);
 			fs.Write(bin, 0, bin.Length);
 			fs.Close();
