@@ -155,7 +155,7 @@ namespace com.obrivia {
         }
 
         public IDVariant GetDataType(IDVariant Key) {
-            return new IDVariant((long)IDMap.GetDataType(this.tbl[Key.stringValue()]));
+            return new IDVariant((long)IDMap.GetDataType(this.tbl[getKeyValue(Key)]));
 	}
 
         /**
@@ -164,12 +164,12 @@ namespace com.obrivia {
         public System.Text.StringBuilder ToJSON(System.Text.StringBuilder sb) {
             sb.Append("{");
             bool first = true;
-            // Every key is cast to string here, and the member order follows Hashtable
+            // Every key is converted to string here, and the member order follows Hashtable
             // enumeration, not insertion order.
-            foreach (string key in this.tbl.Keys) {
+            foreach (object key in this.tbl.Keys) {
                 if (!first) sb.Append(",");
                 first = false;
-                sb.Append("\"").Append(XMLDoc.SafeJSON(key)).Append("\":");
+                sb.Append("\"").Append(XMLDoc.SafeJSON(key.ToString())).Append("\":");
                 Object item = this.tbl[key];
                 if (item is IDMap) ((IDMap)item).ToJSON(sb);
                 else if (item is IDArray) ((IDArray)item).ToJSON(sb);
