@@ -235,7 +235,8 @@ namespace com.obrivia
                                 // minus the 1970 epoch, divided by a day in ticks, plus 25569
                                 // days. Midnight on 1970-01-01 gives 25569; any time of day is
                                 // dropped.
-                                Value = (((DateTime) Value).Ticks - 621355968000000000) / (MILLIS_DAY*10000) + VB_DAY_OFFS;
+                                long dayTicks = ((DateTime) Value).Ticks - 621355968000000000;
+                                Value = (dayTicks >= 0 ? dayTicks : dayTicks - (MILLIS_DAY*10000 - 1)) / (MILLIS_DAY*10000) + VB_DAY_OFFS;
                                 break;
                             case STRING:
                                 // The string is first normalised by AdjustFloatDots, so "1,5" and
@@ -504,9 +505,9 @@ namespace com.obrivia
                 }
                 else //If not both, then NULL is greater, i.e. sorted after not NULL values
                     if (iv1.Type == NULL)
-                        return 1;
-                    else
                         return -1;
+                    else
+                        return 1;
             }
 
             //if isn't this type, convert to it
@@ -630,7 +631,7 @@ namespace com.obrivia
                 return (long) Value != 0L;
             IDVariant t = new IDVariant(this);
             t.changeType(INTEGER);
-            return (long) t.Value != 0L;
+            return t.longValue() != 0L;
         }
         
         //return value of variant in readable format
