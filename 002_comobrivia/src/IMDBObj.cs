@@ -232,14 +232,14 @@ namespace com.obrivia
 
 
         /// <summary>
-        /// With ofs 0, iobj's tables are appended after the larger of the current length and
-        /// FilledTo. Otherwise iobj's tables from ofs onward overwrite the same indexes here. Only
+        /// With ofs 0, iobj's tables are appended after the current length of this object's
+        /// tables. Otherwise iobj's tables from ofs onward overwrite the same indexes here. Only
         /// references are copied, so both objects share these tables, and their Parent now points
         /// here.
         /// </summary>
         public void AppendTables(IMDBObj iobj, int ofs)
         {   if (ofs == 0)
-            {   System.Array.Resize(ref Tables, Math.Max(Tables.Length, FilledTo) + iobj.Tables.Length);
+            {   System.Array.Resize(ref Tables, Tables.Length + iobj.Tables.Length);
                 System.Array.Copy(iobj.Tables,0,Tables,Tables.Length-iobj.Tables.Length,iobj.Tables.Length);
                 for (int a=Tables.Length-iobj.Tables.Length; a<Tables.Length; a++)
                     Tables[a].Parent = this;
