@@ -503,7 +503,7 @@ namespace com.obrivia
         public void CopyFrom(IMDBTable Src, bool flRelink)
         {
             SetNumFields(Src.NumFields);
-            Delete(0);
+            Truncate();
             for (int a=0; a<Src.NumFields; a++)
                 FieldDefs[a].CopyFrom(Src.FieldDefs[a]);
 
