@@ -401,7 +401,9 @@ namespace com.obrivia
             if (ContactsReply.Size() == 0)
                 return null;
             else if (ContactsReply.Size() == 1 && ContactsReply.get_Value(new IDVariant(0)).Type == 5) {
-                throw new Exception(ContactsReply.get_Value(new IDVariant(0)).stringValue());
+                IDVariant err = ContactsReply.get_Value(new IDVariant(0));
+                ContactsReply = null;
+                throw new Exception(err.stringValue());
             }
             // On success element 0 holds the list of Contact objects. ContactsReply is reset to
             // null so that the next call starts a new request.
