@@ -45,8 +45,9 @@ public class VBFiles {
     if (sFilter.Length>0 && sFilter[sFilter.Length-1] != '\\' && sFilter[sFilter.Length-1] != '/') {
       int I=sFilter.Length-1;
       for (;sFilter[I] != '\\' && sFilter[I] != '/' && I>0; I--);
+      if (sFilter[I] != '\\' && sFilter[I] != '/') I = -1;
       sDir = sFilter.Substring(I + 1);
-      sFilter = sFilter.Substring(0, I + 1);
+      sFilter = (I < 0) ? "." : sFilter.Substring(0, I + 1);
     }
     else {
       sDir="*.*"; //searching for all the attributes of 'sFilter' named directory
