@@ -243,6 +243,20 @@ namespace com.obrivia
 
     public bool HasAttribute(string Name, string Namespace)
     {
+      if (OwnerDocument.FromJSON)
+      {
+        Name = Name.Replace("#", XMLDoc.JSON_HASHVALUE);
+        Name = Name.Replace("+", XMLDoc.JSON_PLUSVALUE);
+        Name = Name.Replace("@", XMLDoc.JSON_ATVALUE);
+        Name = Name.Replace(".", XMLDoc.JSON_PERIODVALUE);
+        Name = Name.Replace("$", XMLDoc.JSON_DOLLARVALUE);
+        if (Name.Length > 0 && Char.IsDigit(Name[0]))
+        {
+          String d = Name[0].ToString();
+          Name = Name.Replace(d, XMLDoc.JSON_DIGITVALUE + d);
+        }
+      }
+
       if (Namespace != null)
       {
         return ((XmlElement)XMLnode).HasAttribute(Name, Namespace);
