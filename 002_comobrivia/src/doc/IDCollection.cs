@@ -51,11 +51,15 @@ namespace com.obrivia.doc
                 while (this.Size() < n)
                 {
                     this.iColl.Add(null);
-                    // Placeholder slots are counted in iCount only when a UI lookup exists.
+                    // Placeholder slots are counted in iCount when a UI lookup exists or a document provider is set.
                     // DocVisible treats null as visible only when a document provider is set.
                     if (this.UILookup != null)
                     {
                         this.UILookup.Add(null);
+                        iCount++;
+                    }
+                    else if (dp != null || DocumentProvider != null)
+                    {
                         iCount++;
                     }
                 }
@@ -698,9 +702,12 @@ namespace com.obrivia.doc
                 {
                     if (UIMode())
                     {
-                        // The UI lookup is updated at the raw index, which assumes the UI and raw
+                        // The UI lookup entry at the raw index is replaced, which assumes the UI and raw
                         // positions match.
-                        UILookup.Insert(iCur - 1 , n);
+                        if (iCur - 1 < UILookup.Count)
+                            UILookup[iCur - 1] = n;
+                        else
+                            UILookup.Insert(iCur - 1 , n);
                     }
                     bUpdateSort = true;
                     UISetModified();
@@ -807,9 +814,9 @@ namespace com.obrivia.doc
                 }
             }
             // Null placeholders are kept, so slot positions for on-demand loading survive the
-            // purge. iCount is then set to the full list size, not to the filtered count.
+            // purge. iCount is then recounted with the active filters.
             iColl = tmp;
-            iCount = iColl.Count;
+            Recount();
             if (bModified)
             {
                 UISetModified();
