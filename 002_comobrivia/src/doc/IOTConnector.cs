@@ -574,7 +574,7 @@ public class IOTConnector
             }
             else if (value.Type != 0)
             {
-                url.Append(separator + "(" + p.IOTCode + "=" + ToSOQL(value, p) + ")");
+                url.Append(separator + "(" + p.IOTCode + (ServiceType == SERTYPE_ODATA ? " eq " : "=") + ToSOQL(value, p) + ")");
                 separator = " and ";
             }
         }
@@ -1586,7 +1586,7 @@ public class IOTConnector
             
             if (!addtoqueryresult)
             {
-                foreach (int j in FixedProp)
+                foreach (int j in FixedProp ?? new ArrayList())
                 {
                     if (j == i)
                     {
@@ -1680,7 +1680,7 @@ public class IOTConnector
                 {
                     addtoqueryresult = true;
                     
-                    foreach (int j in FixedProp)
+                    foreach (int j in FixedProp ?? new ArrayList())
                     {
                         if (j == i)
                         {
@@ -1727,7 +1727,7 @@ public class IOTConnector
                         {
                             mask = Doc.GetPropByIndex(j).stringValue();
                             
-                            foreach (int k in FixedProp)
+                            foreach (int k in FixedProp ?? new ArrayList())
                             {
                                 if (k == j)
                                 {
@@ -2075,6 +2075,8 @@ public class IOTConnector
                 df.TimeSeparator = ":";
                 df.DateSeparator = "-";
                 DateTime DT = Value.dateValue();
+                if (mdp.DataType == 7 || mdp.DataType == 8)
+                    DT = DT.ToUniversalTime();
                 if (ServiceType == SERTYPE_ODATA && ODataVersion <= 3)
                     return "datetime'" + DT.ToString(format, df).Replace("Z", "") + "'";
                 else
@@ -3161,14 +3163,15 @@ public class IOTConnector
             url.Append("(");
         
         String sep = "?";
+        System.Text.StringBuilder qurl = meteach ? new System.Text.StringBuilder() : url;
         if (ServiceType == SERTYPE_ODATA)
         {
             if (methtriv)
             {
                 if (ODataVersion == 4)
-                    url.Append(sep + "$count=true");
+                    qurl.Append(sep + "$count=true");
                 else
-                    url.Append(sep + "$inlinecount=allpages");
+                    qurl.Append(sep + "$inlinecount=allpages");
                 
                 sep = "&";
             }
@@ -3177,7 +3180,7 @@ public class IOTConnector
             {
                 String expand = GetODataExpand(rdoc);
                 if (expand.Length > 0)
-                    url.Append(sep + expand);
+                    qurl.Append(sep + expand);
                 sep = "&";
             }
         }
@@ -3221,7 +3224,7 @@ public class IOTConnector
         }
 
         if (meteach)
-            url.Append(")");
+            url.Append(")").Append(qurl);
 
         IDMap parameters = new IDMap();
         parameters.set_Value(new IDVariant("ID_TYPE"), new IDVariant(HTTPMet));
