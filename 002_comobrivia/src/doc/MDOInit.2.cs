@@ -206,11 +206,10 @@ namespace com.obrivia.doc
 			Doc.OnSQLQuery(new IDVariant(SQL.ToString()), new IDVariant(3L), Custom);
 			if (Custom.stringValue().Length>0) 
 			{
-				if (!HasWhere) SQL.Append(" where ");
-				else SQL.Append(" and ");
+				string CustomWC = (!HasWhere ? " where " : " and ") + Custom.stringValue() + " ";
 				int GroupPos=SQL.ToString().IndexOf("group by");
-				if (GroupPos!=-1) SQL.Insert(GroupPos, Custom + " ");
-				else SQL.Append(Custom + " ");
+				if (GroupPos!=-1) SQL.Insert(GroupPos, CustomWC);
+				else SQL.Append(CustomWC);
 			}
 
 			if (SQL.ToString().IndexOf("order by")==-1 && !PreCount) 
