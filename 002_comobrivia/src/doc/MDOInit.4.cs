@@ -241,7 +241,7 @@ namespace com.obrivia.doc {
                     while (en.MoveNext()) {
                         var CachedDoc = (IDDocument) ((DictionaryEntry) en.Current).Value;
                         // A cached document matches only if every non-null field of Doc equals the
-                        // same field there; the last matching entry found wins. A Doc with no
+                        // same field there; the first matching entry found wins. A Doc with no
                         // non-null fields matches nothing.
                         for (int Ipr = 1; Ipr <= mdo.GetNumProp(); Ipr++) {
                             var v1 = Doc.GetPropByIndex(Ipr);
@@ -253,6 +253,9 @@ namespace com.obrivia.doc {
                                     break;
                                 }
                             }
+                        }
+                        if (cachedDoc != null) {
+                            break;
                         }
                     }
                 }
@@ -591,8 +594,8 @@ namespace com.obrivia.doc {
                 var methNameCreate = (mdo.RemoteType).Substring((mdo.RemoteType).IndexOf(".") + 1);
                 var fProp = "";
                 // Each fixed property is followed by a comma, so a trailing comma is always sent;
-                // an empty list sends an empty string.
-                for (int i = 0; i < FixedProp.Count; i++) {
+                // an empty or missing (null) list sends an empty string.
+                for (int i = 0; FixedProp != null && i < FixedProp.Count; i++) {
                     fProp = fProp + FixedProp[i] + ",";
                 }
                 // The remote call returns three items: the attempt count, the null flag as an int,
