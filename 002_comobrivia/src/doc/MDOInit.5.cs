@@ -203,7 +203,8 @@ namespace com.obrivia.doc
 				if (!excludefromlike)
 				{
 					// Fixed properties were already filtered above, so their value is cleared to
-					// keep them from being matched twice. FixedProp must not be null from here on.
+					// keep them from being matched twice. FixedProp may be null here.
+					if (FixedProp != null)
 					foreach (int o in  FixedProp)
 					{
 						if (o == i)
@@ -372,6 +373,7 @@ namespace com.obrivia.doc
 					if (!includeinlike && pQuery != null && pQuery.VisibilityColumnsMode == 0)
 					{
 						includeinlike=true;
+						if (FixedProp != null)
 						foreach (int o in  FixedProp)
 						{
 							if (o == i)
@@ -421,6 +423,7 @@ namespace com.obrivia.doc
 							String mdValue = Doc.GetPropByIndex(idx).stringValue();
 							DOMDProp mdProp_temp = md.GetProp(idx);
 							
+							if (FixedProp != null)
 							foreach (int o in  FixedProp)
 							{
 								if (o == idx)
