@@ -556,13 +556,14 @@ namespace com.obrivia.doc
 				this.IsSynchronizing = true;
 				bool Success = true, Success2 = true;
 				this.ServerErrList = new ArrayList();
+				bool TransOpen = false;
 				try
 				{
 					MainFrm.StartPhase(0, MainFrm.RTCObj.GetConst("F163BC6B-AB8F-46bc-BCCD-74BBF92B0154", 
 						"Sincronizzazione in corso...", false), this.CanAbort());
 					while (!Completed && !Aborted)
 					{
-						bool TransOpen = false;
+						TransOpen = false;
 						if (DB.DBO().TransCount == 0)
 						{
 							DB.BeginTrans();
@@ -641,7 +642,7 @@ namespace com.obrivia.doc
 						XMLNode rootNode = xd.GetRootNode();
 						this.ErrList.Clear();
 
-						if (rootNode != null && rootNode.Name() == "ss")
+						if (rootNode.GetNode() != null && rootNode.Name() == "ss")
 						{
 							UpdateElapdedTimes(rootNode, (int)((StopRequestTS.Ticks - RequestTS.Ticks)/10000));
 							if (!CheckResponse(rootNode, "SyncToServer"))
@@ -719,6 +720,11 @@ namespace com.obrivia.doc
 								}
 							}
 						}
+						else
+						{
+							this.Aborted = true;
+							Success2 = false;
+						}
 						if (TransOpen)
 							DB.CommitTrans();
 					}
@@ -729,6 +735,8 @@ namespace com.obrivia.doc
 					// va restituito il controllo alla finestra chiamante. In caso contrario
 					// si rischia di andare in CanCloseApp = false della finestra chiamante
 					// e di non poterla piů chiudere
+					if (TransOpen)
+						DB.RollbackTrans();
 					throw ex;
 				}
 				finally
