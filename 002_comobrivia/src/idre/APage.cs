@@ -212,6 +212,8 @@ using System.Collections;
                         height = Section.YPos;
                         if (Section.NumCol == SectionRef.NumCol && i == list.Count - 1)
                             height = height + Section.Height;
+                        else
+                            previous = i - 1;
                     }
                     if (SectionRef.NumCol > 1 && SectionRef.GetFlag(4194304)) {
                         ArrayList subsections = new ArrayList();
