@@ -542,7 +542,7 @@ namespace com.obrivia.idre
 				// box keeps the rest, starting again at YPos 0.
 				if( FormattedBox.SubSections.Count > 0 ) {
 					OutSect.BoxList.Add( FormattedBox );
-					OutSect.Height = FormattedBox.YPos + FormattedBox.Height;
+					OutSect.Height = System.Math.Max(OutSect.Height, FormattedBox.YPos + FormattedBox.Height);
 					FormattedBox.ParentSect = OutSect;
 
 					// adjust Height for This with YPos
@@ -570,7 +570,7 @@ namespace com.obrivia.idre
 
 				if( SubFormattedBox != null ) {
 					OutSect.BoxList.Add( SubFormattedBox );
-					OutSect.Height = SubFormattedBox.YPos + SubFormattedBox.Height;
+					OutSect.Height = System.Math.Max(OutSect.Height, SubFormattedBox.YPos + SubFormattedBox.Height);
 					SubFormattedBox.ParentSect = OutSect;
 
 					if( Book != null && Book.DTTObj.MsgLevel >= DTTEngine.DTTMSG_VERB )

@@ -329,7 +329,7 @@ public sealed class ASection
 				BoxList.RemoveAt(I--);
 				outSect.BoxList.Add(box);
 				box.ParentSect = outSect;
-				outSect.Height = box.YPos + box.Height;
+				outSect.Height = System.Math.Max(outSect.Height, box.YPos + box.Height);
 				if (book != null && book.DTTObj.MsgLevel >= 4)
 				{
 					book.AddVerboseMsg(book.Parent.GetRTCGuid(box.ParentRptBox.BoxID), 0x1f5, "ASection.SplitSubSection", "Sub-Box " + book.Parent.GetObjName(box.ParentRptBox.BoxID) + ": Sub-Box formatted successfully");
