@@ -387,10 +387,10 @@ namespace com.obrivia.idre
 				bool found = false;
 				int oldTotPages = TotalPagesNumber;
                 TotalPagesNumber = PagesList.Count;
-                // Scans down from the end of the list. Any null slot means the last page is no
-                // longer known to be final. TotalPagesNumber ends at 1 when at least one page
-                // after the first is still cached, and at 0 otherwise.
-                while (TotalPagesNumber > 1)
+                // Scans down from the end of the list. A null slot at the end means the last page is no
+                // longer known to be final. TotalPagesNumber ends at the number of the last cached
+                // page, and at 0 when no page is cached.
+                while (TotalPagesNumber > 0)
                 {
                     if (PagesList[TotalPagesNumber - 1] == null)
                     {
@@ -399,7 +399,10 @@ namespace com.obrivia.idre
                         TotalPagesNumberConf = false;
                     }
                     else
+                    {
                         found = true;
+                        break;
+                    }
                     TotalPagesNumber--;
                 }
                 if (found == false)
@@ -1113,6 +1116,8 @@ namespace com.obrivia.idre
 			for (int p = 0; p < PagesList.Count; p++)
 			{
 				APage Pg = (APage) PagesList[p];
+				if (Pg == null)
+					continue;
 
 				for (int i = 0; i < Pg.MastroBoxes.Count; i++)
 				{
