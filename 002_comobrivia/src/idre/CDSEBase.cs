@@ -326,7 +326,7 @@ public class CDSEBase {
                     }
                 }else if (mimetype == "image") {
                     // Read as image byte for byte if it's an image type
-                    byte[] content = new byte[(int)(iis.Length - iis.Position - (IsNative ? 0 : 16))];
+                    byte[] content = new byte[(int)(iis.Length - iis.Position)];
                     iisBuffered.Read(content, 0, content.Length);
                     if(Parent.Parent.Parent.IsServlet) Image.set_ServletImage(content);
                     if(Parent.Parent.Parent.IsApplet) Image.set_AppletImage(content);
