@@ -558,9 +558,8 @@ namespace com.obrivia.idre
                   {
                      com.obrivia.doc.IDDocument d = IDColl.GetDirect(i + 1);
                      // Rows still at -1 were never read, and GetDirect may return null for rows
-                     // not yet loaded. Both cases are skipped or count as modified only through
-                     // the comparison shown here.
-                     if (d != null && d.UpdateCount() != LastUpdCountCol[i])
+                     // not yet loaded. Both cases are skipped.
+                     if (d != null && LastUpdCountCol[i] != - 1 && d.UpdateCount() != LastUpdCountCol[i])
                      {
                         Modified = true;
                         break;
