@@ -194,7 +194,7 @@ public sealed class CBoxArranger
 	/// </summary>
 	public void Arrange(int vGridSize)
 	{
-		if (Rows == 0 || Columns == 0)
+		if (Rows <= 0 || Columns <= 0)
 			return;
 		
 		GridSize = vGridSize;
