@@ -273,7 +273,7 @@ namespace com.obrivia.idre
 				}
 				// The clone must be taken before PrintPages, because printing can change
 				// RD3PageCache.
-				Hashtable PWPCache = (Hashtable) ParentS.RD3PageCache.Clone();
+				Hashtable PWPCache = (ParentS != null) ? (Hashtable) ParentS.RD3PageCache.Clone() : null;
 		
 				Book.PrintPages(FromPage, ToPage);
 		
@@ -4151,12 +4151,14 @@ namespace com.obrivia.idre
 		public void SetReportWhereClause (int ReportIdx,   string WhereClause,   string OrderByClause, bool flReplaceOrderBy)
 		{
 			CReport Rep;
+			int CallerIdx = ReportIdx;
 			// -1 means the first report in the book, and its real ID is used from here on. This
 			// needs at least one report.
 			if (ReportIdx == -1) //We have one report in all the book...
 			{
 				Rep = (CReport)Book.ReportsList[0];
 				ReportIdx = Rep.ReportID;
+				CallerIdx = GetNewID2OldID(ReportIdx);
 			}
 			else 
 			{
@@ -4171,7 +4173,7 @@ namespace com.obrivia.idre
 			if (Rep!=null && Rep.DSE is CDSEDB)
 			{
 				((CDSEDB)Rep.DSE).MergeWhereClause(WhereClause, OrderByClause, flReplaceOrderBy);
-				ReportRefreshQuery(ReportIdx); 
+				ReportRefreshQuery(CallerIdx); 
 			}
 		}
 
