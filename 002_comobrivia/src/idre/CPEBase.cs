@@ -227,6 +227,8 @@ namespace com.obrivia.idre
                                                 (b2.XPos < 0 || b2.XPos > ss.MastroBox.XPos + ss.XPos + ss.MastroBox.Width ||
                                                 b2.YPos < 0 || b2.YPos > ss.MastroBox.YPos + ss.YPos + ss.MastroBox.Height))
                                             {
+                                                b2.XPos -= ss.MastroBox.XPos + ss.XPos;
+                                                b2.YPos -= ss.MastroBox.YPos + ss.YPos;
                                                 continue;
                                             }
                                         }
@@ -319,8 +321,10 @@ namespace com.obrivia.idre
                                         (b2.XPos < 0 || b2.XPos > ss.MastroBox.XPos + ss.XPos + ss.MastroBox.Width ||
                                         b2.YPos < 0 || b2.YPos > ss.MastroBox.YPos + ss.YPos + ss.MastroBox.Height))
                                     {
-                                        // As in RenderPage, a skipped box is not shifted back to
+                                        // As in RenderPage, a skipped box is shifted back to
                                         // relative coordinates.
+                                        b2.XPos -= ss.MastroBox.XPos + ss.XPos;
+                                        b2.YPos -= ss.MastroBox.YPos + ss.YPos;
                                         continue;
                                     }
                                 }
@@ -730,7 +734,7 @@ namespace com.obrivia.idre
                     //Per il giro del nesting few
                     //C'e' del testo headly matto, quindi alignment NORMALE
                     if ((lsp.ValueList != null && lsp.ValueList.Count > 0)
-                        || (lsp.ParentRptSpan.ValueList.Count > 0))
+                        || (lsp.ParentRptSpan.ValueList != null && lsp.ParentRptSpan.ValueList.Count > 0))
                     {
                         Align = ALIGNMENT_LEFT;
                     }
@@ -747,7 +751,7 @@ namespace com.obrivia.idre
             int Interlinea = (Int32)((float)Box.Interline * 25.4 * 100D / 72D);
             if (Parent.UM == UM_INCHES)
             {
-                Interlinea = (Int32)(Interlinea * 2.54);
+                Interlinea = (Int32)(Interlinea / 2.54);
             }
 
             int CurrRiga = 0;
