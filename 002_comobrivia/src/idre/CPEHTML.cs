@@ -413,13 +413,13 @@ namespace com.obrivia.idre
 								+ ";height:" + (((b.dblValue()-t.dblValue())/DivFactor).ToString(fmtstr, nf)) + UMstr
 								+ "\""
 								+ tempdiv
-								+ "src=\"" + span.Text + "\" alt=\"\">";
+								+ "src=\"" + relpath + "\" alt=\"\">";
 						}else{
 							content = "<img style=\"position:absolute;left:" + ((l.dblValue()/DivFactor).ToString(fmtstr, nf)) + UMstr
 								+ ";top:" + ((t.dblValue()/DivFactor).ToString(fmtstr, nf)) + UMstr
 								+ "\""
 								+ tempdiv
-								+ "src=\"" + span.Text + "\" alt=\"\">";
+								+ "src=\"" + relpath + "\" alt=\"\">";
 						}
 					}else{
 
@@ -502,7 +502,7 @@ namespace com.obrivia.idre
 
 
 						// HTML TAG
-						if(span.MaxLen > 0 && span.ParentRptSpan.ValueList.Count == 0 && rows <= 1){		// BUG 17-01-06 - Default in textarea
+						if(span.MaxLen > 0 && (span.ParentRptSpan.ValueList == null || span.ParentRptSpan.ValueList.Count == 0) && rows <= 1){		// BUG 17-01-06 - Default in textarea
 							content = " maxlength=" + span.MaxLen;
 							WriteHTML(content);
 						}
@@ -713,7 +713,7 @@ namespace com.obrivia.idre
 			if(lst == null)lst = span.ParentRptSpan.ValueList;
 			for(int i=0; i<lst.Count; ++i){
 				CRptSpanValItem vl = (CRptSpanValItem)lst[i];
-				reldim = "<option value=\"" + vl.Value.stringValue() + "\"" + ((i==span.ValueSourceIdx)?" selected":"") + ">" + vl.Name;
+				reldim = "<option value=\"" + HTMLEncode(vl.Value.stringValue()) + "\"" + ((i==span.ValueSourceIdx)?" selected":"") + ">" + HTMLEncode(vl.Name);
 				WriteHTML(reldim);
 			}
 			WriteHTML("</select>");
@@ -752,13 +752,13 @@ namespace com.obrivia.idre
 			for(int i=0; i<lst.Count; ++i){
 				CRptSpanValItem vl = (CRptSpanValItem)lst[i];
 
-				String tooltip = ((Parent.VisualStyleList.Flags(span.VisAttrIdx)&IDConst.RTF_TOOLTIPOVERRIDE)!=0) ? " title=\"" + vl.Description + "\"" : "";
+				String tooltip = ((Parent.VisualStyleList.Flags(span.VisAttrIdx)&IDConst.RTF_TOOLTIPOVERRIDE)!=0) ? " title=\"" + HTMLEncode(vl.Description) + "\"" : "";
 
-				reldim = "<input type=\"radio\" value=\"" + vl.Value.stringValue()
+				reldim = "<input type=\"radio\" value=\"" + HTMLEncode(vl.Value.stringValue())
 					+ "\" name=F" + Parent.FrIndex + span.Parent.GetHTMLName() + "S" + span.ParentRptSpan.SpanID
 					+ ((vl.Value.Equals(span.Value)?" checked":""))
 					+ tooltip
-					+ "><span style=\"position:relative;top:-2px;\"" + tooltip + ">" + vl.Name
+					+ "><span style=\"position:relative;top:-2px;\"" + tooltip + ">" + HTMLEncode(vl.Name)
 					+ "&nbsp;</span>" + ((nrow>1)?"<BR>":"");
 
 				WriteHTML(reldim);
@@ -824,7 +824,7 @@ namespace com.obrivia.idre
 			// By null-ing value set to unselected state for user first
 			if(span.ValueSourceIdx == 0)WriteHTML(" checked");
 			if(span.ToolTip.Length > 0 && (Parent.VisualStyleList.Flags(span.VisAttrIdx) & IDConst.RTF_TOOLTIPOVERRIDE) != 0){
-				reldim = " title=\"" + span.ToolTip + "\"";
+				reldim = " title=\"" + HTMLEncode(span.ToolTip) + "\"";
 				WriteHTML(reldim);
 			}
 			WriteHTML(">");
