@@ -228,11 +228,12 @@ namespace com.obrivia.idre
 					}
 				}
 			}
-			// An explicit box back color wins over the style: gradient direction is reset and
+			// An explicit box back color wins over the style: the gradient is dropped and
 			// opacity forced to 100.
 			if (Box.GetBackColor() != -1)
 			{
 				BackColor = Box.GetBackColor();
+				GrCol = -1;
 				GrDir = -2;
 				Opacity = 100;
 			}
@@ -306,6 +307,7 @@ namespace com.obrivia.idre
 			}
 
 			//** prints the spans
+			ArrayList ControlSpans = new ArrayList();
 			for (int j = 0; j < Box.Spans.Count; j++)
 			{
 				ARptSpan Span = (ARptSpan)Box.Spans[j];
@@ -359,17 +361,20 @@ namespace com.obrivia.idre
 						{
 							_BackColor = -1;
 						}
+						// Option and check box spans are drawn as controls, not as text divisions
+						if (ctrl == 5 || ctrl == 4)
+							ControlSpans.Add(Span);
 						// OPTION
 						if (ctrl == 5)
 						{
 							this.RenderOption(Span, _BackColor, Left, Top, Right, Bottom, LeftPadding.intValue(), TopPadding.intValue(), RightPadding.intValue(), BottomPadding.intValue());
-							return;
+							continue;
 						}
 						// CHECK BOX
 						if (ctrl == 4)
 						{
 							this.RenderCheck(Span, _BackColor, Left, Top, Right, Bottom, LeftPadding.intValue(), TopPadding.intValue(), RightPadding.intValue(), BottomPadding.intValue());
-							return;
+							continue;
 						}
 						// COMBOBOX & TEXTBOX & SLIDERBOX
 						if (ctrl == 3 || ctrl == 1 || ctrl == 2)
@@ -401,7 +406,7 @@ namespace com.obrivia.idre
 					CSpanDiv sd = (CSpanDiv)enumerator.Current;
 					// Divisions with no text are still drawn when they show a value from a value
 					// list.
-					if ((sd.Text.Length != 0) || (sd.Span.ValueSourceIdx != -1))
+					if (((sd.Text.Length != 0) || (sd.Span.ValueSourceIdx != -1)) && !ControlSpans.Contains(sd.Span))
 					{
 						if (sd.Span.GetFlag(268435456))
 						{
