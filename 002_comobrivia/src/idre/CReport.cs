@@ -892,7 +892,7 @@ namespace com.obrivia.idre
                             DSE.SetCurrentPosition(SubSection.DSEPosition);
 
                             IDVariant Val = new IDVariant();
-                            DSE.GetFieldValue(Val, HashIdx);
+                            DSE.GetFieldValue(Val, HashIdx + 1);
 
                             if (!Val.Equals(RecNumOrHash))
                                 continue;
@@ -956,7 +956,7 @@ namespace com.obrivia.idre
                                 DSE.SetCurrentPosition(Section.DSEPosition);
 
                                 IDVariant Val = new IDVariant();
-                                DSE.GetFieldValue(Val, HashIdx);
+                                DSE.GetFieldValue(Val, HashIdx + 1);
 
                                 if (!Val.Equals(RecNumOrHash))
                                     continue;
