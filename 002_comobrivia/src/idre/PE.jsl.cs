@@ -933,7 +933,7 @@ namespace com.obrivia.idre
                     // Text is HTML-encoded and multi-line spaces encoded only for spans that are
                     // not enabled, and not when the effective mask is "=". The span Mask overrides
                     // the style mask for this check.
-                    if ((this.Flags & 0x20000000) == 0)
+                    if (!GetFlag(0x20000000))
                     {
                         CBook MyBook = GetParentBook();
                         String TextMask = MyBook.VisualStyleList.Mask(VisAttrIdx);
@@ -1001,20 +1001,20 @@ namespace com.obrivia.idre
                     break;
                 case 5 : // me->isVisible(on this point Visible is true)
                     // Visible is the default, so in a full render only a hidden span writes "vis".
-                    if ((Flags & 0x10000000) != 0) // OK == 1
+                    if (GetFlag(0x10000000)) // OK == 1
                     {
                         if (nodef) return;
                     }
-                    t.SetAttribute("vis", ((Flags & 0x10000000) != 0) ? "1" : "0");
+                    t.SetAttribute("vis", GetFlag(0x10000000) ? "1" : "0");
                     break;
                 case 6 : // me->isEnabled(on this point Enabled is true)
                     // Disabled is the default, so in a full render only an enabled span writes
                     // "ena".
-                    if ((Flags & 0x20000000) == 0)
+                    if (!GetFlag(0x20000000))
                     {
                         if (nodef) return;
                     }
-                    t.SetAttribute("ena", ((Flags & 0x20000000) != 0) ? "1" : "0");
+                    t.SetAttribute("ena", GetFlag(0x20000000) ? "1" : "0");
                     break;
                 case 7 : // me->Stretch
                     if (Stretch == 1)
