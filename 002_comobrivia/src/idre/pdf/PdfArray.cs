@@ -57,9 +57,9 @@ namespace com.obrivia.idre.pdf
 		public void RemoveAll()
 		{
 			this.ObjArray.Clear();
-			// ObjArray is null afterwards, so any later Add, Get or FormatObject on this array
-			// throws.
-			this.ObjArray = null;
+			// ObjArray is an empty list afterwards, so later Add, Get or FormatObject calls work
+			// on an empty array.
+			this.ObjArray = new System.Collections.ArrayList();
 		}
 
 		public PdfCollectionElem Add(int Value)
