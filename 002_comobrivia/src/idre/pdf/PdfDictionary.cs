@@ -221,7 +221,14 @@ namespace com.obrivia.idre.pdf
 				else
 				{
 					PdfArray TArray = oldElem.ChangeToArray();
-					TArray.Add(Value);
+					if (flRef)
+					{
+						TArray.Add(Value.GetIndirectRef());
+					}
+					else
+					{
+						TArray.Add(Value);
+					}
 				}
 			}
 			return oldElem;
