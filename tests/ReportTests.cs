@@ -151,7 +151,7 @@ namespace comobrivia.Tests
             int count = int.Parse(head.Groups[1].Value);
             Assert.Equal(count, int.Parse(Regex.Match(s, @"/Size (\d+)").Groups[1].Value));
             int pos = startxref + head.Length;
-            Assert.Equal("0000000000 65536 f", s.Substring(pos, 18));
+            Assert.Equal("0000000000 65535 f", s.Substring(pos, 18));
             for (int id = 1; id < count; id++)
             {
                 string entry = s.Substring(pos + 20 * id, 20);

@@ -482,7 +482,7 @@ namespace com.obrivia.idre.pdf
 			ar.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(Str), 0, Str.Length);
 	
 			// empty item at index 0 marking the beginning of the free list
-			Str = "0000000000 65536 f\r\n";
+			Str = "0000000000 65535 f\r\n";
 			// Each entry is exactly 20 bytes: 10 digits, space, 5 digits, space, one letter, then
 			// CR LF. The CR LF ending here is required for that fixed width, unlike the "\n" used
 			// elsewhere.
