@@ -1385,7 +1385,7 @@ namespace com.obrivia.idre.pdf
 							textw.Append(glyph.glyph);
 							textw.Append(" [" + glyph.width);
 							
-							int pgl = - 1;
+							int pgl = glyph.glyph;
 							t_Glyph lastglyph = glyph;
 							
 							int j;
