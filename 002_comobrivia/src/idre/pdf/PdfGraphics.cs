@@ -44,6 +44,11 @@ namespace com.obrivia.idre.pdf
 			TextFont			= "";
 			Rotation			= 0.0;
 		}
+
+		internal t_GRState Copy()
+		{
+			return (t_GRState)MemberwiseClone();
+		}
 	}
 
 
@@ -69,6 +74,7 @@ namespace com.obrivia.idre.pdf
 		internal ArrayList	Fonts = new ArrayList();
 		internal t_GRState	CurrState = new t_GRState();
 		internal double		CursTx, CursTy;
+		System.Collections.Stack	SavedStates = new System.Collections.Stack();
 
 		int					CurrentLen; 
 
@@ -350,12 +356,14 @@ namespace com.obrivia.idre.pdf
 		}
 
 		/// <summary>
-		/// Writes only when the angle changes. The rotation is wrapped in translate(x,y) and
+		/// The matrix is written only when the angle changes. The rotation is wrapped in translate(x,y) and
 		/// translate(-x,-y), so it turns about (x,y). For a=90 the middle matrix is "0.00 1.00
 		/// -1.00 0.00 0 0 cm". The q it opens is closed by UndoRotation.
 		/// </summary>
 		public void SetRotation(double a, double x, double y)
 		{
+			SavedStates.Push(CurrState.Copy());
+			Add("q");
 			if (CurrState.Rotation != a)
 			{
 				CurrState.Rotation = a;
@@ -364,7 +372,6 @@ namespace com.obrivia.idre.pdf
 				float Cos = (float)Math.Cos(Arad);
 				float Sin = (float)Math.Sin(Arad);
 
-				Add("q");
 				Add("1 0 0 1 " + FormatDouble(x) + " " + FormatDouble(y) + " cm");
 				Add(FormatDouble(Cos) + " " + FormatDouble(Sin) + " " +	
 									FormatDouble(-Sin) + " " +
@@ -374,13 +381,16 @@ namespace com.obrivia.idre.pdf
 		}
 
 		/// <summary>
-		/// Q restores every graphics setting, so the cache no longer matches the stream. Reset
-		/// makes the next set calls write their operators again.
+		/// Q restores every graphics setting, so the cache is restored to the state saved by
+		/// SetRotation to keep it matching the stream.
 		/// </summary>
 		public void UndoRotation()
 		{
 			Add("Q");
-			CurrState.Reset();
+			if (SavedStates.Count > 0)
+				CurrState = (t_GRState)SavedStates.Pop();
+			else
+				CurrState.Reset();
 		}
 
 		public void AddText(String txt, double x, double y, double w, double h, int tm, int FontID)
@@ -433,7 +443,7 @@ namespace com.obrivia.idre.pdf
 			}
 			else if (CursTx!=0 || CursTy - h !=0)
 			{
-				String str2 = "\n1 0 0 1 " + FormatDouble(CursTx) + " " + FormatDouble(CursTy-h) + " cm";
+				String str2 = "\n" + FormatDouble(CursTx) + " " + FormatDouble(CursTy-h) + " Td";
 				str.Append(str2);
 				TdX = CursTx;
 				TdY = CursTy - h;
@@ -537,7 +547,7 @@ namespace com.obrivia.idre.pdf
 					else
 						OldWordWidth = EmptySpace / NumSpaces;
 				}
-				else
+				else if (NumChars > 1)
 					OldCharWidth = EmptySpace / (NumChars-1);
 
 				// Word and letter spacing are always added, since 0 means no extra spacing
@@ -658,8 +668,8 @@ namespace com.obrivia.idre.pdf
 
 			// Moves the cursor to the rectangle's top edge. AddText then uses that as the place
 			// for text with no x and y.
-			CursTx	+= x;
-			CursTy	+= y + cy;
+			CursTx	= x;
+			CursTy	= y + cy;
 		}
 
 		public void AddBezier(double x1, double y1, double x2, double y2, double x3, double y3, double x4, double y4)
@@ -671,7 +681,7 @@ namespace com.obrivia.idre.pdf
 		{
 			String str;
 			str = FormatDouble(x1) + " " + FormatDouble(y1) +		//m
-						" \n" + FormatDouble(x2) + " " + FormatDouble(y2) + " " + FormatDouble(x3) + " " + FormatDouble(y3) + "  c\n"; //c
+						" m\n" + FormatDouble(x2) + " " + FormatDouble(y2) + " " + FormatDouble(x3) + " " + FormatDouble(y3) + " " + FormatDouble(x4) + " " + FormatDouble(y4) + " c\n"; //c
 
 			str	+= (flFill? "b" : "s");
 			Add(str);
