@@ -114,10 +114,10 @@ namespace com.obrivia.idre.pdf.images
                                                 }
                                                 else
                                                 {
-                                                    nUINT = (byte)PdfObject.GetNUINT(dataPixels, 1);
                                                     while (this.readSubBlock(dataPixels) != 0)
                                                     {
                                                     }
+                                                    dataPixels.Seek(-1L, SeekOrigin.Current);
                                                 }
                                                 nUINT = (byte)PdfObject.GetNUINT(dataPixels, 1);
                                                 if (nUINT != 0)
@@ -141,6 +141,10 @@ namespace com.obrivia.idre.pdf.images
                                                 {
                                                     dataPixels.Seek(1L, SeekOrigin.Current);
                                                 }
+                                            }
+                                            else
+                                            {
+                                                dataPixels.Seek(1L, SeekOrigin.Current);
                                             }
                                             nUINT = (byte)PdfObject.GetNUINT(dataPixels, 1);
                                             if (nUINT != 0)
@@ -247,7 +251,11 @@ namespace com.obrivia.idre.pdf.images
             this.giim.gimInterlace = ((nUINT >> 6 & 1) != 0);
             this.giim.gimSort = ((nUINT >> 5 & 4) != 0);
             this.giim.gimLocColTableSize = nUINT & 7;
-            if (this.giim.gimLocColTable)
+            if (this.giim.gimLocColTable && !flStorePixels)
+            {
+                DataPixels.Seek(3L * (1 << ((this.giim.gimLocColTableSize + 1) & 31)), SeekOrigin.Current);
+            }
+            else if (this.giim.gimLocColTable)
             {
                 switch (this.giim.gimLocColTableSize)
                 {
@@ -925,14 +933,51 @@ namespace com.obrivia.idre.pdf.images
             int num9 = 0;
             for (int i = 0; i < this.Height; i++)
             {
-                num9++;
+                int filterType = (int)((byte)numArray[num9++]);
                 for (int j = 0; j < this.Width * 3; j++)
                 {
-                    this.Data[j + i * this.Width * 3] = (byte)numArray[num9++];
+                    int pos = j + i * this.Width * 3;
+                    int a = (j >= 3) ? (int)this.Data[pos - 3] : 0;
+                    int b = (i > 0) ? (int)this.Data[pos - this.Width * 3] : 0;
+                    int c = (j >= 3 && i > 0) ? (int)this.Data[pos - this.Width * 3 - 3] : 0;
+                    int x = (int)((byte)numArray[num9++]);
+                    switch (filterType)
+                    {
+                        case 1:
+                            x += a;
+                            break;
+                        case 2:
+                            x += b;
+                            break;
+                        case 3:
+                            x += (a + b) / 2;
+                            break;
+                        case 4:
+                            x += Png.PaethPredictor(a, b, c);
+                            break;
+                    }
+                    this.Data[pos] = (byte)(x & 255);
                 }
             }
             this.ColorSpace = 3;
             base.Init(DataPixels, DataPixelsSize);
+        }
+
+        private static int PaethPredictor(int a, int b, int c)
+        {
+            int p = a + b - c;
+            int pa = Math.Abs(p - a);
+            int pb = Math.Abs(p - b);
+            int pc = Math.Abs(p - c);
+            if (pa <= pb && pa <= pc)
+            {
+                return a;
+            }
+            if (pb <= pc)
+            {
+                return b;
+            }
+            return c;
         }
 
         private void ComputePalette(MemoryStream DataPixels, int nEntries)
