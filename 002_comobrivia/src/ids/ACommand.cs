@@ -89,6 +89,11 @@ namespace com.obrivia.ids {
           ExpandAnimationDef = src.ExpandAnimationDef;
           PopupAnimationDef = src.PopupAnimationDef;
           iClassName = src.iClassName;
+          Accell = src.Accell;
+          FormList = src.FormList;
+          iBadge = src.iBadge;
+          CanDrag = src.CanDrag;
+          CanDrop = src.CanDrop;
         }
 
         /// <summary>
