@@ -2197,7 +2197,7 @@ namespace com.obrivia.ids
 					}
 					break;
 				case 4: 
-					if (CtxMenuIdx != 0 || !nodef)
+					if (CtxMenuIdx != -1 || !nodef)
 					{
 						t.SetAttribute("cms", "cms:" + CtxMenuIdx);
 					}
@@ -2383,7 +2383,7 @@ namespace com.obrivia.ids
 			foreach (string s in SelectedNodes)
 			{
 				ATreeNode n1 = GetNodeByHash(MainFrm, s, false, false);
-				if (n1 != null)
+				if (n1 != null && !archSelDrag.Contains(n1))
 				{
 					archSelDrag.Add(n1);
 				}
