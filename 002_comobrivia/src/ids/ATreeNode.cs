@@ -44,7 +44,7 @@ namespace com.obrivia.ids
 
 		public void set_Selected(bool s)
 		{
-			if(iSelected!=s)
+			if(Selected()!=s)
 			{
 				iSelected=s;
 				if(Doc!=null)
