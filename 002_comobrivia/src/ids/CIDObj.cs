@@ -64,11 +64,11 @@ namespace com.obrivia.ids {
 		internal string[] iImage=new string[1];		// defaultimage... [max_form]
 
 		/// <summary>
-		/// IdxForm 0 writes every slot. Any other value writes only its own slot, or slot 0 when
-		/// PWA is off. With PWA on, an IdxForm of -1 would index outside the array.
+		/// IdxForm 0 or -1 writes every slot. Any other value writes only its own slot, or slot 0
+		/// when PWA is off.
 		/// </summary>
 		public void InitStatus(bool bEnabled, bool bVisible, string bImage) {
-			if(IdxForm==0) {
+			if(IdxForm<=0) {
 				for(int i=0; i<iEnabled.Length; i++) {
 					iEnabled[i]=bEnabled;
 					iVisible[i]=bVisible;
@@ -222,7 +222,7 @@ namespace com.obrivia.ids {
 		/// A random RIndex makes up the client id "msg:RIndex". It has to stay unchanged while the
 		/// message is visible so that later deltas reach the same element.
 		/// </summary>
-		public int				RIndex= new System.Random().Next();	// per il delta render  va mantenuto fino a che visibile
+		public int				RIndex= Glb.Random.Next();	// per il delta render  va mantenuto fino a che visibile
 		public bool				AutoDelete=true;			// per il delta render  va mantenuto fino a che visibile
 		public bool				Activable;					// se solo il messaggio io non lo faccio comparire
 		internal void Render(WebEntryPoint w) 
