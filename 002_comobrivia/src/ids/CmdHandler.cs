@@ -916,7 +916,7 @@ namespace com.obrivia.ids
         }
 
 		/// <summary>
-		/// With no ObjID the active element of the active form is used, or an empty string. The
+		/// With no ObjID the active element of the found form is used, or an empty string. The
 		/// OnOpenPopup handler may change the direction or cancel the popup.
 		/// </summary>
 		public virtual void ShowPopup(int CmdSet,string ObjID,int FormIdx,int Direction)
@@ -931,7 +931,7 @@ namespace com.obrivia.ids
                     form = MainFrm.ActiveForm();
 
                 if(form !=null)
-                    ObjID = MainFrm.ActiveForm().ActiveElement;
+                    ObjID = form.ActiveElement;
                 else
                     ObjID="";
             }
