@@ -837,6 +837,10 @@ namespace com.obrivia.ids
 				catch (Exception exc)
 				{
 					MainFrm.DTTObj.AddException("", "ServerSession.Init", "Exception during Init: ", exc);
+					MainFrm.DTTObj.EndRequest();
+					if (TheTraceManager != null)
+						TheTraceManager.EndRequest("SS-" + SessionName);
+					Thread.Sleep(50);
 				}
 
 			}
