@@ -351,6 +351,9 @@ namespace com.obrivia.ids
 			// down when a row matches.
 			ErrorNumber = 0;
 			ErrorDescription = null;
+			ErrorHeader = null;
+			ErrorEffects = null;
+			ErrorActions = null;
 			ErrorException = e; // Store the exception object for future use
 			if (e != null) {
 				ErrorDescription = e.Message;
@@ -525,8 +528,9 @@ namespace com.obrivia.ids
 					KErrors[n].Description = RS.Get("RTC_Description").stringValue();
 					KErrors[n].Effect = RS.Get("RTC_Effect").stringValue();
 					KErrors[n].Header = RS.Get("RTC_Header").stringValue();
-					// Column 0 is never read from the table and stays 0 from array creation, so
-					// connection type 0 matches only error number 0.
+					// Column 0 is never read from the table and is set to -1, so connection type 0
+					// matches no code-specific row.
+					KErrors[n].ErrCode[0] = -1;
 					for (int i = 1; i < 18; i++) {
 						KErrors[n].ErrCode[i] = -1;
 						IDVariant v = RS.Get("RTC_ErrCode" + i);
