@@ -3562,9 +3562,18 @@ public class Glb
 	public static String ITEM_SSCMD = "SSCMD";
 
 	/// <summary>
-	/// Shared by all callers. It is used to pick unique blob file names.
+	/// Shared by all callers. It is used to pick unique blob file names. Its calls are locked,
+	/// because concurrent requests share it and System.Random is not thread-safe.
 	/// </summary>
-	public static Random Random = new Random();
+	public static Random Random = new SyncRandom();
+
+	private sealed class SyncRandom : Random {
+		public override int Next() { lock (this) return base.Next(); }
+		public override int Next(int maxValue) { lock (this) return base.Next(maxValue); }
+		public override int Next(int minValue, int maxValue) { lock (this) return base.Next(minValue, maxValue); }
+		public override double NextDouble() { lock (this) return base.NextDouble(); }
+		public override void NextBytes(byte[] buffer) { lock (this) base.NextBytes(buffer); }
+	}
 
 	// ---------------------------------------------------------------------------------------
 	// Constants that the callers name and that were not written down; each value is the one the
