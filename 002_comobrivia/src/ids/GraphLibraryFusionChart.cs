@@ -719,6 +719,10 @@ namespace com.obrivia.ids
 			// all series are merged and sorted.
 			if (tipoGrafico == 11 || tipoGrafico == 10)
 			{
+				if (recordSet.GetNumFields() < series * 2)
+				{
+					return 41;
+				}
 				IDictionary[] curves = new IDictionary[series];
 				
 				ArrayList allValues = new ArrayList();
@@ -813,6 +817,10 @@ namespace com.obrivia.ids
 			
 			if (tipoGrafico == 11 || tipoGrafico == 10)
 			{
+				if (imdbObj.TblNumField(IMDBDataSource) < series * 2)
+				{
+					return 41;
+				}
 				IDictionary[] curves = new IDictionary[series];
 				
 				ArrayList allValues = new ArrayList();
@@ -900,8 +908,8 @@ namespace com.obrivia.ids
 			// A fixed range turns off adjustDiv, so the limits are kept exactly as given.
 			if (!autoRangeY) {
 				chartNode.SetAttribute("adjustDiv","0");
-				chartNode.SetAttribute("yAxisMaxValue",""+ MaxValueY);
-				chartNode.SetAttribute("yAxisMinValue",""+ MinValueY);
+				chartNode.SetAttribute("yAxisMaxValue",MaxValueY.ToString(System.Globalization.CultureInfo.InvariantCulture));
+				chartNode.SetAttribute("yAxisMinValue",MinValueY.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
             else chartNode.SetAttribute("adjustDiv", "1");
             
@@ -1190,12 +1198,12 @@ namespace com.obrivia.ids
 				if (visAttrGraph.GradDir(7) == 2) 
 				{
 					chartNode.SetAttribute("bgColor", Glb.GetWebColor(visAttrGraph.Color(7)).Substring(1) + "," + Glb.GetWebColor(visAttrGraph.GradCol(7)).Substring(1));
-					chartNode.SetAttribute("bgAlpha","0");
+					chartNode.SetAttribute("bgAngle","0");
 				}
 				if (visAttrGraph.GradDir(7) == 3) 
 				{
 					chartNode.SetAttribute("bgColor", Glb.GetWebColor(visAttrGraph.Color(7)).Substring(1) + "," + Glb.GetWebColor(visAttrGraph.GradCol(7)).Substring(1));
-					chartNode.SetAttribute("bgAlpha","90");
+					chartNode.SetAttribute("bgAngle","90");
 				}
                 // Colore bordi area dati se è none lo faccio escludere da palette.bg la non gestisce il colore chartBorder
                 if (visAttrGraph.BorderType(1) == 1) chartNode.SetAttribute("showBorder", "0");

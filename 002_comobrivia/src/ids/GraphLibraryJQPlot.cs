@@ -482,6 +482,7 @@ namespace com.obrivia.ids
 			}  
 			if (tipoGrafico == 11 ||
           tipoGrafico == 10) {
+				if (recordSet.GetNumFields() < series*2) return IDL.ERR_MISSINGPARAMETER;
 				Hashtable[] th = new Hashtable[series];
 				ArrayList asseX = new ArrayList();
 				for (int i=1;i<=series;i++) {
@@ -555,6 +556,7 @@ namespace com.obrivia.ids
 			if (tipoGrafico == 11 ||
           tipoGrafico == 10) {
        
+				if (imdbObj.TblNumField(IMDBDataSource) < series*2) return IDL.ERR_MISSINGPARAMETER;
 				Hashtable[] th = new Hashtable[series];
 				ArrayList asseX = new ArrayList();
 				for (int i=1;i<=series;i++) {
@@ -788,8 +790,8 @@ namespace com.obrivia.ids
 			// Manual Y range is emitted only after setRangeY; min and max go out as quoted
 			// strings.
 			if (!autoRangeY) {
-				sb.Append(", min: '"+MinValueY+"',");
-				sb.Append("max: '"+MaxValueY+"',");
+				sb.Append(", min: '"+MinValueY.ToString(System.Globalization.CultureInfo.InvariantCulture)+"',");
+				sb.Append("max: '"+MaxValueY.ToString(System.Globalization.CultureInfo.InvariantCulture)+"',");
 				sb.Append("autoscale: false");
 			}
 			sb.Append("}");
