@@ -1392,6 +1392,8 @@ namespace com.obrivia.ids
 			IDVariant finalString=IDL.Replace(str,new IDVariant("'"),new IDVariant("&#39;"));
 			finalString=IDL.Replace(finalString,new IDVariant("\\"),new IDVariant("\\\\"));
 			finalString=IDL.Replace(finalString,new IDVariant("\""),new IDVariant("\\\""));
+			// Control characters are written as \u escapes, which JSON strings require.
+			finalString=new IDVariant(System.Text.RegularExpressions.Regex.Replace(finalString.stringValue(),"[\\x00-\\x1f]",m=>"\\u"+((int)m.Value[0]).ToString("x4")));
 			return finalString;
 		}
 

@@ -1133,8 +1133,8 @@ namespace com.obrivia.ids
 					// removes it again.
 					if (!autoRangeX)
 					{
-	                    chartJS.Append(", \"minValue\":" + MinValueX);
-	                    chartJS.Append(", \"maxValue\":" + MaxValueX);
+	                    chartJS.Append(", \"minValue\":" + MinValueX.ToString(System.Globalization.CultureInfo.InvariantCulture));
+	                    chartJS.Append(", \"maxValue\":" + MaxValueX.ToString(System.Globalization.CultureInfo.InvariantCulture));
 					}
 
 					chartJS.Append(",\"gridlines\": {");
@@ -1192,8 +1192,8 @@ namespace com.obrivia.ids
                     // An explicit range is written only after setRangeY.
                     if (!autoRangeY)
 					{
-						chartJS.Append(", \"minValue\":" + MinValueY);
-						chartJS.Append(", \"maxValue\":" + MaxValueY);
+						chartJS.Append(", \"minValue\":" + MinValueY.ToString(System.Globalization.CultureInfo.InvariantCulture));
+						chartJS.Append(", \"maxValue\":" + MaxValueY.ToString(System.Globalization.CultureInfo.InvariantCulture));
 					}
 
 					chartJS.Append(",\"gridlines\": {");
@@ -1313,7 +1313,24 @@ namespace com.obrivia.ids
             // the backslash added for each quote and break the escape.
             reply = IDL.Replace(reply, new IDVariant("\\"), new IDVariant("\\\\"));
             reply = IDL.Replace(reply, new IDVariant("\""), new IDVariant("\\\""));
+            // Control characters are written as \u escapes, which JSON strings require.
+            reply = new IDVariant(EscapeControlChars(reply.stringValue()));
             return reply;
+        }
+
+        private static System.String EscapeControlChars(System.String s)
+        {
+            if (s == null)
+                return s;
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (char c in s)
+            {
+                if (c < ' ')
+                    sb.Append("\\u" + ((int)c).ToString("x4"));
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
         }
 
 		public System.String getChartTypeName(int type)
