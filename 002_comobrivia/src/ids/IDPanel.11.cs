@@ -155,7 +155,7 @@ namespace com.obrivia.ids
                                 Parent.Frames[FrIndex].RD3Change(3);
 
                                 //##0006933: [M28300-9] Minimo rilevato
-                                if (Parent.Frames[FrIndex].MinWidth == Parent.Frames[FrIndex].MaxWidth)
+                                if (Parent.Frames[FrIndex].MinHeight == Parent.Frames[FrIndex].MaxHeight && Parent.Frames[FrIndex].MinHeight !=0)
                                 {
                                     Parent.Frames[FrIndex].MinHeight = NewValue;
                                     Parent.Frames[FrIndex].MaxHeight = NewValue;
