@@ -305,10 +305,10 @@ namespace com.obrivia.ids {
             int oldNumRows = NumRows;
             Rect BoundR = GetBoundRect();
             // On the first call there is no previous size, so the current bounds become the
-            // baseline and this call adds no delta.
+            // baseline and this call adds the delta from them.
             if (LastResizeWidth == 0) {
                 LastResizeWidth = BoundR.Width;
-                LastResizeHeight = NewHeight;
+                LastResizeHeight = BoundR.Height;
             }
             int PageTabForm = 0;
             int PageTabList = 0;
@@ -642,6 +642,7 @@ namespace com.obrivia.ids {
                         ai = (IDVariant)i.Current;
                         a = IDL.Add(a, IDL.Pow(IDL.Sub(ai, avg), new IDVariant(2L)));
                     }
+                    a = IDL.Div(a, new IDVariant((long)vals.Count));
                     break;
                 }
                 case 4: { //stddev
