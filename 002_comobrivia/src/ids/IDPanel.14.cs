@@ -875,7 +875,7 @@ using com.obrivia.doc;
 			FireOnSelectingRow();
 			// The lookup form is closed only after the selection event has fired, so handlers
 			// still see the open form.
-			if (Parent.OpenAs != 0 && Parent.CloseOnSelection) MainFrm.UnloadForm(Parent.FormIdx, true); 
+			if (Parent != null && Parent.OpenAs != 0 && Parent.CloseOnSelection) MainFrm.UnloadForm(Parent.FormIdx, true); 
 		}
 	}
 // -----------------------------------------------------------------------
