@@ -535,8 +535,8 @@ namespace com.obrivia.ids
 						int width = 0;
 						for (j=i; j<nonFixed; j++)
 						{
-							if (Fields[j].Group == Fields[i].Group)
-								width += Fields[j].ListWidth;
+							if (Fields[GetTabOrderFieldIdx (j, PanelMode)].Group == Fields[p].Group)
+								width += Fields[GetTabOrderFieldIdx (j, PanelMode)].ListWidth;
 						}
 						
 						Groups[Fields[p].Group].Render(w, Parent, -1, width);
@@ -577,13 +577,13 @@ namespace com.obrivia.ids
 							int width = 0;
 							for (j = nonFixed; j < Fields.Length; j++)
 							{
-								if (Fields[j].Group == Fields[i].Group)
-									width += Fields[j].ListWidth;
+								if (Fields[GetTabOrderFieldIdx (j, PanelMode)].Group == Fields[p].Group)
+									width += Fields[GetTabOrderFieldIdx (j, PanelMode)].ListWidth;
 							}
 							
 							// Group headers here are positioned relative to the scrolling area,
 							// not the panel.
-							Groups[Fields[p].Group].Render(w, Parent, Fields[i].ListLeft - LeftOffs, width);
+							Groups[Fields[p].Group].Render(w, Parent, Fields[p].ListLeft - LeftOffs, width);
 							Groups[Fields[p].Group].AlreadyRendered = true;
 						}
 
