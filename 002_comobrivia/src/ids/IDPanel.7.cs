@@ -587,8 +587,12 @@ namespace com.obrivia.ids
 						com.obrivia.doc.IDDocument failedDoc;
 						if (Queries[0].DocTempl == null)
 						{
-							DumpDocErrors(oDoc, AttR, true, NoCollList);
-							failedDoc = oDoc.GetFailedDoc();
+							failedDoc = null;
+							if (oDoc != null)
+							{
+								DumpDocErrors(oDoc, AttR, true, NoCollList);
+								failedDoc = oDoc.GetFailedDoc();
+							}
 						}
 						else
 						{
