@@ -211,11 +211,11 @@ namespace com.obrivia.ids {
             if (!w.ParamsObj().Theme.Equals("classic") && w.IEVer < 550 && w.BrowserClass != 2) ssz = " style=\"height:10px\"";
             // With HiddenTabs set only the selected page's header is drawn. The loop then runs
             // from SelectedTab to SelectedTab.
-            for (int i = HiddenTabs ? SelectedTab : 1; i <= (HiddenTabs ? SelectedTab : ItemList.Length - 1); i++) {
+            for (int i = HiddenTabs ? Math.Max(1, SelectedTab) : 1; i <= (HiddenTabs ? SelectedTab : ItemList.Length - 1); i++) {
                 if (ItemList[i].Content.Content.Visible) {
                     if (i == SelectedTab) s1 = "class=Sel";
                     else s1 = "class=";
-                    if (ItemList[i].Style != 0) sc = String.Concat(ItemList[i].Style, "");
+                    sc = ItemList[i].Style != 0 ? String.Concat(ItemList[i].Style, "") : "";
                     // The tab width is 100 px, or 40 px when the list has more than six slots. It
                     // grows to six pixels per header character: a 25-character header gives 150
                     // px.
