@@ -1011,13 +1011,14 @@ public sealed partial class PField {
 					Parent.MainFrm.DTTObj.AddException(iGuid,"PField.Activate","Can't get Extended Schema"
 							,ex);
 				}
-				DOMDProp ep = e.GetProp(p.ExtPropIdx);
+				DOMDProp ep = null;
 				if (e!=null) {
+					ep = e.GetProp(p.ExtPropIdx);
 					Parent.MainFrm.ActivedExtProperty = ep;
 				}
 				// When the extended property defines a lookup, that lookup is shown and the
 				// CellActivated event is not fired.
-				if (ep.Lookup!=null && ep.Lookup.Length>0) {
+				if (ep!=null && ep.Lookup!=null && ep.Lookup.Length>0) {
 					Parent.MainFrm.Show(ep.Lookup,1,Parent.Parent);
 					return;
 				}
