@@ -952,7 +952,8 @@ point2:
 						sw = FormWidth - 20;
 						sh = FormHeight - 38;
 					}
-					Parent.Parent.Frames[SubFrame].Content.Resize(sw, sh);
+					if(Parent.Parent.Frames[SubFrame].Content != null)
+						Parent.Parent.Frames[SubFrame].Content.Resize(sw, sh);
 				}
 			}
 		}
