@@ -346,7 +346,7 @@ namespace com.obrivia.ids
 				if (fld.GroupAggregation==PListGroupAggr.AGGR_NONE) continue;
 				if(fld.IdxPanel>0)
 				{
-					Parent.bQueries(fld.IdxPanel).UpdateLookup(0,Parent.MainFrm);
+					Parent.bQueries(fld.IdxPanel).UpdateLookup(Parent.AttR,Parent.MainFrm);
 				}
 
 				IDVariant val=null;
