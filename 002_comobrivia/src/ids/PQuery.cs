@@ -2178,6 +2178,7 @@ namespace com.obrivia.ids
 			}
 			finally
 			{
+				DB.MaxRows = 0;
 				if (! RSNew.Equals(RSBak)) RS.setCommand(RSBak);						
 			}
 			Parent.UpdateDynRows(RecordCount());
