@@ -710,7 +710,7 @@ namespace com.obrivia.ids
 						p.SetImage(- 1, 0, 0, RSPanels.Get("RTC_Icon").stringValue().Trim());
 						// When the panel sits in a tab, the tab header takes the new icon as well.
 						// Flag 1 to RD3Change marks the image.
-						if (p.Parent != null && p.Parent.Frames[p.FrIndex].InTabbed && p.Parent.Frames[p.Parent.Frames[p.FrIndex].TabIdx] != null)
+						if (p.Parent != null && p.FrIndex != - 1 && p.Parent.Frames[p.FrIndex].InTabbed && p.Parent.Frames[p.Parent.Frames[p.FrIndex].TabIdx] != null)
 						{
 							OTabView pt = (OTabView) p.Parent.Frames[p.Parent.Frames[p.FrIndex].TabIdx].Content;
 							ATab patt = pt.ItemList[p.Parent.Frames[p.FrIndex].TabIdx];
