@@ -639,7 +639,7 @@ namespace com.obrivia.ids
                 int tot = panel.Queries[0].RecordCount();
                 // The search starts at the record after the current one and wraps around. For
                 // example, with tot = 3 and oldPos = 2, it visits records 3, 1 and then 2.
-                int actualPos = oldPos + 1;
+                int actualPos = tot > 0 ? (oldPos % tot) + 1 : 1;
                 while (x <= tot)
                 {
                     panel.set_ActualPosition(actualPos);
@@ -715,7 +715,7 @@ namespace com.obrivia.ids
             panel.DisableNotification = true;
             int x = 1;
             int tot = panel.Queries[0].RecordCount();
-            int actualPos = oldPos + 1;
+            int actualPos = tot > 0 ? (oldPos % tot) + 1 : 1;
             while (x <= tot)
             {
                 panel.set_ActualPosition(actualPos);
