@@ -61,7 +61,7 @@ namespace com.obrivia.ids
 						f.text.Add(w2);
 						
 						for (int j=0; j<iSub; j++)
-							usedWordsForFields.Add( uw[iUnknownWordsCount+j].Word, 1.0F);
+							usedWordsForFields[uw[iUnknownWordsCount+j].Word] = 1.0F;
 
 						bFieldUsed[ i ] = true;
 
@@ -78,6 +78,7 @@ namespace com.obrivia.ids
 						if( o.ValueList.Count != 0 )
 						{
 							//cerco l'item della value list per uno qualsiasi delle sue linguette
+							bool bFound = false;
 							IEnumerator _e = o.ValueList.GetEnumerator();
 							while( _e.MoveNext() )
 							{
@@ -90,13 +91,17 @@ namespace com.obrivia.ids
 									w2.Word = vlitem.Value.stringValue();
 									f.text.Add(w2);
 									iUnknownWordsCount++;
-									usedWordsForFields.Add(w1.Word, 1.0F);
+									usedWordsForFields[w1.Word] = 1.0F;
 
 									bFieldUsed[ i ] = true;
+									bFound = true;
 
 									break;
 								}
 							}
+
+							if( bFound )
+								break;
 						}
 
 						//nel caso di un link cerco l'item del link
@@ -334,9 +339,8 @@ namespace com.obrivia.ids
 					uw.RemoveAt(iWord);
 				}
 				
-				// Because uw shrinks while the table only grows, this test relies on words
-				// repeating.
-				if (usedWordsForFields.Count == uw.Count)
+				// Stops early once every recognised word has been given to some field.
+				if (uw.Count == 0)
 					break;
 			}
 
@@ -362,6 +366,7 @@ namespace com.obrivia.ids
 			// hour stays -1 until a phrase or a spoken number fixes it; while it is -1 the result
 			// is a date without a time.
 			int hour = -1;
+			bool bHourSpoken = false;
 			int min = 0;
 
 			try {
@@ -597,18 +602,21 @@ namespace com.obrivia.ids
 
 						if( mt.Length > 0 ) {
 							// The regex only asks for some digit, so a word mixing digits and
-							// letters makes Convert.ToInt32 throw here, outside the try block.
-							int n = Convert.ToInt32(word);
-							// Se non è stata ancora trovata un'ora specifica prima allora
-							// modifico le ore con il numero trovato
-							if(hour == -1 && n > 0 && n < 25) {
-								hour = n;
+							// letters is read by its first run of digits; one beyond the Int32
+							// range is read as 0.
+							int n;
+							Int32.TryParse(mt.Value, out n);
+							// Se non è stata ancora detta un'ora come numero allora modifico
+							// le ore con il numero trovato, nella metà del giorno già fissata
+							if(!bHourSpoken && n > 0 && n < 25) {
+								hour = (hour >= 12 && n < 12) ? n + 12 : n;
+								bHourSpoken = true;
 							} 
 							// Se ho detto che devo controllare le ore avanti e sto così lavorando con un'ora precisa 
 							//								 allora controlla i minuti e ritorna tutto
 							else if( hour > -1 ) {
 								if( n > 0 && n < 60 ) {
-									min = Convert.ToInt32(word);
+									min = n;
 									break;
 								}
 								break;
@@ -681,9 +689,9 @@ namespace com.obrivia.ids
 					}
 
 				date = IDL.DateTimeEx(IDL.Year(date), IDL.Month(date), IDL.Day(date), new IDVariant(hour), new IDVariant(min), new IDVariant(0));
-				// The words that formed the date and those that formed the time are added
-				// together, so they are removed as one block from the front.
-				iUnknownWordsCount += count;
+				// count already covers the words that formed the date and those that formed the
+				// time, so they are removed as one block from the front.
+				iUnknownWordsCount = count;
 			}
 
 			// elimino le parole che hanno formato la data
