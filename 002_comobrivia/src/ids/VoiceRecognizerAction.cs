@@ -724,13 +724,12 @@ namespace com.obrivia.ids
                     for (int j = 0; j < unknownWords.Count; j++)
                     {
                         VoiceWord word = unknownWords[j];
-                        // The first content word containing digits is taken as the row number, and
-                        // the whole word is converted.
+                        // The first content word that is a whole number within the Int32 range is
+                        // taken as the row number; a word such as "row3" is skipped.
                         Match ma = Regex.Match(word.Word, "\\d+");
-                        if (!word.LanguageToken && ma.Length > 0)
+                        if (!word.LanguageToken && ma.Length > 0 && Int32.TryParse(word.Word, out row))
                         {
                             w.DTTObj.AddMsg(DTTEngine.TRACE, "", 1100, "VoiceRecognizerNavigator.EvaluateGotoRowCommand", "Command " + command.Name + ": row number found: " + unknownWords[j].Word);
-                            row = Convert.ToInt32(word.Word);
                             break;
                         }
                     }
@@ -1099,6 +1098,7 @@ namespace com.obrivia.ids
                     {
                         bestscore = ris;
                         bestprocRun = proc;
+                        bestparams.Clear();
                         bestparams.AddRange(parametri);
                         bestprocFind = cmd;
                     }
@@ -1131,6 +1131,7 @@ namespace com.obrivia.ids
                             {
                                 bestscore = ris;
                                 bestprocRun = procRun;
+                                bestparams.Clear();
                                 bestparams.AddRange(parametri);
                                 bestprocFind = null;
                             }
@@ -2763,7 +2764,7 @@ namespace com.obrivia.ids
                         // With no named fields, the focused column's value of the current record
                         // is read.
                         int idx = pan.FocusedColumn();
-                        string readstr = fields[idx].bValues(pan.AttR).Value.stringValue()+" ";
+                        string readstr = idx >= 0 ? fields[idx].bValues(pan.AttR).Value.stringValue() + " " : "";
                         if (clear)
                             w.UnloadForm(pan.Parent.FormIdx);
 						
@@ -3779,7 +3780,7 @@ namespace com.obrivia.ids
                 {
                     validated = VoiceParameter.checkValueListFields(w, unknownWords, fieldNames, assignParams);
                     // Text fitting runs only if some words were not already assigned. Char fields
-                    // go first, then descriptive fields, and the second result replaces the first.
+                    // go first, then descriptive fields, and the two results are added.
                     if (unknownWords.Count > assignParams.Count && validated == 0)
                     {
                         List<VoiceParameter> paramsTokenized = new List<VoiceParameter>();
@@ -3799,7 +3800,7 @@ namespace com.obrivia.ids
                         }             
                         
                         validated = VoiceParameter.checkFieldsText(w, unknownWords, paramsAllChar, assignParams, false);
-                        validated = VoiceParameter.checkFieldsText(w, unknownWords, paramsTokenized, assignParams, false);
+                        validated += VoiceParameter.checkFieldsText(w, unknownWords, paramsTokenized, assignParams, false);
                     }
                 }
 
@@ -3950,6 +3951,8 @@ namespace com.obrivia.ids
                     s = f.CustomData;
                 }
                 proc = w.VoiceObj.FindIndeObjByGuid(s);
+                if (proc == null)
+                    return null;
             }
             else
             {
