@@ -439,13 +439,11 @@ namespace com.obrivia.ids
 				{
 					VoiceWord voiceWord = (VoiceWord)unknown[i];
 					Match matches = Regex.Match(voiceWord.Word,"\\d+");
-					if (!voiceWord.LanguageToken && matches.Length > 0) 
+					if (!voiceWord.LanguageToken && matches.Length > 0 && Int32.TryParse(voiceWord.Word, out rowNum)) 
 					{
 						w.DTTObj.AddMsg(4,"",1023,"VoiceRecognizerNavigator.EvaluateGotoRowCommand","Command " + command.Name + ": row number found: " + unknown[i].Word);
-						// Int32.Parse needs the whole word to be a number; a word such as "row3"
-						// matches the regex but makes Parse throw, and so does a value beyond the
-						// Int32 range.
-						rowNum = Int32.Parse(voiceWord.Word);
+						// The whole word must be a number within the Int32 range; a word such as
+						// "row3" matches the regex but is skipped.
 						break;
 					}
 				}
@@ -819,10 +817,9 @@ namespace com.obrivia.ids
 				{
 					VoiceWord voiceWord = (VoiceWord)unknown[i];
 					Match matches = Regex.Match(voiceWord.Word,"\\d+");
-					if (!voiceWord.LanguageToken && matches.Length > 0) 
+					if (!voiceWord.LanguageToken && matches.Length > 0 && Int32.TryParse(voiceWord.Word, out pageNum)) 
 					{
 						w.DTTObj.AddMsg(4,"",1045,"VoiceRecognizerNavigator.GoToPageBookCommand","Command " + command.Name + ": page number found: " + unknown[i].Word);
-						pageNum = Int32.Parse(voiceWord.Word);
 						break;
 					}
 				}
