@@ -386,7 +386,7 @@ namespace com.obrivia.ids
 					// name contains any fragment.
 					String[] MatchUsers = SessionsToDTT.Split(new Char[]{','});
 					for (int i=0;i<MatchUsers.Length;i++)
-						if (Sess.UserName.ToUpper().IndexOf(MatchUsers[i].ToUpper())!=-1)
+						if (Sess.UserName!=null && Sess.UserName.ToUpper().IndexOf(MatchUsers[i].ToUpper())!=-1)
 							return true;
 					return false;
 				}
@@ -590,9 +590,13 @@ namespace com.obrivia.ids
 							lock(SessionsData) 
 							{
 								s.DTTObj = null;
-								// Removal uses SessionID, while a renamed terminated session sits
-								// under a suffixed key.
-								SessionsData.Remove(s.SessionID);
+								// Removal looks up the key holding this instance, since a renamed
+								// terminated session sits under a suffixed key.
+								object key = null;
+								foreach (DictionaryEntry de in SessionsData)
+									if (de.Value == s) { key = de.Key; break; }
+								if (key != null)
+									SessionsData.Remove(key);
 							}
 						}
 					}
