@@ -980,6 +980,10 @@ namespace com.obrivia.ids {
 								}
 								else {
 									// Expose also as a static method
+									if (container==null) {
+										container = schema.AddNewElement("EntityContainer", XML_NS);
+										container.SetAttribute("Name", (w.CompNameSpace!=null?w.CompNameSpace.Substring(w.CompNameSpace.LastIndexOf(".")+1):w.Caption().stringValue()));
+									}
 									XMLNode actS = container.AddNewElement("ActionImport", XML_NS);
 									actS.SetAttribute("Name", MD.ObjTag + "__" + action);
 									actS.SetAttribute("Action", (w.CompNameSpace!=null?w.CompNameSpace + ".":"") + action);
