@@ -87,6 +87,8 @@ namespace com.obrivia.ids
 			// A shared component is notified at most once per dispatch, across nested dispatches,
 			// because its namespace is recorded in the list before it is invoked; components that
 			// are not shared are invoked every time they are reached.
+			try
+			{
 			foreach(WebEntryPoint wep in CompList)
 				if (!wep.SharedInstance || CompAlreadyNotified.IndexOf(wep.CompNameSpace) == -1)
 				{
@@ -125,11 +127,13 @@ namespace com.obrivia.ids
 							}
 						}
 						// Exceptions from the invoked method are wrapped by reflection and abort
-						// the rest of the loop, leaving the list uncleared if this is the
-						// outermost call.
+						// the rest of the loop; the outermost call still clears the list.
 						md.Invoke(wep, par);
 					}
 				}
+			}
+			finally
+			{
 			// Only the outermost call clears the list, so the next top-level dispatch starts
 			// empty; a nested call that cleared it would let shared components be notified again
 			// later in the same dispatch.
@@ -143,6 +147,7 @@ namespace com.obrivia.ids
 				{
 					((com.obrivia.ws.WebEntryPoint)app).CompAlreadyNotified = null;
 				}
+			}
 			}
 		}
 		public void DispatchToOwner(string meth, object[] par)
@@ -648,9 +653,8 @@ namespace com.obrivia.ids
 			string fileName = RealPath + "/serviceWorker.json";
 			try 
 			{
-				// The writer opens in append mode, so the JSON array is added after any existing
-				// content of the file.
-				System.IO.TextWriter file = System.IO.TextWriter.Synchronized(new System.IO.StreamWriter(fileName, true, (System.Text.Encoding.UTF8)));
+				// The writer overwrites the file, so it holds only the current JSON array.
+				System.IO.TextWriter file = System.IO.TextWriter.Synchronized(new System.IO.StreamWriter(fileName, false, (System.Text.Encoding.UTF8)));
 				file.WriteLine("[");
 				for(int i=0;i<CachedFiles.Count;i++)
 				{
