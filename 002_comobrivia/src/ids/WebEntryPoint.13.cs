@@ -145,6 +145,10 @@ namespace com.obrivia.ids {
             XMLNode XmlRoot = Doc.GetRootNode();
 
             String stmName  = XmlRoot.GetAttribute("name");
+            if (stmName!=null && (!stmName.Equals(Path.GetFileName(stmName)) || stmName.Equals(".."))) {
+                SendHtml("Invalid name: "+stmName);
+                return;
+            }
             String cmd      = XmlRoot.GetAttribute("cmd");
             String data     = XmlRoot.GetAttribute("data");
             
