@@ -992,7 +992,7 @@ public partial class WebEntryPoint : IWebEntryPoint
             stree = tndst.TreeObj;
         }
         // Se la sorgente e' buona
-        if (stree != null)
+        if (stree != null && dtree != null)
         {
             // Aggiorno l'oggetto del DTT
             DTTObj.SetRequestName("Tree Drop", "Node Tree dropped", 10);
