@@ -416,8 +416,8 @@ namespace com.obrivia.ids
 				{
 					int iSep = 0;
 					// A "fld:" event name ends with the form index after its last colon. Any other
-					// name is parsed whole as a form index, and if parsing fails the form that was
-					// already chosen is kept.
+					// name, such as "F3", is parsed as a form index after its first character, and
+					// if parsing fails the form that was already chosen is kept.
 					if (EventName.IndexOf("fld:") > -1)
 					{
 						iSep = EventName.LastIndexOf(":");
@@ -1253,12 +1253,11 @@ namespace com.obrivia.ids
 					foreach (string lmk in lstLookup)
 					{
 						Arr = lmk.Split('|');
-						// A class match removes only the first matching entry, because of the
-						// break, while a table match removes every matching entry.
+						// A class match or a table match removes every matching entry.
 						if (ClassName != null && string.Compare(Arr[0], ClassName, true) == 0)
 						{
 							LookupCache.Remove(lmk);
-							break;
+							continue;
 						}
 						else if (TableName != null && string.Compare(Arr[1], TableName, true) == 0)
 						{
