@@ -696,7 +696,11 @@ namespace com.obrivia.ids
 			int jjj = oid.IndexOf(':',iii+1);
 			string crndx = oid.Substring(iii+1,jjj-iii-1);
 			ATreeNode n = RD3FindNode(oid);
-			// Unlike the plain tree click, a node that cannot be found is not checked for here.
+			// As with the plain tree click, a node that cannot be found is ignored.
+			if (n == null)
+			{
+				return true;
+			}
 			ATree t = n.TreeObj;
 			WebForm f = t.Parent;
 			foreach (ACommand commd in CmdObj.CmdSets)
