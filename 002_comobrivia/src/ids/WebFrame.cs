@@ -632,15 +632,15 @@ namespace com.obrivia.ids
 
         /// <summary>
         /// Returns the new "chg" element only when this call created it. If the caller supplied
-        /// mynode, or nothing changed, it returns null. With fulltree set, every property is
-        /// written, but only the non-default ones.
+        /// mynode, or nothing changed and fulltree is not set, it returns null. With fulltree set,
+        /// every property is written, but only the non-default ones.
         /// </summary>
         internal virtual XMLNode RD3RenderDifferences(XMLNode mynode, XMLNode pnode, bool fulltree)
         {
             XMLNode node = null;
-            // If mynode is null and nothing changed but fulltree is set, the SetAttribute calls
-            // below have no node to write to.
-            if ((mynode == null) && this.RD3Changed)
+            // If mynode is null, a new node is created whenever something changed or fulltree is
+            // set, so the SetAttribute calls below always have a node to write to.
+            if ((mynode == null) && (this.RD3Changed || fulltree))
             {
                 mynode = pnode.AddNewElement("chg");
                 mynode.SetAttribute("id", this.GetRD3Ident());
