@@ -29,6 +29,7 @@ namespace com.obrivia.ids
 	{
   //---------------------------------------------------------------------------
   //
+  [ThreadStatic]
   static internal int GlobID;
   //
   //---------------------------------------------------------------------------
@@ -100,8 +101,8 @@ namespace com.obrivia.ids
 			//
 			try {
 				// Ids are handed out by pre-incrementing GlobID, so resetting it here makes the
-				// book itself id 0 and its first child id 1. Because it is static, two loads
-				// running at the same time would share one counter.
+				// book itself id 0 and its first child id 1. Because it is per thread, loads
+				// running at the same time on different threads each keep their own counter.
 				GlobID = 0;
 				//
 				LoadBook(BookObj, MainFrm, ( XmlElement ) xBook, OpenConn, xBook.Name.Equals("Book"));
