@@ -276,6 +276,7 @@ namespace com.obrivia.ids
             PVLItem I;
             if (Active.Length > 0)
             {
+                CheckEmpty = false;
                 I = (PVLItem)Parent.ValueList[0];
             }
             else
