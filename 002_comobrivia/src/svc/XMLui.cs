@@ -227,7 +227,7 @@ namespace com.obrivia.svc
 			}
 			BookObj.SetRTCGuid(BoxID, GUID);
 			BookObj.SetObjName(BoxID, Name);
-			BookObj.SetObjCode(BoxID, Name);
+			BookObj.SetObjCode(BoxID, Code);
 			// A link is recorded only when the next-box value is exactly 36 characters long, which
 			// is the length the pairs in BoxNextBox depend on. Empty or other lengths add no link.
 			if (NextBoxGUID.Length == 36)
