@@ -172,6 +172,37 @@ namespace comobrivia.Tests
             }
         }
 
+        // A schema read inside a transaction leaves the transaction open: what it wrote is committed
+        [Fact]
+        public void Schema_ReadInsideATransactionKeepsIt()
+        {
+            IDConnection c = Open(Pg);
+            string t = Scratch(c, "schema");
+            try
+            {
+                c.BeginTrans();
+                c.Execute("insert into " + t + " (id) values (4)");
+                Assert.NotNull(c.GetSchema(null, t));
+                c.CommitTrans();
+                Assert.Equal(4, Read(c, "select id from " + t).RecordCount());
+            }
+            finally { c.Execute("drop table " + t); c.Close(); }
+        }
+
+        // A blob set from a written stream holds the bytes written, not the stream's spare capacity
+        [Fact]
+        public void RowSet_BlobFromStreamKeepsItsBytes()
+        {
+            var dt = new System.Data.DataTable();
+            dt.Columns.Add("data", typeof(byte[]));
+            dt.Rows.Add(new byte[0]);
+            var rs = new IDCachedRowSet(); rs.populate(dt); rs.MoveFirst();
+            var ms = new MemoryStream();
+            ms.Write(new byte[] { 1, 2, 3 }, 0, 3);
+            rs.updateBinaryStream(1, ms);
+            Assert.Equal(new byte[] { 1, 2, 3 }, rs.Get(1).Value);
+        }
+
         static IMDBObj Imdb(params object[][] rows)
         {
             IMDBObj m = new IMDBObj();

@@ -366,6 +366,18 @@ namespace comobrivia.Tests
             Assert.Equal("from the client", Rows("select notes from orders where order_id = " + id));
         }
 
+        // J21: a client's SYNC run answered by another entry of the site (its RD3 XML) ends, failed, instead of asking again forever
+        [Fact]
+        public void SyncToServer_EndsOnAnAnswerThatIsNoSync()
+        {
+            WebEntryPoint w = NewApp();
+            w.SyncObject.SetSyncDB(w.GetDBObjByName("ExampleDB"));
+            w.SyncObject.ServerURL = site.BaseUrl + "?WCI=RD3";
+            var run = System.Threading.Tasks.Task.Run(() => w.SyncObject.SyncToServer(false));
+            Assert.True(run.Wait(TimeSpan.FromSeconds(60)), "the SYNC run asks again forever");
+            Assert.False(run.Result);
+        }
+
         // J19: an order locked by one SYNC user (each SYNC request is a session of its own) is refused to another until released
         [Fact]
         public void Lock_IsRefusedToAnotherUserUntilReleased()
@@ -412,6 +424,30 @@ namespace comobrivia.Tests
                 page = Post(b, page, "save1", "F1C1R0", "Grace Hopper", "F1C2R0", "grace@example.org");
                 Assert.Contains(svc.Requests, q => q == "POST /odata/Contacts");
                 Assert.Equal("Grace Hopper", svc.Get(ada + 2)["Name"]);
+            }
+        }
+
+        // J38: the contacts of a given value (not by example) are asked of the OData service with its "eq"
+        [Fact]
+        public void Contacts_LoadByValueThroughTheODataService()
+        {
+            using (var svc = new stubs.ODataStandIn(8391, "odata", "Contacts", "ID", "example", "example-secret"))
+            {
+                svc.Add(new Dictionary<string, object> { { "Name", "Ada Lovelace" }, { "Email", "ada@example.org" }, { "City", "London" } });
+                svc.Add(new Dictionary<string, object> { { "Name", "Alan Turing" }, { "Email", "alan@example.org" }, { "City", "Wilmslow" } });
+                // The session's connector, with a token from the service's OAuth server as the OAuth callback gets it
+                var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri("http://127.0.0.1:8391/") };
+                string code = Regex.Match(http.GetAsync("oauth/authorize?response_type=code&client_id=example&redirect_uri=x").Result.Headers.Location.ToString(), "code=(\\w+)").Groups[1].Value;
+                string token = http.PostAsync("oauth/token", new FormUrlEncodedContent(new Dictionary<string, string> { { "grant_type", "authorization_code" }, { "code", code }, { "client_id", "example" }, { "client_secret", "example-secret" } })).Result.Content.ReadAsStringAsync().Result;
+                WebEntryPoint w = NewApp();
+                IOTConnector.set_ServiceConnector(w, "http://127.0.0.1:8391/odata", new IOTConnector { RedirectUri = site.BaseUrl, AuthorizationEndpoint = "http://127.0.0.1:8391/oauth/authorize",
+                    TokenEndpoint = "http://127.0.0.1:8391/oauth/token", AccessToken = Regex.Match(token, "\"access_token\":\"(\\w+)\"").Groups[1].Value });
+
+                IDDocument c = w.CreateDocument("Contact");
+                Set(c, "NAME", "Alan Turing");
+                IDCollection found = new IDCollection();
+                Assert.Equal(1, c.LoadCollectionBE(found, false, 0));
+                Assert.Equal("Wilmslow", Get((IDDocument)found.GetCollection()[0], "CITY").stringValue());
             }
         }
 

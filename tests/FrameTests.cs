@@ -175,6 +175,20 @@ namespace comobrivia.Tests
             Assert.NotNull(xml.SelectSingleNode("//val[@id='val:" + tot + ":0:1:1']"));
         }
 
+        // A field search from the last row wraps round to the first row, which holds Chai (Chang, on row 2,
+        // matches "chai" only by its prefix); a number word mixed with letters is not a row number.
+        [Fact]
+        public void Voice_FieldSearchFromTheLastRowReachesTheFirstAndSkipsMixedNumberWords()
+        {
+            Browser b = site.NewBrowser();
+            b.Get("/");
+            b.Get("/?WCI=IWMenu&WCE=M1");
+            Rd3(b, "<start/>");
+            Assert.Equal("Moved to the last row of Products", Voice(b, "go bottom"));
+            Assert.Equal("Field 1 of Products", Voice(b, "go field chai"));
+            Assert.Equal("Mi dispiace, non ho capito.", Voice(b, "go row 3rd"));
+        }
+
         // J39: the print command queues its PDF (AddPDFPrint), the products list printed to a file of its own;
         // the page hands it to the browser's PrintPDF (RenderPDFPrints, defined in example.js) once, and the next page deletes the
         // printed auto-delete file.
@@ -254,6 +268,27 @@ namespace comobrivia.Tests
             lib.setNumSeries(2);
             lib.drawGraph(db, 0, 300, 200, 0);
             Assert.StartsWith("[[[1,10],[2,20]],[[2,200],[3,300]]]", lib.getGraphFile());
+        }
+
+        // A label with a line break is written as a JSON escape, so the Google chart's JSON stays valid.
+        [Fact]
+        public void GraphGoogleChart_EscapesALineBreakInALabel()
+        {
+            var db = new IMDBObj();
+            db.set_DBSize(1);
+            db.set_TblCode(0, "XY");
+            db.set_TblNumField(0, 2);
+            db.set_FldCode(0, 0, "NAME");
+            db.SetFldParams(0, 0, Glb.DT_CHAR, 20, 0);
+            db.set_FldCode(0, 1, "QTY");
+            db.SetFldParams(0, 1, Glb.DT_NUM_INTEGER, 10, 0);
+            db.TblAddNew(0, 0);
+            db.set_Value(0, 0, 0, new IDVariant("Soft\ndrinks"));
+            db.set_Value(0, 1, 0, new IDVariant(6));
+            var lib = new GraphLibraryGoogleChart();
+            lib.setNumSeries(1);
+            lib.drawGraph(db, 0, 300, 200, 0);
+            Assert.Contains("{\"v\": \"Soft\\u000adrinks\"}", lib.getGraphFile());
         }
 
         static string[] Values(string file)

@@ -148,6 +148,29 @@ namespace comobrivia.Tests
             Assert.Contains("href=\"?WCI=IWGraphClick&WCE=03S02I3\"", map);
         }
 
+        // J12: a category that comes twice in a series is drawn once, linked to its last row
+        [Fact]
+        public void Graph_JFreeChartTakesARepeatedCategory()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("CAT", typeof(string)); dt.Columns.Add("V1", typeof(double));
+            dt.Rows.Add("Jan", 10); dt.Rows.Add("Feb", 14); dt.Rows.Add("Jan", 7);
+            var rs = new IDCachedRowSet(); rs.populate(dt);
+
+            var lib = new GraphLibraryJFreeChart();
+            lib.setMainFrm(new App());
+            lib.setChartType(1);
+            lib.setNumSeries(1); lib.setSerieLabel(1, "Sales");
+            lib.setHyperlink(true);
+            lib.setUrlString("?WCI=IWGraphClick&WCE=", 3, 1);
+            lib.setOutputFormat(1);
+            lib.setGraphFile(Path.Combine(NewDir(), "graph"));
+            Assert.Equal(40, lib.drawGraph(rs, 420, 280, 1));
+            string map = lib.getImageMap("G1");
+            Assert.Equal(2, map.Split(new[] { "<area " }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("href=\"?WCI=IWGraphClick&WCE=03S01I3\"", map);
+        }
+
         // J33: RTF bookmarks are filled, also one whose tag straddles the 4 KB read buffer and one
         // that ends the template
         [Fact]

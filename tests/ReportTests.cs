@@ -292,6 +292,30 @@ namespace comobrivia.Tests
             }
         }
 
+        // Refreshing a page in the middle of the book while the last page stays cached keeps the
+        // known total (a slip counted the cached pages down to 1).
+        [Fact]
+        public void RefreshingAMiddlePageKeepsTheTotal()
+        {
+            App w = NewApp();
+            OBook b = NewBook(w, AllRows, 2400, false);
+            b.BookCommand(CmdNavigate, NavLast, true);
+            b.BookCommand(CmdNavigate, NavFirst, true);
+            b.BookObj.RefreshBook(2, 2);
+            Assert.Equal(3, b.BookObj.GetTotalPagesNumber());
+        }
+
+        // A detail section is selected by the value of the query's HASH column (a slip read the
+        // column before it, so no row matched).
+        [Fact]
+        public void SectionIsSelectedByHash()
+        {
+            App w = NewApp();
+            OBook b = NewBook(w, "select name, price, code as \"HASH\" from rt_items order by id", 2400, false);
+            b.BookCommand(CmdNavigate, NavFirst, true);
+            Assert.True(b.BookObj.ReportSelectSection(3, 4, new IDVariant("0103")));
+        }
+
         // TrueType width lookup: the fonts the engine measures text with are read from Debian's
         // Liberation fonts (metric clones of Arial, so Arial's widths in 1/1000 em), "Arial" finds them by
         // family, and DejaVu's cmap (segments starting above 0x7FFF) reads too.

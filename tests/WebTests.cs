@@ -265,5 +265,28 @@ namespace comobrivia.Tests
             w.RolObj.ApplyRoles(0, null);
             Assert.False(w.RolObj.CheckRole());
         }
+
+        [Fact]
+        public void Indicator_CommonToAllFormsInitializesEveryFormWithPwa()
+        {
+            var w = new WebEntryPoint { iParamsObj = new Params { MAX_FORMS = 3 } };
+            var ind = new AIndicator { IdxForm = -1 };
+            ind.set_AllowPWA(w, true);
+            ind.InitStatus(true, true, "ind.gif");
+            Assert.True(ind.bVisible(2));
+            Assert.Equal("ind.gif", ind.bImage(3));
+        }
+
+        [Fact]
+        public void RefreshAllLookups_DropsEveryCachedEntryOfTheClass()
+        {
+            var w = new WebEntryPoint();
+            w.LookupCache["ns.Order|ORD"] = new Hashtable();
+            w.LookupCache["ns.Order|"] = new Hashtable();
+            w.LookupCache["ns.Item|"] = new Hashtable();
+            w.RefreshAllLookups("ns.Order", null, true);
+            Assert.Single(w.LookupCache.Keys);
+            Assert.True(w.LookupCache.ContainsKey("ns.Item|"));
+        }
     }
 }
