@@ -360,5 +360,39 @@ namespace comobrivia.Tests
             Assert.Contains("Smörgåsbord", text);
             Assert.Contains("FontFile2", File.ReadAllText(file, Encoding.GetEncoding(1252)));
         }
+
+        // The page's drawing reads back without errors: a rotation by zero opens and closes its own
+        // save/restore pair, and a Bezier curve starts at its first point and ends at its last.
+        [Fact]
+        public void PdfWriterDrawsRotationAndCurveCleanly()
+        {
+            string file = Path.Combine(Temp, "curve.pdf");
+            Directory.CreateDirectory(Temp);
+            PdfDocument doc = new PdfDocument();
+            doc.AddPage(595, 842);
+            doc.SetRotation(0, 100, 100);
+            doc.AddRectangle(50, 50, 100, 100);
+            doc.UndoRotation();
+            doc.AddBezier(100, 400, 150, 500, 250, 300, 300, 400);
+            Assert.Equal(0, doc.Save(file));
+            var psi = new ProcessStartInfo("pdftoppm", "-r 20 \"" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process p = Process.Start(psi))
+            {
+                p.StandardOutput.BaseStream.CopyTo(Stream.Null);
+                string err = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                Assert.Equal("", err);
+            }
+        }
+
+        // A GIF whose graphic control block has no transparency but a nonzero transparent index is
+        // valid and is read as an image.
+        [Fact]
+        public void GifWithoutTransparencyIsRead()
+        {
+            byte[] gif = { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 1, 0, 1, 0, 0x80, 0, 0, 0xFF, 0xFF, 0xFF, 0, 0, 0,
+                0x21, 0xF9, 4, 0, 0, 0, 5, 0, 0x2C, 0, 0, 0, 0, 1, 0, 1, 0, 0, 2, 2, 0x44, 1, 0, 0x3B };
+            Assert.NotNull(PdfDocument.AddImage(gif, gif.Length));
+        }
     }
 }
