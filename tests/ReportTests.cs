@@ -151,7 +151,7 @@ namespace comobrivia.Tests
             int count = int.Parse(head.Groups[1].Value);
             Assert.Equal(count, int.Parse(Regex.Match(s, @"/Size (\d+)").Groups[1].Value));
             int pos = startxref + head.Length;
-            Assert.Equal("0000000000 65536 f", s.Substring(pos, 18));
+            Assert.Equal("0000000000 65535 f", s.Substring(pos, 18));
             for (int id = 1; id < count; id++)
             {
                 string entry = s.Substring(pos + 20 * id, 20);
@@ -292,6 +292,30 @@ namespace comobrivia.Tests
             }
         }
 
+        // Refreshing a page in the middle of the book while the last page stays cached keeps the
+        // known total (a slip counted the cached pages down to 1).
+        [Fact]
+        public void RefreshingAMiddlePageKeepsTheTotal()
+        {
+            App w = NewApp();
+            OBook b = NewBook(w, AllRows, 2400, false);
+            b.BookCommand(CmdNavigate, NavLast, true);
+            b.BookCommand(CmdNavigate, NavFirst, true);
+            b.BookObj.RefreshBook(2, 2);
+            Assert.Equal(3, b.BookObj.GetTotalPagesNumber());
+        }
+
+        // A detail section is selected by the value of the query's HASH column (a slip read the
+        // column before it, so no row matched).
+        [Fact]
+        public void SectionIsSelectedByHash()
+        {
+            App w = NewApp();
+            OBook b = NewBook(w, "select name, price, code as \"HASH\" from rt_items order by id", 2400, false);
+            b.BookCommand(CmdNavigate, NavFirst, true);
+            Assert.True(b.BookObj.ReportSelectSection(3, 4, new IDVariant("0103")));
+        }
+
         // TrueType width lookup: the fonts the engine measures text with are read from Debian's
         // Liberation fonts (metric clones of Arial, so Arial's widths in 1/1000 em), "Arial" finds them by
         // family, and DejaVu's cmap (segments starting above 0x7FFF) reads too.
@@ -335,6 +359,40 @@ namespace comobrivia.Tests
             Assert.Contains("Crème brûlée à la carte", text);
             Assert.Contains("Smörgåsbord", text);
             Assert.Contains("FontFile2", File.ReadAllText(file, Encoding.GetEncoding(1252)));
+        }
+
+        // The page's drawing reads back without errors: a rotation by zero opens and closes its own
+        // save/restore pair, and a Bezier curve starts at its first point and ends at its last.
+        [Fact]
+        public void PdfWriterDrawsRotationAndCurveCleanly()
+        {
+            string file = Path.Combine(Temp, "curve.pdf");
+            Directory.CreateDirectory(Temp);
+            PdfDocument doc = new PdfDocument();
+            doc.AddPage(595, 842);
+            doc.SetRotation(0, 100, 100);
+            doc.AddRectangle(50, 50, 100, 100);
+            doc.UndoRotation();
+            doc.AddBezier(100, 400, 150, 500, 250, 300, 300, 400);
+            Assert.Equal(0, doc.Save(file));
+            var psi = new ProcessStartInfo("pdftoppm", "-r 20 \"" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process p = Process.Start(psi))
+            {
+                p.StandardOutput.BaseStream.CopyTo(Stream.Null);
+                string err = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                Assert.Equal("", err);
+            }
+        }
+
+        // A GIF whose graphic control block has no transparency but a nonzero transparent index is
+        // valid and is read as an image.
+        [Fact]
+        public void GifWithoutTransparencyIsRead()
+        {
+            byte[] gif = { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 1, 0, 1, 0, 0x80, 0, 0, 0xFF, 0xFF, 0xFF, 0, 0, 0,
+                0x21, 0xF9, 4, 0, 0, 0, 5, 0, 0x2C, 0, 0, 0, 0, 1, 0, 1, 0, 0, 2, 2, 0x44, 1, 0, 0x3B };
+            Assert.NotNull(PdfDocument.AddImage(gif, gif.Length));
         }
     }
 }
