@@ -1,5 +1,5 @@
 // Stands in for an OData (version 4) service with its OAuth 2.0 authorization server, the kind of
-// remote service IOTConnector keeps documents in (J38). It listens on 127.0.0.1 and keeps the
+// remote service IOTConnector keeps documents in. It listens on 127.0.0.1 and keeps the
 // entities of one entity set in memory: GET /{set}(key) and GET /{set}?$filter=&$orderby=&$top=
 // &$skip=&$count=true, GET /{set}/$count, POST /{set} (201 with the new entity, the key given by a
 // counter), POST /{set}(key) with X-HTTP-Method: PATCH or MERGE, PATCH, PUT (204), DELETE /{set}(key)

@@ -9,7 +9,7 @@ using Xunit;
 namespace comobrivia.Tests
 {
     /// <summary>
-    /// The core share of the runtime (issue 4), in-process: data access on PostgreSQL and MariaDB,
+    /// The core share of the runtime, in-process: data access on PostgreSQL and MariaDB,
     /// IMDB, mail, XML/JSON, files, DTT snapshots, remote database; then the rules they rest on.
     /// </summary>
     public class CoreTests
@@ -64,7 +64,7 @@ namespace comobrivia.Tests
             return s;
         }
 
-        // J3 / J26: open, write with a prepared statement, read back typed values, a parameter query, the row limit
+        // Open, write with a prepared statement, read back typed values, a parameter query, the row limit
         [Theory, InlineData(Pg), InlineData(My), InlineData(Lite)]
         public void DataAccess_ReadsWhatPreparedStatementsWrote(string db)
         {
@@ -104,7 +104,7 @@ namespace comobrivia.Tests
             finally { c.Execute("drop table " + t); c.Close(); }
         }
 
-        // J3 / J26: update, insert and delete on a cached row set reach the table; a rolled back change does not
+        // Update, insert and delete on a cached row set reach the table; a rolled back change does not
         [Theory, InlineData(Pg), InlineData(My), InlineData(Lite)]
         public void RowSet_AcceptChangesAndRollback(string db)
         {
@@ -141,7 +141,7 @@ namespace comobrivia.Tests
             finally { c.Execute("drop table " + t); c.Close(); }
         }
 
-        // J37: the same connection API against the remote-database service stand-in
+        // The same connection API against the remote-database service stand-in
         [Fact]
         public void Remote_ConnectionRunsThroughTheService()
         {
@@ -229,7 +229,7 @@ namespace comobrivia.Tests
             return s;
         }
 
-        // J25: IMDB tables add rows (identity), keep cursors apart, sort, filter and find rows by bookmark
+        // IMDB tables add rows (identity), keep cursors apart, sort, filter and find rows by bookmark
         [Fact]
         public void Imdb_AddSortFilterCursors()
         {
@@ -293,7 +293,7 @@ namespace comobrivia.Tests
             Assert.Equal(0, qbe.TblNumRows(0));
         }
 
-        // J32: IDMailer hands the message to the SMTP relay it is pointed at
+        // IDMailer hands the message to the SMTP relay it is pointed at
         [Fact]
         public void Mail_ReachesTheRelay()
         {
@@ -322,7 +322,7 @@ namespace comobrivia.Tests
             }
         }
 
-        // J33: XMLDoc saves and loads files in XML and JSON; VBFiles writes, lists and reads files
+        // XMLDoc saves and loads files in XML and JSON; VBFiles writes, lists and reads files
         [Fact]
         public void Files_XmlJsonAndVBFiles()
         {
@@ -381,7 +381,7 @@ namespace comobrivia.Tests
             finally { Directory.Delete(dir, true); }
         }
 
-        // J18: a debug session's snapshot, saved and loaded, saves again to the same XML
+        // A debug session's snapshot, saved and loaded, saves again to the same XML
         [Fact]
         public void Dtt_SnapshotSavesAndLoads()
         {

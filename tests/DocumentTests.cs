@@ -17,9 +17,9 @@ using Xunit;
 namespace comobrivia.Tests
 {
     /// <summary>
-    /// The documents (issue 9) of the example (src/Documents.cs: Order with its Lines, OrderLine,
-    /// Product, Contact): J19 in-process through the example's application object and over HTTP
-    /// (the panel over the Order collection), J20 the REST web API, J21 a SYNC request, J38 a
+    /// The documents of the example (src/Documents.cs: Order with its Lines, OrderLine,
+    /// Product, Contact): loaded and saved in-process through the example's application object and over HTTP
+    /// (the panel over the Order collection), the REST web API, a SYNC request, a
     /// Contact kept by an OData service (stubs/ODataStandIn.cs) after the OAuth callback.
     /// Scratch orders have a customer starting with "doctests" and are removed.
     /// </summary>
@@ -91,7 +91,7 @@ namespace comobrivia.Tests
             return o;
         }
 
-        // J19: load by key, validate, insert with children, update, delete, all through SaveToDB
+        // Load by key, validate, insert with children, update, delete, all through SaveToDB
         [Fact]
         public void Order_LoadsValidatesAndSavesWithItsLines()
         {
@@ -142,7 +142,7 @@ namespace comobrivia.Tests
             Assert.Equal("0|0", Rows("select (select count(*) from orders where order_id = " + id + "), (select count(*) from order_lines where order_id = " + id + ")"));
         }
 
-        // J19: a collection loaded by example, a line's lookup, a duplicate saved as a new order
+        // A collection loaded by example, a line's lookup, a duplicate saved as a new order
         [Fact]
         public void Orders_ByExampleLookupAndDuplicate()
         {
@@ -268,7 +268,7 @@ namespace comobrivia.Tests
         static string Status(string page) { return Regex.Match(page, "<span class=PanInd[A-Za-z]*>([^<]*)<").Groups[1].Value; }
         static string Value(string page, string name) { return WebUtility.HtmlDecode(Regex.Match(page, "value=\"([^\"]*)\" +name=" + name + "[ >]").Groups[1].Value); }
 
-        // J19: the panel bound to the Order collection shows it, searches by example and saves a change
+        // The panel bound to the Order collection shows it, searches by example and saves a change
         [Fact]
         public void Panel_ShowsSearchesAndSavesTheOrders()
         {
@@ -298,7 +298,7 @@ namespace comobrivia.Tests
             return b.Send(req);
         }
 
-        // J20: the REST web API reads a document as JSON and XML, writes one with POST, PUT and DELETE
+        // The REST web API reads a document as JSON and XML, writes one with POST, PUT and DELETE
         [Fact]
         public void WebApi_ReadsAndWritesOrders()
         {
@@ -341,7 +341,7 @@ namespace comobrivia.Tests
             return b.Send(req).Content.ReadAsStringAsync().Result;
         }
 
-        // J21: a SYNC request gets the variations ZZ_SYNC recorded after a save, and applies those it carries
+        // A SYNC request gets the variations ZZ_SYNC recorded after a save, and applies those it carries
         [Fact]
         public void Sync_ExchangesTheVariations()
         {
@@ -366,7 +366,7 @@ namespace comobrivia.Tests
             Assert.Equal("from the client", Rows("select notes from orders where order_id = " + id));
         }
 
-        // J21: a client's SYNC run answered by another entry of the site (its RD3 XML) ends, failed, instead of asking again forever
+        // A client's SYNC run answered by another entry of the site (its RD3 XML) ends, failed, instead of asking again forever
         [Fact]
         public void SyncToServer_EndsOnAnAnswerThatIsNoSync()
         {
@@ -378,7 +378,7 @@ namespace comobrivia.Tests
             Assert.False(run.Result);
         }
 
-        // J19: an order locked by one SYNC user (each SYNC request is a session of its own) is refused to another until released
+        // An order locked by one SYNC user (each SYNC request is a session of its own) is refused to another until released
         [Fact]
         public void Lock_IsRefusedToAnotherUserUntilReleased()
         {
@@ -392,7 +392,7 @@ namespace comobrivia.Tests
             Assert.Equal("1", lockAs("u2", "1"));
         }
 
-        // J38: after the OAuth callback the Contact documents load and save through the OData service
+        // After the OAuth callback the Contact documents load and save through the OData service
         [Fact]
         public void Contacts_ThroughTheODataServiceAfterOAuth()
         {
@@ -427,7 +427,7 @@ namespace comobrivia.Tests
             }
         }
 
-        // J38: the contacts of a given value (not by example) are asked of the OData service with its "eq"
+        // The contacts of a given value (not by example) are asked of the OData service with its "eq"
         [Fact]
         public void Contacts_LoadByValueThroughTheODataService()
         {

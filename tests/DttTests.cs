@@ -11,7 +11,7 @@ using Xunit;
 namespace comobrivia.Tests
 {
     /// <summary>
-    /// J18 (the debug window) and J40 (test recording and replay, help sessions), over HTTP against
+    /// The debug window, and test recording and replay with help sessions, over HTTP against
     /// the example site, whose web.config turns the debug engine on (src/Dtt.cs). The recorded
     /// sessions live in MariaDB (DTTSessions, example/dtt_mysql.sql); the test creates their rows as
     /// the IDE would, and removes them.
@@ -88,7 +88,7 @@ namespace comobrivia.Tests
             return b.Get("/" + WebUtility.HtmlDecode(m.Groups[1].Value));
         }
 
-        // J18: after a few requests the debug window lists them (not its own) and shows their trace
+        // After a few requests the debug window lists them (not its own) and shows their trace
         [Fact]
         public void DebugWindow_ShowsTheTraceOfTheLastRequests()
         {
@@ -111,7 +111,7 @@ namespace comobrivia.Tests
             Assert.Contains("function showreq(", b.Get("/dtt.js"));
         }
 
-        // J40: a recorded session is replayed: the player's steps are the recorded clicks; the replay
+        // A recorded session is replayed: the player's steps are the recorded clicks; the replay
         // session, when it ends, is compared with the recording (result saved, up to the test execution)
         // and the debug window shows the two side by side
         [Fact]
@@ -158,7 +158,7 @@ namespace comobrivia.Tests
             }
         }
 
-        // J40: a session recorded with help (-H) plays back page by page: each page's steps and
+        // A session recorded with help (-H) plays back page by page: each page's steps and
         // texts, and the page the user saw
         [Fact]
         public void Help_PlaysARecordedSessionPageByPage()

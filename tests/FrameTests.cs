@@ -13,9 +13,9 @@ using Xunit;
 namespace comobrivia.Tests
 {
     /// <summary>
-    /// The other frames (issue 7) over HTTP against the example site: the catalogue tree (J8), the tabbed view
-    /// with its button bar and sub-form (J9), the graph over a query in each client library (J12), the REST
-    /// front (J20), voice commands (J31), the PDF print queue (J39); the progress bar in-process.
+    /// The other frames over HTTP against the example site: the catalogue tree, the tabbed view
+    /// with its button bar and sub-form, the graph over a query in each client library, the REST
+    /// front, voice commands, the PDF print queue; the progress bar in-process.
     /// </summary>
     [Collection("site")]
     public class FrameTests
@@ -56,7 +56,7 @@ namespace comobrivia.Tests
             return Attr(Rd3(b, "<voice par1=\"txt\" par2=\"" + text + "\"/>"), "voice", "rsp");
         }
 
-        // J8: the categories are the first level; expanding one loads its products (the query takes the category
+        // The categories are the first level; expanding one loads its products (the query takes the category
         // from the IMDB row the tree set); a click reaches the form's NodeClick; a drop reaches OnTreeDropNode.
         [Fact]
         public void Tree_ExpandsANodeFromTheDatabaseAndHandlesClickAndDrop()
@@ -76,7 +76,7 @@ namespace comobrivia.Tests
             Assert.Equal("Catalogue tree - dropped 4 on 1", Attr(xml, "frm:10", "cap"));
         }
 
-        // J9: the button bar's "Next page" and a tab click switch the page, in HTML and through RD3; the second
+        // The button bar's "Next page" and a tab click switch the page, in HTML and through RD3; the second
         // page is a sub-form holding the categories form.
         [Fact]
         public void Tabs_SwitchPagesByTabAndButtonBarAndShowTheSubForm()
@@ -98,7 +98,7 @@ namespace comobrivia.Tests
             Assert.NotNull(suf.SelectSingleNode("frm[@id='frm:2']/pan[@id='pan:2:2']//val[@txt='Beverages']"));
         }
 
-        // J12: the graph over the categories query (X = name, series = product count and average price) in
+        // The graph over the categories query (X = name, series = product count and average price) in
         // ChartJs (the default), JQPlot, GoogleChart and FusionChart; a click on a point reaches OnGraphClick.
         [Fact]
         public void Graph_EmitsTheQuerySeriesInEachLibraryAndHandlesAClick()
@@ -138,7 +138,7 @@ namespace comobrivia.Tests
                 Attr(Rd3(b, "<graclk oid=\"gra:3:11\" obn=\"S01_2\"/>"), "frm:11", "cap"));
         }
 
-        // J20 (front): a REST request reaches WebApiHandler, which answers the service's metadata (EDMX).
+        // A REST request reaches WebApiHandler, which answers the service's metadata (EDMX).
         [Fact]
         public void WebApi_AnswersMetadata()
         {
@@ -153,7 +153,7 @@ namespace comobrivia.Tests
             Assert.NotNull(doc.SelectSingleNode("/edmx:Edmx/edmx:DataServices", ns));
         }
 
-        // J31: a spoken command is matched against the command words (DB/voice_eng.xml) and the application's
+        // A spoken command is matched against the command words (DB/voice_eng.xml) and the application's
         // objects (DB/prjVoice.xml): "open" runs the menu command of the named object, "close" closes the
         // active form, "go bottom" moves the panel on screen to its last row; words matching nothing are not
         // understood.
@@ -189,7 +189,7 @@ namespace comobrivia.Tests
             Assert.Equal("Mi dispiace, non ho capito.", Voice(b, "go row 3rd"));
         }
 
-        // J39: the print command queues its PDF (AddPDFPrint), the products list printed to a file of its own;
+        // The print command queues its PDF (AddPDFPrint), the products list printed to a file of its own;
         // the page hands it to the browser's PrintPDF (RenderPDFPrints, defined in example.js) once, and the next page deletes the
         // printed auto-delete file.
         [Fact]
@@ -211,7 +211,7 @@ namespace comobrivia.Tests
             Assert.NotEqual(HttpStatusCode.OK, b.Send(new HttpRequestMessage(HttpMethod.Get, "/" + pdf)).StatusCode);
         }
 
-        // J39: the progress bar of a request keeps its state in a temp XML file the browser polls; a ".kill"
+        // The progress bar of a request keeps its state in a temp XML file the browser polls; a ".kill"
         // file beside it aborts the phase.
         [Fact]
         public void ProgressBar_TracksThePhaseInItsFileAndAborts()

@@ -39,9 +39,9 @@ namespace comobrivia.Tests
     }
 
     /// <summary>
-    /// The runtime's code that hands on to outside code (issue 11), as an application calls it:
-    /// GraphLibraryJFreeChart (J12), FileMangler, IDZip, IDFTP (J33), IDNotification (J34).
-    /// J37 (IDConnection.SetRemote) is in CoreTests.
+    /// The runtime's code that hands on to outside code, as an application calls it:
+    /// GraphLibraryJFreeChart, FileMangler, IDZip, IDFTP, IDNotification.
+    /// IDConnection.SetRemote is in CoreTests.
     /// </summary>
     public class OutsideCodeTests : IClassFixture<PeersFixture>, IDisposable
     {
@@ -116,7 +116,7 @@ namespace comobrivia.Tests
             doc.Close();
         }
 
-        // J12: a graph set to JFreeChart writes a PNG of the requested size and a click map
+        // A graph set to JFreeChart writes a PNG of the requested size and a click map
         [Fact]
         public void Graph_JFreeChartWritesPngAndClickMap()
         {
@@ -148,7 +148,7 @@ namespace comobrivia.Tests
             Assert.Contains("href=\"?WCI=IWGraphClick&WCE=03S02I3\"", map);
         }
 
-        // J12: a category that comes twice in a series is drawn once, linked to its last row
+        // A category that comes twice in a series is drawn once, linked to its last row
         [Fact]
         public void Graph_JFreeChartTakesARepeatedCategory()
         {
@@ -171,7 +171,7 @@ namespace comobrivia.Tests
             Assert.Contains("href=\"?WCI=IWGraphClick&WCE=03S01I3\"", map);
         }
 
-        // J33: RTF bookmarks are filled, also one whose tag straddles the 4 KB read buffer and one
+        // RTF bookmarks are filled, also one whose tag straddles the 4 KB read buffer and one
         // that ends the template
         [Fact]
         public void Mangler_FillsRtfBookmarks()
@@ -201,7 +201,7 @@ namespace comobrivia.Tests
             Assert.Equal(@"{\rtf1 Items: [alpha x1] [beta x2] end}", File.ReadAllText(output));
         }
 
-        // J33: a missing RTF template answers 1 and its exception is recorded in the debug trace
+        // A missing RTF template answers 1 and its exception is recorded in the debug trace
         [Fact]
         public void Mangler_MissingTemplateAnswersOne()
         {
@@ -216,7 +216,7 @@ namespace comobrivia.Tests
             Assert.Contains("none.rtf", File.ReadAllText(dtt.FixedDebugFile));
         }
 
-        // J33: a PDF form is filled (only the field of that name) and flattened
+        // A PDF form is filled (only the field of that name) and flattened
         [Fact]
         public void Mangler_FillsAndFlattensPdfForm()
         {
@@ -230,7 +230,7 @@ namespace comobrivia.Tests
             Assert.Single(text.Split(new[] { "Mario Rossi" }, StringSplitOptions.None).Skip(1));
         }
 
-        // J33: an RTF document becomes a PDF through the office suite; PDFs are joined
+        // An RTF document becomes a PDF through the office suite; PDFs are joined
         [Fact]
         public void Mangler_ConvertsRtfToPdfAndJoins()
         {
@@ -250,7 +250,7 @@ namespace comobrivia.Tests
             Assert.Contains("Form", text);
         }
 
-        // J33: a row set is written as CSV under the given folder
+        // A row set is written as CSV under the given folder
         [Fact]
         public void Mangler_WritesCsv()
         {
@@ -265,7 +265,7 @@ namespace comobrivia.Tests
             Assert.Equal(new[] { "\"NAME\";\"QTY\"", "\"alpha\";1", "\"beta\";2" }, File.ReadAllLines(file));
         }
 
-        // J33: IDZip zips a folder with a password and unzips it
+        // IDZip zips a folder with a password and unzips it
         [Fact]
         public void Zip_ZipsAndUnzipsWithPassword()
         {
@@ -295,7 +295,7 @@ namespace comobrivia.Tests
                 catch (Exception e) when (e.Message == "Another async operation is pending" && i < 100) { Thread.Sleep(50); }
         }
 
-        // J33: IDFTP uploads, lists and downloads (in the background, firing OnFileUploaded)
+        // IDFTP uploads, lists and downloads (in the background, firing OnFileUploaded)
         // over FTP, SFTP with a password and SFTP with a key
         [Theory]
         [InlineData(false, false)]
@@ -358,7 +358,7 @@ namespace comobrivia.Tests
             IDNotification.ApnsPort = ps.ApnsPort;
         }
 
-        // J34: one Send reaches APNs, FCM, WNS and Chrome with each device id and the message
+        // One Send reaches APNs, FCM, WNS and Chrome with each device id and the message
         [Fact]
         public void Notification_SendsToEachService()
         {

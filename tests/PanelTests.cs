@@ -13,7 +13,7 @@ using Xunit;
 namespace comobrivia.Tests
 {
     /// <summary>
-    /// The panels (issue 6) over HTTP against the example site, as a browser posts their classic form:
+    /// The panels over HTTP against the example site, as a browser posts their classic form:
     /// the products panel over PostgreSQL (list and form layout, pages, QBE, insert/edit/delete/cancel,
     /// the category lookup and the Yes/No value list, multi-selection, CSV export, grouping through RD3),
     /// the notes panel over the in-memory table NOTES and the categories panel over MariaDB.
@@ -34,7 +34,7 @@ namespace comobrivia.Tests
             this.site = site;
         }
 
-        // J3: the rows of products in list layout (13 a page) and form layout (one record), moving
+        // The rows of products in list layout (13 a page) and form layout (one record), moving
         // by pages and records; the cells have no painted background.
         [Fact]
         public void Products_ShowsRowsInListAndFormLayoutByPages()
@@ -58,7 +58,7 @@ namespace comobrivia.Tests
             Assert.Equal(new[] { names.Last() }, p.Column(1, 1));
         }
 
-        // J4: the QBE values filter the rows; no match gives the panel's message and the panel
+        // The QBE values filter the rows; no match gives the panel's message and the panel
         // goes back to QBE.
         [Fact]
         public void Products_SearchByExampleFiltersAndNoMatchGivesTheMessage()
@@ -106,7 +106,7 @@ namespace comobrivia.Tests
             }
         }
 
-        // J5: insert (value list and lookup field included), edit, delete change the table; cancel
+        // Insert (value list and lookup field included), edit, delete change the table; cancel
         // drops a change that was not saved.
         [Fact]
         public void Products_InsertEditCancelDeleteChangeTheTable()
@@ -139,7 +139,7 @@ namespace comobrivia.Tests
             }
         }
 
-        // J5: an empty required field (the product name) gives the field's error and the panel's
+        // An empty required field (the product name) gives the field's error and the panel's
         // message, and nothing is written.
         [Fact]
         public void Products_EmptyRequiredFieldGivesTheErrorAndNoWrite()
@@ -160,7 +160,7 @@ namespace comobrivia.Tests
             }
         }
 
-        // J6: the category name is decoded from categories for each row and follows a changed code
+        // The category name is decoded from categories for each row and follows a changed code
         // (an unknown code gives the lookup's error); the value list shows its names for the stored values.
         [Fact]
         public void Products_LookupDecodesTheCategoryAndTheValueListShowsItsNames()
@@ -184,7 +184,7 @@ namespace comobrivia.Tests
             Assert.Equal(rows[0][0], Pg("select category_id from products where product_id = 1").Single()[0]);
         }
 
-        // J7: the checked rows alone go to the CSV export, which the page then opens.
+        // The checked rows alone go to the CSV export, which the page then opens.
         [Fact]
         public void Products_MultiSelectionExportsTheCheckedRowsToCsv()
         {
@@ -205,7 +205,7 @@ namespace comobrivia.Tests
             Assert.Equal(new[] { rows[1], rows[3] }.Select(r => "\"" + r[0] + "\";\"" + r[1] + "\";"), lines.Skip(2).Select(l => l.Substring(0, l.IndexOf(';', l.IndexOf(';') + 1) + 1)));
         }
 
-        // J7: grouping, through RD3 requests: the group command, then a click on the category's
+        // Grouping, through RD3 requests: the group command, then a click on the category's
         // caption, groups the rows by category, labelled by its decoded name, with the sums of price
         // and stock; the rows keep their decoded category.
         [Fact]
@@ -230,7 +230,7 @@ namespace comobrivia.Tests
             Assert.Contains("<val id=\"val:1:3:1:1\" txt=\"" + sums[0][0] + "\" idx=\"1\" />", xml);
         }
 
-        // J25: the notes panel shows the rows of the in-memory table NOTES; a row selector moves the current row.
+        // The notes panel shows the rows of the in-memory table NOTES; a row selector moves the current row.
         [Fact]
         public void Notes_PanelShowsTheInMemoryTable()
         {
@@ -242,7 +242,7 @@ namespace comobrivia.Tests
             Assert.Equal("Riga 3 di 4", p.Status(3));
         }
 
-        // J25: the first search of a session over the notes panel finds only the matching note: the
+        // The first search of a session over the notes panel finds only the matching note: the
         // IMDB's changes from the session's start are handled before its first form event.
         [Fact]
         public void Notes_FirstSearchOfTheSessionFilters()
@@ -253,7 +253,7 @@ namespace comobrivia.Tests
             Assert.Equal(new[] { "Stock is counted every Monday" }, p.Column(3, 1));
         }
 
-        // J26: the categories panel over MariaDB lists, searches, inserts, edits and deletes.
+        // The categories panel over MariaDB lists, searches, inserts, edits and deletes.
         [Fact]
         public void Categories_MariaDbPanelSearchesAndChangesTheTable()
         {

@@ -11,9 +11,9 @@ using Xunit;
 namespace comobrivia.Tests
 {
 	/// <summary>
-	/// The books of the example over HTTP (issue 8): the products book in its form (menu Reports,
-	/// form 40) previews and moves between pages through its toolbar, classic and RD3 (J10), prints
-	/// to a PDF that the browser is sent to, as does the XML definition through PrintReport (J11);
+	/// The books of the example over HTTP: the products book in its form (menu Reports,
+	/// form 40) previews and moves between pages through its toolbar, classic and RD3, prints
+	/// to a PDF that the browser is sent to, as does the XML definition through PrintReport;
 	/// the books over an in-memory table and over documents (form 42).
 	/// </summary>
 	[Collection("site")]
@@ -86,7 +86,7 @@ namespace comobrivia.Tests
 			}
 		}
 
-		// J10: the book previews its first page in the form (8 products under the page header); the
+		// The book previews its first page in the form (8 products under the page header); the
 		// toolbar moves next, last (the report footer follows the last rows), previous and first; a
 		// click on a product's box and a change of its stock reach the form's events (Activated,
 		// OnChangingSpan: a refused change keeps the value); an RD3 booktb request moves the book too.
@@ -121,7 +121,7 @@ namespace comobrivia.Tests
 			Assert.Contains("txt=\"Gorgonzola\"", xml);
 		}
 
-		// J11: the toolbar's print writes the whole book to a PDF in the temp folder and the page
+		// The toolbar's print writes the whole book to a PDF in the temp folder and the page
 		// sends the browser there: a PDF holding every product on its three pages, and the preview
 		// stays where it was; the products list loaded from its XML definition (DB/products.rpt.xml,
 		// menu Reports / Products PDF) through PrintReport prints every product with its price.

@@ -42,8 +42,8 @@ namespace comobrivia.Tests
     }
 
     /// <summary>
-    /// The report engine (issue 8), in-process, joined the way the application's generated code joins it:
-    /// a book in a form previews in HTML and moves between pages (J10), prints PDF and exports CSV (J11);
+    /// The report engine, in-process, joined the way the application's generated code joins it:
+    /// a book in a form previews in HTML and moves between pages, prints PDF and exports CSV;
     /// then the rules they rest on: page breaking across sections, the PDF file structure, TrueType widths.
     /// </summary>
     public class ReportTests : IClassFixture<ReportTable>
@@ -168,7 +168,7 @@ namespace comobrivia.Tests
             }
         }
 
-        // J10: the book previews in HTML inside its form and moves between pages with the toolbar's
+        // The book previews in HTML inside its form and moves between pages with the toolbar's
         // commands (first, next, last, previous): each page shows the rows that belong on it (4 a page).
         [Fact]
         public void BookPreviewsPagesAndMovesBetweenThem()
@@ -196,7 +196,7 @@ namespace comobrivia.Tests
             page(1, NamesOf(1, 4), 3, true);
         }
 
-        // J11: the print command writes the whole book to a PDF in the temp folder and sends the browser
+        // The print command writes the whole book to a PDF in the temp folder and sends the browser
         // there; the file is well formed and holds every row's text, accented letters included, and the
         // widths of the Liberation font that stands for Arial. The preview goes on where it was.
         [Fact]
@@ -226,7 +226,7 @@ namespace comobrivia.Tests
             Assert.Equal(IDREGlb.PRN_SCREEN, b.BookObj.PrintDestination());
         }
 
-        // J11: the book's CSV export writes every column of the report's query, header first, in code
+        // The book's CSV export writes every column of the report's query, header first, in code
         // page 1252; each cell keeps its own column's type (a slip gave each column the next one's:
         // the text codes, followed by an integer column, came out as numbers with a tab appended).
         [Fact]
@@ -243,7 +243,7 @@ namespace comobrivia.Tests
             Assert.Equal(expected, lines);
         }
 
-        // J11: a book loaded from its XML definition (XMLui) through PrintReport finds its database by
+        // A book loaded from its XML definition (XMLui) through PrintReport finds its database by
         // name, prints to PDF and sends the browser to the file.
         [Fact]
         public void ReportFromXmlDefinitionPrintsPdf()

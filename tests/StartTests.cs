@@ -2,7 +2,7 @@ using Xunit;
 
 namespace comobrivia.Tests
 {
-    /// <summary>J1 (start) and J2 (menu and form list), over HTTP against the example site.</summary>
+    /// <summary>The start, and the menu and form list, over HTTP against the example site.</summary>
     [Collection("site")]
     public class StartTests
     {

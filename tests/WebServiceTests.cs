@@ -17,10 +17,10 @@ using Xunit;
 namespace comobrivia.Tests
 {
     /// <summary>
-    /// The server side of the interface web part (issue 5), against the example site: server sessions
-    /// (J22), the admin channel (J23) and its trace (J24), the offline manifest and service worker (J28),
-    /// the SOAP entry and its client (J29), translations from the database (J30), a component loaded
-    /// from its library (J36); then the rules they rest on.
+    /// The server side of the interface web part, against the example site: server sessions
+    ///, the admin channel and its trace, the offline manifest and service worker,
+    /// the SOAP entry and its client, translations from the database, a component loaded
+    /// from its library; then the rules they rest on.
     /// </summary>
     [Collection("site")]
     public class WebServiceTests
@@ -216,7 +216,7 @@ namespace comobrivia.Tests
             }
         }
 
-        // J29: the service's documents reach the example's database: a load answers the order's row, a new order's save adds its row
+        // The service's documents reach the example's database: a load answers the order's row, a new order's save adds its row
         [Fact]
         public void Soap_LoadsAndSavesAnOrderInTheExampleDatabase()
         {
@@ -319,7 +319,7 @@ namespace comobrivia.Tests
     }
 
     /// <summary>
-    /// In-process: the IDE link (J35) through the IDE's stand-in, and the admin channel's refusals.
+    /// In-process: the IDE link through the IDE's stand-in, and the admin channel's refusals.
     /// </summary>
     public class IdeLinkAndAdminChannelTests
     {

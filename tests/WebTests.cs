@@ -15,8 +15,8 @@ namespace comobrivia.Tests
 {
     /// <summary>
     /// The interface jobs of the example (its Tools menu, command set 4, and the files form):
-    /// J13 timer, J14 message box/confirm/input box, J15 uploads and blob downloads, J16 roles,
-    /// J17 the error page, J27 RD3 requests; then the rules they rest on (the RD token parsing of
+    /// timer, message box/confirm/input box, uploads and blob downloads, roles,
+    /// the error page, RD3 requests; then the rules they rest on (the RD token parsing of
     /// WebEntryPoint.5, the role items).
     /// </summary>
     [Collection("site")]
