@@ -619,7 +619,7 @@ namespace com.obrivia {
                 case 32768: // MySql
                     LangUid = "Uid=";
                     LangPwd = "Pwd=";
-                    if (Glb.ClassDB(DBType) == 16384) ConTmOut = "Timeout="; // Npgsql's name for it
+                    if (Glb.ClassDB(DBType) == Glb.DBC_POSTGRES) ConTmOut = "Timeout="; // Npgsql's name for it
                     break;
             }
             // If the two (or three) entries are not specified, the developer will pass

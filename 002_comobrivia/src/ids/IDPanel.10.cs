@@ -598,7 +598,7 @@ public sealed partial class IDPanel : WebFrame {
             // refreshed.
             if (!CurrentMasterDocument.Inserted()) {
               int oldUpdCount = CurrentMasterDocument.UpdateCount();
-              CurrentMasterDocument.LoadCollectionDirect(DetailCollection, (int)9999, true);
+              CurrentMasterDocument.LoadCollectionDirect(DetailCollection, 9999, true);
               if (CurrentMasterDocument.UpdateCount() != oldUpdCount) {
                 MasterPanel.UpdatePanel(MainFrm);
               }
@@ -787,7 +787,7 @@ public sealed partial class IDPanel : WebFrame {
               message += Doc.GetName(1) + s;
             }
             if (message.Length > 0) {
-              Parent.SetMessage(this,(int) 3, message, "", "DOC", i+1, false);
+              Parent.SetMessage(this,3, message, "", "DOC", i+1, false);
             }
           }
         }

@@ -125,7 +125,7 @@ namespace com.obrivia.ids {
 					savedRecord=Queries[0].GetAttRecNumber();
 					Queries[0].CloseData();
 					RDScrollbar = true;
-					SaveQBE((int) 1);
+					SaveQBE(1);
 					
 					// PROP_POPATONCE is removed for the duration of this FindData and then put
 					// back. A parameter-driven requery must not switch the panel to form layout.
@@ -278,7 +278,7 @@ namespace com.obrivia.ids {
 
 					case (int) Glb.INITST_SETFINDAL:  //find assign always
 						FindData(MainFrm, false, false);
-						SaveQBE((int) 3);
+						SaveQBE(3);
 						break;
 
 					case (int) Glb.INITST_INSERT:  // insert
@@ -524,7 +524,7 @@ namespace com.obrivia.ids {
 				       ret = Fields[ObjIndex].bValues(ValidatingRow).LastVisualStyle;
 				       // A row style of 0 or Default means none was set, and the field's own style
 				       // is used.
-				       if (ret == (int)  -1 || ret == 0) return Fields[ObjIndex].VisualStyle;
+				       if (ret == -1 || ret == 0) return Fields[ObjIndex].VisualStyle;
 				       else return ret;
 				   }
 				default:
@@ -1120,13 +1120,13 @@ namespace com.obrivia.ids {
 		}
 		
 		public void SetQuery(int QueryIndex, int QueryType, StringBuilder Text, int FldIndex, string guid) {
-			if(QueryType == (int) 1) {
+			if(QueryType == 1) {
 				Queries[QueryIndex].AIQuery=Text.ToString();
 				Queries[QueryIndex].AIFieldIndex=FldIndex;
 			} else {
 				Queries[QueryIndex].SetText(QueryType, Text.ToString());
 				Queries[QueryIndex].FieldIndex = FldIndex;
-				if (QueryType == (int) 0) Queries[QueryIndex].iGuid=guid;
+				if (QueryType == 0) Queries[QueryIndex].iGuid=guid;
 			}	
 		}
 		public void SetQueryText(int QueryIndex, int QueryType, string Text) {
