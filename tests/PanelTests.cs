@@ -281,7 +281,7 @@ namespace comobrivia.Tests
             }
         }
 
-        // The layout save (IDPanel.17) where RTC is enabled: a list column resized through an RD3 request
+        // The layout save (IDPanel.Grouping.cs) where RTC is enabled: a list column resized through an RD3 request
         // is stored for the user in RTCU_PanelFields, and the user's next session shows it with that width.
         [Fact]
         public void Products_ResizedColumnIsSavedInRtcuAndReadBackByTheNextSession()

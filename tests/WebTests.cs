@@ -17,7 +17,7 @@ namespace comobrivia.Tests
     /// The interface jobs of the example (its Tools menu, command set 4, and the files form):
     /// timer, message box/confirm/input box, uploads and blob downloads, roles,
     /// the error page, RD3 requests; then the rules they rest on (the RD token parsing of
-    /// WebEntryPoint.5, the role items).
+    /// WebEntryPoint.AppEvents.cs, the role items).
     /// </summary>
     [Collection("site")]
     public class WebTests
