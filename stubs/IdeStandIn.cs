@@ -1,5 +1,5 @@
 // Stands in for the framework's desktop IDE, the host program that the runtime links to through
-// the COM class of 001_InstDev (WebEntryPoint.INDE_X). There is no COM here, and the IDE itself is
+// the COM class of InstDev (WebEntryPoint.INDE_X). There is no COM here, and the IDE itself is
 // not available: this class plays the IDE's object for the link. A web application uses it when its
 // setting "InstDev.PGIDX" (application state or appSettings; it plays the IDE's ProgId) names this
 // class, "InstDev.PGIDXStandIn, stubs". It raises the IDE's OnCBTEvent and OnDisconnect events;
