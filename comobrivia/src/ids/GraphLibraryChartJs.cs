@@ -1383,17 +1383,12 @@ namespace com.obrivia.ids
 		/// <summary>
 		/// Escapes text that is placed inside JSON string literals. Single quotes become an HTML
 		/// entity, so the output can also sit inside a single-quoted attribute or script string.
-		/// The backslash must be doubled before quotes are escaped; in the other order, the
-		/// backslash added before each quote would be doubled again and the quote would end the
-		/// string.
+		/// Backslashes, quotes and control characters are then escaped as JSON strings require.
 		/// </summary>
 		public IDVariant ReplaceSpecialChars(IDVariant str)
 		{
 			IDVariant finalString=IDL.Replace(str,new IDVariant("'"),new IDVariant("&#39;"));
-			finalString=IDL.Replace(finalString,new IDVariant("\\"),new IDVariant("\\\\"));
-			finalString=IDL.Replace(finalString,new IDVariant("\""),new IDVariant("\\\""));
-			// Control characters are written as \u escapes, which JSON strings require.
-			finalString=new IDVariant(System.Text.RegularExpressions.Regex.Replace(finalString.stringValue(),"[\\x00-\\x1f]",m=>"\\u"+((int)m.Value[0]).ToString("x4")));
+			finalString=new IDVariant(XMLDoc.SafeJSON(finalString.stringValue()));
 			return finalString;
 		}
 

@@ -1309,28 +1309,9 @@ namespace com.obrivia.ids
             // Single quotes become an HTML entity so the JSON can sit inside a single-quoted
             // attribute or script string.
             reply = IDL.Replace(str, new IDVariant("'"), new IDVariant("&#39;"));
-            // Backslashes are doubled before quotes are escaped. Reversing the order would double
-            // the backslash added for each quote and break the escape.
-            reply = IDL.Replace(reply, new IDVariant("\\"), new IDVariant("\\\\"));
-            reply = IDL.Replace(reply, new IDVariant("\""), new IDVariant("\\\""));
-            // Control characters are written as \u escapes, which JSON strings require.
-            reply = new IDVariant(EscapeControlChars(reply.stringValue()));
+            // Backslashes, quotes and control characters are escaped as JSON strings require.
+            reply = new IDVariant(XMLDoc.SafeJSON(reply.stringValue()));
             return reply;
-        }
-
-        private static System.String EscapeControlChars(System.String s)
-        {
-            if (s == null)
-                return s;
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            foreach (char c in s)
-            {
-                if (c < ' ')
-                    sb.Append("\\u" + ((int)c).ToString("x4"));
-                else
-                    sb.Append(c);
-            }
-            return sb.ToString();
         }
 
 		public System.String getChartTypeName(int type)
