@@ -158,6 +158,28 @@ namespace comobrivia.Tests
             }
         }
 
+        // Comparing a session with itself, collapsing item 3 of a request shows the request again
+        // and hides only that item's block, not the items after it
+        [Fact]
+        public void DebugWindow_CollapsesAnItemOfTheComparedRequest()
+        {
+            IDConnection c = Db();
+            int rec = 0;
+            try
+            {
+                rec = Record(c, "");
+                Browser d = site.NewBrowser();
+                d.Get("/?WCI=IWTest&WCE=TS" + rec + "-" + rec);
+                Assert.Contains("<body onscroll=\"javascript:onBodyScroll()\"><div id=dblk1 ", d.Get("/?WCI=IWDTT&WCE=CMPIT3REF2"));
+                Assert.Contains("<div id=dblk4 ", d.Get("/?WCI=IWDTT&WCE=REQCHK2"));
+            }
+            finally
+            {
+                c.Execute("delete from DTTSessions where SessID = " + rec);
+                c.Close();
+            }
+        }
+
         // A session recorded with help (-H) plays back page by page: each page's steps and
         // texts, and the page the user saw
         [Fact]

@@ -439,9 +439,9 @@ namespace com.obrivia
                         if (b >= 0) {
                             ShowRequest = Evn.Substring(b + 3);
                             idx = (DTTRequest)RefDTTObj.GetRequest(ShowRequest);
-                            if (idx != null) idx.ExpandItem(Evn.Substring(5), Evn.Substring(0, 5).Equals("EXPIT"), false);
+                            if (idx != null) idx.ExpandItem(Evn.Substring(5, b - 5), Evn.Substring(0, 5).Equals("EXPIT"), false);
                         } 
-                        Render(w, "REF" + ShowRequest);
+                        Render(w, "REQREF" + ShowRequest);
                         return;
                     }
                 }
@@ -1994,11 +1994,11 @@ namespace com.obrivia
                     dtfi.TimeSeparator = ":";
                     dtfi.DateSeparator = (IDVariant.DefaultDateMask.IndexOf("/") == -1 ? "-" : "/");
                     if (dt.Date.Equals(new DateTime(1899, 12, 30)))
-                        dateTimeFormat = "hh:mm:ss";
+                        dateTimeFormat = "HH:mm:ss";
                     else if (dt.TimeOfDay.Equals(new TimeSpan(0, 0, 0)))
                         dateTimeFormat = IDVariant.DefaultDateMask;
                     else
-                        dateTimeFormat = IDVariant.DefaultDateMask+" hh:mm:ss";
+                        dateTimeFormat = IDVariant.DefaultDateMask+" HH:mm:ss";
                     return new IDVariant(dt.ToString(dateTimeFormat, dtfi));
                 }
                 else
@@ -3442,7 +3442,7 @@ namespace com.obrivia
                         if (it.ItemType == IT_TEST && it.ObjType != TST_TERM) {
                             
                             if (RunMode == "E" || (!it.HelpItem.Hide)) {
-                                w.WriteStr(" <input type=hidden name=\"itGUID" + i + "\" value=\"" + it.ObjGuid + (!it.ObjValue.stringValue().Equals("") ? "-" + it.ObjValue.stringValue() : "") + "\">");
+                                w.WriteStr(" <input type=hidden name=\"itGUID" + i + "\" value=\"" + it.ObjGuid + (!it.ObjValue.stringValue().Equals("") ? "-" + Glb.HTMLEncode(it.ObjValue.stringValue()) : "") + "\">");
                                 w.WriteStr(" <input type=hidden name=\"itTXT" + i + "\" value=\"" + Glb.HTMLEncode(it.HelpItem.Text) + "\">");
                                 w.WriteStr(" <input type=hidden name=\"itDELAY" + i + "\" value=\"" + it.HelpItem.Delay + "\">");
                                 w.WriteStr(" <input type=hidden name=\"itX" + i + "\" value=\"" + it.HelpItem.x + "\">");

@@ -691,8 +691,8 @@ namespace com.obrivia
 				// Each diff pair comes packed as i*1000000+j, so (3, 5) arrives as 3000005. The
 				// shifts add the placeholder rows already inserted into either list, which move
 				// later indexes.
-				a = (int)(Each.intValue() / 1000000) + rShift;
-				b = (int)(Each.intValue() % 1000000) + lShift;
+				a = (int)(Each.longValue() / 1000000) + rShift;
+				b = (int)(Each.longValue() % 1000000) + lShift;
 
 				if (a != b)
 				{
@@ -826,7 +826,7 @@ namespace com.obrivia
 				{
 					// The packing requires j below 1000000. For two lists of 3 and 2 items that
 					// fully match, the result is 0, 1000001.
-					result.Add(new IDVariant((long)( i * 1000000 + j )));
+					result.Add(new IDVariant((long)i * 1000000 + j));
 					i++;
 					j++;
 				}
