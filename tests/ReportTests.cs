@@ -10,6 +10,7 @@ using com.obrivia;
 using com.obrivia.ids;
 using com.obrivia.idre;
 using com.obrivia.idre.pdf;
+using com.obrivia.idre.pdf.images;
 using Xunit;
 
 namespace comobrivia.Tests
@@ -383,6 +384,93 @@ namespace comobrivia.Tests
                 p.WaitForExit();
                 Assert.Equal("", err);
             }
+        }
+
+        // A box's HTML-masked spans are shown in their place among the box's spans, each one
+        // turned into its styled parts, also when one follows another.
+        [Fact]
+        public void HtmlSpansShowInTheirPlace()
+        {
+            App w = NewApp();
+            OBook b = NewBook(w, "select * from rt_items where id = 1", 2400, false);
+            b.BookObj.InitBoxSpan(7, 20, 1, IDREGlb.DT_CHAR, 80, 0, IDREGlb.FL_RPTSPAN_VISIBLE, "", "<b>salted</b> fillets", 1, -1, -1, "", "=");
+            b.BookObj.InitBoxSpan(7, 21, 1, IDREGlb.DT_CHAR, 80, 0, IDREGlb.FL_RPTSPAN_VISIBLE, "", "<i>in oil</i>", 1, -1, -1, "", "=");
+            b.BookObj.InitBoxSpan(7, 22, 1, IDREGlb.DT_CHAR, 80, 0, IDREGlb.FL_RPTSPAN_VISIBLE, "", "tin", 1);
+            b.BookCommand(CmdNavigate, NavFirst, true);
+            Assert.Equal(new[] { "Anchovy", "1.5", "salted", "fillets", "in oil", "tin" }, Shown(w, b).Select(t => t.Trim()).ToArray());
+        }
+
+        // A hidden span leaves an empty slot in its box; the box still shows its other spans.
+        [Fact]
+        public void HiddenSpanLeavesTheOthersShown()
+        {
+            App w = NewApp();
+            OBook b = NewBook(w, "select * from rt_items where id = 1", 2400, false);
+            b.BookObj.InitBoxSpan(7, 20, 1, IDREGlb.DT_CHAR, 80, 0, 0, "", "hidden", 1);
+            b.BookObj.InitBoxSpan(7, 21, 1, IDREGlb.DT_CHAR, 80, 0, IDREGlb.FL_RPTSPAN_VISIBLE, "", "tin", 1);
+            Assert.True(b.BookCommand(CmdNavigate, NavFirst, true));
+            Assert.Equal(new[] { "Anchovy", "1.5", "tin" }, Shown(w, b).ToArray());
+        }
+
+        // The standard deviation and variance of a single price are left empty (a slip gave NaN).
+        [Fact]
+        public void DeviationOfOneValueIsEmpty()
+        {
+            App w = NewApp();
+            OBook b = NewBook(w, "select * from rt_items where id = 1", 2400, true);
+            b.BookCommand(CmdNavigate, NavFirst, true);
+            Assert.Equal("", b.BookObj.GetAggrFunct(IDREGlb.AGGR_DEV, 12, "price").stringValue());
+            Assert.Equal("", b.BookObj.GetAggrFunct(IDREGlb.AGGR_VAR, 12, "price").stringValue());
+        }
+
+        // A PNG of 16-bit samples with an alpha channel reads as its colours (a slip took every
+        // pixel as three bytes): red, half transparent blue laid over white, green, transparent as white.
+        [Fact]
+        public void PngWithAlphaAnd16BitsReadsItsColours()
+        {
+            byte[] png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0x00, 0x00, 0x00, 0x0D, 0x49, 0x48, 0x44, 0x52, 0x00, 0x00, 0x00, 0x02, 0x00, 0x00, 0x00, 0x02, 0x10, 0x06, 0x00, 0x00, 0x00, 0x22, 0x26, 0xD1, 0x67,
+                0x00, 0x00, 0x00, 0x19, 0x49, 0x44, 0x41, 0x54, 0x78, 0x9C, 0x63, 0xF8, 0xFF, 0x9F, 0x01, 0x08, 0x60, 0x64, 0x43, 0x03, 0x23, 0x84, 0x03, 0xC2, 0x8C, 0x8C, 0x20, 0x0C, 0x00, 0xDE, 0xF4, 0x0A, 0xFC, 0x1F, 0xD6, 0xDA, 0x29,
+                0x00, 0x00, 0x00, 0x00, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82 };
+            Png image = new Png();
+            image.Init(png, png.Length);
+            Assert.Equal(new byte[] { 255, 0, 0, 127, 127, 255, 0, 255, 0, 255, 255, 255 }, image.Data);
+        }
+
+        // A keep-together box keeps the empty slot of its hidden span: the section's formatting
+        // event reads the span after it, the box left out as a duplicate on the second row is
+        // compared without it, and the page's boxes give their text (as the voice search reads them).
+        [Fact]
+        public void KeepTogetherBoxWithHiddenSpanIsRead()
+        {
+            App w = NewApp();
+            OBook b = NewBook(w, "select * from rt_items where id <= 2", 2400, false);
+            SpanReader f = new SpanReader(); f.MainFrm = w; b.Parent = f;
+            b.BookObj.InitReportBox(4, 40, 6000, 0, 4000, 600, 0, IDREGlb.RSZ_NONE, IDREGlb.RSZ_NONE, 1, BoxFlags | IDREGlb.FL_RPTBOX_KEEPTOGETHER | IDREGlb.FL_RPTBOX_OMITDUPL, 10, "", 1, -1);
+            b.BookObj.InitBoxSpan(40, 41, 1, IDREGlb.DT_CHAR, 80, 0, 0, "", "hidden", 1);
+            b.BookObj.InitBoxSpan(40, 42, 1, IDREGlb.DT_CHAR, 80, 0, IDREGlb.FL_RPTSPAN_VISIBLE, "", "tin", 1);
+            Assert.True(b.BookCommand(CmdNavigate, NavFirst, true));
+            Assert.Equal("tin", f.Read);
+            List<ARptBox> boxes = new List<ARptBox>();
+            b.BookObj.Book.getPage(0).GetBoxesList(boxes);
+            Assert.Contains("tin", string.Join(" ", boxes.Select(x => x.GetInnerText())));
+        }
+
+        class SpanReader : WebForm
+        {
+            public string Read = "";
+            public override void OnAfterFormattingSection(OBook b, int id) { if (id == 4) Read += b.BookObj.SpanText(42); }
+        }
+
+        // The report's maximum over groups keeps the highest price when a later group has none
+        // (a slip took the empty group's missing maximum as the highest).
+        [Fact]
+        public void MaximumOverGroupsSkipsAGroupWithoutValues()
+        {
+            App w = NewApp();
+            OBook b = NewBook(w, "select name, case when id <= 5 then 'a' else 'b' end as grp, case when id <= 5 then price end as price from rt_items order by id", 2400, true);
+            b.BookObj.InitSection(3, 50, 600, 1, 0, IDREGlb.SECT_GROUPHEADER, 1, IDREGlb.FL_SECT_VISIBLE, "grp");
+            b.BookCommand(CmdNavigate, NavFirst, true);
+            Assert.Equal(5.1, b.BookObj.GetAggrFunct(IDREGlb.AGGR_MAX, 12, "price").dblValue());
         }
 
         // A GIF whose graphic control block has no transparency but a nonzero transparent index is

@@ -239,8 +239,8 @@ namespace com.obrivia.idre
 									
 							foreach( CSpanDiv Div in FormattedBox.SpanDivList ) {
 								// Divs are matched by their ParentRptSpan rather than by instance,
-								// because Div.Span may point to either copy. Each div is then
-								// pointed at the fragment's span, so later passes see the new
+								// because Div.Span may point to either copy. Each matching div is
+								// then pointed at the fragment's span, so later passes see the new
 								// owner.
 								if( Div.Span.ParentRptSpan == ((ARptSpan)FormattedBox.Spans[i]).ParentRptSpan ) {
 									if( Div.DelSpaces > 0 ) {
@@ -248,9 +248,8 @@ namespace com.obrivia.idre
 										Div.DelSpaces = Div.DelSpacesWidth = 0;
 									}
 									((ARptSpan)FormattedBox.Spans[i]).Text += Div.Text.Length == 0 ? "\n" : Div.Text;										
+									Div.Span = (ARptSpan)FormattedBox.Spans[i];
 								}
-								
-								Div.Span = (ARptSpan)FormattedBox.Spans[i];
 							}
 						}
 					}
@@ -734,14 +733,13 @@ namespace com.obrivia.idre
 		/// methods to delete unused spans at the end of the span container
 		/// </summary>
 		public void DeleteNullSpans() {
-			// Spans are read without a null check. Entries that are not pending, or that hold
-			// empty text or an empty string value, are removed. The index steps back after each
-			// removal.
+			// Null entries, entries that are not pending, and entries that hold empty text or an
+			// empty string value are removed. The index steps back after each removal.
 			for( int i=0 ; i < Spans.Count ; i++ ) {
 				ARptSpan sp = (ARptSpan)Spans[i];
 				bool NullSpan = false;
 
-				if( !sp.GetFlag(IDREGlb.FL_RPTSPAN_VISIBLE) )
+				if( sp == null || !sp.GetFlag(IDREGlb.FL_RPTSPAN_VISIBLE) )
 					NullSpan = true;
 				else if( sp.Text != null && sp.Text.Length == 0 && sp.Value.Type == Variant.VAR_NULL )
 					NullSpan = true;
@@ -1919,6 +1917,8 @@ namespace com.obrivia.idre
 			StringBuilder sb = new StringBuilder();
 
 			foreach( object span in Spans ) {
+				if( span == null )
+					continue;
 				sb.Append(((ARptSpan)span).Text);
 				sb.Append(" ");
 			}
@@ -1969,8 +1969,8 @@ namespace com.obrivia.idre
 							attr.set_Value( new Variant("Fore"), new Variant(-1) );
 							CreateSpanFromHTML( sp, DSE, n, len, attr );
 
-							Spans.AddRange( len );
-							i += len.Count;
+							Spans.InsertRange( i, len );
+							i += len.Count - 1;
 						}
 					}
 				}

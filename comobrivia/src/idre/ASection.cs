@@ -192,7 +192,7 @@ public sealed class ASection
 			}
 			for (J = 0; J < box.Spans.Count; J++)
 			{
-				if ((object)((ARptSpan)box.Spans[J]).ParentRptSpan == Cobj)
+				if (box.Spans[J] != null && (object)((ARptSpan)box.Spans[J]).ParentRptSpan == Cobj)
 				{
 					return box.Spans[J];
 				}

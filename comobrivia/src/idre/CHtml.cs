@@ -673,7 +673,7 @@ public sealed class CDSEAggr
   	internal void Update(CDSEAggr Src)
   	{
 	  	CountNN+=Src.CountNN;
-	  	if (Max.Type==0 || Src.Max.CompareTo(Max)>0) Max=Src.Max;
+	  	if (Src.Max.Type!=0 && (Max.Type==0 || Src.Max.CompareTo(Max)>0)) Max=Src.Max;
 	  	if (Min.Type==0 || Src.Min.CompareTo(Min)<0) Min=Src.Min;
 	  	Sum.set(IDL.Add(Sum, Src.Sum));
 	  	DistinctSum.set(IDL.Add(DistinctSum, Src.DistinctSum));
@@ -719,10 +719,11 @@ public sealed class CDSEAggr
 			  	RetVal.set(IDL.Mul(RetVal, RetVal));
 			  	return;
 		  	case 4: // STD
+			  	// With fewer than two values the result is left unchanged.
+			  	if (CountNN<2) return;
 		  	    double avg = Sum.dblValue()/CountNN;
                 // Sample deviation from running sums: sum of (x-avg)^2 = Sum2 + n*avg^2 -
-                // 2*avg*Sum, divided by n-1; e.g. values 2 and 4 give sqrt(2). With one value this
-                // divides by zero.
+                // 2*avg*Sum, divided by n-1; e.g. values 2 and 4 give sqrt(2).
                 double std = Math.Sqrt(  (Sum2 + CountNN * avg * avg - 2 * avg * Sum.dblValue())/(CountNN-1)  );
 			    RetVal.set(new IDVariant(std));
 			  	return;

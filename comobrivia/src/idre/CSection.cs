@@ -616,7 +616,7 @@ namespace com.obrivia.idre {
 										// box is dropped only when every such span equals the same
 										// span of the previous instance of the same box
 										// definition.
-										if (CurrentSpan.GetFlag(SPF_OMITDUPLICATE) && PrevBoxWithSameDef.Spans[i]!=null && !CurrentSpan.Value.Equals(((ARptSpan)PrevBoxWithSameDef.Spans[i]).Value)) break;
+										if (CurrentSpan!=null && CurrentSpan.GetFlag(SPF_OMITDUPLICATE) && PrevBoxWithSameDef.Spans[i]!=null && !CurrentSpan.Value.Equals(((ARptSpan)PrevBoxWithSameDef.Spans[i]).Value)) break;
 									}
 
 									if (i==curArptBox.Spans.Count) {

@@ -830,7 +830,7 @@ namespace com.obrivia.idre.pdf.images
                                         }
                                     case 2:
                                         {
-                                            bufferSize = ((long)this.Width + 1) * ((long)this.Height + 1) * 3;
+                                            bufferSize = ((long)this.Width + 1) * ((long)this.Height + 1) * 3 * nUINT1 / 8;
                                             break;
                                         }
                                     case 3:
@@ -924,22 +924,24 @@ namespace com.obrivia.idre.pdf.images
                 }
             }
             if (numArray != null) { idat.Position = 2; System.IO.Compression.DeflateStream z = new System.IO.Compression.DeflateStream(idat, System.IO.Compression.CompressionMode.Decompress); for (int n; num4 < numArray.Length && (n = z.Read(numArray, num4, numArray.Length - num4)) > 0; ) num4 += n; }
-            if (numArray == null || ((long)this.Width * 3 + 1) * (long)this.Height > (long)numArray.Length)
+            int bpp = num == 6 ? 4 * nUINT1 / 8 : num == 2 ? 3 * nUINT1 / 8 : 3;
+            if (numArray == null || ((long)this.Width * bpp + 1) * (long)this.Height > (long)numArray.Length)
             {
                 throw new Exception("[Png::Init] Image data missing or too short");
             }
             this.DataSize = this.Width * this.Height * 3;
             this.Data = new byte[this.DataSize];
+            byte[] raw = bpp == 3 ? this.Data : new byte[this.Width * bpp * this.Height];
             int num9 = 0;
             for (int i = 0; i < this.Height; i++)
             {
                 int filterType = (int)((byte)numArray[num9++]);
-                for (int j = 0; j < this.Width * 3; j++)
+                for (int j = 0; j < this.Width * bpp; j++)
                 {
-                    int pos = j + i * this.Width * 3;
-                    int a = (j >= 3) ? (int)this.Data[pos - 3] : 0;
-                    int b = (i > 0) ? (int)this.Data[pos - this.Width * 3] : 0;
-                    int c = (j >= 3 && i > 0) ? (int)this.Data[pos - this.Width * 3 - 3] : 0;
+                    int pos = j + i * this.Width * bpp;
+                    int a = (j >= bpp) ? (int)raw[pos - bpp] : 0;
+                    int b = (i > 0) ? (int)raw[pos - this.Width * bpp] : 0;
+                    int c = (j >= bpp && i > 0) ? (int)raw[pos - this.Width * bpp - bpp] : 0;
                     int x = (int)((byte)numArray[num9++]);
                     switch (filterType)
                     {
@@ -956,8 +958,14 @@ namespace com.obrivia.idre.pdf.images
                             x += Png.PaethPredictor(a, b, c);
                             break;
                     }
-                    this.Data[pos] = (byte)(x & 255);
+                    raw[pos] = (byte)(x & 255);
                 }
+            }
+            // 16-bit samples keep their high byte; an alpha channel is laid over white.
+            for (int k = 0; raw != this.Data && k < this.DataSize; k++)
+            {
+                int p = k / 3 * bpp, alpha = num == 6 ? raw[p + 3 * nUINT1 / 8] : 255;
+                this.Data[k] = (byte)(255 - (255 - raw[p + k % 3 * nUINT1 / 8]) * alpha / 255);
             }
             this.ColorSpace = 3;
             base.Init(DataPixels, DataPixelsSize);
