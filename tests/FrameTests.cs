@@ -291,6 +291,90 @@ namespace comobrivia.Tests
             Assert.Contains("{\"v\": \"Soft\\u000adrinks\"}", lib.getGraphFile());
         }
 
+        // An XY series holding the same X twice is drawn with the Y of its last row there, in JQPlot and
+        // FusionChart.
+        [Fact]
+        public void GraphXY_ASeriesWithAnXTwiceKeepsTheYOfItsLastRow()
+        {
+            IMDBObj db = Table(new[] { "X1", "Y1", "X2", "Y2" }, new[] { new[] { 1, 10, 1, 100 }, new[] { 2, 20, 2, 200 }, new[] { 1, 30, 3, 300 } });
+            var jq = new GraphLibraryJQPlot();
+            jq.setChartType(AGraph.XYLINECHART);
+            jq.setNumSeries(2);
+            jq.drawGraph(db, 0, 300, 200, 0);
+            Assert.StartsWith("[[[1,30],[2,20]],[[1,100],[2,200],[3,300]]]", jq.getGraphFile());
+            var fc = new GraphLibraryFusionChart();
+            fc.setChartType(AGraph.SCATTERCHART);
+            fc.setNumSeries(2);
+            fc.setGraphFile(Path.GetTempFileName());
+            fc.drawGraph(db, 0, 300, 200, 0);
+            var chart = new XmlDocument();
+            chart.Load(fc.getGraphFile());
+            File.Delete(fc.getGraphFile());
+            Assert.Equal("30", chart.SelectSingleNode("/chart/dataset[1]/set[@x='1']/@y").Value);
+        }
+
+        // A graph the application resizes is drawn at its new size (under RD3, 4 pixels less for the frame).
+        [Fact]
+        public void Graph_IsDrawnAtTheWidthItIsGiven()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "frt-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var w = new WebEntryPoint();
+                w.iParamsObj = new Params();
+                w.set_TempPath(dir);
+                var f = new WebForm { MainFrm = w, IMDB = Table(new[] { "X", "Y" }, new[] { new[] { 1, 10 }, new[] { 2, 20 } }) };
+                f.Frames = new AFrame[] { null, new AFrame(1) };
+                f.Frames[1].Parent = f;
+                var g = new AGraph(f) { FrIndex = 1, IMDBDataSource = 0, Width = 300, Height = 200 };
+                g.set_ChartType(AGraph.BARCHART);
+                g.setLibrary(AGraph.JFREECHART);
+                g.set_Width(400);
+                byte[] png = File.ReadAllBytes(g.libraryObj.getGraphFile());
+                Assert.Equal(396, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // A synonym's word groups may be spread over several children, each with ";"-separated groups: every
+        // child is read, and an empty one adds nothing.
+        [Fact]
+        public void Voice_SynonymReadsTheGroupsOfEveryChild()
+        {
+            var doc = new XMLDoc();
+            doc.LoadFromString("<Command><Synonym><Words>go;bottom</Words><Words>now,immediately</Words><Words/></Synonym></Command>");
+            var cmd = new VoiceCommand();
+            Assert.True(System.Threading.Tasks.Task.Run(() => cmd.Init(doc.GetRootNode())).Wait(5000));
+            var unknown = new List<VoiceWord>();
+            Assert.Equal(1f, cmd.Match(new WebEntryPoint(), new List<VoiceWord> { new VoiceWord("go"), new VoiceWord("bottom"), new VoiceWord("immediately") }, unknown));
+            Assert.Empty(unknown);
+        }
+
+        /// <summary>An IMDB table of integer fields with the given codes, holding the given rows.</summary>
+        static IMDBObj Table(string[] codes, int[][] rows)
+        {
+            var db = new IMDBObj();
+            db.set_DBSize(1);
+            db.set_TblCode(0, "T");
+            db.set_TblNumField(0, codes.Length);
+            for (int i = 0; i < codes.Length; i++)
+            {
+                db.set_FldCode(0, i, codes[i]);
+                db.SetFldParams(0, i, Glb.DT_NUM_INTEGER, 10, 0);
+            }
+            foreach (int[] r in rows)
+            {
+                db.TblAddNew(0, 0);
+                for (int i = 0; i < codes.Length; i++)
+                    db.set_Value(0, i, 0, new IDVariant(r[i]));
+            }
+            return db;
+        }
+
         static string[] Values(string file)
         {
             var doc = new XmlDocument();

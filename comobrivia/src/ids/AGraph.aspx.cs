@@ -1237,10 +1237,10 @@ namespace com.obrivia.ids
 				RD3Change(PRP_CODE);
 				RD3Change(PRP_MAP);
 				// Height and width changes also send the new size ("ghe", "gwi") and redraw the
-				// graph before the base size is stored.
+				// graph after the base size is stored.
 				RD3Change(PRP_HEIGHT);
-				this.UpdateGraph(Parent.MainFrm); 
 				base.set_Height(h);
+				this.UpdateGraph(Parent.MainFrm); 
 			}
 		}
 		//------------------------------------------------------------------------------------------
@@ -1256,8 +1256,8 @@ namespace com.obrivia.ids
 				RD3Change(PRP_CODE);
 				RD3Change(PRP_MAP);
 				RD3Change(PRP_WIDTH);
-				this.UpdateGraph(Parent.MainFrm); 
 				base.set_Width(w);
+				this.UpdateGraph(Parent.MainFrm); 
 			}
 		}
 		//------------------------------------------------------------------------------------------

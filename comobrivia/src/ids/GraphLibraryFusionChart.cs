@@ -738,9 +738,9 @@ namespace com.obrivia.ids
 						double riga = recordSet.Get(i * 2 - 1).dblValue();
 						if (! (allValues.Contains(riga)))
 							allValues.Add(riga);
-						// Hashtable.Add throws when the same X value appears twice within one
-						// series.
-						curves[i - 1].Add(riga,recordSet.Get(i * 2));
+						// When the same X value appears twice within one series, its last row
+						// is kept.
+						curves[i - 1][riga] = recordSet.Get(i * 2);
 						recordSet.MoveNext();
 					}
 				}
@@ -833,7 +833,7 @@ namespace com.obrivia.ids
 						double riga = imdbObj.Value(IMDBDataSource,i * 2 - 2,0).dblValue();
 						if (! (allValues.Contains(riga)))
 							allValues.Add(riga);
-                        curves[i - 1].Add(riga, imdbObj.Value(IMDBDataSource, i * 2 - 1, 0));
+                        curves[i - 1][riga] = imdbObj.Value(IMDBDataSource, i * 2 - 1, 0);
 						imdbObj.TblMoveNext(IMDBDataSource,0);
 					}
 				}

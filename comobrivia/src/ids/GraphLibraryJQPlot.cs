@@ -495,9 +495,8 @@ namespace com.obrivia.ids
 						if (!asseX.Contains(valore)) {
 							asseX.Add(valore);
 						}
-						// Hashtable.Add throws when one series has the same X value twice, so
-						// duplicate X values in a series abort the update.
-						th[i-1].Add(valore, recordSet.Get(i*2));
+						// A series with the same X value twice keeps the Y of its last row.
+						th[i-1][valore] = recordSet.Get(i*2);
 						recordSet.MoveNext();
 					}	
 				}
@@ -569,7 +568,7 @@ namespace com.obrivia.ids
 						if (!asseX.Contains(valore)) {
 							asseX.Add(valore);
 						}
-						th[i-1].Add(valore, imdbObj.Value(IMDBDataSource,i*2-1, 0));
+						th[i-1][valore] = imdbObj.Value(IMDBDataSource,i*2-1, 0);
 						imdbObj.TblMoveNext(IMDBDataSource, 0);
 					}	
 				}

@@ -110,10 +110,8 @@ namespace com.obrivia.ids
                         }
                     }
                     WordsGroup.Add(wlist);
-                    // The next XML child is fetched for each pattern, so one child's value with
-                    // several ";" patterns consumes following children too.
-                    child = node.GetNextNode();
                 }
+                child = node.GetNextNode();
             }
         }
 
