@@ -239,6 +239,30 @@ namespace comobrivia.Tests
             }
         }
 
+        // A load of an order that is not there fails, and each failed call still gives its connection back
+        [Fact]
+        public void Soap_FailedLoadGivesItsConnectionBack()
+        {
+            var ws = new com.obrivia.ws.IDWebService { Url = site.BaseUrl + "ExampleService.asmx" };
+            string id = "-" + new Random().Next(1000000, 9999999);
+            for (int i = 0; i < 3; i++)
+                Assert.ThrowsAny<Exception>(() => ws.ID_DOExecute("<Order ORDER_ID=\"" + id + "\"/>", "LoadFromDB", "Order", new object[0], true, new IDVariant("")));
+
+            var db = new IDConnection();
+            db.Open("Host=127.0.0.1;Port=5432;Database=obrivia;Username=obrivia;Password=obrivia", "", "", Glb.DBT_POSTG8);
+            try
+            {
+                IDPreparedStatement q = new IDPreparedStatement();
+                q.SetCommand("select pid from pg_stat_activity where query like ? and pid <> pg_backend_pid()");
+                q.AddParameter(new IDVariant("%" + id + "%"));
+                Assert.Equal(1, db.ExecuteIDPS(q, true).RecordCount());
+            }
+            finally
+            {
+                db.Close(true);
+            }
+        }
+
         [Fact]
         public void Rtc_TranslatesTheConstantsFromTheDatabase()
         {

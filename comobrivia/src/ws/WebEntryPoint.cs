@@ -394,23 +394,27 @@ namespace com.obrivia.ws
 
 		public object ID_DOExecuteINT(string DOXML, string MethodName, string ClassName, object[] Params, bool RetDoc, ref string RetDocXML)
 		{
-			IDDocument doc = CreateDocument(ClassName);
-			doc.SetMainFrm(this, null);
-			com.obrivia.doc.MDOInit.LoadFromXML(doc, DOXML, false);
-			Type[] aTypes = new Type[Params.Length];
-			int i;
-			for (i = 0; i < Params.Length; i++)
-				aTypes[i] = Params[i].GetType();
-			MethodInfo method = doc.GetType().GetMethod(MethodName, aTypes);
-			object Res = method.Invoke(doc, Params);
-			if (RetDoc)
-			{
-				if (MethodName == "LoadCollectionBE")
-					RetDocXML = (string)Res;
-				else
-					RetDocXML = doc.SaveToXML(false, "", 9999);
+			object Res;
+			try {
+				IDDocument doc = CreateDocument(ClassName);
+				doc.SetMainFrm(this, null);
+				com.obrivia.doc.MDOInit.LoadFromXML(doc, DOXML, false);
+				Type[] aTypes = new Type[Params.Length];
+				int i;
+				for (i = 0; i < Params.Length; i++)
+					aTypes[i] = Params[i].GetType();
+				MethodInfo method = doc.GetType().GetMethod(MethodName, aTypes);
+				Res = method.Invoke(doc, Params);
+				if (RetDoc)
+				{
+					if (MethodName == "LoadCollectionBE")
+						RetDocXML = (string)Res;
+					else
+						RetDocXML = doc.SaveToXML(false, "", 9999);
+				}
+			} finally {
+				EndSession();
 			}
-			EndSession();
 			object[] iResDOEx = new object[2];
 			iResDOEx[0] = Res;
 			iResDOEx[1] = RetDocXML;
@@ -427,14 +431,17 @@ namespace com.obrivia.ws
 			string tmpFile = Path.Combine(RealPath, new GUID().ToString() + "." + Extension);
 			IDVariant tmpFileVar = new IDVariant(tmpFile);
 			IDVariant allow = new IDVariant();
-			OnFileOperation(new IDVariant("RECEIVE"), tmpFileVar, allow);
-			if ((allow.Type == IDVariant.VAR_NULL || !allow.isFalse()) && (allow.Type != IDVariant.VAR_NULL || IsInsideRealPath(tmpFileVar.stringValue())))
-				File.WriteAllBytes(tmpFileVar.stringValue(), FileData);
-			else {
-				tmpFileVar = new IDVariant();
-				DTTObj.AddMsg(2, "", 100, "ID_ReceiveFileINT", "Operation not allowed");
+			try {
+				OnFileOperation(new IDVariant("RECEIVE"), tmpFileVar, allow);
+				if ((allow.Type == IDVariant.VAR_NULL || !allow.isFalse()) && (allow.Type != IDVariant.VAR_NULL || IsInsideRealPath(tmpFileVar.stringValue())))
+					File.WriteAllBytes(tmpFileVar.stringValue(), FileData);
+				else {
+					tmpFileVar = new IDVariant();
+					DTTObj.AddMsg(2, "", 100, "ID_ReceiveFileINT", "Operation not allowed");
+				}
+			} finally {
+				EndSession();
 			}
-			EndSession();
 			return (tmpFileVar.Type != IDVariant.VAR_NULL ? tmpFileVar.stringValue() : "");
 		}
 
@@ -443,15 +450,18 @@ namespace com.obrivia.ws
 			DTTObj.AddRequest(this, true);
 			IDVariant fileNameVar = new IDVariant(FileName);
 			IDVariant allow = new IDVariant();
-			OnFileOperation(new IDVariant("SEND"), fileNameVar, allow);
 			byte[] ris;
-			if ((allow.Type == IDVariant.VAR_NULL || !allow.isFalse()) && (allow.Type != IDVariant.VAR_NULL || IsInsideRealPath(fileNameVar.stringValue()))) {
-				ris = File.ReadAllBytes(fileNameVar.stringValue());
-			} else {
-				ris = new byte[0];
-				DTTObj.AddMsg(2, "", 101, "ID_SendFileINT", "Operation not allowed");
+			try {
+				OnFileOperation(new IDVariant("SEND"), fileNameVar, allow);
+				if ((allow.Type == IDVariant.VAR_NULL || !allow.isFalse()) && (allow.Type != IDVariant.VAR_NULL || IsInsideRealPath(fileNameVar.stringValue()))) {
+					ris = File.ReadAllBytes(fileNameVar.stringValue());
+				} else {
+					ris = new byte[0];
+					DTTObj.AddMsg(2, "", 101, "ID_SendFileINT", "Operation not allowed");
+				}
+			} finally {
+				EndSession();
 			}
-			EndSession();
 			return ris;
 		}
 
