@@ -406,10 +406,8 @@ namespace comobrivia.Tests
                 Assert.DoesNotContain("Ada Lovelace", page); // no token yet: nothing is asked of the service
                 Assert.DoesNotContain(svc.Requests, q => q.Contains("/odata/"));
 
-                // The authorization server sends the browser back to the application's callback with a code
-                string state = Convert.ToBase64String(Encoding.UTF8.GetBytes("http://127.0.0.1:8391/odata"));
-                page = b.Get("http://127.0.0.1:8391/oauth/authorize?response_type=code&client_id=example&redirect_uri="
-                    + Uri.EscapeDataString(site.BaseUrl + "?WCI=OAUTH") + "&state=" + Uri.EscapeDataString(state));
+                // The page sends the browser to the authorization server, which sends it back to the application's callback with a code
+                page = b.Get(Regex.Match(page, "location.href='([^']*)'").Groups[1].Value);
                 Assert.Contains(svc.Requests, q => q.StartsWith("POST /oauth/token"));
 
                 page = Post(b, page, "search1");

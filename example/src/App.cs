@@ -355,6 +355,8 @@ namespace example
 						break;
 					case CMD_CONTACTS:
 						Show(FRM_CONTACTS, Glb.FRM_MAIN);
+						// Without a token yet the page sends the browser to the service's sign-in first
+						com.obrivia.doc.IOTConnector.ServiceConnector(this, Documents.ContactEndpoint()).Authenticate();
 						break;
 				}
 			}

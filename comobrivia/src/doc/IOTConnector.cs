@@ -18,6 +18,7 @@ public class IOTConnector
     
     public String AccessToken = "";
     public String RefreshToken = "";
+    private String OAuthState = "";
     public DateTime AccessTokenLifetime = DateTime.MaxValue;
     
     public String Username = "";
@@ -58,7 +59,7 @@ public class IOTConnector
             Connector.SetMainFrm(w2, w2.getIMDB());
 
         if (Connector.RedirectUri.Length == 0 && w2 is com.obrivia.ids.WebEntryPoint)
-            Connector.RedirectUri = ((com.obrivia.ids.WebEntryPoint)w2).GetAppUrl(true, false);
+            Connector.RedirectUri = ((com.obrivia.ids.WebEntryPoint)w2).GetAppUrl(true, true);
 
         switch (Connector.ServiceType)
         {
@@ -292,7 +293,12 @@ public class IOTConnector
         parameters.set_Value(new IDVariant("redirect_uri"), new IDVariant(RedirectUri + "?WCI=" + com.obrivia.ids.Glb.ITEM_OAUTH));
         if (Scope.Length > 0)
             parameters.set_Value(new IDVariant("scope"), new IDVariant(Scope));
-        parameters.set_Value(new IDVariant("state"), new IDVariant(IDL.Base64Encode(ServiceEndpoint)));
+        // The state names the service for the callback and carries a random nonce that the callback must give back.
+        byte[] nonce = new byte[16];
+        using (System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+            rng.GetBytes(nonce);
+        OAuthState = IDL.Base64Encode(ServiceEndpoint) + "." + BitConverter.ToString(nonce).Replace("-", "");
+        parameters.set_Value(new IDVariant("state"), new IDVariant(OAuthState));
 
         IDVariant skip = new IDVariant();
         MainFrm.getDTTObj().AddMsg(3, "", 100, "IOTConnector.Authenticate", "Service " + ServiceEndpoint + ": Fire BeforeOAuthRequestCode Event");
@@ -323,6 +329,14 @@ public class IOTConnector
         IDVariant vError = parameters.get_Value(new IDVariant("error"));
         IDVariant vCode = parameters.get_Value(new IDVariant("code"));
         
+        // Only the answer to this connector's own request (Authenticate) is taken, and only once.
+        if (OAuthState.Length == 0 || !OAuthState.Equals(parameters.get_Value(new IDVariant("state")).stringValue()))
+        {
+            MainFrm.getDTTObj().AddMsg(1, "", 100, "IOTConnector.RequestAccessToken", "OAuth state not valid");
+            return;
+        }
+        OAuthState = "";
+
         if (vError.stringValue().Length > 0)
         {
             MainFrm.getDTTObj().AddMsg(1, "", 100, "IOTConnector.RequestAccessToken", "OAuth request code error");

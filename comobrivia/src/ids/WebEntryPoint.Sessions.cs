@@ -123,7 +123,7 @@ namespace com.obrivia.ids {
                 DTTObj.AddMsg(1, "", 100, "MainFrm.OAuth_UserEvent", "State parameter not found");
             } else {
                 try {
-                    String decodedState = IDL.Base64Decode(state);
+                    String decodedState = IDL.Base64Decode(state.Split('.')[0]);
                     IOTConnector conn = IOTConnector.ServiceConnector(this, decodedState);
                     if (conn == null) {
                         DTTObj.AddMsg(1, "", 100, "MainFrm.OAuth_UserEvent", "Connector not found");
