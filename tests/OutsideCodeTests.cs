@@ -185,6 +185,24 @@ namespace comobrivia.Tests
             Assert.Equal(head + @"Mario, welcome.\par Bye Mario}", File.ReadAllText(output));
         }
 
+        // An end tag that straddles the 4 KB read buffer while a bookmark is open is still found, a file or
+        // string that ends in the start of a tag keeps it, and a string with accented letters is read to its end
+        [Fact]
+        public void Mangler_TagsCutByTheBufferOrTheEnd()
+        {
+            string dir = NewDir(), tpl = Path.Combine(dir, "t.txt"), output = Path.Combine(dir, "o.txt");
+            File.WriteAllText(tpl, @"{\rtf1 {\*\bkmkstart Nome}" + new string('y', 4074) + @"{\*\bkmkend Nome} {");
+            var fm = new FileMangler(new App());
+            fm.AddParameter("Nome", new IDVariant("Mario"));
+            Assert.Equal(0, fm.TranslateFile(tpl, output));
+            Assert.Equal(@"{\rtf1 Mario {", File.ReadAllText(output));
+            IDVariant s = null;
+            var t = new Thread(() => s = fm.TranslateString(new IDVariant(@"città {\*\bkmkstart Nome}X{\*\bkmkend Nome} {"))) { IsBackground = true };
+            t.Start();
+            Assert.True(t.Join(10000));
+            Assert.Equal("città Mario {", s.stringValue());
+        }
+
         // a bookmark holding inner bookmarks is written once per record of its row set
         [Fact]
         public void Mangler_RepeatsRtfBookmarkForEachRecord()

@@ -156,13 +156,16 @@ namespace com.obrivia
 					// When the read returns 0 bytes and to_read is still positive, the input is at
 					// its end; a tail still buffered is worked on while the last pass changed the
 					// state (a bookmark began or ended). If a bookmark is still open after that,
-					// its end tag never arrived.
+					// its end tag never arrived; otherwise a tag cut off by the end of the file is
+					// written as it is.
 					if(to_read > 0 && n_read == 0 && (total_read == 0 || StatoSezionatore == stato)) {
 						if(StatoSezionatore != 0) {
 							MainFrm.getDTTObj().AddMsg(1,"",1200,"FileMangler::TranslateFile","File Mangler error: Nested bookmark");
 							MainFrm.getDTTObj().AddParameter("","","Current bookmark",WorkingBookmarkName);
 							ret_val = 4;
 						}
+						else
+							ScriviBuffer(Buffer, total_read, fout);
 						break;
 					}
 
@@ -555,11 +558,19 @@ namespace com.obrivia
 			StrOutput = "";
 			try {
 				byte[] Buffer = System.Text.Encoding.Default.GetBytes(StrInput);
-				int BufferLen = StrInput.Length;
+				int BufferLen = Buffer.Length;
 				int newlen;
+				int stato;
 				while(true) {
+					stato = StatoSezionatore;
 					newlen = Seziona(Buffer, BufferLen, null, StrOutput);
 					if(newlen <= 0) {
+						break;
+					}
+					// A tag cut off by the end of the string stays as it is: no more text can complete it.
+					if(newlen == 1 && StatoSezionatore == stato) {
+						if(StatoSezionatore == 0)
+							ScriviBuffer(Buffer, BufferLen, null);
 						break;
 					}
 					System.Buffer.BlockCopy(Buffer, newlen - 1, Buffer, 0, BufferLen - (newlen - 1));
@@ -588,8 +599,8 @@ namespace com.obrivia
 		/// Splits the buffer into pass-through text and bookmark bodies and keeps track of whether
 		/// a bookmark is open. It returns 0 when the whole buffer has been consumed. A positive
 		/// value is the 1-based position where the caller should resume, keeping the bytes from
-		/// that position onward. A negative value marks a partial tag at the end of the buffer, and
-		/// -1 also means that MaxBufferSize has been reached.
+		/// that position onward, also where a tag is cut off by the end of the buffer. -1 means
+		/// that MaxBufferSize has been reached.
 		/// </summary>
 		public int Seziona(byte[] Buffer, int BufferLen, BufferedStream fout, string strout) {
 			try {
@@ -637,8 +648,8 @@ namespace com.obrivia
 						return(len);
 					}
 					else if(pos < 0) {
-						AppendBuffer(Buffer, -pos);
-						return(pos);
+						AppendBuffer(Buffer, -pos - 1);
+						return(-pos);
 					}
 				}
 				return(0);
