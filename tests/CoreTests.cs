@@ -141,6 +141,27 @@ namespace comobrivia.Tests
             finally { c.Execute("drop table " + t); c.Close(); }
         }
 
+        // An update in a transaction of its own that fails partway (a key already there, after a changed row) writes nothing
+        [Theory, InlineData(Pg), InlineData(My), InlineData(Lite)]
+        public void RowSet_FailedAcceptChangesWritesNothing(string db)
+        {
+            IDConnection c = Open(db);
+            string t = Scratch(c, "fail_" + db);
+            try
+            {
+                IDCachedRowSet rs = Read(c, "select id, name, amount, born from " + t + " order by id");
+                rs.Set("name", new IDVariant("ALPHA"));
+                rs.moveToInsertRow();
+                rs.Set("id", new IDVariant(2L));
+                rs.insertRow();
+                rs.moveToCurrentRow();
+                c.TransactionIsolation = 8; // the update runs in a transaction of its own
+                Assert.ThrowsAny<Exception>(() => rs.acceptChanges(c));
+                Assert.Equal("alpha|it's ?||", Names(Read(c, "select name from " + t + " order by id")));
+            }
+            finally { c.Execute("drop table " + t); c.Close(); }
+        }
+
         // The same connection API against the remote-database service stand-in
         [Fact]
         public void Remote_ConnectionRunsThroughTheService()
@@ -379,6 +400,17 @@ namespace comobrivia.Tests
                 Assert.True(VBFiles.Kill(new IDVariant(txt + ".bak")));
             }
             finally { Directory.Delete(dir, true); }
+        }
+
+        // A JSON array of one plain item is saved back as an array
+        [Fact]
+        public void Json_OneItemArrayStaysAnArray()
+        {
+            XMLDoc x = new XMLDoc();
+            Assert.True(x.LoadFromString("{\"a\": {\"l\": [1], \"s\": [\"x\"]}}"));
+            Assert.Equal("{ \"a\": {\"l\": [ 1 ], \"s\": [ \"x\" ] }}", x.SaveToString(XMLDoc.FT_JSON));
+            Assert.True(x.LoadFromString("{\"l\": [\"x\"]}"));
+            Assert.Equal("{\"l\": [ \"x\" ] }", x.SaveToString(XMLDoc.FT_JSON));
         }
 
         // A debug session's snapshot, saved and loaded, saves again to the same XML

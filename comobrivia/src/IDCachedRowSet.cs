@@ -116,8 +116,8 @@ namespace com.obrivia {
 			if (DBDataAdapt != null && c != null) {
 				bool isInTransaction = c.Transaction != null;
 				// A transaction is opened here only when none is active and the isolation setting
-				// is not 2. The commit in the finally block uses the same test, so an outer
-				// transaction is never committed here.
+				// is not 2. The commit (or, when the update fails, the rollback) in the finally
+				// block uses the same test, so an outer transaction is never ended here.
 				if (!isInTransaction && c.TransactionIsolation != 2) {
 					c.BeginTrans();
 				}
@@ -144,13 +144,18 @@ namespace com.obrivia {
 				// The builder must re-read the schema after the connection, transaction and
 				// command text change, otherwise its generated commands use the old settings.
 				RefreshCmdBuilder(c);
+				bool updated = false;
 				try {
 					DBDataAdapt.Update(IntDS);
+					updated = true;
 				} finally {
 					if (origselcmdtext != null)
 						DBDataAdapt.SelectCommand.CommandText = origselcmdtext;
 					if (!isInTransaction && c.TransactionIsolation != 2) {
-						c.CommitTrans();
+						if (updated)
+							c.CommitTrans();
+						else
+							c.RollbackTrans();
 					}
 					
 					// Outside the AS400 ODBC class (and for the plain AS400 type itself), the

@@ -482,6 +482,11 @@ namespace com.obrivia
         childname = childname.Replace(XMLDoc.JSON_DOLLARVALUE, "$");
       }
 
+      // A marked element holding only a text is a scalar item of an array: it is written as that text.
+      if (alChild is XmlElement && ((XmlElement)alChild).Attributes.Count == 1 && ((XmlElement)alChild).GetAttribute(XMLDoc.JSON_ISARRAYCHILD) == "1"
+          && ((XmlElement)alChild).ChildNodes.Count == 1 && ((XmlElement)alChild).FirstChild is XmlText)
+        alChild = ((XmlElement)alChild).InnerText;
+
       if (alChild == null)
       {
         if (showNodeName)
@@ -597,7 +602,7 @@ namespace com.obrivia
           JSONtoXMLnode((Dictionary<String, object>)child, child_node);
         } else if (child is object[])
         {
-          // Object items in an array become marked elements. Scalar items become repeated text
+          // Object items in an array become marked elements. Scalar items become marked text
           // elements under the same name, and an empty array adds nothing.
           foreach (Object item in (object[])child)
           {
@@ -607,7 +612,7 @@ namespace com.obrivia
               JSONtoXMLnode((Dictionary<String, object>)item, child_node);
               child_node.set_IsArrayChild(true);
             } else
-              node.AddTextNode(childname, IDVariant.convertObject(item).stringValue());
+              node.AddTextNode(childname, IDVariant.convertObject(item).stringValue()).set_IsArrayChild(true);
           }
         } else if (child is DateTime)
         {
