@@ -483,9 +483,9 @@ namespace com.obrivia
       }
 
       // A marked element holding only a text is a scalar item of an array: it is written as that text.
-      if (alChild is XmlElement && ((XmlElement)alChild).Attributes.Count == 1 && ((XmlElement)alChild).GetAttribute(XMLDoc.JSON_ISARRAYCHILD) == "1"
-          && ((XmlElement)alChild).ChildNodes.Count == 1 && ((XmlElement)alChild).FirstChild is XmlText)
-        alChild = ((XmlElement)alChild).InnerText;
+      XmlElement item = alChild as XmlElement;
+      if (item != null && item.Attributes.Count == 1 && item.GetAttribute(XMLDoc.JSON_ISARRAYCHILD) == "1" && item.ChildNodes.Count == 1 && item.FirstChild is XmlText)
+        alChild = item.InnerText;
 
       if (alChild == null)
       {
