@@ -933,15 +933,20 @@ namespace com.obrivia.idre.pdf.images
             this.Data = new byte[this.DataSize];
             byte[] raw = bpp == 3 ? this.Data : new byte[this.Width * bpp * this.Height];
             int num9 = 0;
-            for (int i = 0; i < this.Height; i++)
+            // An interlaced image comes in the seven Adam7 passes, a plain one in one pass; each row of a
+            // pass is unfiltered against its neighbours in that pass and its pixels put in their places.
+            for (int pass = num3 == 1 ? 1 : 0; pass < (num3 == 1 ? 8 : 1); pass++)
+            for (int i = Png.Adam7[pass, 1]; i < this.Height; i += Png.Adam7[pass, 3])
             {
-                int filterType = (int)((byte)numArray[num9++]);
-                for (int j = 0; j < this.Width * bpp; j++)
+                int x0 = Png.Adam7[pass, 0] * bpp, dx = Png.Adam7[pass, 2] * bpp, dy = Png.Adam7[pass, 3] * this.Width * bpp;
+                bool up = i >= Png.Adam7[pass, 1] + Png.Adam7[pass, 3];
+                int filterType = x0 < this.Width * bpp ? (int)((byte)numArray[num9++]) : 0;
+                for (int j = x0; j < this.Width * bpp; j += (j % bpp == bpp - 1) ? dx - bpp + 1 : 1)
                 {
                     int pos = j + i * this.Width * bpp;
-                    int a = (j >= bpp) ? (int)raw[pos - bpp] : 0;
-                    int b = (i > 0) ? (int)raw[pos - this.Width * bpp] : 0;
-                    int c = (j >= bpp && i > 0) ? (int)raw[pos - this.Width * bpp - bpp] : 0;
+                    int a = (j >= x0 + dx) ? (int)raw[pos - dx] : 0;
+                    int b = up ? (int)raw[pos - dy] : 0;
+                    int c = (j >= x0 + dx && up) ? (int)raw[pos - dy - dx] : 0;
                     int x = (int)((byte)numArray[num9++]);
                     switch (filterType)
                     {
@@ -970,6 +975,9 @@ namespace com.obrivia.idre.pdf.images
             this.ColorSpace = 3;
             base.Init(DataPixels, DataPixelsSize);
         }
+
+        // The start and step of each pass (x, y, dx, dy): the whole image, then the Adam7 passes 1 to 7.
+        private static readonly int[,] Adam7 = { { 0, 0, 1, 1 }, { 0, 0, 8, 8 }, { 4, 0, 8, 8 }, { 0, 4, 4, 8 }, { 2, 0, 4, 4 }, { 0, 2, 2, 4 }, { 1, 0, 2, 2 }, { 0, 1, 1, 2 } };
 
         private static int PaethPredictor(int a, int b, int c)
         {
