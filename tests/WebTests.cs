@@ -266,6 +266,18 @@ namespace comobrivia.Tests
             Assert.False(w.RolObj.CheckRole());
         }
 
+        // An error of no known code on an Access 97 panel (its number reads 0) keeps its own message, not the duplicate-data one
+        [Fact]
+        public void ErrorHandler_UnknownErrorOfAnAccess97PanelIsNoDuplicate()
+        {
+            var w = new WebEntryPoint { iParamsObj = new Params(), RTCObj = new RTCEngine() };
+            w.set_Parent(new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/", ""), new System.Web.HttpResponse(new StringWriter())));
+            var err = new ErrorHandler(w);
+            err.Init();
+            err.PanelError(new IDPanel(w, new WebForm { MainFrm = w }, 1, "P"), null, Glb.DBT_ACCESS97, 0, "Form - P", new Exception("disk full"));
+            Assert.Equal("disk full", err.ErrorDescription);
+        }
+
         [Fact]
         public void Indicator_CommonToAllFormsInitializesEveryFormWithPwa()
         {

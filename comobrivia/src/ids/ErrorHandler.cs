@@ -79,11 +79,8 @@ namespace com.obrivia.ids
 			KErrors[n].ErrCode[11] = 1; // Oracle
 			KErrors[n].ErrCode[12] = 1; // Oracle
 
-			// Column 1 uses 0 as its duplicate-key code. GetErrorNumber also returns 0 for
-			// unrecognised exceptions, so on that connection type any unrecognised error lands on
-			// this row.
-			KErrors[n].ErrCode[1] = 0; // MS Access
-			KErrors[n].ErrCode[7] = -105121349; // Informix
+			KErrors[n].ErrCode[1] = -1605; // MS Access
+			KErrors[n].ErrCode[7] = -105121349; // MS Access 2000
 			KErrors[n].Description = MainFrm.RTCObj.GetConst("1A413AF1-8D5E-4906-A3CC-D3BFF0D6A2C8",
 				"Esiste già un'altra riga con gli stessi dati identificativi. ");
 			KErrors[n].Effect = MainFrm.RTCObj.GetConst("043D1E3B-32D8-4485-A38E-C5147F4AB4DA", "Non posso inserire o aggiornare i dati come richiesto.");
@@ -106,7 +103,7 @@ namespace com.obrivia.ids
 			KErrors[n].ErrCode[12] = 2292; // Oracle
 
 			KErrors[n].ErrCode[1] = -1612; // MS Access
-			KErrors[n].ErrCode[7] = -534971980; // Informix
+			KErrors[n].ErrCode[7] = -534971980; // MS Access 2000
 			KErrors[n].Description = MainFrm.RTCObj.GetConst("256A93D4-7C6C-452d-BF48-0D6E774B84D1",
 				"Il database contiene altri dati collegati a quello in fase di cancellazione.");
 			KErrors[n].Effect = MainFrm.RTCObj.GetConst("607A5133-84B2-44fb-9514-A72D1BF8DFBC", "Non posso cancellare la riga richiesta.");
@@ -125,7 +122,7 @@ namespace com.obrivia.ids
 			KErrors[n].ErrCode[12] = 2291; // Oracle
 
 			KErrors[n].ErrCode[1] = -1613; // MS Access
-			KErrors[n].ErrCode[7] = -535037517; // Informix
+			KErrors[n].ErrCode[7] = -535037517; // MS Access 2000
 			KErrors[n].Description = MainFrm.RTCObj.GetConst("6FF4CBF8-AD34-4acc-BC3C-6740453DEEAC",
 				"Il database non contiene i dati correlati indicati.");
 			KErrors[n].Effect = MainFrm.RTCObj.GetConst("B40AE904-E285-48a9-AA11-A3E993732B91", "Non posso inserire o aggiornare i dati come richiesto.");

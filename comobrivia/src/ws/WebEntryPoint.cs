@@ -379,7 +379,7 @@ namespace com.obrivia.ws
 		
 		public IDVariant Caption()
 		{
-			return new IDVariant(AppDomain.CurrentDomain.ApplicationIdentity.FullName);
+			return new IDVariant(AppDomain.CurrentDomain.FriendlyName);
 		}
 		
 		public IWebEntryPoint GetApplication()
