@@ -48,7 +48,7 @@ namespace comobrivia.Tests
         static string SourceDir([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
 
         /// <summary>The example's application object (example.App, from the site's bin/), on the example database.</summary>
-        static WebEntryPoint NewApp()
+        internal static WebEntryPoint NewApp()
         {
             string dir = Environment.GetEnvironmentVariable("EXAMPLE_DIR") ?? Path.Combine(SourceDir(), "..", "example");
             Assembly a = Assembly.LoadFrom(Path.GetFullPath(Path.Combine(dir, "bin", "example.dll")));

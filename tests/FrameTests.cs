@@ -189,6 +189,24 @@ namespace comobrivia.Tests
             Assert.Equal("Mi dispiace, non ho capito.", Voice(b, "go row 3rd"));
         }
 
+        // A write on a panel whose update command is off is not understood, though the panel could be
+        // unlocked: it stays locked and its Code keeps its value (the example's application object, in-process).
+        [Fact]
+        public void Voice_WriteIsNotUnderstoodOnAPanelWithoutUpdateRights()
+        {
+            WebEntryPoint w = DocumentTests.NewApp();
+            w.RealPath = Path.Combine(Path.GetDirectoryName(w.GetType().Assembly.Location), "..");
+            w.VoiceObj.Init();
+            w.Show(1, Glb.FRM_MAIN, null);
+            IDPanel p = (IDPanel)w.ActiveForm().Frames[1].Content;
+            p.SetCommandEnabled(Glb.PCM_UPDATE, false);
+            p.set_Locked(true);
+            string code = p.FieldText(0);
+            Assert.Equal("Mi dispiace, non ho capito.", w.VoiceObj.Matching("write 42"));
+            Assert.True(p.Locked());
+            Assert.Equal(code, p.FieldText(0));
+        }
+
         // The print command queues its PDF (AddPDFPrint), the products list printed to a file of its own;
         // the page hands it to the browser's PrintPDF (RenderPDFPrints, defined in example.js) once, and the next page deletes the
         // printed auto-delete file.
@@ -352,6 +370,23 @@ namespace comobrivia.Tests
             var unknown = new List<VoiceWord>();
             Assert.Equal(1f, cmd.Match(new WebEntryPoint(), new List<VoiceWord> { new VoiceWord("go"), new VoiceWord("bottom"), new VoiceWord("immediately") }, unknown));
             Assert.Empty(unknown);
+        }
+
+        // A range date field given as month and year ("febbraio 2024"), or as a bare year, takes its words,
+        // so the next field gets only the words after them.
+        [Fact]
+        public void Voice_RangeMonthYearConsumesItsTwoWords()
+        {
+            var date = new VoiceParameter { Type = 6 };
+            var text = new VoiceParameter();
+            Assert.Equal(2, VoiceParameter.checkFieldsText(new WebEntryPoint { RTCObj = new RTCEngine() }, new List<VoiceWord> { new VoiceWord("febbraio"), new VoiceWord("2024"), new VoiceWord("chai") }, new List<VoiceParameter> { date, text }, new System.Collections.Hashtable(), true));
+            Assert.Equal("feb 2024", date.text[0].Word);
+            Assert.Equal(new[] { "chai" }, text.text.ConvertAll(v => v.Word));
+            // A bare year takes its one word.
+            date = new VoiceParameter { Type = 6 };
+            text = new VoiceParameter();
+            Assert.Equal(2, VoiceParameter.checkFieldsText(new WebEntryPoint { RTCObj = new RTCEngine() }, new List<VoiceWord> { new VoiceWord("2024"), new VoiceWord("chai") }, new List<VoiceParameter> { date, text }, new System.Collections.Hashtable(), true));
+            Assert.Equal(new[] { "chai" }, text.text.ConvertAll(v => v.Word));
         }
 
         /// <summary>An IMDB table of integer fields with the given codes, holding the given rows.</summary>

@@ -506,9 +506,9 @@ namespace com.obrivia.ids
 									if(String.Compare(sMon, sLongMonths[c], true) == 0) { 
 										date = new IDVariant(sShortMonths[c] + " " + sYea);
 
-										// iUnknownWordsCount is still zero here, so this early
-										// return removes no words and the caller computes zero
-										// consumed words.
+										// The month and the year are the two words removed, as
+										// this early return skips the removal at the end.
+										iUnknownWordsCount = 2;
 										for (int j=0; j<iUnknownWordsCount; j++) 
 										{
 											if (uw.Count <= 0)
@@ -570,6 +570,7 @@ namespace com.obrivia.ids
 								// Se è il solo numero di un anno lo tratta come un anno valido
 								date = new IDVariant(s);
 
+								iUnknownWordsCount = 1;
 								for (int j=0; j<iUnknownWordsCount; j++) 
 								{
 									if (uw.Count <= 0)

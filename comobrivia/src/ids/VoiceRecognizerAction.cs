@@ -485,16 +485,15 @@ namespace com.obrivia.ids
                     }
                     if (command.Index == VRA_WRITE)
                     {
+                        // A locked panel is still kept if it can be unlocked, because
+                        // ExecuteWriteCommand unlocks it first.
                         if (!p.IsCommandEnabled(Glb.PCM_UPDATE)
-                            || (p.Locked() && !p.EnableInsertWhenLocked() && (!p.Queries[0].IsDO || p.Queries[0].Document != null || p.Queries[0].IDColl != null))
+                            || (p.Locked() && !p.EnableInsertWhenLocked() && (!p.Queries[0].IsDO || p.Queries[0].Document != null || p.Queries[0].IDColl != null) && (!p.Lockable || !p.CanBeUnlocked()))
                             || (p.Status() != (int)Glb.PS_UPDATE &&
                                 p.Status() != (int)Glb.PS_DATA)
                             || (p.Flags & (int)Glb.PAN_CANUPDATE) == 0) 
                         {
-                            // A panel that fails the write conditions is still kept if it can be
-                            // unlocked, because ExecuteWriteCommand unlocks it first.
-                            if (!p.Lockable || !p.CanBeUnlocked())
-                                remove = true;
+                            remove = true;
                         }
                     }
                     if (remove)
